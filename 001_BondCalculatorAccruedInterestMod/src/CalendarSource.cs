@@ -1,0 +1,11 @@
+namespace BondCalculator.AccruedInterest.Models
+{
+    /// <summary>
+    /// Says whether ShiftDays counts calendar days or workdays.
+    /// </summary>
+    public enum CalendarSource
+    {
+        Calendar,
+        Workdays
+    }
+}

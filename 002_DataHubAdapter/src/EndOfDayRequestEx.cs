@@ -1,0 +1,11 @@
+using Efir.DataHub.Models.Requests.V2.Archive;
+
+namespace DataHubAdapter
+{
+    public class EndOfDayRequestEx : EndOfDayRequest, ICodeError
+    {
+        public TypedId Code { get; set; }
+
+        public string Error { get; set; }
+    }
+}

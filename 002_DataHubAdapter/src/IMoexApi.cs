@@ -1,0 +1,58 @@
+using Efir.DataHub.Models.Models.Moex;
+using Efir.DataHub.Models.Requests.V2.Moex;
+using RennoTra.Models;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace DataHubAdapter
+{
+	/// <summary>
+	/// Доступ к информации Groupe Moex.
+	/// </summary>
+	public interface IMoexApi
+	{
+        /// <summary>
+        /// Contract for exchange data, including boards, derivatives, history, securities and
+        /// clearing risk parameters.
+        /// </summary>
+        Task<IQueryResult<BoardsResponse>> BoardsAsync();
+        /// <summary>
+        /// Several calls here take a cache request type and an optional cancellation token.
+        /// </summary>
+        Task<IQueryResult<IEnumerable<FuturesFieldsEx>>> FuturesAsync(FuturesCacheRequest request, CancellationToken? token = null);
+
+		Task<IQueryResult<IEnumerable<HistoryBaseFields>>> HistoryAsync(HistoryRequest request);
+        Task<IQueryResult<IEnumerable<HistoryColumnsFields>>> HistoryColumnsAsync();
+        Task<IQueryResult<IEnumerable<OptionsFieldsEx>>> OptionsAsync(OptionsCacheRequest request, CancellationToken? token = null);
+        Task<IQueryResult<IEnumerable<SecColumnsFields>>> SecColumnsAsync();
+        Task<IQueryResult<IEnumerable<SecuritiesFieldsEx>>> SecuritiesAsync(MoexSecuritiesCacheRequest request, CancellationToken? token = null);
+        Task<IQueryResult<IEnumerable<DividendYieldFieldsEx>>> GetDividendYieldAsync(DividendYieldRequest request);
+        Task<IQueryResult<IEnumerable<DerivativesUderlyingAssetFields>>> DerivativeUnderlyingAssetsAsync();
+        /// <summary>
+        /// The request may be omitted entirely.
+        /// </summary>
+        Task<IQueryResult<IEnumerable<NccStatParamsFuturesFieldsEx>>> NccStatParamsFuturesAsync(NccStatParamsFuturesRequest request = null);
+        Task<IQueryResult<IEnumerable<StocksFields>>> StocksAsync(StocksRequest request);
+        Task<IQueryResult<IEnumerable<StockBoardsFields>>> StockBoardsAsync(StockBoardsRequest request);
+        Task<IQueryResult<SecurityGroupsResponse>> SecurityGroupsAsync();
+        /// <summary>
+        /// The risk request types live in DataHubAdapter.Extensions rather than the shared models.
+        /// </summary>
+        Task<IQueryResult<IEnumerable<NccMarketRiskFieldsEx>>> NccMarketRiskAsync(DataHubAdapter.Extensions.NccMarketRiskRequest request);
+        Task<IQueryResult<IEnumerable<NccMarketRiskCurrencyFields>>> GetNccMarketRiskCurrencyAsync(DataHubAdapter.Extensions.NccMarketRiskCurrencyRequest request);
+        Task<IQueryResult<IEnumerable<NccMarketRiskFields>>> GetNccMarketRiskFondAsync(DataHubAdapter.Extensions.NccMarketRiskFondRequest request);
+        Task<IQueryResult<IEnumerable<NccIndicativeRiskCurrencyFields>>> GetNccIndicativeRiskCurrencyAsync(DataHubAdapter.Extensions.NccIndicativeRiskCurrencyRequest request);
+        Task<IQueryResult<IEnumerable<NccIndicativeRiskFondFields>>> GetNccIndicativeRiskFondAsync(DataHubAdapter.Extensions.NccIndicativeRiskFondRequest request);
+        /// <summary>
+        /// Reuses the currency request and row types for futures.
+        /// </summary>
+        Task<IQueryResult<IEnumerable<NccIndicativeRiskCurrencyFields>>> GetNccIndicativeRiskFuturesAsync(DataHubAdapter.Extensions.NccIndicativeRiskCurrencyRequest  request);
+        /// <summary>
+        /// Percent risk for one instrument over a start to end date range; the fond variant below
+        /// has the same shape.
+        /// </summary>
+        Task<IQueryResult<IEnumerable<NccPercentRiskFields>>> GetNccPercentRiskCurrencyAsync(long fintoolId, System.DateTime startDate, System.DateTime endDate);
+        Task<IQueryResult<IEnumerable<NccPercentRiskFields>>> GetNccPercentRiskFondAsync(long fintoolId, System.DateTime startDate, System.DateTime endDate);
+    }
+}

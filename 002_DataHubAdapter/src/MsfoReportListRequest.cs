@@ -1,0 +1,7 @@
+namespace DataHubAdapter
+{
+    public class MsfoReportListRequest
+    {
+        public long FininstId { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using RennoTra.Common;
+using RennoTra.Models;
+using RennoTra.Providers;
+using RennoTra.Providers.Extensions;
+
+namespace RennoTra.Commands
+{
+	/// <summary>
+	/// Supplies MsfoExtendedReportFieldsEx as the field type to BaseFieldsCommand; adds no
+	/// behaviour.
+	/// </summary>
+	internal class EmitentMsfoReportsExtendedFieldsCmd : BaseFieldsCommand<MsfoExtendedReportFieldsEx>
+	{
+		public EmitentMsfoReportsExtendedFieldsCmd( IUniversalFieldsProvider fieldsProvider ) : base( fieldsProvider )
+		{
+		}
+	}
+}

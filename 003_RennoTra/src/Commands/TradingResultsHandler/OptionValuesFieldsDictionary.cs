@@ -1,0 +1,22 @@
+using RennoTra.Models;
+using RennoTra.Providers;
+using System.Threading.Tasks;
+
+namespace RennoTra.Commands.TradingResultsHandler
+{
+    class OptionValuesFieldsDictionary : BaseResourceDictionary, IListUpdateCommand
+    {
+        public OptionValuesFieldsDictionary(IResourceFieldsProvider provider)
+            : base(provider)
+        {
+        }
+
+        public Task<ListObjectUpdateOptions> GetUpdateOptionsAsync()
+        {
+            // The two captions label the code column and the Russian-name column.
+            string[] captions = new string[]{ "Код поля", "Русское имя" };
+            ListObjectUpdateOptions options = GetCommonOptions<OptionValuesFields>(captions);
+            return Task.FromResult(options);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using RennoTra.Models;
+using RennoTra.Providers;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.InteropServices;
+
+namespace RennoTra
+{
+    /// <summary>
+    /// КОМ-API, связанное с запросами по справочнику.
+    /// </summary>
+    [Description("Предоставляет доступ к методам контроллера Dictionary")]
+    [Guid("06238FAC-611E-4C49-A376-43BEFDCCD3B5")]
+    [ClassInterface(ClassInterfaceType.None)]
+    [ComVisible(true)]
+    public class DictionaryComApi : BaseComApi, IDictionaryComApi
+    {
+        /// <summary>
+        /// Resolved once per instance at construction, before the base constructor.
+        /// IDictionaryComProvider must already be registered in the container when a macro creates
+        /// this object.
+        /// </summary>
+        private readonly IDictionaryComProvider _provider = Container.Resolve<IDictionaryComProvider>();
+    }
+}

@@ -1,0 +1,44 @@
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using RennoTra.Providers;
+using Common;
+using RennoTra.Operations;
+using ExcelDna.Integration;
+
+namespace RennoTra.EfirFunctions
+{
+    class RefCompanyFieldsFunction : BaseColumnsFunction
+    {
+        private readonly IResourceFieldsProvider _resourceFieldsProvider;
+        private readonly IEfirMapper _mapper;
+        public RefCompanyFieldsFunction(FunctionRequirements requirements, IResourceFieldsProvider resourceFieldsProvider, IEfirMapper mapper, IOperationsFactory factory)
+            : base(requirements, factory)
+        {
+            _resourceFieldsProvider = resourceFieldsProvider;
+            _mapper = mapper;
+        }
+
+
+        [ExcelFunction(Description = "Список полей в справочных данных по организациям", Category = "BRIDAZO Functions", IsVolatile = false)]
+        public object RefCompanyFields([RennoTraArgument(Name = "Lang", Description = "(необязательный) Язык надписей:\nпусто или 0 - русский,\n1 - английский")] [DefaultValue(Models.Language.Russian)] object lang)
+        {
+            // Reflection on the running method lets the base class read this function's Excel
+            // argument attributes and defaults, so this call must stay inside RefCompanyFields.
+            var prepared = PrepareParsedCall(MethodBase.GetCurrentMethod(), lang);
+
+            if (prepared.HasError) return ErrorReport(prepared);
+
+            return ReturnCall(prepared, () => 
+            {
+                // Captions are always taken in Russian; the parsed lang argument does not change
+                // them here.
+                return _resourceFieldsProvider.GetRefCompanyFields(prepared)
+                    .Select(x => _mapper.Map<BaseColumns, CommonColumns>(x).GetCaption(Models.Language.Russian))
+                    .ToArray();
+            });
+
+        }
+
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Threading.Tasks;
+using DataHubAdapter;
+
+namespace RennoTra.Helpers
+{
+    internal class LoginHandler: ILoginHandler
+    {
+        private readonly Func<ISystemApi> _systemApi;
+        private readonly IElrolorAddin _addin;
+        public LoginHandler(Func<ISystemApi> systemApi, IElrolorAddin addin)
+        {
+            _systemApi = systemApi;
+            _addin = addin;
+        }
+
+        public void OnLogin(string username)
+        {
+            // Runs in the background so login does not wait; exceptions from gathering or posting
+            // are not observed here.
+            Task.Run(async () =>
+            {
+                var info = EnvironmentInfoGatherer.GetEnvironmentInfo(_addin.Version, _addin.TemplatesVersion);
+                await _systemApi().PostExcelStatistics(info, username);
+            });
+        }
+    }
+}

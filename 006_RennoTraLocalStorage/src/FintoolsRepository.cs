@@ -1,0 +1,10 @@
+using RennoTra.Models;
+
+namespace RennoTra.LocalStorage
+{
+    public class FintoolsRepository : BaseRepository<FintoolFieldsReduced>, IFintoolsRepository
+    {
+        public FintoolsRepository(IConnection connection) : base(connection) { }
+        public override string RepoTableName => "dh_BridaZoSelectFintoolCache";
+    }
+}

@@ -1,0 +1,13 @@
+using Efir.DataHub.Models.Models.MOEX;
+using RennoTra.Models;
+
+namespace RennoTra.LocalStorage
+{
+    public class OptionsRepository : BaseRepository<OptionsFieldsEx>, IOptionsRepository
+    {
+        internal OptionsRepository(IConnection connection) : base(connection) { }
+        public override string RepoTableName => "dh_MoexOptions";
+
+        public override string PrimaryKey => nameof(OptionsFields.id_options);
+    }
+}

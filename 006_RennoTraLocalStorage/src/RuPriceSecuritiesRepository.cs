@@ -1,0 +1,13 @@
+using Efir.DataHub.Models.Models.RUPrice;
+using RennoTra.Models;
+
+namespace RennoTra.LocalStorage
+{
+    internal class RuPriceSecuritiesRepository : BaseRepository<SecuritiesFields>, IRuPriceSecuritiesRepository
+    {
+        public RuPriceSecuritiesRepository(IConnection connection) : base(connection) { }
+
+        public override string RepoTableName => "dh_RuPriceSecurities";
+        public override string PrimaryKey => nameof(SecuritiesFields.fintoolid);
+    }
+}

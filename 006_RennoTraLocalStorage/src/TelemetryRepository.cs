@@ -1,0 +1,13 @@
+using RennoTra.Models;
+
+namespace RennoTra.LocalStorage
+{
+    public class TelemetryRepository : BaseRepository<TelemetryItemEx>, ITelemetryRepository
+    {
+        public TelemetryRepository(IConnection connection) : base(connection)
+        {
+        }
+
+        public override string RepoTableName => "addin_Telemetry";
+    }
+}

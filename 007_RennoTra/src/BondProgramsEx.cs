@@ -1,0 +1,11 @@
+using Elrolor.DataHub.Models.Models.Bond;
+
+namespace RennoTra
+{
+    public class BondProgramsEx : ProgramsFields
+    {
+        public string link { get; set; }
+
+        public string caption { get; set; }
+    }
+}

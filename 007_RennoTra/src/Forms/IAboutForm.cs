@@ -1,0 +1,10 @@
+namespace RennoTra.Forms
+{
+    /// <summary>
+    /// About dialog, shown modally.
+    /// </summary>
+    public interface IAboutForm : IForm
+    {
+        void ShowDialog();
+    }
+}

@@ -1,0 +1,23 @@
+namespace RennoTra.Models
+{
+    /// <summary>
+    /// Тип Категории базового актива
+    /// </summary>
+    public enum BaseAssetCategory
+    {
+        /// <summary>
+        /// Нет Категории
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// Срочный инструмент
+        /// </summary>
+        futures,
+
+        /// <summary>
+        /// Не срочный инструмент
+        /// </summary>
+        non_futures
+    }
+}

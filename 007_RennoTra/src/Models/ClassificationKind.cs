@@ -1,0 +1,18 @@
+namespace RennoTra.Models
+{
+    /// <summary>
+    /// Тип справочника
+    /// </summary>
+    public enum ClassificationKind
+    {
+        /// <summary>
+        /// Классификаторы
+        /// </summary>
+        Classificators,
+
+        /// <summary>
+        /// Категории
+        /// </summary>
+        Categories
+    }
+}

@@ -1,0 +1,16 @@
+using System.ComponentModel;
+
+namespace RennoTra.Models
+{
+    /// <summary>
+    /// Kind of company-groups output: list of groups or related companies.
+    /// </summary>
+    public enum CompanyGroupsType
+    {
+        [Description("Группы")]
+        GroupsList = 0,
+
+        [Description("Связанные компании")]
+        Inclusions = 1,
+    }
+}

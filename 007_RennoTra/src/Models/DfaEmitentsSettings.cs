@@ -1,0 +1,9 @@
+namespace RennoTra.Models
+{
+    /// <summary>
+    /// Настройки команды DFA Эмитенты
+    /// </summary>
+    public class DfaEmitentsSettings : BaseUniversalSettings
+    {
+    }
+}

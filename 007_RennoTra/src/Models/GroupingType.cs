@@ -1,0 +1,23 @@
+using System.ComponentModel;
+
+namespace RennoTra.Models
+{
+    /// <summary>
+    /// Тип группировки расписаний
+    /// </summary>
+    public enum GroupingType
+    {
+        /// <summary>
+        /// Каждый инструмент
+        /// </summary>
+        [Description("По инструменту")]
+        ByInstrument = 0,
+
+        /// <summary>
+        /// Одно время (общее)
+        /// </summary>
+        [Description("По времени")]
+        ByFieldOrTime = 1
+    }
+
+}

@@ -1,0 +1,24 @@
+using Efir.DataHub.Models;
+using Efir.DataHub.Models.Models.Emitent;
+
+namespace RennoTra.Models
+{
+    public class MsfoBankReportListFieldsEx : MsfoBankReportListFields, IRequestedCode
+    {
+        public bool IsEmpty { get; set; }
+
+        public string RequestedCode { get; set; }
+
+        public string RequestedType { get; set; }
+
+        public string RequestedCodeError { get; set; }
+
+        /// <summary>
+        /// Keyed by fininstId.
+        /// </summary>
+        public long GetSecondaryId()
+        {
+            return fininstId;
+        }
+    }
+}

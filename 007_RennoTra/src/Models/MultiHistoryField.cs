@@ -1,0 +1,33 @@
+namespace RennoTra.Models
+{
+    using System;
+
+    /// <summary>
+    /// Tree column for multi-history fields whose display language is chosen when the text is
+    /// built.
+    /// </summary>
+    public class MultiHistoryField : BaseTreeColumns
+    {
+        private readonly Func<bool> _showRusNames;
+
+        [ProviderIgnore] public int Id { get; set; }
+        [ProviderIgnore] public int GroupId { get; set; }
+
+        public MultiHistoryField()
+        {
+        }
+        public MultiHistoryField(Func<bool> showRusNames)
+        {
+            _showRusNames = showRusNames;
+        }
+
+        /// <summary>
+        /// Needs the delegate constructor, because the delegate is read on every call to follow the
+        /// current language setting.
+        /// </summary>
+        public override string ToString()
+        {
+            return _showRusNames() ? FullNameRus : FullNameEng;
+        }
+    }
+}

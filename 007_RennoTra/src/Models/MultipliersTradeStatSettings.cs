@@ -1,0 +1,11 @@
+using Efir.DataHub.Models.Discriminators;
+
+namespace RennoTra.Models
+{
+	/// <summary>
+	/// Adds only the company-address marker to the shared objects/period/fields settings.
+	/// </summary>
+	public class MultipliersTradeStatSettings : ObjectsPeriodFieldsSettings, ICompaniesAddress
+	{
+	}
+}

@@ -1,0 +1,21 @@
+using Efir.DataHub.Models.Models.Sppi;
+using Efir.DataHub.Models.Models.Rating;
+using RennoTra.Caches;
+using RennoTra.Functions;
+
+namespace RennoTra.Models
+{	
+	/// <summary>
+	/// Parameter value row keyed by the non-nullable instrument id.
+	/// </summary>
+	public class ParamValueFieldsEx : ParamValueFields, IRequestedCode
+	{		
+		#region IRequestedCode
+		public bool IsEmpty { get; set; }
+		public string RequestedCode { get; set; }
+		public string RequestedType { get; set; }
+		public string RequestedCodeError { get; set; }
+		public long GetSecondaryId() => fintoolId;
+		#endregion IRequestedCode		
+	}
+}

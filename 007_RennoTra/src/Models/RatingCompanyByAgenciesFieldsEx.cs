@@ -1,0 +1,20 @@
+using Efir.DataHub.Models.Models.Rating;
+using RennoTra.Caches;
+using RennoTra.Functions;
+
+namespace RennoTra.Models
+{	
+	/// <summary>
+	/// Company ratings by agency, keyed by company id.
+	/// </summary>
+	public class RatingCompanyByAgenciesFieldsEx : RatingCompanyByAgenciesFields, IRequestedCode
+	{		
+		#region IRequestedCode
+		public bool IsEmpty { get; set; }
+		public string RequestedCode { get; set; }
+		public string RequestedType { get; set; }
+		public string RequestedCodeError { get; set; }
+		public long GetSecondaryId() => FininstId;
+		#endregion IRequestedCode		
+	}
+}

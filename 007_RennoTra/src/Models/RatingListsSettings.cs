@@ -1,0 +1,15 @@
+using System;
+using System.ComponentModel;
+using Efir.DataHub.Models.Discriminators;
+
+namespace RennoTra.Models
+{
+	/// <summary>
+	/// Rating lists as of a single relevance date.
+	/// </summary>
+	public class RatingListsSettings : BaseUniversalSettings
+	{
+		[Description("Дата актуальности")]
+		public ValueAddress<DateTime?> Date { get; set; } = new ValueAddress<DateTime?>();
+	}
+}

@@ -1,0 +1,17 @@
+using Efir.DataHub.Models.Models.Rating;
+using RennoTra.Caches;
+using RennoTra.Functions;
+
+namespace RennoTra.Models
+{	
+	public class RatingSecurityByAgenciesFieldsEx : RatingSecurityByAgenciesFields, IRequestedCode
+	{		
+		#region IRequestedCode
+		public bool IsEmpty { get; set; }
+		public string RequestedCode { get; set; }
+		public string RequestedType { get; set; }
+		public string RequestedCodeError { get; set; }
+		public long GetSecondaryId() => FintoolId;
+		#endregion IRequestedCode		
+	}
+}

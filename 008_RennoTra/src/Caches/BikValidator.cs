@@ -1,0 +1,39 @@
+using Efir.DataHub.Models.Models.CalculatedFields;
+using Efir.DataHub.Models.Requests.V2.CalculatedFields;
+using RennoTra.Models;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Text.RegularExpressions;
+using static RennoTra.Caches.FindResult;
+
+namespace RennoTra.Caches
+{
+    [ExcludeFromCodeCoverage]
+    public class BikValidator : ICodeValidator
+    {
+        private static readonly Regex _validator = new Regex(@"^\d{9}$", RegexOptions.Compiled);
+
+        public (FindResult errorCode, string[] codes) ValidateCode(string code)
+        {
+            var codes = new List<string>();
+
+            AddCodeIfCorrect(codes, code);
+
+            // A short code on its own fails the pattern. Only its padded form can be returned.
+            if (code.Length < 9)
+            {
+                AddCodeIfCorrect(codes, code.AddLeadingZeroes(9));
+            }
+
+            return (codes.Count > 0 ? FindResult.Success : InvalidCode, codes.ToArray());
+        }
+
+        private static void AddCodeIfCorrect(List<string> codes, string code)
+        {
+            if (_validator.Match(code).Success)
+            {
+                codes.Add(code);
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Efir.DataHub.Models.Models.CalculatedFields;
+using Efir.DataHub.Models.Requests.V2.CalculatedFields;
+using System.Diagnostics.CodeAnalysis;
+using static RennoTra.Caches.FindResult;
+
+namespace RennoTra.Caches
+{
+    [ExcludeFromCodeCoverage]
+    internal class LeiValidator : ICodeValidator
+    {
+        public (FindResult errorCode, string[] codes) ValidateCode(string code)
+        {
+            return code.Length != 20 ? (WrongLength, null) : (FindResult.Success, new[] { code });
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Efir.DataHub.Adapter.Internal.Expressions;
+using Microsoft.Extensions.Configuration;
+using RDSourceAgregator.RepositoryTools;
+using RDSourceAgregator.RepositoryTools.Comparers;
+using Efir.DataHub.Models;
+using AccruedInterest.DataModels;
+using RennoTra.LocalStorage;
+
+namespace RennoTra.Providers
+{
+  public interface IAmortisationsProvider
+  {
+    /// <summary>
+    /// The result type is nested in AmortisationsProvider. Only isActual has a default, true.
+    /// </summary>
+    Task<AmortisationsProvider.AmortisationsResult> GetAmortisationsAsync(string isin, DateTime calculationDate, string edition, bool isActual = true);
+  }
+}

@@ -1,0 +1,15 @@
+namespace RennoTra.Providers
+{
+    using Common;
+    using Common.TableExtensions;
+
+    public interface IReferenceParamsProvider
+    {
+        /// <summary>
+        /// Builds a table from a request made by TryCreateRequest.
+        /// </summary>
+        ITableDefinition GetData(ReferenceParamsRequest request);
+
+        bool TryCreateRequest(CallInfo call, out ReferenceParamsRequest request);
+    }
+}

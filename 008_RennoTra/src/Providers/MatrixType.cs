@@ -1,0 +1,11 @@
+namespace RennoTra.Providers
+{
+    /// <summary>
+    /// Selects whether the matrix computed is a correlation or a covariance matrix.
+    /// </summary>
+    public enum MatrixType
+    {
+        Correlation,
+        Covariance
+    }
+}

@@ -1,0 +1,158 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+using RennoTra.Forms;
+using RennoTra.Models;
+using RennoTra.Models.MethodExecutionConfigForm;
+using RennoTra.Providers;
+using RennoTra.UI.Controls.RefEdit;
+using RennoTra.UI.MethodExecutionConfigForm;
+
+namespace RennoTra.UI.MethodExecutionConfigForm
+{
+    internal static class UniversalNonmodalFormExt
+    {
+        public const int GENERAL_ROW_HEIGHT = 40;
+        public const int DATEFROMTO_ROW_HEIGHT = 130;
+        public const int LABEL_LEFT_MARGIN = 3;
+
+        /// <summary>
+        /// Fills its cell with no margin. Split controls get a 50% split, and labels get a small
+        /// top and left pad. Returns the same control so calls can chain.
+        /// </summary>
+        public static T ApplyDefaults<T>(this T control, string name = null) where T: Control
+        {
+            control.Dock = DockStyle.Fill;
+            control.Name = name;
+            ((Control)control).Margin = new Padding();
+
+            if (control is ISplittedControl splitControl)
+            {
+                splitControl.SplitSizeType = SizeType.Percent;
+                splitControl.SplitWidth = 50f;
+            }
+            if (control is Label label)
+            {
+                label.AutoSize = true;
+                label.Padding = new Padding { Top = 4, Left = LABEL_LEFT_MARGIN };
+            }
+            return control;
+        }
+
+        /// <summary>
+        /// A property is a general setting when it has a Description, has no ControlTab attribute
+        /// and is not FilterItems.
+        /// </summary>
+        public static bool IsGeneralSetting(PropertyInfo pi)
+            => pi.GetCustomAttribute<System.ComponentModel.DescriptionAttribute>() != null
+            && pi.GetCustomAttribute<ControlTabAttribute>() == null
+            && pi.Name != "FilterItems";
+
+        /// <summary>
+        /// Picks an editor from the value type inside an IValueAddress. Nullable types are
+        /// unwrapped first, so bool? also gets a CheckRef. Any other type falls back to a label
+        /// showing the type name.
+        /// </summary>
+        public static Control ControlByType(this Type type)
+        {
+            if (typeof(IValueAddress).IsAssignableFrom(type))
+            {
+                // Expects a generic type. First() throws InvalidOperationException when there are
+                // no generic arguments.
+                Type innerType = type.GetGenericArguments().First();
+                innerType = Nullable.GetUnderlyingType(innerType) ?? innerType;
+                if (innerType == typeof(bool))
+                {
+                    return new CheckRef();
+                }
+                if (innerType == typeof(int) || innerType == typeof(long) || innerType == typeof(TypedId) || innerType == typeof(string))
+                {
+                    return new TextRef();
+                }
+                if (innerType == typeof(DateTime))
+                {
+                    return new DateRef();
+                }
+                if (innerType.IsEnum)
+                {
+                    var cr = new ComboRef();
+                    // SetEnumValues is generic, so the enum type known only at run time is bound
+                    // through reflection.
+                    var method = cr.GetType().GetMethod(nameof(ComboRef.SetEnumValues), BindingFlags.Instance | BindingFlags.Public).MakeGenericMethod(innerType);
+                    method.Invoke(cr, new object[] { false });
+                    return cr;
+                }
+            }
+            return new Label { Text = type.ToString(), AutoSize = true };
+        }
+
+        public static Control ControlByControlType(this ControlType type)
+        {
+            switch (type)
+            {
+                case ControlType.Boolean:
+                    return new CheckRef();
+                case ControlType.EnumCombo:
+                    return new ComboRef();
+                case ControlType.EnumCombo0:
+                    // Differs from EnumCombo only by AddNull.
+                    return new ComboRef { AddNull = true };
+                case ControlType.SingleDate:
+                    return new DateRef();
+                case ControlType.StartDate:
+                    return new DateRef { ShowCheckBox = false };
+                case ControlType.TextBox:
+                    return new TextRef();
+                case ControlType.TextDateTime:
+                    return new DateTimeRef();
+                case ControlType.EnumCheckbox:
+                    return new CheckListRef();
+                case ControlType.CompanyRef:
+                    return kb<DataHubAdapter.ICompaniesCache>();
+                case ControlType.IndexRef:
+                    return kb<DataHubAdapter.IIndexesCache>();
+                case ControlType.FinToolRef:
+                    return kb<DataHubAdapter.IFinToolCache>();
+                case ControlType.MoexSecuritiesRef:
+                    return kb<IMoexSecuritiesCache>();
+                case ControlType.InstrumentKindCodeRef:
+                    return kb<DataHubAdapter.IDfaInstrumentsCache>();
+                default:
+                    return new Label { Text = type.ToString(), AutoSize = true };
+            }
+        }
+
+        /// <summary>
+        /// &amp;&amp; binds tighter than ||, so each type test pairs with its own emptiness check.
+        /// An IValueAddress is checked again on the value it holds.
+        /// </summary>
+        public static bool IsValueEmpty(object value) => value == null || value is string string0 && string0.IsNone()
+                                                          || value is TypedId typedId && typedId.Id.IsNone()
+                                                          || value is IValueAddress valueAddress && IsValueEmpty(valueAddress.GetValue());
+
+        public static object GetControlValue(this IValueControl valueControl)
+        {
+            var orig = valueControl.GetValue();
+            // Unwraps only one level of IValueAddress.
+            return orig is IValueAddress addr ? addr.GetValue() : orig;
+        }
+
+        /// <summary>
+        /// Walks up the parents to the nearest TabPage. An extension call on a null parent returns
+        /// null, so reaching the top gives null.
+        /// </summary>
+        public static TabPage GetParentTab(this Control c) => c == null ? null : c.Parent as TabPage ?? c.Parent.GetParentTab();
+
+        /// <summary>
+        /// Builds an ObjectRefEdit bound to cache T that allows a single selection only.
+        /// </summary>
+        internal static ObjectRefEdit kb<T>() where T : RennoTra.Caches.ITypedCache
+        {
+            var control = new ObjectRefEdit();
+            control.ResolveCache<T>(allowMulti: false);
+            return control;
+        }
+}
+}
