@@ -6,6 +6,8 @@ namespace BondCalculator.AccruedInterest.Models
     public enum CalendarSource
     {
         Calendar,
-        Workdays
+        Workdays,
+        // Callers in the add-in name the calendar-day default this way.
+        Calendars = Calendar
     }
 }

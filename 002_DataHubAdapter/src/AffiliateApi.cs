@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Efir.DataHub.Models.Models.Affiliates;
 using Efir.DataHub.Models.Models.Emitent;

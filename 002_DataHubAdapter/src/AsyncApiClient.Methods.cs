@@ -96,7 +96,7 @@ namespace DataHubAdapter
             // base resolver, which does not skip the property.
             JsonSerializerSettingsIgnoreTelemery = new JsonSerializerSettings(JsonSerializerSettings)
             {
-                ContractResolver = new IgnorePropertiesResolver(new[] { nameof(Elrolor.DataHub.Models.Requests.V2.System.TelemetryRequest.TelemetryItems) })
+                ContractResolver = new IgnorePropertiesResolver(new[] { nameof(Efir.DataHub.Models.Requests.V2.System.TelemetryRequest.TelemetryItems) })
                 {
                     NamingStrategy = new CamelCaseNamingStrategy
                     {
@@ -182,7 +182,7 @@ namespace DataHubAdapter
             CancellationToken token)
             where T : class
         {
-            var request = body as Elrolor.DataHub.Models.Requests.V2.Request;
+            var request = body as Efir.DataHub.Models.Requests.V2.Request;
             var requestId = request?.requestId;
             if (request != null)
             {
@@ -299,7 +299,7 @@ namespace DataHubAdapter
                     // The casts assume these endpoints are always called with these request types.
                     // Any other type throws InvalidCastException, which the caller wraps as a
                     // network error.
-                    return JsonConvert.SerializeObject((Elrolor.DataHub.Models.Requests.V2.System.TelemetryRequest)request, JsonSerializerSettingsIgnoreTelemery);
+                    return JsonConvert.SerializeObject((Efir.DataHub.Models.Requests.V2.System.TelemetryRequest)request, JsonSerializerSettingsIgnoreTelemery);
                 case BridaZoSelectFintoolCache:
                     return JsonConvert.SerializeObject((FintoolsCacheRequest)request, JsonSerializerSettingsIgnoreFields);
                 default:

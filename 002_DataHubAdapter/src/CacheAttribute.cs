@@ -8,6 +8,10 @@ namespace DataHubAdapter
     [AttributeUsage(AttributeTargets.Method)]
     public class CacheableAttribute : Attribute
     {
+        /// <summary>
+        /// Имя кешируемого метода
+        /// </summary>
+        public string Method { get; set; }
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using RennoTra.Models;
 using RennoTra.Models.Connection;
 

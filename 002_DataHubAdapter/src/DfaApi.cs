@@ -9,9 +9,8 @@ using Efir.DataHub.Models;
 using Efir.DataHub.Models.Models.Dfa;
 using Efir.DataHub.Models.Requests.V2.Dfa;
 using RennoTra;
-using RennoTra.LocalStorageContext;
+using RennoTra.LocalStorage;
 using RennoTra.Models;
-using RennoTra.Patterns;
 using RennoTra.SystemEx;
 using DataHubAdapter.Models;
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Efir.DataHub.Models.Requests.V2;
 

@@ -5,12 +5,7 @@ using Efir.DataHub.Models.Models.Rating;
 using Efir.DataHub.Models.Requests.V2.Affiliates;
 using Efir.DataHub.Models.Requests.V2.Bond;
 using RennoTra.Models;
-using RennoTra.Models.DataContracts;
-using RennoTra.Models.DataContracts.Affiliates;
-using RennoTra.Models.DataContracts.Requests;
-using RennoTra.Models.DataContracts.Results;
-using RennoTra.Models.DataContracts.System;
-using RennoTra.Models.SystemEx;
+using RennoTra.SystemEx;
 using Newtonsoft.Json;
 
 namespace DataHubAdapter

@@ -5,7 +5,9 @@ using RennoTra.LocalStorage;
 using RennoTra.Models;
 using RennoTra.SystemEx;
 using Microsoft.IdentityModel.Tokens;
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace DataHubAdapter

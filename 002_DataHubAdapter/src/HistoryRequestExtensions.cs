@@ -1,4 +1,3 @@
-using RennoTra.Extensions;
 using Efir.DataHub.Models;
 using Efir.DataHub.Models.Requests.V2.Archive;
 using System;
@@ -11,7 +10,7 @@ namespace DataHubAdapter
 	internal static class HistoryRequestExtensions
 	{
 		public static async Task<IQueryResult<IEnumerable<TResponse>>> FetchRequestAsync<TResponse>(
-			 HistoryRequestEx request,
+			 this HistoryRequestEx request,
 			 Func<HistoryRequestEx, Task<IQueryResult<IEnumerable<TResponse>>>> fetch)
 		{
 			// A period that splits into nothing yields null, not an empty result.

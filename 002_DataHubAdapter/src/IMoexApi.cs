@@ -27,7 +27,7 @@ namespace DataHubAdapter
         Task<IQueryResult<IEnumerable<OptionsFieldsEx>>> OptionsAsync(OptionsCacheRequest request, CancellationToken? token = null);
         Task<IQueryResult<IEnumerable<SecColumnsFields>>> SecColumnsAsync();
         Task<IQueryResult<IEnumerable<SecuritiesFieldsEx>>> SecuritiesAsync(MoexSecuritiesCacheRequest request, CancellationToken? token = null);
-        Task<IQueryResult<IEnumerable<DividendYieldFieldsEx>>> GetDividendYieldAsync(DividendYieldRequest request);
+        Task<IQueryResult<IEnumerable<DividendYieldFieldsEx>>> DividendYieldAsync(DividendYieldRequest request);
         Task<IQueryResult<IEnumerable<DerivativesUderlyingAssetFields>>> DerivativeUnderlyingAssetsAsync();
         /// <summary>
         /// The request may be omitted entirely.
@@ -40,14 +40,14 @@ namespace DataHubAdapter
         /// The risk request types live in DataHubAdapter.Extensions rather than the shared models.
         /// </summary>
         Task<IQueryResult<IEnumerable<NccMarketRiskFieldsEx>>> NccMarketRiskAsync(DataHubAdapter.Extensions.NccMarketRiskRequest request);
-        Task<IQueryResult<IEnumerable<NccMarketRiskCurrencyFields>>> GetNccMarketRiskCurrencyAsync(DataHubAdapter.Extensions.NccMarketRiskCurrencyRequest request);
-        Task<IQueryResult<IEnumerable<NccMarketRiskFields>>> GetNccMarketRiskFondAsync(DataHubAdapter.Extensions.NccMarketRiskFondRequest request);
-        Task<IQueryResult<IEnumerable<NccIndicativeRiskCurrencyFields>>> GetNccIndicativeRiskCurrencyAsync(DataHubAdapter.Extensions.NccIndicativeRiskCurrencyRequest request);
-        Task<IQueryResult<IEnumerable<NccIndicativeRiskFondFields>>> GetNccIndicativeRiskFondAsync(DataHubAdapter.Extensions.NccIndicativeRiskFondRequest request);
+        Task<IQueryResult<IEnumerable<NccMarketRiskCurrencyFields>>> NccMarketRiskCurrencyAsync(DataHubAdapter.Extensions.NccMarketRiskCurrencyRequest request);
+        Task<IQueryResult<IEnumerable<NccMarketRiskFields>>> NccMarketRiskFondAsync(DataHubAdapter.Extensions.NccMarketRiskFondRequest request);
+        Task<IQueryResult<IEnumerable<NccIndicativeRiskCurrencyFields>>> NccIndicativeRiskCurrencyAsync(DataHubAdapter.Extensions.NccIndicativeRiskCurrencyRequest request);
+        Task<IQueryResult<IEnumerable<NccIndicativeRiskFondFields>>> NccIndicativeRiskFondAsync(DataHubAdapter.Extensions.NccIndicativeRiskFondRequest request);
         /// <summary>
         /// Reuses the currency request and row types for futures.
         /// </summary>
-        Task<IQueryResult<IEnumerable<NccIndicativeRiskCurrencyFields>>> GetNccIndicativeRiskFuturesAsync(DataHubAdapter.Extensions.NccIndicativeRiskCurrencyRequest  request);
+        Task<IQueryResult<IEnumerable<NccIndicativeRiskCurrencyFields>>> NccIndicativeRiskFuturesAsync(DataHubAdapter.Extensions.NccIndicativeRiskCurrencyRequest  request);
         /// <summary>
         /// Percent risk for one instrument over a start to end date range; the fond variant below
         /// has the same shape.

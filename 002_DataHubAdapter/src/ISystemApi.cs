@@ -1,3 +1,4 @@
+using RennoTra.Models;
 using System;
 using System.Threading.Tasks;
 using Efir.DataHub.Models.Requests.V2.System;

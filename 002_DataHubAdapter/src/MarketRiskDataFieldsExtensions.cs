@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Efir.DataHub.Models.Models.Risk;
-using RennoTra.Extensions;
 using RennoTra.Models;
 
 namespace DataHubAdapter

@@ -7,6 +7,7 @@ using RennoTra.SystemEx;
 using Microsoft.IdentityModel.Tokens;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace DataHubAdapter

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Efir.DataHub.Models;
 using Efir.DataHub.Models.Requests.V2.Mifid;
 using RennoTra.LocalStorage;

@@ -4,6 +4,7 @@ namespace DataHubAdapter
     using RennoTra.LocalStorage;
     using RennoTra.Models;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Net.Http;
     using System.Threading.Tasks;
     using CommonDataRequest = Efir.DataHub.Models.Requests.V2.Nsd.CommonDataRequest;

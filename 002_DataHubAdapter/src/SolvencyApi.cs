@@ -5,6 +5,7 @@ using Efir.DataHub.Models.Models.Solvency;
 using RennoTra.Models;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace DataHubAdapter

@@ -1,3 +1,4 @@
+using RennoTra.Models;
 using Efir.DataHub.Models.Requests.V2.System;
 using System;
 using System.IO;

@@ -167,7 +167,7 @@ namespace RennoTra
                 var settingsType = 
                     ifc.GetTypeInfo()
                        .ImplementedInterfaces
-                       .First(v => v.Name.StartsWith(nameof(IModalForm)) || v.Name.StartsWith(nameof(INonModalForm)))
+                       .First(v => v.Name.StartsWith(nameof(IModalForm<object>)) || v.Name.StartsWith(nameof(INonModalForm)))
                        .GenericTypeArguments.First();
 
                 var settingsObj = Activator.CreateInstance(settingsType);

@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using System.ComponentModel;
-using RennoTra.Resource;
 using RennoTra.Providers;
 using System;
 using AutoMapper.Configuration;

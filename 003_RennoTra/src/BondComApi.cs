@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using Common;
 using RennoTra.Providers;
-using RennoTra.Resource;
 
 namespace RennoTra
 {

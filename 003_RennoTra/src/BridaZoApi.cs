@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 
 using RennoTra.Common;
-using RennoTra.EfirApiSupport;
+using RennoTra.ElrolorApiSupport;
 using RennoTra.Helpers;
 using RennoTra.Providers;
 using DataHubAdapter;
@@ -18,7 +18,7 @@ namespace RennoTra
     [Guid("9860a316-1a74-11ea-88a1-186024a4f1ba")]
     [ClassInterface(ClassInterfaceType.None)]
     [ComVisible(true)]
-    public class BridaZoApi : BaseComApi, IBridaZoApi
+    public class BridaZoApi : BaseComApi, IBridaZoComApi
     {
         /// <summary>
         /// Dependencies are resolved from the container at construction, because COM creates these

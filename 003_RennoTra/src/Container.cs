@@ -18,7 +18,7 @@ namespace RennoTra
 {
     /// <summary>
     /// Resolution point for the add-in: the static constructor hands the container build step to
-    /// EfirContainer and the resolver to EfirMapper, so both only work after this class has been
+    /// EfirContainer and the resolver to ElrolorMapper, so both only work after this class has been
     /// touched.
     /// </summary>
     static class Container
@@ -32,7 +32,7 @@ namespace RennoTra
                 .Where(t => t.IsClass && !t.IsAbstract)
                 .ToList();
             EfirContainer.ContainerBuilder = BuildContainer;
-            EfirMapper.Resolver = Resolve;
+            ElrolorMapper.Resolver = Resolve;
         }
 
         public static T Resolve<T>()
@@ -63,7 +63,7 @@ namespace RennoTra
 
             builder.RegisterType<CancellationSource>().As<ICancellationSource>();
 
-            builder.RegisterImplementators<IForm>(assembly: typeof(MessageBox).Assembly)
+            builder.RegisterImplementators<IForm>(false, typeof(MessageBox).Assembly)
                 .RegisterInheritors<IEfirCommand>(_classes)
                 .RegisterInheritors<BaseFunction>(_classes);
         }

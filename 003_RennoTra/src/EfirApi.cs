@@ -11,8 +11,8 @@ using DataHubAdapter;
 using Efir.DataHub.Models;
 using Efir.DataHub.Models.Models.Risk;
 using Efir.DataHub.Models.Requests.V2.Risk;
-using EfirAddin;
-using RennoTra.EfirApiSupport;
+using static RennoTra.EfirAddin;
+using RennoTra.ElrolorApiSupport;
 using RennoTra.EfirFunctions;
 using RennoTra.Helpers;
 using RennoTra.Providers;
@@ -20,7 +20,7 @@ using RennoTra.SystemEx;
 using RennoTra.UI;
 using NetOffice.ExcelApi;
 using NetOffice.OfficeApi;
-using Risk = DataHubAdapter.Risk;
+using RennoTra.ElrolorFunctions;
 
 namespace RennoTra
 {
@@ -78,7 +78,7 @@ namespace RennoTra
         /// <summary>
         /// Экземпляр класса для работы с методами DataHub - доходность
         /// </summary>
-        private IEfirYieldsProvider _yieldsProvider;
+        private IElrolorYieldsProvider _yieldsProvider;
 
         /// <summary>
         /// Экземпляр класса для работы с методами DataHub - Купонная доходность облигации к погашению (YTM)
@@ -657,14 +657,14 @@ namespace RennoTra
         {
             Telemetry.AddCOMRecord(System.Reflection.MethodBase.GetCurrentMethod(), TemplatesTelemetry);
 
-            return EfirApiSupport.Environment.CompareWithAddinVersion(documentVersion);
+            return ElrolorApiSupport.Environment.CompareWithAddinVersion(documentVersion);
         }
 
         /// <summary>
         /// This is a static pass-through and is not reachable through the COM class interface as an
         /// instance member.
         /// </summary>
-        public static bool IsInFunctionWizard => EfirApiSupport.Environment.IsInFunctionWizard;
+        public static bool IsInFunctionWizard => ElrolorApiSupport.Environment.IsInFunctionWizard;
 
         [Description("Отмечает, что начинаются массовые рассчеты Efir Add-In")]
         public void StartBulkCalculation()
@@ -673,7 +673,7 @@ namespace RennoTra
             // outside a run stay until the next StartBulkCalculation.
             Warnings.Clear();
     
-            EfirApiSupport.Environment.StartBulkCalculation();
+            ElrolorApiSupport.Environment.StartBulkCalculation();
         }
 
         [Description("Отмечает, что массовые рассчеты Efir Add-In завершены")]
@@ -681,7 +681,7 @@ namespace RennoTra
         {
             // The bulk mode is ended before the messages are shown, so the modal boxes do not
             // appear while bulk mode is still on.
-            EfirApiSupport.Environment.FinishBulkCalculation();
+            ElrolorApiSupport.Environment.FinishBulkCalculation();
             
             // Each collected warning gets its own modal error box, so N warnings mean N dialogs
             // for the user to close. The list is not cleared afterwards.
@@ -716,7 +716,7 @@ namespace RennoTra
         {
             Telemetry.AddCOMRecord(System.Reflection.MethodBase.GetCurrentMethod(), TemplatesTelemetry);
 
-            return EfirApiSupport.Data.GetCurrencyCodeByName(currencyName, calcDate);
+            return ElrolorApiSupport.Data.GetCurrencyCodeByName(currencyName, calcDate);
         }
 
         [Description("Возвращает трехбуквенный код валюты по коду ISO 4217")]
@@ -726,7 +726,7 @@ namespace RennoTra
         {
             Telemetry.AddCOMRecord(System.Reflection.MethodBase.GetCurrentMethod(), TemplatesTelemetry);
 
-            return EfirApiSupport.Data.GetCurrencyCodeIsoCode(isoCode, calcDate);
+            return ElrolorApiSupport.Data.GetCurrencyCodeIsoCode(isoCode, calcDate);
         }
 
         [Description("Является ли строка кодом валюты, актуальным на заданную дату")]
@@ -736,7 +736,7 @@ namespace RennoTra
         {
             Telemetry.AddCOMRecord(System.Reflection.MethodBase.GetCurrentMethod(), TemplatesTelemetry);
 
-            return EfirApiSupport.Data.IsCurrencyCode(val, calcDate);
+            return ElrolorApiSupport.Data.IsCurrencyCode(val, calcDate);
         }
 
         [Description("Проверяет, является ли заданный код - действующим кодом инструмента (ISIN или RegCode)")]
@@ -745,7 +745,7 @@ namespace RennoTra
         {
             Telemetry.AddCOMRecord(System.Reflection.MethodBase.GetCurrentMethod(), TemplatesTelemetry);
 
-            return EfirApiSupport.Data.IsInstrumentCode(code);
+            return ElrolorApiSupport.Data.IsInstrumentCode(code);
         }
 
         [Description("Возвращает код товара для драгметалла")]
@@ -754,7 +754,7 @@ namespace RennoTra
         {
             Telemetry.AddCOMRecord(System.Reflection.MethodBase.GetCurrentMethod(), TemplatesTelemetry);
 
-            return EfirApiSupport.Data.GetPreciousMetalCode(code);
+            return ElrolorApiSupport.Data.GetPreciousMetalCode(code);
         }
 
         [Description("Проверяет, является ли заданный код - товаром (нефть, зерно и пр.)")]
@@ -763,7 +763,7 @@ namespace RennoTra
         {
             Telemetry.AddCOMRecord(System.Reflection.MethodBase.GetCurrentMethod(), TemplatesTelemetry);
 
-            return EfirApiSupport.Data.IsCommodityCode(code);
+            return ElrolorApiSupport.Data.IsCommodityCode(code);
         }
 
         [Description("Возвращает версию надстройки")]
@@ -890,7 +890,7 @@ namespace RennoTra
             _instrumentHasRiskProvider = Container.Resolve<IInstrumentHasRiskProvider>();
             _riskGroupParamsProvider = Container.Resolve<IRiskGroupParamsProvider>();                    
             _nominalCurrencyProvider = Container.Resolve<INominalCurrencyProvider>();
-            _yieldsProvider = Container.Resolve<IEfirYieldsProvider>();
+            _yieldsProvider = Container.Resolve<IElrolorYieldsProvider>();
             _couponYieldProvider = Container.Resolve<ICouponYieldProvider>();
 
             WarmupEfirNominalCurrency(isin, calcDate, editions.MarketRisk);

@@ -6,7 +6,6 @@ using RennoTra.Commands;
 using RennoTra.Ribbon;
 using Efir.DataHub.Models.Models.System;
 using RennoTra.Common;
-using RennoTra.Core.Common;
 using RennoTra.Forms;
 using RennoTra.Helpers;
 using RennoTra.Log;

@@ -4,7 +4,7 @@ namespace RennoTra
     using System.Collections.Generic;
     using System.Reflection;
     using System.Threading.Tasks;
-    using Common;
+    using global::Common;
     using Efir.DataHub.Models.Models;
     using RennoTra.Common;
 

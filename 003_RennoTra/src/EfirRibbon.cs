@@ -757,13 +757,13 @@ namespace RennoTra
 
             switch (UpdatesCenterState)
             {
-                case UpdatesCenterState.AddinUpdateAvailable:
+                case UpdatesCenterState.UCS_DownloadingAddin:
                     return "Скачивается обновление Efir Add-in";
 
-                case UpdatesCenterState.TemplatesUpdateAvailable:
+                case UpdatesCenterState.UCS_DownloadingTemplates:
                     return "Скачивается обновление шаблонов";
 
-                case UpdatesCenterState.Updated:
+                case UpdatesCenterState.UCS_Updated:
                     return "Efir Add-in обновлен";
 
                 default:
@@ -776,9 +776,9 @@ namespace RennoTra
         {
             // Showing the supertip consumes the Updated state. The version message appears once,
             // and the delayed invalidate then redraws the button for UpToDate.
-            if(UpdatesCenterState == UpdatesCenterState.Updated)
+            if(UpdatesCenterState == UpdatesCenterState.UCS_Updated)
             {
-                UpdatesCenterState = UpdatesCenterState.UpToDate;
+                UpdatesCenterState = UpdatesCenterState.UCS_Idle;
                 _invalidateTimer.Start();
 
                 return "RennoTra Addin был обновлен до версии " + EfirAddin.Instance.Version.GetVersionString();

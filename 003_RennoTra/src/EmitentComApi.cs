@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using RennoTra.Models.Emitent.Outputs;
 using RennoTra.Providers;
 
 namespace RennoTra

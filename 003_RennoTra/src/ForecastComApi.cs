@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using RennoTra.Models.Forecast.Outputs;
 using RennoTra.Providers;
 
 namespace RennoTra

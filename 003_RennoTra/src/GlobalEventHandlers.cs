@@ -5,8 +5,6 @@ using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 using Common;
 using RennoTra.Commands;
-using RennoTra.Config;
-using RennoTra.Converters;
 using RennoTra.Log;
 using RennoTra.LocalStorage;
 using RennoTra.Models;
@@ -68,6 +66,19 @@ namespace RennoTra
             // New workbooks go through the same handler. They have no path yet, so they are
             // treated as new templates.
             _app.NewWorkbookEvent += App_WorkbookOpenEvent;
+        }
+
+        /// <summary>
+        /// Takes back the handlers RegisterEvents added, when the add-in is closed.
+        /// </summary>
+        public static void UnregisterEvents()
+        {
+            _app.SheetBeforeRightClickEvent -= App_SheetBeforeRightClickEvent;
+            _app.SheetSelectionChangeEvent -= App_SheetSelectionChangeEvent;
+            _app.SheetChangeEvent -= App_SheetChangeEvent;
+            _app.WorkbookBeforeSaveEvent -= App_WorkbookBeforeSaveEvent;
+            _app.WorkbookOpenEvent -= App_WorkbookOpenEvent;
+            _app.NewWorkbookEvent -= App_WorkbookOpenEvent;
         }
 
         /// <summary>

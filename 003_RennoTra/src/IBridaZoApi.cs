@@ -18,7 +18,7 @@ namespace RennoTra
     /// </summary>
     [Guid("9860a317-1a74-11ea-88a1-186024a4f1ba")]
     [ComVisible(true)]
-    public interface IBridaZoApi
+    public interface IBridaZoComApi
     {
         /// <summary>
         /// Leading member, as in the sibling interfaces. Inserting anything before it shifts every

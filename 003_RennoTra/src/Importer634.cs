@@ -1,6 +1,6 @@
 using Common;
 using DataHubAdapter;
-using RennoTra.EfirApiSupport;
+using RennoTra.ElrolorApiSupport;
 using RennoTra.Forms;
 using RennoTra.Log;
 using RennoTra.UI;

@@ -4,10 +4,8 @@ using System.Runtime.InteropServices;
 
 using RennoTra.ComApi.Interfaces;
 using RennoTra.Common;
-using RennoTra.Common.Expected;
 using RennoTra.Helpers;
 using RennoTra.LocalStorage;
-using RennoTra.LocalStorage.Models;
 using RennoTra.Models;
 using RennoTra.Providers;
 

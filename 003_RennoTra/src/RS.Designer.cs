@@ -653,5 +653,42 @@ namespace RennoTra {
                 return ResourceManager.GetString("UnsupportedCurrencies_Warning", resourceCulture);
             }
         }
+    
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Не указан логин..
+        /// </summary>
+        internal static string EmptyLogin {
+            get {
+                return ResourceManager.GetString("EmptyLogin", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Не указан пароль..
+        /// </summary>
+        internal static string EmptyPassword {
+            get {
+                return ResourceManager.GetString("EmptyPassword", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Не заданы настройки подключения..
+        /// </summary>
+        internal static string NoSettings {
+            get {
+                return ResourceManager.GetString("NoSettings", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованный ресурс типа System.Drawing.Bitmap.
+        /// </summary>
+        internal static global::System.Drawing.Bitmap download_update {
+            get {
+                object obj = ResourceManager.GetObject("download_update", resourceCulture);
+                return new global::System.Drawing.Bitmap(new global::System.IO.MemoryStream((byte[])(obj)));
+            }
+        }
     }
 }

@@ -94,7 +94,7 @@ namespace RennoTra
       var beginLifetimeScopeMethod = GetBeginLifetimeScopeMethod();
 
       var beginScopeExpression = Expression.Call(
-        Expression.Constant(ElrolorContainer.Container), // начало жизни компонент
+        Expression.Constant(EfirContainer.Container), // начало жизни компонент
         beginLifetimeScopeMethod
       );
 

@@ -8,6 +8,7 @@ using Common;
 using RennoTra.ComApi.Interfaces;
 using RennoTra.Helpers;
 using RennoTra.Providers;
+using RennoTra.Common;
 
 namespace RennoTra
 {

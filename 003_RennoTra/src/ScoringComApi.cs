@@ -5,7 +5,6 @@ using System.Reflection;
 
 using RennoTra.Caches;
 using RennoTra.Common;
-using RennoTra.Extensions;
 using RennoTra.Helpers;
 using RennoTra.Models;
 using RennoTra.Providers;

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using CPI.Moscow.Exchange.Models;
 using RennoTra.Helpers;
 using RennoTra.Models;
 using RennoTra.Providers;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 
-using RennoTra.Extensions;
 using RennoTra.Helpers;
 using RennoTra.Models;
 using RennoTra.Providers;

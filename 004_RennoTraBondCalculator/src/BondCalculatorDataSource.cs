@@ -28,7 +28,7 @@ namespace RennoTra.BondCalculator
         private readonly Lazy<IBondDataProvider> _lazyBondDataProvider;
         private readonly IMapper _mapper;
 
-        public BondCalculatorDataSource(IContainer container)
+        public BondCalculatorDataSource(Autofac.IContainer container)
         {
             var mapper = MapperConfiguration.Value.CreateMapper();
             var logger = container.Resolve<IAddInLogger>();

@@ -186,7 +186,7 @@ namespace RennoTra.Common
             object[,] data = _sourceList == null
                 ? new object[offset, 1]
                 : _sourceList.GetValuesArray(fieldsArray, headerType == HeaderType.None ? DataUsage.WithoutFields : DataUsage.WithFields)
-                    .GetWorksheetCompatibleArray(toZeroBased: false);
+                    .GetWorksheetCompatibleArray(false);
             // Only the first error is written. It goes into the last placeholder row, or into the
             // cell at offset - 1 when data exists.
             if (Errors.Count > 0)
@@ -199,8 +199,8 @@ namespace RennoTra.Common
             }
 
             return data.SetDataToRange(
-                cell: cell,
-                table: headerType == HeaderType.Table,
+                range: cell,
+                withTable: headerType == HeaderType.Table,
                 tableName: GetDefaultTableName(),
                 formats: useFormatting
                     ? fieldsArray.Select(f => _columnsInfo.GetValueOrDefault(f)?.Format).ToArray()

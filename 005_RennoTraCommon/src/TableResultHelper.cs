@@ -16,7 +16,7 @@ namespace RennoTra.Common
         /// method is called.
         /// </summary>
         public static IEnumerable<object> LeftJoinByObject(
-            IEnumerable<object> leftSource, 
+            this IEnumerable<object> leftSource, 
             IEnumerable<object> rightSource, 
             Type leftType, 
             Type rightType, 

@@ -3,6 +3,8 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IBaseFuturesListRepository : IRepository<BaseFuturesListFieldsEx> { }
+
     /// <summary>
     /// The key column name is matched to a model property ignoring case.
     /// </summary>

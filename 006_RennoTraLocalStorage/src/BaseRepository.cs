@@ -13,7 +13,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using RennoTra.Models;
-using RennoTra.Models.Subscriptions;
 
 namespace RennoTra.LocalStorage
 {

@@ -2,6 +2,8 @@ using Efir.DataHub.Models.Models.Bond;
 
 namespace RennoTra.LocalStorage
 {
+    public interface ICalendarRepository : IRepository<TimeTableV2Fields> { }
+
     /// <summary>
     /// Index on FinToolID is created by CreateIndexesSql; without a primary key rows are only told
     /// apart by ROWID.

@@ -2,6 +2,8 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
+    public interface ICompaniesRepository : IRepository<EmitentsFieldsReduced> { }
+
     /// <summary>
     /// Only this repository has an internal constructor, so it is created inside this assembly.
     /// </summary>

@@ -2,6 +2,8 @@ using Efir.DataHub.Models.Models.Dictionary;
 
 namespace RennoTra.LocalStorage
 {
+    public interface ICountriesRepository : IRepository<CountriesFields> { }
+
     /// <summary>
     /// country_id is the primary key, so REPLACE overwrites a country with the same id.
     /// </summary>

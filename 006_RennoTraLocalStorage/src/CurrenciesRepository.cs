@@ -2,6 +2,8 @@ using Efir.DataHub.Models.Models.Info;
 
 namespace RennoTra.LocalStorage
 {
+    public interface ICurrenciesRepository : IRepository<CurrenciesWithKkvFields> { }
+
     /// <summary>
     /// No primary key is set here, so the base PrimaryKey decides the key column.
     /// </summary>

@@ -9,7 +9,7 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
-    public class Database : ILocalStorage
+    public class Database : ILocalStorage, IConnection
     {
         /// <summary>
         /// Threshold for showing progress.

@@ -2,6 +2,8 @@ using Efir.DataHub.Models.Models.Moex;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IDerivativesUderlyingAssetsRepo : IRepository<DerivativesUderlyingAssetFields> { }
+
     /// <summary>
     /// bcontract_fintoolid must match a property name of the model, or no column is declared as
     /// key.

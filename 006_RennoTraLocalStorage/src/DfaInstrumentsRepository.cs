@@ -2,6 +2,8 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IDfaInstrumentsRepository : IRepository<DfaCommonDataFields> { }
+
     /// <summary>
     /// Fintoolid is the key; a REPLACE with an existing id overwrites that instrument.
     /// </summary>

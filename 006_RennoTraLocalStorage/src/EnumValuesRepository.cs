@@ -2,6 +2,8 @@ using Efir.DataHub.Models.Models.Info;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IEnumValuesRepository : IRepository<EnumValuesRepoModel> { }
+
     /// <summary>
     /// No primary key: the same enum value may be stored once per dictionary and field.
     /// </summary>

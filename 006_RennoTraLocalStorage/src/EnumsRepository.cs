@@ -2,6 +2,8 @@ using Efir.DataHub.Models.Models.Info;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IEnumsRepository : IRepository<EnumsFields> { }
+
     /// <summary>
     /// Uses the base PrimaryKey, as no override is given here.
     /// </summary>

@@ -2,6 +2,8 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IFilterListItemRepository : IRepository<FilterItem> { }
+
     /// <summary>
     /// Items are linked to their list through FilterList_ROWID.
     /// </summary>

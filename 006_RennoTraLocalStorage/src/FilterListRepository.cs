@@ -6,6 +6,8 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IFilterListRepository : IBaseListRepository<FilterList, FilterItem> { }
+
     public class FilterListRepository : BaseRepository<FilterList>, IFilterListRepository
     {
         public FilterListRepository(IConnection connection) : base(connection) { }

@@ -2,6 +2,8 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IFintoolsRepository : IRepository<FintoolFieldsReduced> { }
+
     public class FintoolsRepository : BaseRepository<FintoolFieldsReduced>, IFintoolsRepository
     {
         public FintoolsRepository(IConnection connection) : base(connection) { }

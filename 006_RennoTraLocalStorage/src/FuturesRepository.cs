@@ -2,6 +2,8 @@ using Efir.DataHub.Models.Models.Moex;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IFuturesRepository : IRepository<FuturesFields>, IDHRepository { }
+
     /// <summary>
     /// id_iss is the key, so a REPLACE overwrites the futures row with the same id.
     /// </summary>

@@ -2,6 +2,8 @@ using Efir.DataHub.Models.Models.Indicator;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IIndexesRepository : IRepository<ListFields>, IDHRepository { }
+
     /// <summary>
     /// The base PrimaryKey applies, since none is overridden here.
     /// </summary>

@@ -2,6 +2,8 @@ using Efir.DataHub.Models.Models.Info;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IMetadataRepository : IRepository<GroupedFieldDescription> { }
+
     /// <summary>
     /// codename keys the rows, so each field description is stored once.
     /// </summary>

@@ -2,6 +2,8 @@ using Efir.DataHub.Models.Models.Moex;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IMoexSecuritiesRepository : IRepository<SecuritiesFields> { }
+
     /// <summary>
     /// id_iss keys the rows; reloading a security with the same id replaces it.
     /// </summary>

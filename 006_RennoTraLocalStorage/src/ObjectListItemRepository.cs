@@ -5,6 +5,9 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IObjectListItemRepository : IRepository<ObjectListItem> { }
+    public interface IObjectListRepository : IBaseListRepository<ObjectList, ObjectListItem> { }
+
     public class ObjectListItemRepository : BaseRepository<ObjectListItem>, IObjectListItemRepository
     {
         public ObjectListItemRepository(IConnection connection) : base(connection) { 

@@ -3,6 +3,8 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IOptionsRepository : IRepository<OptionsFieldsEx> { }
+
     public class OptionsRepository : BaseRepository<OptionsFieldsEx>, IOptionsRepository
     {
         internal OptionsRepository(IConnection connection) : base(connection) { }

@@ -3,6 +3,8 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
+    public interface IRuPriceSecuritiesRepository : IRepository<SecuritiesFields> { }
+
     internal class RuPriceSecuritiesRepository : BaseRepository<SecuritiesFields>, IRuPriceSecuritiesRepository
     {
         public RuPriceSecuritiesRepository(IConnection connection) : base(connection) { }

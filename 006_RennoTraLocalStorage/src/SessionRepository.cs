@@ -4,6 +4,8 @@ using System.Text;
 
 namespace RennoTra.LocalStorage
 {
+    public interface ISessionRepository : IRepository<SessionRepoModel> { }
+
     public class SessionRepository : BaseRepository<SessionRepoModel>, ISessionRepository
     {
         public SessionRepository(IConnection connection) : base(connection) 

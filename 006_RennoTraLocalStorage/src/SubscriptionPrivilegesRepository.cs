@@ -3,6 +3,8 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
+    public interface ISubscriptionPrivilegesRepository : IRepository<SubscriptionPrivilege> { }
+
     public class SubscriptionPrivilegesRepository : BaseRepository<SubscriptionPrivilege>, ISubscriptionPrivilegesRepository
     {
         public SubscriptionPrivilegesRepository(IConnection connection) : base(connection) { }

@@ -3,6 +3,8 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
+    public interface ISubscriptionRolesRepository : IRepository<SubscriptionRole> { }
+
     public class SubscriptionRolesRepository : BaseRepository<SubscriptionRole>, ISubscriptionRolesRepository
     {
         public SubscriptionRolesRepository(IConnection connection) : base(connection) { }

@@ -2,6 +2,8 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
+    public interface ITelemetryRepository : IRepository<TelemetryItemEx> { }
+
     public class TelemetryRepository : BaseRepository<TelemetryItemEx>, ITelemetryRepository
     {
         public TelemetryRepository(IConnection connection) : base(connection)

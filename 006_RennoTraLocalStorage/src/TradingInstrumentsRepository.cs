@@ -3,6 +3,8 @@ using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
 {
+    public interface ITradingInstrumentsRepository : IRepository<InstrumentsFieldsEx> { }
+
     public class TradingInstrumentsRepository : BaseRepository<InstrumentsFieldsEx>, ITradingInstrumentsRepository
     {
         internal TradingInstrumentsRepository(IConnection connection) : base(connection) { }

@@ -1,4 +1,4 @@
-using Elrolor.DataHub.Models.Models.Bond;
+using Efir.DataHub.Models.Models.Bond;
 
 namespace RennoTra
 {

@@ -9,7 +9,7 @@ using System.Threading;
 
 namespace RennoTra
 {
-    public class ElrolorMapper : IElrolorMapper
+    public class ElrolorMapper : IEfirMapper
     {
         static readonly Type _profileType = typeof(Profile);
         /// <summary>
@@ -30,6 +30,12 @@ namespace RennoTra
         public TDestination Map<TDestination>(object source)
         {
             return _mapper.Map<TDestination>(source);
+        }
+
+        public IEnumerable<TDestination> MapCollection<TDestination>(IEnumerable<object> source)
+        {
+            // Each item is mapped by its own runtime type; a null source gives null.
+            return source?.Select(v => _mapper.Map<TDestination>(v)).ToList();
         }
 
         public IEnumerable<object> MapCollection<TSource>(IEnumerable<TSource> source, Type typeDestination)

@@ -229,7 +229,7 @@ namespace RennoTra
 
             builder.RegisterType<StateObject>().SingleInstance();
             builder.RegisterType<BridaZoApi>().As<IBridaZoApi>();
-            builder.RegisterType<EfirMapper>().As<IEfirMapper>();
+            builder.RegisterType<ElrolorMapper>().As<IEfirMapper>();
             builder.RegisterType<ModelFieldsProvider>().As<IModelFieldsProvider>();
             builder.RegisterType<CurrencyResolver>();
             builder.RegisterType<ContainerInstance>().SingleInstance().As<IEfirContainer>();

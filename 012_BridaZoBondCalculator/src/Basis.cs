@@ -55,7 +55,7 @@ namespace BridaZo.BondCalculator
 
         public static Basis GetAct366Basis() => new Basis(BasisKind.Act366, 366);
 
-        public double GetYearFraction(DateTime date1, DateTime date2, double? couponPeriod)
+        public double GetYearFraction(DateTime date1, DateTime date2, double? couponPeriod = null)
         {
             // Reversed or equal dates give zero rather than a negative fraction.
             if (date1 >= date2)

@@ -5,10 +5,11 @@ using System.Collections.Immutable;
 namespace BridaZo.BondCalculator
 {
     /// <summary>
-    /// Holds either an error message with no calculations or a list of calculations; IsError is set
+    /// Holds either an error message with no calculations or a list of calculations (Value as an
+    /// immutable list, set by every constructor of BondCalculationResult.cs); IsError is set
     /// only by a non-empty message.
     /// </summary>
-    public class BondCalculationResult
+    public partial class BondCalculationResult
     {
         #region Ctor
 
@@ -27,22 +28,8 @@ namespace BridaZo.BondCalculator
 
         public ImmutableList<BondCalculation> Calculations { get; }
         public bool IsError { get; }
-        public string Error { get; }
 
         #endregion Prop
 
-        #region Public
-
-        public static BondCalculationResult FromError(string error)
-        {
-            return new BondCalculationResult(new List<BondCalculation>(), error);
-        }
-
-        public static BondCalculationResult FromValue(IEnumerable<BondCalculation> calculations)
-        {
-            return new BondCalculationResult(calculations, "");
-        }
-
-        #endregion Public
     }
 }

@@ -8,7 +8,7 @@ namespace BridaZo.BondCalculator
     /// Holds either a value sequence or an error, never both; HasError depends only on whether
     /// Error is null.
     /// </summary>
-    public class BondCalculationResult
+    public partial class BondCalculationResult
     {
         public IEnumerable<BondCalculation> Value { get; }
 
@@ -33,13 +33,13 @@ namespace BridaZo.BondCalculator
         /// </summary>
         public static BondCalculationResult Empty() => new BondCalculationResult(Enumerable.Empty<BondCalculation>());
 
-        private BondCalculationResult(IEnumerable<BondCalculation> value)
+        private BondCalculationResult(IEnumerable<BondCalculation> value) : this(value, null)
         {
             Value = value;
             Error = null;
         }
 
-        private BondCalculationResult(string error)
+        private BondCalculationResult(string error) : this(new List<BondCalculation>(), error)
         {
             Value = null;
             Error = error;

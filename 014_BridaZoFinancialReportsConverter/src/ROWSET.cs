@@ -166,3 +166,17 @@ public partial class ROWSETROW
     /// <remarks/>
     public string CASH_END_PERIOD { get; set; }
 }
+
+/// <remarks/>
+[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1590.0")]
+[System.SerializableAttribute()]
+[System.Xml.Serialization.XmlTypeAttribute(IncludeInSchema=false)]
+public enum ItemsChoiceType
+{
+    
+    /// <remarks/>
+    INN,
+    
+    /// <remarks/>
+    OGRN,
+}

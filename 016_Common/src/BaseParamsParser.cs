@@ -137,7 +137,7 @@ namespace Common
             return t.IsArray || t.IsIEnumerable() ? TryParseArray(t, val, out result) : TryParseVal(t, val, out result);
         }
 
-        public static bool TryParse<T>(object val, out T result)
+        public static bool TryParse<T>(this object val, out T result)
         {
             // Enums are tried first so numeric and text codes are both accepted before the general
             // path; a non-enum T falls through.
@@ -186,7 +186,7 @@ namespace Common
                 );
         }
 
-        public static T Parse<T>(object val, T missingValue = default)
+        public static T Parse<T>(this object val, T missingValue = default)
         {
             // For enum types a failed parse returns missingValue here directly and the general
             // TryParse path is not attempted.

@@ -1,8 +1,8 @@
 using ExcelDna.Integration;
-using Common.Excel;
 using RennoTra.SystemEx;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -10,7 +10,6 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using static Microsoft.CSharp.RuntimeBinder.Binder;
 using Microsoft.CSharp.RuntimeBinder;
-using RennoTra.Models.GlobalVars;
 using System.Linq.Expressions;
 using static Common.BaseParamsParser;
 
@@ -102,7 +101,7 @@ namespace Common
 
 
             // Parsing must come after the types are set, since it reads AcceptableType.
-            ParseArguments(callInfo);
+            callInfo.ParseArguments();
 
             #region error handling
             if (callInfo.CatchErrors == false)
@@ -280,7 +279,7 @@ namespace Common
                 .ForEach(pair => pair.Arg.AcceptableType = pair.Parameter);
 
             //Добиваем парсинг
-            ParseArguments(callInfo);
+            callInfo.ParseArguments();
 
             return !callInfo.HasError;
         }

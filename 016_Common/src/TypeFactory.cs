@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
-using Elrolor.DataHub.Models.Models;
+using Efir.DataHub.Models.Models;
 using RennoTra.Models;
 
 namespace Common;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Common.TableExtensions;
 using System.Runtime.InteropServices;
 using NetOffice.ExcelApi;
 using NetOffice.OfficeApi;

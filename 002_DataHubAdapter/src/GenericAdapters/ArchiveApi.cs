@@ -6,13 +6,11 @@ using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using DataHubAdapter.Responses;
 using Efir.DataHub.Models.Models;
 using Efir.DataHub.Models.Models.Archive;
 using Efir.DataHub.Models.Requests;
 using Efir.DataHub.Models.Requests.V2.Archive;
 using RennoTra.Models;
-using SimpleTokenProvider;
 using static RennoTra.Models.ModelsExtensions;
 
 namespace DataHubAdapter.GenericAdapters
@@ -223,7 +221,7 @@ namespace DataHubAdapter.GenericAdapters
 							(
 								request
 									, page => Client.Post<IEnumerable<MultiHistoryGroupEx>>("MultiHistory", DefaultToken, page)
-								, isNotEmpty: g => g.Value.Any(r => r.History.HasAny())
+								, checkEmpty: g => g.Value.Any(r => r.History.HasAny())
 							)
 				)
 				.ValueOrFail()

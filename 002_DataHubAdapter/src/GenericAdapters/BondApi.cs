@@ -187,7 +187,7 @@ namespace DataHubAdapter.GenericAdapters
             // Batched by 100 ids and cached per batch; only the first page of each batch is read,
             // unlike the paged endpoints.
             return AllPagesFetcher
-               .FetchAsync(fintoolIds.PrepareBatch(maxBatch: 100,
+               .FetchAsync(fintoolIds.PrepareBatch(items: 100,
                  batch => new FloaterDataRequest
                  {
                      FintoolIds = batch,
@@ -210,9 +210,9 @@ namespace DataHubAdapter.GenericAdapters
 
             return (await AllPagesFetcher
                .FetchAsync(fintoolIds.HasAny()
-                        ? fintoolIds.PrepareBatch(maxBatch: 100,
+                        ? fintoolIds.PrepareBatch(items: 100,
                             batch => GetCashFlowCalendarRequest(ids: batch))
-                        : codes.PrepareBatch(maxBatch: 100,
+                        : codes.PrepareBatch(items: 100,
                             batch => GetCashFlowCalendarRequest(requestCodes: batch)
                         ), req => AllPagesFetcher.FetchAllPages(req, page =>
                                         Client.Post<IEnumerable<CashFlowCalendarFieldsEx>>("CashFlowCalendar", DefaultToken, page))))
@@ -279,7 +279,7 @@ namespace DataHubAdapter.GenericAdapters
             // and id_fintool in (5,7)". A null filter is dropped, leaving only the id clause.
             // Without ids the caller's filter is sent alone.
             IEnumerable<OffersRequest> requests = fintoolIds.HasAny()
-                   ? fintoolIds.PrepareBatch(maxBatch: 100, batch =>
+                   ? fintoolIds.PrepareBatch(items: 100, batch =>
                          new OffersRequest
                          {
                              filter = new[] { filter, $"id_fintool in ({batch.Select(c => c.ToString()).Join(",")})" }.NoNulls().Join(" and ")

@@ -5,7 +5,6 @@ namespace DataHubAdapter.GenericAdapters
     using Efir.DataHub.Models.Models.Risk;
     using Efir.DataHub.Models.Models.BridaZo;
     using RennoTra.Models;
-    using RennoTra.Utils;
     using System;
     using System.Collections.Generic;
     using System.Threading;
@@ -13,7 +12,6 @@ namespace DataHubAdapter.GenericAdapters
     using Efir.DataHub.Models.Requests.V2.Bond;
     using Efir.DataHub.Models.Requests.V2.Info;
     using Efir.DataHub.Models.Requests.V2.BridaZo;
-    using DataHubAdapter.Converters;
 
     /// <summary>
     /// various

@@ -1,5 +1,4 @@
-using DataHubAdapter.Helpers;
-using DataHubAdapter.SystemEx;
+using RennoTra.SystemEx;
 using Efir.DataHub.Models.Models.Bond;
 using Efir.DataHub.Models.Models.Dictionary;
 using Efir.DataHub.Models.Models.Info;

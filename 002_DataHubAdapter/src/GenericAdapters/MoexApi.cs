@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Elrolor.DataHub.Models.Models;
-using Elrolor.DataHub.Models.Models.Moex;
-using Elrolor.DataHub.Models.Requests.V2.Moex;
+using Efir.DataHub.Models.Models;
+using Efir.DataHub.Models.Models.Moex;
+using Efir.DataHub.Models.Requests.V2.Moex;
 using DataHubAdapter.Extensions;
 using RennoTra.Models;
 
@@ -128,7 +128,7 @@ namespace DataHubAdapter.GenericAdapters
             return Client.Post<IEnumerable<SecuritiesFieldsEx>>("Securities", token ?? DefaultToken, request);
         }
 
-        public Task<IQueryResult<IEnumerable<DividendYieldFieldsEx>>> GetDividendYieldAsync(DividendYieldRequest request)
+        public Task<IQueryResult<IEnumerable<DividendYieldFieldsEx>>> DividendYieldAsync(DividendYieldRequest request)
         {
             // Cached per request value, so different DividendYield parameters are stored
             // separately.
@@ -175,25 +175,25 @@ namespace DataHubAdapter.GenericAdapters
         }
 
         [Cacheable]
-        public Task<IQueryResult<IEnumerable<NccMarketRiskCurrencyFields>>> GetNccMarketRiskCurrencyAsync(NccMarketRiskCurrencyRequest request)
+        public Task<IQueryResult<IEnumerable<NccMarketRiskCurrencyFields>>> NccMarketRiskCurrencyAsync(NccMarketRiskCurrencyRequest request)
         {
             return AddToCache<NccMarketRiskCurrencyRequest, NccMarketRiskCurrencyFields>("NccMarketRiskCurrency", DefaultToken, request, Client.Post<IEnumerable<NccMarketRiskCurrencyFields>>);
         }
 
         [Cacheable]
-        public Task<IQueryResult<IEnumerable<NccIndicativeRiskCurrencyFields>>> GetNccIndicativeRiskCurrencyAsync(NccIndicativeRiskCurrencyRequest request)
+        public Task<IQueryResult<IEnumerable<NccIndicativeRiskCurrencyFields>>> NccIndicativeRiskCurrencyAsync(NccIndicativeRiskCurrencyRequest request)
         {
             return AddToCache<NccIndicativeRiskCurrencyRequest, NccIndicativeRiskCurrencyFields>("NccIndicativeRiskCurrency", DefaultToken, request, Client.Post<IEnumerable<NccIndicativeRiskCurrencyFields>>);
         }
 
         [Cacheable]
-        public Task<IQueryResult<IEnumerable<NccIndicativeRiskFondFields>>> GetNccIndicativeRiskFondAsync(NccIndicativeRiskFondRequest request)
+        public Task<IQueryResult<IEnumerable<NccIndicativeRiskFondFields>>> NccIndicativeRiskFondAsync(NccIndicativeRiskFondRequest request)
         {
             return AddToCache<NccIndicativeRiskFondRequest, NccIndicativeRiskFondFields>("NccIndicativeRiskFond", DefaultToken, request, Client.Post<IEnumerable<NccIndicativeRiskFondFields>>);
         }
 
         [Cacheable]
-        public Task<IQueryResult<IEnumerable<NccIndicativeRiskCurrencyFields>>> GetNccIndicativeRiskFuturesAsync(NccIndicativeRiskCurrencyRequest request)
+        public Task<IQueryResult<IEnumerable<NccIndicativeRiskCurrencyFields>>> NccIndicativeRiskFuturesAsync(NccIndicativeRiskCurrencyRequest request)
         {
             // This reuses the currency request and row types but posts to
             // "NccIndicativeRiskFutures", so its cache entries stay apart from the currency ones.
@@ -201,7 +201,7 @@ namespace DataHubAdapter.GenericAdapters
         }
 
         [Cacheable]
-        public Task<IQueryResult<IEnumerable<NccMarketRiskFields>>> GetNccMarketRiskFondAsync(NccMarketRiskFondRequest request)
+        public Task<IQueryResult<IEnumerable<NccMarketRiskFields>>> NccMarketRiskFondAsync(NccMarketRiskFondRequest request)
         {
             return AddToCache<NccMarketRiskFondRequest, NccMarketRiskFields>("NccMarketRiskFond", DefaultToken, request, Client.Post<IEnumerable<NccMarketRiskFields>>);
         }

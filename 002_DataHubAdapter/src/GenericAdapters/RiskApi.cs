@@ -1,14 +1,12 @@
 using System.Net.Http;
+using System;
 using System.Threading.Tasks;
 using DataHubAdapter;
 using RennoTra.Models;
 using Efir.DataHub.Models.Requests.V2.Risk;
 using Efir.DataHub.Models.Models.Risk;
 using System.Collections.Generic;
-using DataHubAdapter.GenericAdapters.Requests.Risk;
 using System.Linq;
-using DataHubAdapter.GenericAdapters.Requests;
-using RennoTra.Models.Exceptions;
 
 namespace DataHubAdapter.GenericAdapters
 {

@@ -7,8 +7,6 @@ namespace DataHubAdapter.GenericAdapters
     using RennoTra.Models;
     using Efir.DataHub.Models.Models.RUPrice;
     using Efir.DataHub.Models.Requests.V2.RUPrice;
-    using DataHubAdapter.Converters;
-    using RennoTra.Utils;
 
     /// <summary>
     /// Данные о ценах российских бумаг

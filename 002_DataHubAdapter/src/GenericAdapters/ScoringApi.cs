@@ -4,6 +4,7 @@ namespace DataHubAdapter.GenericAdapters
     using Efir.DataHub.Models.Requests.V2.Scoring;
     using RennoTra.Models;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Threading.Tasks;
 
     /// <summary>
@@ -24,7 +25,7 @@ namespace DataHubAdapter.GenericAdapters
 
         /// <inheritdoc/>>
         public Task<IEnumerable<MainOwnerFieldsEx>> GetCompanyMainOwnersAsync(MainOwnersRequest request) =>
-            AllPagesFetcher.FetchAsync(request.ids.PrepareBatch(maxSize: 1, req =>
+            AllPagesFetcher.FetchAsync(request.ids.PrepareBatch(items: 1, req =>
                 new MainOwnersRequest
                 {
                     ids = req,
@@ -37,14 +38,14 @@ namespace DataHubAdapter.GenericAdapters
 
         /// <inheritdoc/>>
         public Task<IEnumerable<CompanyPDFieldsEx>> GetCorrectedPDAsync(RatingTypeRequest request) =>
-             AllPagesFetcher.FetchAsync(request.ids.PrepareBatch(maxSize: 1, req =>
+             AllPagesFetcher.FetchAsync(request.ids.PrepareBatch(items: 1, req =>
                 new RatingTypeRequest { ids = req, rating_type = request.rating_type }),
                 req => Client.Post<IEnumerable<CompanyPDFieldsEx>>("corrected-pd", DefaultToken, req))
                 .ValueOrThrow();
 
         /// <inheritdoc/>>
         public Task<IEnumerable<RatingContributionEx>> GetRatingContributionAsync(RatingTypeRequest request) =>
-            AllPagesFetcher.FetchAsync(request.ids.PrepareBatch(maxSize: 1, req =>
+            AllPagesFetcher.FetchAsync(request.ids.PrepareBatch(items: 1, req =>
                 new RatingTypeRequest { ids = req, rating_type = request.rating_type }),
                 req => Client.Post<IEnumerable<RatingContributionEx>>("rating-contribution", DefaultToken, req))
                 .ValueOrThrow();

@@ -1,12 +1,11 @@
 namespace DataHubAdapter.GenericAdapters
 {
     using Efir.DataHub.Models.Requests.V2.Sppi;
-    using DataHubAdapter.Converters;
     using Efir.DataHub.Models.Models.Sppi;
     using RennoTra.Models;
-    using RennoTra.Utils;
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Threading.Tasks;
 
     /// <summary>

@@ -2,10 +2,8 @@
 
 namespace RennoTra.BridaZoFunctions
 {
-    using Common;
-    using Common.Wrappers;
+    using global::Common;
     using RennoTra.EfirFunctions;
-    using RennoTra.Helpers.Intellisense;
     using RennoTra.Models;
     using RennoTra.Providers;
     using ExcelDna.Integration;

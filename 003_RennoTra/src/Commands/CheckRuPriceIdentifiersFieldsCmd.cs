@@ -3,8 +3,6 @@ using DataHubAdapter;
 using RennoTra.Common;
 using RennoTra.Models;
 using RennoTra.Providers;
-using BridaZo.Common.Exceptions;
-using BridaZo.Common.Export;
 using BridaZo.Common.Extensions;
 
 namespace RennoTra.Commands

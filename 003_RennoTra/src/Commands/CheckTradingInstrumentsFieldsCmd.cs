@@ -6,7 +6,7 @@ namespace RennoTra.Commands
 	/// <summary>
 	/// Supplies TradingInstrumentsFields as the field type to BaseFieldsCommand; adds no behaviour.
 	/// </summary>
-	internal class CheckTradingInstrumentsFieldsCmd : BaseFieldsCommand<TradingInstrumentsFields>
+	internal class CheckTradingInstrumentsFieldsCmd : BaseFieldsCommand<RennoTra.Models.TradingInstrumentsFields>
 	{
 		public CheckTradingInstrumentsFieldsCmd( IUniversalFieldsProvider fieldsProvider ) : base( fieldsProvider )
 		{

@@ -3,6 +3,7 @@ using System.Linq;
 using Common;
 using RennoTra.Models;
 using NetOffice.ExcelApi;
+using System;
 
 namespace RennoTra.Commands
 {

@@ -55,6 +55,18 @@ namespace RennoTra.Commands
         {
         }
 
+        /// <summary>
+        /// Shows the command's modal form over the settings saved with the binding (or new ones)
+        /// and saves the settings the user confirmed; false when the form was cancelled.
+        /// </summary>
+        protected bool ShowModalForm<TForm>(ListObjectBinding binding, string helpLink = null) where TForm : IModalForm<TSettings>
+        {
+            var form = Container.Resolve<TForm>();
+            SetHelpLinkAndText(form, helpLink);
+            SetModalForm(form);
+            return SaveSettings(binding, form.SetAndGetSettings(GetSettings(binding)));
+        }
+
         private bool SaveSettings<T>(ListObjectBinding binding, T settings) where T : class
         {
             if (settings == null)

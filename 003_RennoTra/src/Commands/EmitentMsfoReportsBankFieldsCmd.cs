@@ -1,7 +1,7 @@
 using RennoTra.Common;
 using RennoTra.Models;
 using RennoTra.Providers;
-using RennoTra.Providers.Extensions;
+using static RennoTra.Providers.Extensions;
 
 namespace RennoTra.Commands
 {

@@ -1,12 +1,10 @@
 using Common;
 using Common.RowExtensions;
-using RennoTra.Factory;
 using RennoTra.Forms;
 using RennoTra.Log;
 using RennoTra.Models;
-using RennoTra.Options;
 using RennoTra.UI;
-using RennoTra.Ribbons;
+using RennoTra.Ribbon;
 using NetOffice.ExcelApi;
 using NetOffice.ExcelApi.Enums;
 using Newtonsoft.Json;
@@ -14,7 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using static RennoTra.Ribbons.EfirCommandMenu;
+using static RennoTra.EfirCommandMenu;
 using Application = NetOffice.ExcelApi.Application;
 using Range = NetOffice.ExcelApi.Range;
 using IO = System.IO;
@@ -227,7 +225,7 @@ namespace RennoTra.Commands
             return validatedName;
         }
 
-        private static readonly IAddInLogger _logger = RennoTra.Factory.Container.Resolve<IAddInLogger>();
+        private static readonly IAddInLogger _logger = RennoTra.Container.Resolve<IAddInLogger>();
 
         /// <summary>
         /// Проверяет возможность запуска команды на указанном листе
@@ -270,7 +268,7 @@ namespace RennoTra.Commands
             // clear-and-insert on click, or clear-and-expand otherwise.
             if (!(command is INonbindableCommand)
             && worksheet.UsedRange.Value2 is object
-            && mode is CommandMode.Click)
+            && mode is CommandMode.New)
             { // только если привязанная команда, для функций плевать, что там за текст на листе
                 // Показать сообщение, для привязанных команд
                 var dialog = Container.Resolve<ITableWarningForm>();
@@ -278,7 +276,7 @@ namespace RennoTra.Commands
             }
             else
             {
-                return mode == CommandMode.Click ? TableAction.ClearAndInsert
+                return mode == CommandMode.New ? TableAction.ClearAndInsert
                      : TableAction.ClearAndExpand;
             }
         }

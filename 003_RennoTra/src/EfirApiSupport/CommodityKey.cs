@@ -1,4 +1,4 @@
-namespace RennoTra.EfirApiSupport
+namespace RennoTra.ElrolorApiSupport
 {
     /// <summary>
     /// Ключ сырьевого инструмента

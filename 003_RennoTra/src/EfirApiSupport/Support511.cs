@@ -23,7 +23,7 @@ using MessageBox = RennoTra.UI.MessageBox;
 using DialogResult = RennoTra.UI.DialogResult;
 using ExcelScreenUpdateDisabler = Common.ScreenUpdateDisabler;
 
-namespace RennoTra.EfirApiSupport
+namespace RennoTra.ElrolorApiSupport
 {
     internal static class Support511
     {

@@ -229,9 +229,9 @@ namespace RennoTra.EfirFunctions
         }
 
         protected object ReturnCallAsync(CallInfo callInfo,
-            Func<Task> dataGetter)
+            Func<Task<object>> dataGetter)
         {
-            return ReturnCallAsync<Func<Task>>(callInfo, dataGetter);
+            return ReturnCallAsync<Func<Task<object>>>(callInfo, dataGetter);
         }
 
         protected ExcelError IntersectionError(CallInfo callInfo)

@@ -12,6 +12,11 @@ namespace RennoTra.EfirFunctions
     internal static class BaseFunctionExt
     {
         /// <summary>
+        /// Cell value of a function whose request matched no data (#N/A, as Excel's lookups give).
+        /// </summary>
+        public static object NoMatchErrorReport => ExcelError.ExcelErrorNA;
+
+        /// <summary>
         /// For horizontal output, fields run across rows and records across columns, so the width
         /// and height are swapped.
         /// </summary>

@@ -1,5 +1,4 @@
 using Common;
-using Common.Check;
 using Common.TableExtensions;
 using RennoTra.Operations;
 using RennoTra.Providers;

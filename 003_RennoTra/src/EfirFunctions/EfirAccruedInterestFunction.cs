@@ -1,5 +1,4 @@
 using Common;
-using Common.Check;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models.Bond;
 using Efir.DataHub.Models.Requests.V2.Bond;

@@ -2,7 +2,6 @@ using Common;
 using Common.TableExtensions;
 using DataHubAdapter;
 using RennoTra.Common;
-using RennoTra.EfirFunctions.Parsers;
 using RennoTra.Models;
 using RennoTra.Operations;
 using RennoTra.Providers;
@@ -11,6 +10,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using System;
 
 namespace RennoTra.EfirFunctions
 {

@@ -5,6 +5,7 @@ using Common;
 using RennoTra.Models;
 using RennoTra.Providers;
 using ExcelDna.Integration;
+using RennoTra.ElrolorFunctions;
 
 namespace RennoTra.EfirFunctions
 {

@@ -2,9 +2,7 @@
 
 namespace RennoTra.EfirFunctions
 {
-    using Common;
-    using Common.Wrappers;
-    using RennoTra.Helpers.Intellisense;
+    using global::Common;
     using RennoTra.Models;
     using RennoTra.Providers;
     using RennoTra.UI;

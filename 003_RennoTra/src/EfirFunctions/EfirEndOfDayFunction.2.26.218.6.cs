@@ -2,12 +2,10 @@
 
 namespace RennoTra.EfirFunctions
 {
-    using Common;
-    using Common.Wrappers;
+    using global::Common;
     using DataHubAdapter;
     using Efir.DataHub.Models.Models.Archive;
     using RennoTra.Helpers;
-    using RennoTra.Helpers.Intellisense;
     using RennoTra.Models;
     using RennoTra.Operations;
     using RennoTra.Providers;
@@ -28,7 +26,7 @@ namespace RennoTra.EfirFunctions
         /// Used to load end-of-day archive values for one instrument.
         /// </summary>
         private readonly IArchiveApi _archiveApi;
-        private readonly IEfirFieldsProvider _efirFieldsProvider;
+        private readonly IElrolorFieldsProvider _efirFieldsProvider;
 
 
         /// <summary>
@@ -53,7 +51,7 @@ namespace RennoTra.EfirFunctions
 
         public EfirEndOfDayFunction(FunctionRequirements requirements,
                                     IArchiveApi archiveApi,
-                                    IEfirFieldsProvider efirFieldsProvider,
+                                    IElrolorFieldsProvider efirFieldsProvider,
                                     IOperationsFactory factory
             )
             : base(requirements, factory)

@@ -13,9 +13,9 @@ namespace RennoTra.EfirFunctions
     /// </summary>
     class EfirFieldsFunction : BaseTableFunction
     {
-        private readonly IEfirFieldsProvider _efirFieldsProvider;
+        private readonly IElrolorFieldsProvider _efirFieldsProvider;
 
-        public EfirFieldsFunction(FunctionRequirements requirements, IEfirFieldsProvider efirFieldsProvider, 
+        public EfirFieldsFunction(FunctionRequirements requirements, IElrolorFieldsProvider efirFieldsProvider, 
             IOperationsFactory factory) : base(requirements, factory)
         {
             _efirFieldsProvider = efirFieldsProvider;

@@ -1,7 +1,7 @@
 using Common;
-using Common.Check;
 using ExcelDna.Integration;
 using System.ComponentModel;
+using System;
 
 namespace RennoTra.EfirFunctions
 {

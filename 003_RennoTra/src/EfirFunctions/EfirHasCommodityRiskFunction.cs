@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using Common;
 using RennoTra.Helpers;
-using RennoTra.Parsers;
 using RennoTra.Providers;
 using ExcelDna.Integration;
 using BridaZo.Common.RateForRiskGroup;

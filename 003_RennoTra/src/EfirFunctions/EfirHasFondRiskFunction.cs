@@ -3,7 +3,6 @@ using System.Reflection;
 using Common;
 using RennoTra.Helpers;
 using RennoTra.Models;
-using RennoTra.Parsers;
 using RennoTra.Providers;
 using ExcelDna.Integration;
 using BridaZo.Common.RateForRiskGroup;

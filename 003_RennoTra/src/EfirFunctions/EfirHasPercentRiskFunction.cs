@@ -7,7 +7,6 @@ using Efir.DataHub.Models.Models.Risk;
 using Efir.DataHub.Models.Requests.V2.Risk;
 using RennoTra.Helpers;
 using RennoTra.Models;
-using RennoTra.Parsers;
 using RennoTra.Providers;
 using ExcelDna.Integration;
 using BridaZo.Common.RateForRiskGroup;

@@ -2,12 +2,10 @@
 
 namespace RennoTra.EfirFunctions
 {
-    using Common;
-    using Common.Wrappers;
+    using global::Common;
     using DataHubAdapter;
     using Efir.DataHub.Models.Models.Archive;
     using RennoTra.Helpers;
-    using RennoTra.Helpers.Intellisense;
     using RennoTra.Operations;
     using RennoTra.Providers;
     using ExcelDna.Integration;

@@ -10,7 +10,6 @@ using Efir.DataHub.Models.Requests.V2.Risk;
 using RennoTra.Caches;
 using RennoTra.Helpers;
 using RennoTra.Models;
-using RennoTra.Parsers;
 using RennoTra.Providers;
 using ExcelDna.Integration;
 

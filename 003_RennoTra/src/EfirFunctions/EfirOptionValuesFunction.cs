@@ -8,7 +8,6 @@ using Efir.DataHub.Models.Models.Risk;
 using Efir.DataHub.Models.Requests.V2.Risk;
 using RennoTra.Helpers;
 using RennoTra.Models;
-using RennoTra.Parsers;
 using ExcelDna.Integration;
 
 namespace RennoTra.EfirFunctions

@@ -5,9 +5,9 @@ using DataHubAdapter;
 using Efir.DataHub.Models.Models.Risk;
 using Efir.DataHub.Models.Requests.V2.Risk;
 using RennoTra.Helpers;
-using RennoTra.Parsers;
 using RennoTra.Providers;
 using ExcelDna.Integration;
+using System;
 
 namespace RennoTra.EfirFunctions
 {

@@ -6,6 +6,7 @@ using DataHubAdapter;
 using RennoTra.Providers;
 using RennoTra.Providers.RiskDate;
 using ExcelDna.Integration;
+using RennoTra.ElrolorFunctions;
 
 namespace RennoTra.EfirFunctions
 {

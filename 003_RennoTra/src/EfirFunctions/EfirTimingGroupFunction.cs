@@ -46,7 +46,7 @@ namespace RennoTra.EfirFunctions
             [ExcelArgument(Name = "Return Value",
                 Description =
                     "0 - номер группы, 1 - название группы, 2 - дата, 3 - критерий определения даты")]
-            [DefaultValue(RiskDate.ReturnValueType.Timing)]
+            [DefaultValue(RennoTra.Providers.RiskDate.ReturnValueType.Timing)]
             object returnValue,
             [ExcelArgument(Name = "Edition",
                 Description =

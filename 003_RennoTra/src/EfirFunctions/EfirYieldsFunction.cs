@@ -7,6 +7,7 @@ using RennoTra.Models.SheetFunctions;
 using RennoTra.Providers;
 using ExcelDna.Integration;
 using Common.RowExtensions;
+using System;
 
 namespace RennoTra.EfirFunctions
 {
@@ -16,9 +17,9 @@ namespace RennoTra.EfirFunctions
     /// </summary>
     internal class EfirYieldsFunction : BaseArrayFunction
     {
-        private readonly IEfirYieldsProvider _efirYieldsProvider;
+        private readonly IElrolorYieldsProvider _efirYieldsProvider;
 
-        public EfirYieldsFunction(FunctionRequirements requirements, IEfirYieldsProvider efirYieldsProvider) : base(requirements)
+        public EfirYieldsFunction(FunctionRequirements requirements, IElrolorYieldsProvider efirYieldsProvider) : base(requirements)
         {
             _efirYieldsProvider = efirYieldsProvider;
         }

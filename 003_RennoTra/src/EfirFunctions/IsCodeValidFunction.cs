@@ -1,6 +1,5 @@
 using Common;
 using RennoTra.Caches;
-using RennoTra.EfirFunctions.Parsers;
 using RennoTra.Providers;
 using ExcelDna.Integration;
 using System;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Common;
-using Common.Funcs;
 using Common.TableExtensions;
 using DataHubAdapter;
 using Efir.DataHub.Models.Requests.V2.Bond;

@@ -7,6 +7,7 @@ using RennoTra.Models;
 using RennoTra.Operations;
 using RennoTra.Providers;
 using ExcelDna.Integration;
+using System;
 
 namespace RennoTra.EfirFunctions
 {

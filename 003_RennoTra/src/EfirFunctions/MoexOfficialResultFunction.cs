@@ -3,6 +3,7 @@ using Common;
 using RennoTra.Models;
 using RennoTra.Providers;
 using ExcelDna.Integration;
+using System;
 
 namespace RennoTra.EfirFunctions
 {

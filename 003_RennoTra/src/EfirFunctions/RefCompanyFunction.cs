@@ -8,7 +8,6 @@ using RennoTra.Providers;
 using ExcelDna.Integration;
 using RennoTra;
 using Common;
-using Message = Common.Message;
 using Common.TableExtensions;
 
 namespace RennoTra.EfirFunctions

@@ -9,6 +9,7 @@ using RennoTra.Caches;
 using RennoTra.Models;
 using System.Reflection;
 using RennoTra.Providers;
+using System;
 
 namespace RennoTra.EfirFunctions
 {

@@ -1,4 +1,4 @@
-using Elrolor.DataHub.Models.CalendarObjects;
+using Efir.DataHub.Models.CalendarObjects;
 using RennoTra.Forms;
 using RennoTra.Log;
 using RennoTra.Models;

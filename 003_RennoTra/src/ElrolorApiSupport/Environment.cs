@@ -1,8 +1,9 @@
 using System.Runtime.CompilerServices;
 using RennoTra.SystemEx;
-using RennoTra.LocalStorage.Cache;
+using RennoTra.LocalStorage;
 using RennoTra.Log;
 using ExcelDna.Integration;
+using System;
 
 namespace RennoTra.ElrolorApiSupport
 {
@@ -27,7 +28,7 @@ namespace RennoTra.ElrolorApiSupport
             // An unparsable version on either side counts as equal, giving 0.
             if (!System.Version.TryParse(documentVersion, out var typeVersion))
                 return 0;
-            if (!System.Version.TryParse(ElrolorAddin.Instance.Version.GetVersionString(), out var currentVersion))
+            if (!System.Version.TryParse(EfirAddin.Instance.Version.GetVersionString(), out var currentVersion))
                 return 0;
             // Only major and minor are compared, so 2.3.5 and 2.3.9 are equal, and 2.4 is newer
             // than 2.3.9.

@@ -7,15 +7,14 @@ using System.Threading.Tasks;
 using Common;
 using Common.TableExtensions;
 using DataHubAdapter;
-using RennoTra.Functions;
+using RennoTra.EfirFunctions;
 using RennoTra.Models;
 using RennoTra.Operations;
-using RennoTra.Operations.Operations;
 using RennoTra.Providers;
 using ExcelDna.Integration;
 using ExcelDna.Integration.CustomUI;
 
-using Elrolor.DataHub.Models.Requests.V2.Bond;
+using Efir.DataHub.Models.Requests.V2.Bond;
 
 namespace RennoTra.ElrolorFunctions
 {

@@ -8,6 +8,7 @@ using RennoTra.Models;
 using RennoTra.Operations;
 using RennoTra.Providers;
 using ExcelDna.Integration;
+using RennoTra.EfirFunctions;
 
 namespace RennoTra.ElrolorFunctions;
 

@@ -6,6 +6,7 @@ using RennoTra.Providers;
 using ExcelDna.Integration;
 using Common;
 using RennoTra.Commands;
+using RennoTra.EfirFunctions;
 
 namespace RennoTra.ElrolorFunctions;
 

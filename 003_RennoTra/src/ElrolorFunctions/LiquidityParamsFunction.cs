@@ -7,13 +7,14 @@ using Common;
 using Common.RowExtensions;
 using Common.TableExtensions;
 using DataHubAdapter;
-using Elrolor.DataHub.Models.Models;
-using Elrolor.DataHub.Models.Models.Risk;
-using Elrolor.DataHub.Models.Requests.V2.Risk;
+using Efir.DataHub.Models.Models;
+using Efir.DataHub.Models.Models.Risk;
+using Efir.DataHub.Models.Requests.V2.Risk;
 using RennoTra.Operations;
 using RennoTra.Providers;
 using ExcelDna.Integration;
-using IFields = Elrolor.DataHub.Models.Models.IFields;
+using RennoTra.EfirFunctions;
+using IFields = Efir.DataHub.Models.Models.IFields;
 
 namespace RennoTra.ElrolorFunctions;
 

@@ -8,6 +8,13 @@ namespace RennoTra.Helpers
         Created,
         Edited,
         Updated,
-        UpdatedAll
+        UpdatedAll,
+        // How a command or function was started, as the usage telemetry records it.
+        RibbonNew,
+        RibbonEdit,
+        Refresh,
+        MENU,
+        HOTKEYS,
+        Other
     }
 }

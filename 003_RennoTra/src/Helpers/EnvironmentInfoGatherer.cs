@@ -8,7 +8,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using DataHubAdapter;
-using Elrolor.DataHub.Models.Requests.V2.System;
+using Efir.DataHub.Models.Requests.V2.System;
 
 namespace RennoTra.Helpers
 {
@@ -343,7 +343,7 @@ namespace RennoTra.Helpers
 
 		static bool GetUseProxy()
 		{
-			var proxyInfo = ElrolorContainer.ConnectionSettings?.HttpProxySettings;
+			var proxyInfo = EfirContainer.ConnectionSettings?.HttpProxySettings;
 			// A proxy counts as used only when it is set and its GateType is not Detect.
 			return proxyInfo != null && proxyInfo.GateType != GateType.Detect;
 		}

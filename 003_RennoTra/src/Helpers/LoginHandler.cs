@@ -7,8 +7,8 @@ namespace RennoTra.Helpers
     internal class LoginHandler: ILoginHandler
     {
         private readonly Func<ISystemApi> _systemApi;
-        private readonly IElrolorAddin _addin;
-        public LoginHandler(Func<ISystemApi> systemApi, IElrolorAddin addin)
+        private readonly IEfirAddin _addin;
+        public LoginHandler(Func<ISystemApi> systemApi, IEfirAddin addin)
         {
             _systemApi = systemApi;
             _addin = addin;

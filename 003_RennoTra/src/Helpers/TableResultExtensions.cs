@@ -1,7 +1,7 @@
 using Common;
 using RennoTra.Common;
 using RennoTra.Models;
-using Elrolor.DataHub.Models.Models;
+using Efir.DataHub.Models.Models;
 using System.Collections.Generic;
 using System.Linq;
 

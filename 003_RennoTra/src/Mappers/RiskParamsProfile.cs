@@ -1,5 +1,5 @@
 using AutoMapper;
-using Elrolor.DataHub.Models.Models.Risk;
+using Efir.DataHub.Models.Models.Risk;
 using RennoTra.Models;
 
 namespace RennoTra.Mappers

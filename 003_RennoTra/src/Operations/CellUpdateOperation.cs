@@ -3,6 +3,7 @@ using Common.TableExtensions;
 using RennoTra.Log;
 using ExcelDna.Integration;
 using NetOffice.ExcelApi;
+using System;
 
 namespace RennoTra.Operations
 {

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RennoTra.Log;
 using ExcelDna.Integration;
-using Elrolor.DataHub.Models.Models;
+using Efir.DataHub.Models.Models;
 using NetOffice.ExcelApi.Enums;
 
 namespace RennoTra.Operations

@@ -19,7 +19,6 @@ using RennoTra.Caches;
 using RennoTra.EfirFunctions;
 using RennoTra.Log;
 using RennoTra.Models;
-using RennoTra.Models.Caches;
 using ExcelDna.Integration;
 using NetOffice.ExcelApi;
 

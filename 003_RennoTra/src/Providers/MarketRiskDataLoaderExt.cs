@@ -3,6 +3,7 @@ using System.Linq;
 using Common;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models.Risk;
+using System;
 
 namespace RennoTra.Providers
 {

@@ -348,7 +348,7 @@ namespace RennoTra.Ribbon
         /// Runs on the thread pool so that the awaited continuations never need the calling
         /// thread's synchronization context while it blocks.
         /// </summary>
-        public static IEnumerable<RibbonMenu> GetAllObjects(bool refreshSubscriptions)
+        public static IEnumerable<RibbonMenu> GetAllObjects(bool refreshSubscriptions = false)
             => Task.Run(() => GetAllObjectsAsync(refreshSubscriptions)).GetAwaiter().GetResult();
 
         public static async Task<IEnumerable<RibbonMenu>> GetAllObjectsAsync(bool refreshSubscriptions)

@@ -26,18 +26,21 @@ namespace RennoTra.Caches
         /// <param name="noIssues">Некоторые объекты в песочнице имеют в модели поле SECID с одинаковым значением. Этот флаг поднимается для таких объектов</param>
         /// <param name="mayHaveInvalidValues">Может ли таблица из БД содержать некорректные значения. Если да, следует выполнить дополнительную проверку</param>
         /// <param name="queryName">SQL-имя поля или null, если оно совпадает с именем поля</param>
+        /// <param name="isMain">Основной числовой ключ (поле считается числовым)</param>
+        /// <param name="genericToDbJsonName">Имя поля в запросе, если оно отличается от имени в модели (то же, что queryName)</param>
         public CacheIdField(string name, bool isNumeric = false, bool uppercase = false, ICodeValidator validator = null, 
-            string normalizedFieldName = null, bool mayHaveInvalidValues = false, bool noIssues = false, string queryName = null)
+            string normalizedFieldName = null, bool mayHaveInvalidValues = false, bool noIssues = false, string queryName = null,
+            bool isMain = false, string genericToDbJsonName = null)
         {
             // All options are taken as given; nothing here checks or combines them.
             _fieldName = name;
-            IsNumeric = isNumeric;
+            IsNumeric = isNumeric || isMain;
             Uppercase = uppercase;
             Validator = validator;
             _normalizedFieldName = normalizedFieldName;
             MayHaveInvalidValues = mayHaveInvalidValues;
             NoIssues = noIssues;
-            QueryName = queryName;
+            QueryName = queryName ?? genericToDbJsonName;
         }
 
         /// <summary>

@@ -37,15 +37,68 @@ namespace RennoTra.Caches
         RuPriceSecuritiesCache,
         [Description("Кэш инструментов ЦФА")]
         DfaInstrumentsCache,
+
+        [Description("Весь кэш")]
+        Any = All,
+        [Description("Кэш в памяти")]
+        Memory = MemoryCache,
+        [Description("Кэш инструментов")]
+        Fintools = FintoolCache,
+        [Description("Кэш инструментов")]
+        Fintool = FintoolCache,
+        [Description("Кэш инструментов")]
+        Instrument = FintoolCache,
+        [Description("Кэш инструментов")]
+        BaseSecurity = FintoolCache,
+        [Description("Кэш компаний")]
+        Emitents = CompaniesCache,
+        [Description("Кэш стран")]
+        Countries = CountriesCache,
+        [Description("Кэш валют")]
+        Currencies = CurrenciesCache,
+        [Description("Кэш индексов")]
+        Indexes = IndexesCache,
+        [Description("Кэш индексов")]
+        Index = IndexesCache,
+        [Description("Кэш фьючерсов")]
+        MoexFutures = FuturesCache,
+        [Description("Кэш опционов")]
+        MoexOptions = OptionsCache,
+        [Description("Кэш опционов")]
+        Options = OptionsCache,
+        [Description("Кэш торговых инструментов")]
+        TradingInstruments = TradingInstrumentsCache,
+        [Description("Кэш инструментов MOEX")]
+        MoexSecurities = MoexSecuritiesCache,
+        [Description("Кэш инструментов ЦЦ НРД")]
+        RuPriceSecurities = RuPriceSecuritiesCache,
+        [Description("Кэш инструментов ЦЦ НРД")]
+        RuPriceSecurity = RuPriceSecuritiesCache,
+        [Description("Кэш инструментов ЦФА")]
+        DfaInstruments = DfaInstrumentsCache,
     }
 
     /// <summary>
-    /// Load state of a cache. Empty is 0 and is the default.
+    /// Load state of a cache. Empty is 0 and is the default. Errors are negative, and 3 is left
+    /// free for the "all caches loaded" answer of GetCacheState.
     /// </summary>
     public enum CacheState
     {
         Empty,
         Loading,
         Loaded,
+
+        NotLoaded = Empty,
+        NotCached = Empty,
+        Unloaded = Empty,
+        Updating = Loading,
+        Cached = Loaded,
+        Ok = Loaded,
+        LocalStorage = 4,
+        InMemory = 5,
+        Partial = 6,
+        Error = -1,
+        FailedReload = -2,
+        NoConnection = -3,
     }
 }

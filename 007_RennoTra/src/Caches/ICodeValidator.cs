@@ -39,7 +39,46 @@ namespace RennoTra.Caches
         [Description("Глобальный инструмент найден, но торговый инструмент отсутствует")]
         TradingInstrumentNotFound,
         [Description("Инструмент не найден на указанной торговой площадке")]
-        IncorrectTradeSite
+        IncorrectTradeSite,
+
+        UserDefined = UserDefinedError,
+        UserDefinedMulticodes = UserDefinedError,
+        Success = ValidOrFound,
+        Found = ValidOrFound,
+        None = ValidOrFound,
+        NotSet = ValidOrFound,
+        [Description("Неподдерживаемый тип")]
+        BadType = Unsupported,
+        [Description("Неподдерживаемый тип")]
+        WrongType = Unsupported,
+        [Description("Неподдерживаемый тип")]
+        IncorrectType = Unsupported,
+        [Description("Не найден в категории")]
+        Missing = NotFound,
+        [Description("Не найден в категории")]
+        Error = NotFound,
+        [Description("Некорректный БИК")]
+        InvalidCode = IncorrectBik,
+        [Description("Некорректный ИНН")]
+        InvalidCheckSum = IncorrectInn,
+        [Description("Некорректный ОКПО")]
+        CodeError = IncorrectOkpo,
+        [Description("Некорректный LEI")]
+        WrongLength = IncorrectLei,
+        [Description("Некорректный ОГРН")]
+        InvalidFormat = IncorrectOgrn,
+        [Description("Некорректный SWIFT")]
+        ClassifierError = IncorrectSwift,
+        [Description("Некорректный идентификатор")]
+        WrongFormat = IncorrectId,
+        [Description("Некорректный код ПФИ")]
+        MoexError = IncorrectPfi,
+        [Description("Некорректный код фьючерса")]
+        FutureError = IncorrectFuture,
+        [Description("Некорректный код опциона")]
+        OptionError = IncorrectOption,
+        [Description("Инструмент не найден на указанной торговой площадке")]
+        TradeSiteNotFound = IncorrectTradeSite,
     }
 
     /// <summary>

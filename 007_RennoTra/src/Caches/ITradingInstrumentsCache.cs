@@ -1,4 +1,5 @@
 using RennoTra.Models;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -21,8 +21,8 @@ namespace RennoTra.Caches
     public interface ITypedCache<T> : ITypedCache where T : class, ICacheItem
     {
         IEnumerable<(TypedId CacheField, T Entity)> FillTypes(IEnumerable<TypedId> codes);
-        (IDictionary<TypedId, T> entity, IDictionary<TypedId, FindResult> errors) FindItems(IEnumerable<TypedId> codes);
-        (ILookup<TypedId, (TypedId CacheField, T Entity, IEnumerable<T> Stack)> entity, IDictionary<TypedId, FindResult> errors)
+        (IDictionary<TypedId, T> found, IDictionary<TypedId, FindResult> notFound) FindItems(IEnumerable<TypedId> codes);
+        (ILookup<TypedId, (TypedId CacheField, T Entity, IEnumerable<T> Stack)> found, IDictionary<TypedId, FindResult> notFound)
             FindAllItems(IEnumerable<TypedId> codes);
         IEnumerable<T> GetAll();
         bool TryGetByFilter(IEnumerable<FilterItem> filterItems, out IEnumerable<T> data);

@@ -10,7 +10,7 @@ namespace RennoTra.Caches
     /// </summary>
     public class TypedIdComparer : IEqualityComparer<TypedId>
     {
-        public bool Equals(TypedId? x, TypedId? y) =>
+        public bool Equals(TypedId x, TypedId y) =>
             string.Equals(x.Id, y.Id, System.StringComparison.OrdinalIgnoreCase) && string.Equals(x.Type, y.Type, System.StringComparison.OrdinalIgnoreCase);
 
         /// <summary>

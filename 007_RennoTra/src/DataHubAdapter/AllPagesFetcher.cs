@@ -1,5 +1,5 @@
-using Elrolor.DataHub.Models.Models;
-using Elrolor.DataHub.Models.Requests.V2;
+using Efir.DataHub.Models.Models;
+using Efir.DataHub.Models.Requests.V2;
 using System;
 using System.Collections.Generic;
 using System.Linq;

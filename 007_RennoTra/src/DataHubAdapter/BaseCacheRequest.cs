@@ -1,5 +1,5 @@
-using Elrolor.DataHub.Models.Requests.V2;
-using Elrolor.DataHub.Models.Requests.V2.Info;
+using Efir.DataHub.Models.Requests.V2;
+using Efir.DataHub.Models.Requests.V2.Info;
 using Newtonsoft.Json;
 using System;
 

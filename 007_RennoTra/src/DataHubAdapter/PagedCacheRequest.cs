@@ -21,6 +21,6 @@ namespace DataHubAdapter
         /// hidden from JSON.
         /// </summary>
         [JsonIgnore]
-        public override Elrolor.DataHub.Models.Requests.V2.Info.Pager pager { get; set; }
+        public override Efir.DataHub.Models.Requests.V2.Info.Pager pager { get; set; }
     }
 }

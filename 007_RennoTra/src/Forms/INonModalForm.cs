@@ -43,4 +43,11 @@ namespace RennoTra.Forms
         /// <param name="worksheet">Объект над которым выполняется команда (см ApplicationWindow.Worksheet)</param>
         void InitForm(T settings, dynamic worksheet);
     }
+
+    /// <summary>
+    /// Немодальная форма без типа настроек: общий признак всех INonModalForm&lt;T&gt;.
+    /// </summary>
+    public interface INonModalForm : IEditableForm
+    {
+    }
 }

@@ -41,6 +41,6 @@ namespace RennoTra.Forms
         /// <summary>
         /// Метод проверки заполнения полей ввода
         /// </summary>
-        Func<ICommandSettings, (bool, string, dynamic)> ValidateSettings { get; set; }
+        Func<ICommandSettings, (bool Valid, string ErrorMessage, dynamic Object)> ValidateSettings { get; set; }
     }
 }

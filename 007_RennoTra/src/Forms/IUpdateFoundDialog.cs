@@ -1,4 +1,4 @@
-using RennoTra.Models.UpdatesSettings;
+using static RennoTra.Models.UpdatesSettings;
 using System;
 
 namespace RennoTra.Forms
@@ -38,8 +38,12 @@ namespace RennoTra.Forms
     {
         /// <summary>Отмена</summary>
         Cancel,
+        /// <summary>Отмена (диалог закрыт без выбора)</summary>
+        None = Cancel,
         /// <summary>Загрузить обновление</summary>
         Update,
+        /// <summary>Загрузить обновление (ответ "Да")</summary>
+        Yes = Update,
         /// <summary>Пропустить обновление</summary>
         Skip
     }

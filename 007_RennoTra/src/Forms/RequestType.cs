@@ -17,6 +17,9 @@ namespace RennoTra.Forms
 
         /// <summary>Заявка</summary>
         [Description("Заявка")]
-        Request = 2
+        Request = 2,
+        /// <summary>Добавление кодов</summary>
+        [Description("Добавление кодов")]
+        AddCode = 3
     }
 }

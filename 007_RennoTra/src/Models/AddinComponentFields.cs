@@ -1,4 +1,4 @@
-using RennoTra.Models.UI.RibbonMenu;
+using static RennoTra.Models.UI.RibbonMenu;
 using System;
 using System.ComponentModel;
 

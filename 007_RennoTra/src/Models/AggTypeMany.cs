@@ -34,6 +34,9 @@ namespace RennoTra.Models
         /// <summary>
         /// Минимальный
         /// </summary>
-        Min = 5
+        Min = 5,
+
+        ByMinimumRatings = 6,
+        Maximum = 7,
     }
 }

@@ -28,7 +28,7 @@ namespace RennoTra.Models
         /// A tuple of types is not an object with named JSON properties, so round-tripping it
         /// depends on the serializer's handling of value tuples.
         /// </summary>
-        public (Type get, Type push) CommandTypes { get; set; }
+        public (Type CommandType, Type DependentCommand) CommandTypes { get; set; }
         #endregion
         #region IHeaderSettings
         public bool? WithTooltips { get; set; }

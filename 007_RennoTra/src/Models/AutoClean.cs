@@ -23,6 +23,11 @@ namespace RennoTra.Models
         /// <summary>
         /// Полная очистка
         /// </summary>
-        Full
+        Full,
+
+        NoClear = None,
+        Disabled = None,
+        AroundCell = UsedRange,
+        Worksheet = Full,
     }
 }

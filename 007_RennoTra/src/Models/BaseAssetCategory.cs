@@ -18,6 +18,11 @@ namespace RennoTra.Models
         /// <summary>
         /// Не срочный инструмент
         /// </summary>
-        non_futures
+        non_futures,
+
+        ALL = None,
+        All = None,
+        FUTURES = futures,
+        SHARES = non_futures,
     }
 }

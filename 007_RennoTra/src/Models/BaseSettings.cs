@@ -27,7 +27,7 @@ namespace RennoTra.Models
         public string[] SelectedFields { get; set; }
         #endregion
         #region ICommandsSettings
-        public (Type get, Type push) CommandTypes { get; set; }
+        public (Type CommandType, Type DependentCommand) CommandTypes { get; set; }
         #endregion
         #region IFieldsSettings
         public string SelectedFieldsAddress { get; set; }

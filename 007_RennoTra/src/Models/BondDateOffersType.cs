@@ -23,6 +23,10 @@ namespace RennoTra.Models
         /// <summary>
         ///  Период по дату окончания, определенную при запросе оферт
         /// </summary>
-        End = 3
+        End = 3,
+
+        EndOfferDate = Offer,
+        BeginOrder = Begin,
+        EndOrder = End,
     }
 }

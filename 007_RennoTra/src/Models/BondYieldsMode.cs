@@ -23,6 +23,9 @@ namespace RennoTra.Models
         /// <summary>
         /// Только consolidated_
         /// </summary>
-        Consolidated
+        Consolidated,
+
+        Calculated = All,
+        Mixed = Consolidated,
     }
 }

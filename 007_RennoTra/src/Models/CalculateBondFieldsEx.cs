@@ -1,6 +1,5 @@
 using Efir.DataHub.Models.Models.Bond;
 using Efir.DataHub.Models.Models.Indicator;
-using RennoTra.Attributes;
 
 namespace RennoTra.Models
 {

@@ -14,11 +14,14 @@ namespace RennoTra.Models
             Name,
             [Description("Коды")]
             Codes,
+
+            [Description("Названия")]
+            Rus = Name,
         }
 
         public string[] SelectedFields { get; set; }
 
-        public (Type, Type) CommandTypes { get; set; }
+        public (Type CommandType, Type DependentCommand) CommandTypes { get; set; }
 
         [Description("Тип инструмента")]
         public FintoolType FinToolType { get; set; }

@@ -1,5 +1,4 @@
 using Efir.DataHub.Models.Models.Risk;
-using RennoTra.Attributes;
 using Efir.DataHub.Models.Models;
 
 namespace RennoTra.Models

@@ -23,6 +23,14 @@ namespace RennoTra.Models
         /// <summary>
         /// Выводить в виде кода и краткого названия, например "InstrumentType", 4 | "Тип инструмента", 5
         /// </summary>
-        Full = 3
+        Full = 3,
+
+        None = Hidden,
+        Hide = Hidden,
+        OnlyCode = Code,
+        Name = Short,
+        Show = Short,
+        OnlyTitle = Short,
+        Description = Full,
     }
 }

@@ -14,7 +14,7 @@ namespace RennoTra.Models
         public bool? NewSheet { get; set; }
         public string FirstCellAddress { get; set; }
         
-        public (Type, Type) CommandTypes { get; set; }
+        public (Type CommandType, Type DependentCommand) CommandTypes { get; set; }
         public HeaderCaseEnum? HeaderCase { get; set; }
         public string SelectedFieldsAddress { get; set; }
     }

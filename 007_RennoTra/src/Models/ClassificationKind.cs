@@ -13,6 +13,11 @@ namespace RennoTra.Models
         /// <summary>
         /// Категории
         /// </summary>
-        Categories
+        Categories,
+
+        Classification = Classificators,
+        Classifications = Classificators,
+        Category = Categories,
+        Organizations = Categories,
     }
 }

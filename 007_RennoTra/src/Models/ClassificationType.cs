@@ -36,6 +36,29 @@ namespace RennoTra.Models
         /// by explicit number, after DfaInstruments = 4.
         /// </summary>
         [Description("Выпуски ЦФА")]
-        DfaInstruments = 4
+        DfaInstruments = 4,
+
+        [Description("Все")]
+        Category = All,
+        [Description("Эмитенты")]
+        Company = Emitent,
+        [Description("Эмитенты")]
+        Emitents = Emitent,
+        [Description("Эмитенты")]
+        V2 = Emitent,
+        [Description("Инструменты")]
+        Instrument = Instruments,
+        [Description("Инструменты")]
+        Fintool = Instruments,
+        [Description("Инструменты")]
+        FinTool = Instruments,
+        [Description("Инструменты")]
+        Finttol = Instruments,
+        [Description("Инструменты")]
+        RuCode = Instruments,
+        [Description("Инструменты")]
+        V1 = Instruments,
+        [Description("Выпуски ЦФА")]
+        Esa = DfaInstruments,
     }
 }

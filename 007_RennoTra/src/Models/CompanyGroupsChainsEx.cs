@@ -1,6 +1,4 @@
 using Efir.DataHub.Models.Models.Emitent;
-using RennoTra.Attributes;
-using RennoTra.Extensions;
 
 namespace RennoTra.Models
 {

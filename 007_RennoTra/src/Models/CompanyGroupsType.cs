@@ -12,5 +12,16 @@ namespace RennoTra.Models
 
         [Description("Связанные компании")]
         Inclusions = 1,
+
+        [Description("Группы")]
+        ByInclusions = GroupsList,
+        [Description("Группы")]
+        ResultTypeInclusion = GroupsList,
+        [Description("Связанные компании")]
+        ByAffiliates = Inclusions,
+        [Description("Связанные компании")]
+        AffiliateCompany = Inclusions,
+        [Description("Связанные компании")]
+        GroupsMembers = Inclusions,
     }
 }

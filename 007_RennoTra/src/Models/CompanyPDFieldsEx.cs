@@ -1,5 +1,4 @@
 using Efir.DataHub.Models.Models.Scoring;
-using RennoTra.Attributes;
 
 namespace RennoTra.Models
 {

@@ -1,5 +1,4 @@
 using Efir.DataHub.Models.Models.Rating;
-using RennoTra.Attributes;
 using System;
 
 namespace RennoTra.Models

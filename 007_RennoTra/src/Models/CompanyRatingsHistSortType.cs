@@ -29,6 +29,8 @@ namespace RennoTra.Models
         /// затем по рейтинговому агентству по возрастанию,
         /// затем по имени файла по возрастанию
         /// </summary>
-        DateDescAgencyAscNameAsc = 3
+        DateDescAgencyAscNameAsc = 3,
+
+        DateDesc = DateDescAgencyAscNameAsc,
     }
 }

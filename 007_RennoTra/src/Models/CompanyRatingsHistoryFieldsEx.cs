@@ -1,4 +1,3 @@
-using RennoTra.Attributes;
 using System;
 using System.ComponentModel;
 

@@ -1,5 +1,4 @@
 using Efir.DataHub.Models.Models.Indicator;
-using RennoTra.Attributes;
 using System.ComponentModel;
 
 namespace RennoTra.Models

@@ -24,6 +24,23 @@ namespace RennoTra.Models
         ObjectRefEditIndex = 12,
         ObjectRefEditMoexInstr = 13,
         ObjectRefEditDfaInstr = 14,
-        FilteredTree = 15
+        FilteredTree = 15,
+
+        EnumCheckbox = CheckListRef,
+        Boolean = CheckRef,
+        EnumCombo = ComboRef,
+        EnumCombo0 = NullableComboRef,
+        SingleDate = DateRef,
+        StartDate = DateRefWithoutCheckBox,
+        TextDateTime = DateTimeRef,
+        TextBox = TextRef,
+        FinToolRef = ObjectRefEditInstr,
+        InstrumentsTree = ObjectRefEditInstr,
+        CompanyRef = ObjectRefEditCompany,
+        CompaniesTree = ObjectRefEditCompany,
+        IndexRef = ObjectRefEditIndex,
+        IndexesTree = ObjectRefEditIndex,
+        MoexSecuritiesRef = ObjectRefEditMoexInstr,
+        InstrumentKindCodeRef = ObjectRefEditDfaInstr,
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Newtonsoft.Json;
-using RennoTra.CustomValidators;
 
 
 namespace RennoTra.Models

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using RennoTra.Attributes;
 using Efir.DataHub.Models.Models.Bond;
 
 namespace RennoTra.Models

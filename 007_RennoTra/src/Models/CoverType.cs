@@ -29,6 +29,9 @@ namespace RennoTra.Models
         /// Любое покрытие
         /// </summary>
         [Description("Любое покрытие")]
-        Any = 3
+        Any = 3,
+
+        [Description("Все")]
+        None = All,
     }
 }

@@ -36,5 +36,12 @@ namespace RennoTra.Models
         /// </summary>
         [Description("5")]
         Level5 = 5,
+
+        [Description("1")]
+        Primary = Level1,
+        [Description("1")]
+        Investment = Level1,
+        [Description("1")]
+        withoutFunding = Level1,
     }
 }

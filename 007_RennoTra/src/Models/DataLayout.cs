@@ -23,6 +23,14 @@ namespace RennoTra.Models
         /// <summary>
         /// Таблица горизонтальная "Строки-поля, Столбцы-записи"
         /// </summary>
-        HorizontalTable = 3
+        HorizontalTable = 3,
+
+        Column = VerticalLine,
+        Vertical = VerticalLine,
+        Line = HorizontalLine,
+        VerticalLeft = VerticalTable,
+        VerticalRight = HorizontalTable,
+        HorizonalTable = HorizontalTable,
+        LeftTopCorner = 4,
     }
 }

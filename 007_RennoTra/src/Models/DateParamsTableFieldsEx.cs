@@ -1,6 +1,4 @@
 using Efir.DataHub.Models.Models.Bond;
-using RennoTra.Attributes;
-using RennoTra.Extensions;
 using System.ComponentModel;
 
 namespace RennoTra.Models

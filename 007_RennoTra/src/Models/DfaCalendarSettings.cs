@@ -1,4 +1,3 @@
-using RennoTra.CustomValidators;
 using System;
 using System.ComponentModel;
 

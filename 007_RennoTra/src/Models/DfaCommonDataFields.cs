@@ -1,6 +1,5 @@
 using Efir.DataHub.Models.Models;
 using Efir.DataHub.Models.Models.Dfa;
-using RennoTra.Attributes;
 using Newtonsoft.Json;
 using System.ComponentModel;
 

@@ -1,5 +1,4 @@
 using Efir.DataHub.Models.Models.Dfa;
-using RennoTra.Attributes;
 
 namespace RennoTra.Models
 {

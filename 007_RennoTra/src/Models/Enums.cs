@@ -17,7 +17,10 @@ namespace RennoTra.Models
         /// История изменений
         /// </summary>
         [Description("История изменений")]
-        DatePeriod = 0
+        DatePeriod = 0,
+
+        [Description("История изменений")]
+        Month = DatePeriod,
     }
 
     /// <summary>
@@ -28,7 +31,20 @@ namespace RennoTra.Models
         [Description("Русский")]
         Russian = 0,
         [Description("Английский")]
-        English = 1
+        English = 1,
+
+        [Description("Русский")]
+        RU = Russian,
+        [Description("Русский")]
+        RUS = Russian,
+        [Description("Русский")]
+        Ru = Russian,
+        [Description("Русский")]
+        Rus = Russian,
+        [Description("Английский")]
+        EN = English,
+        [Description("Английский")]
+        En = English,
     }
 
     /// <summary>
@@ -60,6 +76,8 @@ namespace RennoTra.Models
         /// Средневзвешенная цена
         /// </summary>
         AvgPrice,
+
+        Closes = Close,
     }
 
     /// <summary>
@@ -87,6 +105,23 @@ namespace RennoTra.Models
         /// </summary>
         [Description("Все")]
         All = 7,
+
+        [Description("Иностранные эмитенты")]
+        ForeignIssuers = 4,
+        [Description("Компании")]
+        Company = Companies,
+        [Description("Компании")]
+        Issuer = Companies,
+        [Description("Компании")]
+        REMASTER = Companies,
+        [Description("Инструменты")]
+        Instrument = Instruments,
+        [Description("Инструменты")]
+        FinancialInstrument = Instruments,
+        [Description("Инструменты")]
+        Security = Instruments,
+        [Description("Инструменты")]
+        Securities = Instruments,
     }
 
     /// <summary>
@@ -109,8 +144,9 @@ namespace RennoTra.Models
         /// <summary>
         /// Настраиваемый
         /// </summary>
-        Custom = 3
+        Custom = 3,
 
+        Primary = Simple,
     }
 
     /// <summary>
@@ -122,6 +158,10 @@ namespace RennoTra.Models
         Undefined = 0,
         RsbuBefore2012 = 2011,
         RsbuAfter2012 = 2012,
+
+        All = Undefined,
+        OldVersion = RsbuBefore2012,
+        NewVersion = RsbuAfter2012,
     }
 
     /// <summary>
@@ -138,12 +178,28 @@ namespace RennoTra.Models
         Partial,
         [Description("Отсутствует")]
         None,
+
+        [Description("Полная")]
+        Free = Full,
+        [Description("Полная")]
+        Available = Full,
+        [Description("Не требуется")]
+        Own = NotNeeded,
+        [Description("Не требуется")]
+        NotRequired = NotNeeded,
+        [Description("Частичная")]
+        Limitted = Partial,
+        [Description("Отсутствует")]
+        Unavailable = None,
     }
 
     public enum RatingsHistorySortOrder
     {
         Asc,
-        Desc
+        Desc,
+
+        DT_Desc = Desc,
+        DefaultByActionType,
     }
 
     /// <summary>
@@ -195,7 +251,11 @@ namespace RennoTra.Models
         /// только BIG3
         /// </summary>
         [Description("Только BIG3")]
-        Big3
+        Big3,
+
+        ACTUALS,
+        All,
+        AssessOnTime,
     }
 
     /// <summary>
@@ -222,6 +282,11 @@ namespace RennoTra.Models
         Descriptions = 1,
         [Description("Коды с описаниями в комментариях")]
         CodesAndComments = 2,
+
+        [Description("Наименования")]
+        Names = 3,
+        [Description("Наименования")]
+        Russian = Names,
     }
 
     public enum TradingInstrumentType
@@ -243,7 +308,18 @@ namespace RennoTra.Models
         /// renaming it changes what callers see.
         /// </summary>
         [Description("На ближайшую окончившуюся торговую сессию (максимальная протяжка LAST_TRADE_DATE - 12 месяцев)")]
-        LAST_TRADE_DATE
+        LAST_TRADE_DATE,
+
+        [Description("Строго на указанную дату")]
+        Exact = ACTUAL,
+        [Description("На ближайшую окончившуюся торговую сессию (максимальная протяжка LAST_TRADE_DATE - 12 месяцев)")]
+        Last = LAST_TRADE_DATE,
+        [Description("На ближайшую окончившуюся торговую сессию (максимальная протяжка LAST_TRADE_DATE - 12 месяцев)")]
+        TradeDate = LAST_TRADE_DATE,
+        [Description("На ближайшую окончившуюся торговую сессию (максимальная протяжка LAST_TRADE_DATE - 12 месяцев)")]
+        CurveDate = LAST_TRADE_DATE,
+        [Description("На ближайшую окончившуюся торговую сессию (максимальная протяжка LAST_TRADE_DATE - 12 месяцев)")]
+        AvailableReported = LAST_TRADE_DATE,
     }
 
     public enum ScoringScaleType
@@ -258,7 +334,9 @@ namespace RennoTra.Models
     public enum TestPerfomanceMode
     {
         CollectData = 1,
-        TestPerfomance = 2
+        TestPerfomance = 2,
+
+        WriteDataHubResponse = CollectData,
     }
 
     public enum UpdateResult
@@ -269,7 +347,17 @@ namespace RennoTra.Models
         Failed,
         UpdateInProgress,
         Cancelled,
-        Skipped
+        Skipped,
+
+        NoUpdatesFound = NoUpdates,
+        NothingToUpdate = NoUpdates,
+        Success = UpdatedSuccesfully,
+        DownloadSuccess = DounloadedSuccesfully,
+        Error = Failed,
+        ProcessStartError = Failed,
+        DownloadStarted = UpdateInProgress,
+        DialogCanceled = Cancelled,
+        UpdateAvaliable,
     }
 
     public enum SortDirection
@@ -277,7 +365,12 @@ namespace RennoTra.Models
         [Description("По возрастанию")]
         Ascending,
         [Description("По убыванию")]
-        Descending
+        Descending,
+
+        [Description("По возрастанию")]
+        Asc = Ascending,
+        [Description("По убыванию")]
+        Desc = Descending,
     }
 
 
@@ -307,7 +400,12 @@ namespace RennoTra.Models
         Morning,
         Main,
         AfterHours,
-        Totals
+        Totals,
+
+        InvestingSession = Morning,
+        Evening = AfterHours,
+        All = Totals,
+        Both = Totals,
     }
 
     /// <summary>
@@ -320,7 +418,12 @@ namespace RennoTra.Models
         [Description("Последняя известная ставка купона")]
         FillLastCouponRate,
         [Description("Последняя известная величина выплаты на 1 облигацию")]
-        FillLastPay1Bond
+        FillLastPay1Bond,
+
+        [Description("Не заполнять")]
+        None = DontFill,
+        [Description("Последняя известная ставка купона")]
+        Rate = FillLastCouponRate,
     }
 
     /// <summary>
@@ -334,7 +437,11 @@ namespace RennoTra.Models
         [Description("Дата фактического платежа (payDate)")]
         PayDate,
         [Description("Дата фиксации владельцев (fixDate)")]
-        FixDate
+        FixDate,
 
+        [Description("Дата события (eventDate)")]
+        PeriodDate = EventDate,
+        [Description("Дата фиксации владельцев (fixDate)")]
+        PayOrFixDate = FixDate,
     }
 }

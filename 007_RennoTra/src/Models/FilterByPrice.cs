@@ -23,6 +23,19 @@ namespace RennoTra.Models
         /// исключить периоды с нулевыми ценами хотя бы у ОДНОГО инструмента.
         /// </summary>
         [Description("Исключить периоды с нулевыми ценами хотя бы у одного инструмента")]
-        ExcludeNullPricesInOneInstrument
+        ExcludeNullPricesInOneInstrument,
+
+        [Description("Без фильтрации")]
+        None = NoFilter,
+        [Description("Без фильтрации")]
+        TakeAll = NoFilter,
+        [Description("Исключить периоды с нулевыми ценами у всех инструментов")]
+        NotNull = ExcludeNullPricesInAllInstruments,
+        [Description("Исключить периоды с нулевыми ценами у всех инструментов")]
+        TakeOnlyWithPrice = ExcludeNullPricesInAllInstruments,
+        [Description("Исключить периоды с нулевыми ценами хотя бы у одного инструмента")]
+        TakeOnlyAllWithPrice = ExcludeNullPricesInOneInstrument,
+        [Description("Исключить периоды с нулевыми ценами хотя бы у одного инструмента")]
+        EachInstrument = ExcludeNullPricesInOneInstrument,
     }
 }

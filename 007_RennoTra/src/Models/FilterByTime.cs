@@ -23,6 +23,9 @@ namespace RennoTra.Models
         /// исключить пред- и пост-торговые периоды МБ.
         /// </summary>
         [Description("Пред- и пост-торговые периоды МБ")]
-        PreAndPostTrade
+        PreAndPostTrade,
+
+        [Description("Без фильтрации")]
+        EachInstrument = None,
     }
 }

@@ -89,6 +89,33 @@ namespace RennoTra.Models
         /// Не в списке
         /// </summary>
         [Description("Не в списке")]
-        NotInList = 9
+        NotInList = 9,
+
+        [Description("Содержит")]
+        Like = Contains,
+        [Description("Не содержит")]
+        NotLike = NotContains,
+        [Description("Начинается с")]
+        LikeLeft = StartsWith,
+        [Description("Заканчивается на")]
+        LikeRight = -5,
+        [Description("Больше или равно")]
+        GreaterOrEqual = GreaterEqual,
+        [Description("Больше или равно")]
+        GreaterOrEqualThen = GreaterEqual,
+        [Description("Меньше или равно")]
+        LessOrEqual = LessEqual,
+        [Description("Меньше или равно")]
+        LessOrEqualThan = LessEqual,
+        [Description("Есть значение")]
+        IsNotNull = NotNull,
+        [Description("Есть значение")]
+        NotNullEmpty = NotNull,
+        [Description("Нет значения")]
+        NullEmpty = IsNull,
+        [Description("Месяц равен")]
+        MonthEqual = 10,
+        [Description("Год равен")]
+        YearEqual = 11,
     }
 }

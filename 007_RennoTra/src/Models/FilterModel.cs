@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using static RennoTra.Models.SupportedFilterItems;
 
 namespace RennoTra.Models
 {

@@ -9,7 +9,10 @@ public class FilterTokModel
         And,
         Or,
         LParen,
-        RParen
+        RParen,
+
+        LeftParen = LParen,
+        RightParen = RParen,
     }
 
 

@@ -1,4 +1,5 @@
 using RennoTra.Caches;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 

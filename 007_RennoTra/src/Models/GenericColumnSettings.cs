@@ -13,7 +13,7 @@ namespace RennoTra.Models
         /// <summary>
         /// Pair of command types tied to this settings object; both are plain Type values.
         /// </summary>
-        public (Type, Type) CommandTypes { get; set; }
+        public (Type CommandType, Type DependentCommand) CommandTypes { get; set; }
 
         /// <summary>
         /// Cell address the field list was read from, kept beside the parsed SelectedFields.

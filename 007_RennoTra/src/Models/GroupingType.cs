@@ -17,7 +17,16 @@ namespace RennoTra.Models
         /// Одно время (общее)
         /// </summary>
         [Description("По времени")]
-        ByFieldOrTime = 1
+        ByFieldOrTime = 1,
+
+        [Description("По инструменту")]
+        Isin = ByInstrument,
+        [Description("По инструменту")]
+        VerticalParallel = ByInstrument,
+        [Description("По времени")]
+        Day = ByFieldOrTime,
+        [Description("По времени")]
+        HorizontalParallel = ByFieldOrTime,
     }
 
 }

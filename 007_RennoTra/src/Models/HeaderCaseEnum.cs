@@ -18,6 +18,16 @@ namespace RennoTra.Models
         /// <summary>
         /// в нижний регистр.
         /// </summary>
-        ToLower = 2
+        ToLower = 2,
+
+        Default = LeaveAsIs,
+        Common = LeaveAsIs,
+        Nominal = LeaveAsIs,
+        NoChange = LeaveAsIs,
+        Upper = ToUpper,
+        UpperCase = ToUpper,
+        UpperSelectWords = ToUpper,
+        Lower = ToLower,
+        LowerCase = ToLower,
     }
 }

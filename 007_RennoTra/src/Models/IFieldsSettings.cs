@@ -22,7 +22,7 @@ namespace RennoTra.Models
         /// Может быть null, но тогда нельзя вызывать метод SetCommandSettings
         /// </summary>
         [JsonIgnore]
-        ValueTuple<Type, Type> CommandTypes { get; set; }
+        (Type CommandType, Type DependentCommand) CommandTypes { get; set; }
 
         /// <summary>
         /// Ссылка на диапазон с кодами полей

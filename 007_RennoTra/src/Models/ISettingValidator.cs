@@ -13,4 +13,11 @@ namespace RennoTra.Models
         /// <returns></returns>
         bool TryValidate(T value, out string errMesage);
     }
+
+    /// <summary>
+    /// Контроллер проверки значений без типа; реализации регистрируются в контейнере.
+    /// </summary>
+    public interface ISettingValidator
+    {
+    }
 }

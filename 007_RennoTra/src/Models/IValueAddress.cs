@@ -3,7 +3,7 @@ namespace RennoTra.Models
     /// <summary>
     /// Значение, связанное с адресом диапазона
     /// </summary> 
-    public interface  IValueAddress
+    public partial interface  IValueAddress
     {
         /// <summary> адрес диапазона </summary> 
         string Address { get; set; }

@@ -7,7 +7,11 @@ namespace RennoTra.Models
     {
         GeneralResults = 0,
         MainSession = 1,
-        AllSessionsSeparately = 2
+        AllSessionsSeparately = 2,
+
+        All = GeneralResults,
+        Main = MainSession,
+        ExchangeTurnovers = AllSessionsSeparately,
     }
 
     public static class RoleGroupCodes
@@ -17,7 +21,10 @@ namespace RennoTra.Models
 
     public enum NameType
     {
-        CodeName, RusName, EngName
+        CodeName, RusName, EngName,
+
+        Code = CodeName,
+        Rus = RusName,
     }
 }
 

@@ -1,4 +1,3 @@
-using RennoTra.Managers;
 
 namespace RennoTra.Models
 {

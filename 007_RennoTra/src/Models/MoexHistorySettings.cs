@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using RennoTra.CustomValidators;
 
 namespace RennoTra.Models
 {

@@ -47,7 +47,7 @@ namespace RennoTra.Models
 		/// <summary>
 		/// A pair of command types; the settings record them but do not interpret them.
 		/// </summary>
-		public (Type, Type) CommandTypes { get; set; }
+		public (Type CommandType, Type DependentCommand) CommandTypes { get; set; }
 
 		/// <summary>
 		/// BackupFields is excluded from JSON, so it lives only for the session and holds the field

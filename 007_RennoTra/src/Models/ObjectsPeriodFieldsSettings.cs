@@ -9,7 +9,7 @@ namespace RennoTra.Models
     {
         public string[] SelectedFields { get; set; }
 
-        public (Type, Type) CommandTypes { get; set; }
+        public (Type CommandType, Type DependentCommand) CommandTypes { get; set; }
 
         public string SelectedFieldsAddress { get; set; }
 

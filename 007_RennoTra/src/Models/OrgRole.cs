@@ -57,5 +57,13 @@ namespace RennoTra.Models
         {
             return GroupCode;
         }
+
+        /// <summary>
+        /// No custom color, so the default style applies.
+        /// </summary>
+        public System.Drawing.Color? GetForeColor()
+        {
+            return null;
+        }
     }
 }

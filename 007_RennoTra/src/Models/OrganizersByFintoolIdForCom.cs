@@ -1,5 +1,5 @@
 using RennoTra.Caches;
-using RennoTra.Functions;
+using RennoTra.EfirFunctions;
 
 namespace RennoTra.Models
 {

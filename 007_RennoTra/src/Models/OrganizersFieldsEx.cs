@@ -1,6 +1,6 @@
 using Efir.DataHub.Models.Models.Info;
 using RennoTra.Caches;
-using RennoTra.Functions;
+using RennoTra.EfirFunctions;
 
 namespace RennoTra.Models
 {	

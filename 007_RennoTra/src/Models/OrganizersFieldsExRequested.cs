@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using RennoTra.Caches;
-using RennoTra.Functions;
+using RennoTra.EfirFunctions;
 
 namespace RennoTra.Models
 {	

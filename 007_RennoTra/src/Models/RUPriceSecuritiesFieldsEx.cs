@@ -2,7 +2,7 @@ using Efir.DataHub.Models.Models.RUPrice;
 using System.ComponentModel;
 using Efir.DataHub.Models.Models.Rating;
 using RennoTra.Caches;
-using RennoTra.Functions;
+using RennoTra.EfirFunctions;
 
 namespace RennoTra.Models
 {

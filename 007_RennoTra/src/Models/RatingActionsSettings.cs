@@ -58,7 +58,7 @@ namespace RennoTra.Models
 		#endregion
 
 		#region ICommandSettings
-		public (Type, Type) CommandTypes { get; set; }
+		public (Type CommandType, Type DependentCommand) CommandTypes { get; set; }
 		#endregion
 
 		#region IFullHeader

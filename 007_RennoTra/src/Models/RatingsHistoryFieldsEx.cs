@@ -1,5 +1,5 @@
 using Efir.DataHub.Models.Models.Rating;
-using RennoTra.Functions;
+using RennoTra.EfirFunctions;
 
 namespace RennoTra.Models
 {	

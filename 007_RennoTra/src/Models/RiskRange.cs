@@ -7,6 +7,11 @@ namespace RennoTra.Models
     {
         RiskRange1 = 1,
         RiskRange2 = 2,
-        RiskRange3 = 3
+        RiskRange3 = 3,
+
+        Undefined = 0,
+        TradingSession = RiskRange1,
+        TwoYears = RiskRange2,
+        Range3 = RiskRange3,
     }
 }

@@ -15,6 +15,6 @@ namespace RennoTra.Models
 		public HeaderTypes? HeaderType { get; set; }
 		public HeaderCaseEnum? HeaderCase { get; set; }
 		public string FirstCellAddress { get; set; }
-		public (Type, Type) CommandTypes { get; set; }
+		public (Type CommandType, Type DependentCommand) CommandTypes { get; set; }
 	}
 }

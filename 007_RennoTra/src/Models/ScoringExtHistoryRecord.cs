@@ -1,6 +1,6 @@
 using Efir.DataHub.Models.Models;
 using Efir.DataHub.Models.Models.Emitent;
-using RennoTra.Functions;
+using RennoTra.EfirFunctions;
 using System;
 
 namespace RennoTra.Models

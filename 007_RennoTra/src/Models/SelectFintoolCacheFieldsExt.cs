@@ -12,7 +12,9 @@ public static class SelectFintoolCacheFieldsExt
 		Correctable,
 		InvalidArgument,
 		NotBond,
-		IncorrectListingLevel
+		IncorrectListingLevel,
+
+		Unknown,
 	}
 
 	public enum FintoolStatus

@@ -7,6 +7,8 @@ namespace RennoTra.Models
     {
         Rating,
         Scoring,
-        Both
+        Both,
+
+        RUSSIA,
     }
 }

@@ -1,7 +1,7 @@
 using Efir.DataHub.Models.Models.Sppi;
 using Efir.DataHub.Models.Models.Rating;
 using RennoTra.Caches;
-using RennoTra.Functions;
+using RennoTra.EfirFunctions;
 
 namespace RennoTra.Models
 {	

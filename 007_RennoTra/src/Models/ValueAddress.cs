@@ -3,14 +3,8 @@ using System;
 
 namespace RennoTra.Models
 {
-    public interface IValueAddress
+    public partial interface IValueAddress
     {
-        string Address { get; }
-        Type GetValueType();
-        void SetValue(object value);
-        object GetValue();
-        bool HasValue();
-
         void SetError(string error);
         bool HasError();
         string GetError();

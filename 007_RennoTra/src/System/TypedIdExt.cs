@@ -2,7 +2,6 @@ using DataHubAdapter;
 using RennoTra.Caches;
 using RennoTra.Log;
 using RennoTra.Models;
-using ExtensionMethods;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -105,7 +104,7 @@ namespace System
             var result = cache.FindItems(codes);
             // Result items are built from the found values only; codes that were not found appear
             // through the placeholder items that UpdateRequestedCodesDistinct may add.
-            return result.Found.Values.UpdateRequestedCodesDistinct(cache, codes, result).Select(NewWithFoundTypeResultItem);
+            return result.found.Values.UpdateRequestedCodesDistinct(cache, codes, result).Select(NewWithFoundTypeResultItem);
         }
 
         public static IEnumerable<FindResultItem> ToFindResult<T>(this (IDictionary<TypedId, T> Found, IDictionary<TypedId, FindResult> NotFound) findResult)
@@ -131,7 +130,7 @@ namespace System
             where T : class, ICacheItem, ICheckIdentifier, new()
         {
             var result = cache.FindItems(codes);
-            return result.Found.Values.UpdateRequestedCodes(cache, codes, result).Select((v, i) => v.NewWithFoundTypeResultItem(i));
+            return result.found.Values.UpdateRequestedCodes(cache, codes, result).Select((v, i) => v.NewWithFoundTypeResultItem(i));
         }
 
         static FindResultItem NewWithoutFoundTypeResultItem<T>(this T item, int index, TypedId code, IDictionary<TypedId, FindResult> notFound)
@@ -241,7 +240,7 @@ namespace System
         }
 
         public static string ConvertToIsin(this IFinToolCache finToolCache, string code)
-            => finToolCache.FindItems(new TypedId(code).Yield()).Found.FirstOrDefault().Value?.isincode ?? code;
+            => finToolCache.FindItems(new TypedId(code).Yield()).found.FirstOrDefault().Value?.isincode ?? code;
 
         public static HashSet<TypedId> ToHashSet(this IEnumerable<TypedId> typedIds)
         {

@@ -2,7 +2,6 @@ using RennoTra.Log;
 using RennoTra.Models;
 using RennoTra.Providers;
 using RennoTra.SystemEx;
-using RennoTra.SystemEx.Extensions;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -99,7 +98,7 @@ namespace RennoTra.Caches
         /// <para> Если у кода из <paramref name="codes"/> не указан тип, то ищет среди найденных по id.</para>
         /// <para> Если по коду не будет ничего найдено, то вернет код без объекта. </para>
         /// </summary>
-        public IEnumerable<(TypedId code, T item)> FillTypes(IEnumerable<TypedId> codes)
+        public IEnumerable<(TypedId CacheField, T Entity)> FillTypes(IEnumerable<TypedId> codes)
         {
             (IDictionary<TypedId, T> found, _) = FindItems(codes);
             // Found items are indexed by bare Id, ignoring case, so an untyped code can pick up a
@@ -175,7 +174,7 @@ namespace RennoTra.Caches
                     notFound);
         }
 
-        public (ILookup<TypedId, (TypedId, T, IEnumerable<T>)> found, IDictionary<TypedId, FindResult> notFound) FindAllItems(IEnumerable<TypedId> codes)
+        public (ILookup<TypedId, (TypedId CacheField, T Entity, IEnumerable<T> Stack)> found, IDictionary<TypedId, FindResult> notFound) FindAllItems(IEnumerable<TypedId> codes)
         {
             var cleaned = CleanCodes(codes);
             if (cleaned.HasNothing())

@@ -13,7 +13,7 @@ namespace RennoTra.Caches
     {
         private static readonly Regex _validator = new Regex(@"^\d{9}$", RegexOptions.Compiled);
 
-        public (FindResult errorCode, string[] codes) ValidateCode(string code)
+        public (FindResult errCode, string[] additional) ValidateCode(string code)
         {
             var codes = new List<string>();
 

@@ -21,7 +21,7 @@ namespace RennoTra.Caches
             kpp => kpp.Is() ? kpp.Substring(4, 2) : "ZZ";
 
         private readonly ICompaniesRepository _repository;
-        private readonly IElrolorMapper _mapper;
+        private readonly IEfirMapper _mapper;
         private readonly Func<ICacheUpdater> _cacheUpdater;
         private ICompanyCacheUpdater CacheUpdater => (ICompanyCacheUpdater)_cacheUpdater.Invoke();
 
@@ -53,7 +53,7 @@ namespace RennoTra.Caches
 
         public CompaniesCache(
             ICompaniesRepository companiesRepository,
-            IElrolorMapper mapper, 
+            IEfirMapper mapper, 
             IAddInLogger logger,
             Func<ICompanyCacheUpdater> cacheUpdater) :
             base(cacheUpdater, mapper, logger)

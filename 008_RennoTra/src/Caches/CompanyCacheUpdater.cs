@@ -3,7 +3,6 @@ using System.Linq;
 using RennoTra.Log;
 using RennoTra.LocalStorage;
 using DataHubAdapter;
-using Dash.Wpf.AddIn.DataHub;
 using RennoTra.Models;
 using System.Threading.Tasks;
 using System.Collections.Generic;

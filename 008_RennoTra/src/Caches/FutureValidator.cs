@@ -10,7 +10,7 @@ namespace RennoTra.Caches
         {
         }
 
-        public (FindResult result, string[] codes) ValidateCode(string code)
+        public (FindResult errCode, string[] additional) ValidateCode(string code)
         {
             // A failure here is reported as FutureError, distinct from the combined MoexError.
             return (IsFuture(code) ? FindResult.Success : FindResult.FutureError, new[] { code });

@@ -9,7 +9,7 @@ namespace RennoTra.Caches
     [ExcludeFromCodeCoverage]
     public class IdValidator : ICodeValidator
     {
-        public (FindResult errorCode, string[] codes) ValidateCode(string code)
+        public (FindResult errCode, string[] additional) ValidateCode(string code)
         {
             if (!long.TryParse(code, out var id))
             {

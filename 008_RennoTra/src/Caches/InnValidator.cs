@@ -24,7 +24,7 @@ namespace RennoTra.Caches
         /// </summary>
         private const byte NonDigitByte = 255;
 
-        public (FindResult errorCode, string[] codes) ValidateCode(string code)
+        public (FindResult errCode, string[] additional) ValidateCode(string code)
         {
             var codes = new List<string>
             {

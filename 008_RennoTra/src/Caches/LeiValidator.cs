@@ -8,7 +8,7 @@ namespace RennoTra.Caches
     [ExcludeFromCodeCoverage]
     internal class LeiValidator : ICodeValidator
     {
-        public (FindResult errorCode, string[] codes) ValidateCode(string code)
+        public (FindResult errCode, string[] additional) ValidateCode(string code)
         {
             return code.Length != 20 ? (WrongLength, null) : (FindResult.Success, new[] { code });
         }

@@ -10,7 +10,7 @@ namespace RennoTra.Caches
     {
         private static readonly Regex _validator = new Regex(@"^\d{13}$", RegexOptions.Compiled);
 
-        public (FindResult errorCode, string[] codes) ValidateCode(string code)
+        public (FindResult errCode, string[] additional) ValidateCode(string code)
         {
             if (!_validator.Match(code).Success)
             {

@@ -10,7 +10,7 @@ namespace RennoTra.Caches
         /// </summary>
         private static readonly Regex _validator = new Regex(@"^(\d{8}|\d{10})$", RegexOptions.Compiled);
 
-        public (FindResult result, string[] codes) ValidateCode(string code)
+        public (FindResult errCode, string[] additional) ValidateCode(string code)
         {
             var codes = new List<string>();
             AddCodeIfCorrect(codes, code);

@@ -10,7 +10,7 @@ namespace RennoTra.Caches
         {
         }
 
-        public (FindResult result, string[] codes) ValidateCode(string code)
+        public (FindResult errCode, string[] additional) ValidateCode(string code)
         {
             // A failure here is reported as OptionError, distinct from the combined MoexError.
             return (IsOption(code) ? FindResult.Success : FindResult.OptionError, new[] { code });

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System;
-using DataHubAdapter.Extentions;
 
 namespace RennoTra.Caches
 {

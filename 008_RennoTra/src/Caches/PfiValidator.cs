@@ -16,7 +16,7 @@ namespace RennoTra.Caches
         /// Проверить код с учётом срочного рынка.
         /// </summary>
         /// <returns>Проверяется на соответствие типу фьючерса или опциона.</returns>
-        public (FindResult result, string[] codes) ValidateCode(string code)
+        public (FindResult errCode, string[] additional) ValidateCode(string code)
         {
             // Success if the code passes either the futures or the options check; the code is
             // returned unchanged either way.

@@ -2,7 +2,7 @@ namespace RennoTra.Caches
 {
     internal class SwiftValidator : ICodeValidator
     {
-        public (FindResult result, string[] codes) ValidateCode(string code)
+        public (FindResult errCode, string[] additional) ValidateCode(string code)
         {
             // Length is the only check here; content is not inspected, and a failure returns null
             // codes.

@@ -36,7 +36,7 @@ public class TradingInstrumentsCache : BaseSqliteCache<InstrumentsFieldsEx>, ITr
     private readonly ITradingInstrumentsRepository _tradingInstrumentsRepository;
     private readonly Func<ICacheUpdater> _cacheUpdater;
 
-    public TradingInstrumentsCache(ITradingInstrumentsRepository tradingInstrumentsRepository, IElrolorMapper mapper, IAddInLogger logger, Func<ITradingInstrumentsCacheUpdater> cacheUpdater) : base(cacheUpdater, mapper, logger)
+    public TradingInstrumentsCache(ITradingInstrumentsRepository tradingInstrumentsRepository, IEfirMapper mapper, IAddInLogger logger, Func<ITradingInstrumentsCacheUpdater> cacheUpdater) : base(cacheUpdater, mapper, logger)
     {
         _tradingInstrumentsRepository = tradingInstrumentsRepository;
         _cacheUpdater = cacheUpdater;
@@ -44,7 +44,7 @@ public class TradingInstrumentsCache : BaseSqliteCache<InstrumentsFieldsEx>, ITr
 
     protected override IEnumerable<InstrumentsFieldsEx> GetDataFromRepo(string condition) => _tradingInstrumentsRepository.GetData(condition);
 
-    public (long[] issIds, string[] otherIds, (ILookup<TypedId, InstrumentsFieldsEx> result, IDictionary<TypedId, FindResult> notFound) other) GetIssIdsAndOtherIds(TypedId[] instrumentTypedIds)
+    public (long[] issIds, string[] oid, (ILookup<TypedId, InstrumentsFieldsEx> entity, IDictionary<TypedId, FindResult> errors)) GetIssIdsAndOtherIds(TypedId[] instrumentTypedIds)
     {
         var itemsToSearch = this.FillIdsTypes(instrumentTypedIds);
         var (other, notFound) = FindAllItems(itemsToSearch);
@@ -69,7 +69,7 @@ public class TradingInstrumentsCache : BaseSqliteCache<InstrumentsFieldsEx>, ITr
 
     }
 
-    public (long[] issIds, (string Id, string TradeSite)[] otherIds, (ILookup<TypedId, InstrumentsFieldsEx?> results, IDictionary<TypedId, FindResult> notFound) otherAndNotFound) GetIssIdsAndOtherIdsWithTradeSites(TypedId[] instrumentTypedIds, string[] tradeSites)
+    public (long[] issIds, (string, string)[] oidsAndTradeSiteCodes, (ILookup<TypedId, InstrumentsFieldsEx> entity, IDictionary<TypedId, FindResult> errors)) GetIssIdsAndOtherIdsWithTradeSites(TypedId[] instrumentTypedIds, string[] tradeSites)
     {
         var hasTradeSites = tradeSites.HasAny();
 

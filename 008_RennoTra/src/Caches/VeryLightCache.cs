@@ -46,7 +46,7 @@ namespace RennoTra.Caches
             }));
         }
 
-        public (IDictionary<TypedId, T> items, IDictionary<TypedId, FindResult> resultsDict) FindItems(IEnumerable<TypedId> codes)
+        public (IDictionary<TypedId, T> entity, IDictionary<TypedId, FindResult> errors) FindItems(IEnumerable<TypedId> codes)
         {
             if (!codes.HasAny()) return (new Dictionary<TypedId, T>(), new Dictionary<TypedId, FindResult>());
 
@@ -63,7 +63,7 @@ namespace RennoTra.Caches
             return (items, badResults);
         }
 
-        public IEnumerable<(TypedId typeId, T item)> FillTypes(IEnumerable<TypedId> codes)
+        public IEnumerable<(TypedId CacheField, T Entity)> FillTypes(IEnumerable<TypedId> codes)
         {
             if (codes.HasNothing()) return Enumerable.Empty<(TypedId, T)>();
 

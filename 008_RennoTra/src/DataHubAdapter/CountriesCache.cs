@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Efir.DataHub.Models.Models.Dictionary;
@@ -7,7 +8,6 @@ using RennoTra.LocalStorage;
 using RennoTra.Log;
 using RennoTra.Models;
 using RennoTra.Providers;
-using BridaZo.Common.QueryResult;
 
 namespace DataHubAdapter
 {

@@ -11,7 +11,6 @@ using RennoTra.LocalStorage;
 using RennoTra.Log;
 using RennoTra.Models;
 using RennoTra.Providers;
-using BridaZo.Common.QueryResult;
 
 namespace DataHubAdapter
 {

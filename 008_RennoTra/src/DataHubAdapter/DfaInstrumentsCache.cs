@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using RennoTra;
@@ -6,7 +7,6 @@ using RennoTra.LocalStorage;
 using RennoTra.Log;
 using RennoTra.Models;
 using RennoTra.Providers;
-using BridaZo.Common.QueryResult;
 
 namespace DataHubAdapter
 {

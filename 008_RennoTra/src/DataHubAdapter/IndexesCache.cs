@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -8,7 +9,6 @@ using RennoTra.LocalStorage;
 using RennoTra.Log;
 using RennoTra.Models;
 using RennoTra.Providers;
-using BridaZo.Common.QueryResult;
 
 namespace DataHubAdapter
 {

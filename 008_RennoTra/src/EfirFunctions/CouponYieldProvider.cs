@@ -7,6 +7,7 @@ using RennoTra.Log;
 using Autofac;
 using RennoTra.Models;
 using Efir.DataHub.Models.Models.Risk;
+using RennoTra.ElrolorFunctions;
 
 namespace RennoTra.EfirFunctions
 {

@@ -38,9 +38,9 @@ namespace RennoTra.Models {
 			var filterItemValue = filterItem.Values?.FirstOrDefault();
 			// For InList and NotInList the value is parsed as an array of the property type, so
 			// typedParsed reports whether the list parsed.
-			var typedParsed = Common.BaseParamsParser.TryParse(prop.PropertyType.GetParseType(filterItem.Condition), filterItemValue, out var typedVar);
-			var numberParsed = Common.BaseParamsParser.TryParse(filterItemValue, out double doubleVar);
-			var dateParsed = Common.BaseParamsParser.TryParse(filterItemValue, out System.DateTime dateVar);
+			var typedParsed = global::Common.BaseParamsParser.TryParse(prop.PropertyType.GetParseType(filterItem.Condition), filterItemValue, out var typedVar);
+			var numberParsed = global::Common.BaseParamsParser.TryParse(filterItemValue, out double doubleVar);
+			var dateParsed = global::Common.BaseParamsParser.TryParse(filterItemValue, out System.DateTime dateVar);
 			switch (filterItem.Condition) {
 				case FilterConditions.Equal:
 					// If the value does not parse to the property type, Equal lets every record
@@ -146,7 +146,7 @@ namespace RennoTra.Models {
 			var field = type.IsStringType() ? $"upper({item.FieldName})" : item.FieldName;
 			if (item.Condition == FilterConditions.InList || item.Condition == FilterConditions.NotInList) {
 				var arrayType = prop.PropertyType.MakeArrayType();
-				var parsed = Common.BaseParamsParser.ParseType(arrayType, item.Values, null);
+				var parsed = global::Common.BaseParamsParser.ParseType(arrayType, item.Values, null);
 				var values = ((System.Array)parsed)
 					.EnumerateArray()
 					.Select(v => arrayType.ToSqlValue(v, forSqlite))

@@ -8,11 +8,7 @@ using Efir.DataHub.Models.Requests.V2.Archive;
 using Efir.DataHub.Models.Responses.V2.Archive;
 using RennoTra.Caches;
 using RennoTra.Models;
-using RennoTra.Models.DateConverters;
 using Common;
-using Common.Exceptions;
-using RennoTra.Services;
-using BridaZo.Common.FinancialReportsConverter;
 using Requests = Efir.DataHub.Models.Requests;
 using Models = Efir.DataHub.Models.Models;
 

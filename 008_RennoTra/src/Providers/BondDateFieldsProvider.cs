@@ -1,4 +1,3 @@
-using Common.Attributes;
 using System;
 using System.Threading.Tasks;
 using Efir.DataHub.Models.Models.Bond;
@@ -51,7 +50,7 @@ namespace RennoTra.Providers
                 new TableDefinition<T>(data?.Cast<T>())
                 {
                     ShowHeader = ShowHeader.OnlyOnce,
-                    CaptionsUsage = Common.DataUsage.Mix
+                    CaptionsUsage = global::Common.DataUsage.Mix
                 };
         }
     }

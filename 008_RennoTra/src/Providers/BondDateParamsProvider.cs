@@ -12,20 +12,14 @@ using TableExtensions = Common.TableExtensions;
 
 namespace RennoTra.Providers
 {
-    public interface IBondDateParamsProvider
-    {
-        Task<IEnumerable<DateParamsTableFieldsEx>> GetBondDateParamsAsync(TypedId[] instrumentTypedIds, DateTime? date = null);
-
-        Task<TableExtensions.ITableDefinition> GetTableAsync(ParamsRequest request);
-    }
-
     public class BondDateParamsProvider : IBondDateParamsProvider
     {
         public enum NotesType
         {
             None,
             RusNotes,
-            EngNotes
+            EngNotes,
+            NotDefined = None
         }
 
         private readonly IBondApi _bondApi;
@@ -92,7 +86,7 @@ namespace RennoTra.Providers
         {
             if (!_finToolCache.TryFindItem(request.Id, out SelectFintoolCacheFieldsEx instr))
             {
-                request.SetGenericError(Common.BaseParamsParser.InvalidInstrumentId(request.Id));
+                request.SetGenericError(global::Common.BaseParamsParser.InvalidInstrumentId(request.Id));
                 return null;
             }
             // Bond and ISIN checks run before any API call, so a non-bond or an instrument without
@@ -160,7 +154,7 @@ namespace RennoTra.Providers
             var showMode = request.ShowNames == NameType.Code ? CaptionShowMode.Code : CaptionShowMode.Name;
             return new TableExtensions.TableDefinition<DateOptionsTableFields>(data.Value)
             {
-                Orientation = request.IsString ? Common.TableExtensions.Orientation.Row : Common.TableExtensions.Orientation.Column,
+                Orientation = request.IsString ? global::Common.TableExtensions.Orientation.Row : global::Common.TableExtensions.Orientation.Column,
                 Fields = request.Fields,
                 Captions = request.Fields.Select(f => 
                                 fieldDefinitions.TryGetValue(f, out var fDef) 
@@ -173,10 +167,10 @@ namespace RennoTra.Providers
                                             ? fDef.GetTitle(CaptionShowMode.Description, lang)
                                             : null),
                 ShowHeader = request.ShowNames.HasValue 
-                                ? Common.TableExtensions.ShowHeader.WithTitles 
-                                : Common.TableExtensions.ShowHeader.None,
+                                ? global::Common.TableExtensions.ShowHeader.WithTitles 
+                                : global::Common.TableExtensions.ShowHeader.None,
                 ShowComments = request.ShowNotes.HasValue,
-                CommentsLocation = request.ShowNames.HasValue ? Common.TableExtensions.CommentsLocation.BelowFields : Common.TableExtensions.CommentsLocation.Near
+                CommentsLocation = request.ShowNames.HasValue ? global::Common.TableExtensions.CommentsLocation.BelowFields : global::Common.TableExtensions.CommentsLocation.Near
             };
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using RennoTra.Caches;
 using BridaZo.Common.Extensions;
-using SystemEx.Extensions;
 
 namespace RennoTra.Providers
 {

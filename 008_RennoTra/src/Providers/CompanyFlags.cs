@@ -31,6 +31,16 @@ namespace RennoTra.Providers
         /// <summary>
         /// Поручитель
         /// </summary>
-        Offeror = 8
+        Offeror = 8,
+
+        /// <summary>
+        /// Эмитент (имя аргумента функций)
+        /// </summary>
+        Issuer = Emitent,
+
+        /// <summary>
+        /// Гарант (имя аргумента функций)
+        /// </summary>
+        Guarant = Guarantor
     }
 }

@@ -2,8 +2,6 @@ using DataHubAdapter;
 using Efir.DataHub.Models.Models.Info;
 using RennoTra.Caches;
 using RennoTra.Models;
-using RennoTra.Models.CurrenciesFields;
-using RennoTra.Models.RiskGroups.RiskGroupParams;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -52,7 +50,7 @@ namespace RennoTra.Providers
             _provider.Clear();
         }
 
-        public async Task<(IEnumerable<RiskGroupParamValueEx> Values, IEnumerable<TypedId> invalidIds)>
+        public async Task<(IEnumerable<RiskGroupParamValueEx>, IEnumerable<TypedId>)>
             GetRiskParamsAsync(
                 IEnumerable<TypedId> typedIds,
                 DateTime date,

@@ -1,5 +1,5 @@
 using DataHubAdapter;
-using Elrolor.DataHub.Models.Models.Reference;
+using Efir.DataHub.Models.Models.Reference;
 using RennoTra.Caches;
 using RennoTra.LocalStorage;
 using RennoTra.Log;
@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using Autofac.Core;
 using Common;
-using Elrolor.DataHub.Models.Models;
+using Efir.DataHub.Models.Models;
 using RennoTra.Models.Connection;
 
 namespace RennoTra.Providers

@@ -1,8 +1,4 @@
 using RennoTra.Models;
-using RennoTra.Models.FinangService;
-using RennoTra.Models.Fintools.Specific;
-using RennoTra.Models.Keywords;
-using RennoTra.Models.RiskGroups.RiskGroupParams;
 using Efir.DataHub.Models.Models.Fintools;
 using Efir.DataHub.Models.Models.Derivative;
 using Efir.DataHub.Models.Models.Risk;
@@ -144,7 +140,7 @@ namespace RennoTra.Providers
             _riskGroupParamsProvider.Clear();
         }
 
-        public async Task<(IEnumerable<RiskGroupParamValueEx> Values, IEnumerable<TypedId> invalidIds)>
+        public async Task<(IEnumerable<RiskGroupParamValueEx>, IEnumerable<TypedId>)>
             GetRiskParamsAsync(
                 IEnumerable<TypedId> typedIds,
                 DateTime date,

@@ -189,7 +189,7 @@ namespace RennoTra.Providers
             return instrumentTypedIds.HasAny() ? result.UpdateRequestedCodesDistinct(_dfaInstrumentsCache, instrumentTypedIds, findResult) : result;
         }
 
-        public async Task<IEnumerable<DhModelsExtensions.DfaAuctionDataFieldsEx>> GetAuctionDataAsync(DateTime dateFrom,
+        public async Task<IEnumerable<RennoTra.Models.DhModelsExtensions.DfaAuctionDataFieldsEx>> GetAuctionDataAsync(DateTime dateFrom,
             DateTime? dateTo = null)
         {
             var dateToValue = dateTo ?? DateTime.Today;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.SystemEx;
 using System.Threading.Tasks;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models;
@@ -11,7 +10,7 @@ using RennoTra.Models;
 
 namespace RennoTra.Providers
 {
-	public class EfirFieldsProvider : IEfirFieldsProvider
+	public class EfirFieldsProvider : IElrolorFieldsProvider
 	{
 		private readonly IInfoApi _infoApi;
 

@@ -20,7 +20,7 @@ namespace RennoTra.Providers
         internal BondYieldsMode? Mode { get; set; }
     }
 
-    public class EfirYieldsProvider : IEfirYieldsProvider
+    public class EfirYieldsProvider : IElrolorYieldsProvider
     {
         private readonly IArchiveApi _archiveApi;
         private readonly IFinToolCache _finToolCache;

@@ -1,3 +1,6 @@
+using System;
+using DataHubAdapter;
+
 namespace RennoTra.Providers
 {
     /// <summary>

@@ -38,7 +38,7 @@ namespace RennoTra.Providers
 			return string.Format("{0}_{1}_{2}_{3}_{4}", fintoolId, date, useFrozenDates, marketRiskEdition, useCacheOnly);
 		}
 
-		public Task<(IEnumerable<RiskGroupParamValueEx> found, IEnumerable<TypedId> notfound)> GetRiskParamsAsync(IEnumerable<TypedId> typedIds, DateTime date, IEnumerable<string> paramNames, bool useFrozenDates, string marketRiskEdition, bool useCacheOnly = false)
+		public Task<(IEnumerable<RiskGroupParamValueEx>, IEnumerable<TypedId>)> GetRiskParamsAsync(IEnumerable<TypedId> typedIds, DateTime date, IEnumerable<string> paramNames, bool useFrozenDates, string marketRiskEdition, bool useCacheOnly = false)
 		{
 			// Empty input returns empty results without touching either cache.
 			if (typedIds.HasNothing())

@@ -24,7 +24,7 @@ namespace RennoTra.Providers
 		public RiskRange Range { get; set; }
 		public int Idko { get; set; }
 		public string[] Fields { get; set; }
-		public TableExtensions.ShowHeader ShowHeader { get; set; }
+		public ShowHeader ShowHeader { get; set; }
 		public int Depth { get; set; }
 		public long FintoolId { get; set; }
 	}

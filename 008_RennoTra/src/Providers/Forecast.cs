@@ -3,8 +3,6 @@ using BridaZo.Common.Extensions;
 using System;
 using System.Globalization;
 using System.Linq;
-using Common.Extensions;
-using SystemEx.Extensions;
 
 namespace RennoTra.Providers
 {

@@ -19,7 +19,7 @@ namespace RennoTra.Providers
 
 	public class GSpreadProvider : IGSpreadProvider
 	{
-		private readonly IEfirYieldsProvider _efirYieldsProvider;
+		private readonly IElrolorYieldsProvider _efirYieldsProvider;
 		private readonly IGCurveProvider _gCurveProvider;
 
 		public const string YIELD_HIGH = "HIGH",
@@ -34,7 +34,7 @@ namespace RennoTra.Providers
 
 		public const string DefaultYieldType = YIELD_AGG;
 
-		public GSpreadProvider(IEfirYieldsProvider efirYieldsProvider, IGCurveProvider gCurveProvider)
+		public GSpreadProvider(IElrolorYieldsProvider efirYieldsProvider, IGCurveProvider gCurveProvider)
 		{
 			_efirYieldsProvider = efirYieldsProvider;
 			_gCurveProvider = gCurveProvider;

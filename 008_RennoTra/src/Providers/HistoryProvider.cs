@@ -1,7 +1,6 @@
 using Common;
 using Common.TableExtensions;
 using DataHubAdapter;
-using DataHubAdapter.Requests;
 using Efir.DataHub.Models;
 using Efir.DataHub.Models.Requests.V2.Archive;
 using Efir.DataHub.Models.Models.Archive;
@@ -39,14 +38,14 @@ namespace RennoTra.Providers
     {
         private readonly IArchiveApi _archiveApi;
         private readonly IInfoApi _infoApi;
-        private readonly IEfirFieldsProvider _efirFieldsProvider;
+        private readonly IElrolorFieldsProvider _efirFieldsProvider;
         private readonly IMoexProvider _moexProvider;
         private readonly IFinToolCache _finToolCache;
         private readonly ITradingInstrumentsCache _tradingInstrumentsCache;
 
         public HistoryProvider(IArchiveApi archiveApi,
             IInfoApi infoApi,
-            IEfirFieldsProvider efirFieldsProvider,
+            IElrolorFieldsProvider efirFieldsProvider,
             IMoexProvider moexProvider,
             IFinToolCache finToolCache,
             ITradingInstrumentsCache tradingInstrumentsCache)

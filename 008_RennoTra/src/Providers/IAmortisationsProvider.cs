@@ -4,10 +4,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Efir.DataHub.Adapter.Internal.Expressions;
 using Microsoft.Extensions.Configuration;
-using RDSourceAgregator.RepositoryTools;
-using RDSourceAgregator.RepositoryTools.Comparers;
 using Efir.DataHub.Models;
-using AccruedInterest.DataModels;
 using RennoTra.LocalStorage;
 
 namespace RennoTra.Providers

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Common;
 using DataHubAdapter;
-using DataHubAdapter.Service;
 using RennoTra.LocalStorage;
 using RennoTra.Models;
 using Autofac;
-using RDSourceAgregator.Exceptions;
 using Microsoft.Extensions.Configuration;
 using RennoTra.SystemEx;
 

@@ -1,4 +1,4 @@
-using Elrolor.DataHub.Models;
+using Efir.DataHub.Models;
 using RennoTra.Models;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using Elrolor.DataHub.Models.Requests.V2.Bond;
+using Efir.DataHub.Models.Requests.V2.Bond;
 using RennoTra.Models;
 using System;
 using System.Collections.Generic;

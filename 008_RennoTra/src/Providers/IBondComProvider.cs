@@ -1,5 +1,5 @@
 using BondCalculator.AccruedInterest.Models;
-using Elrolor.DataHub.Models;
+using Efir.DataHub.Models;
 using RennoTra.ElrolorFunctions;
 using RennoTra.Models;
 using System;

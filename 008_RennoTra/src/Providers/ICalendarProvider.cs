@@ -1,5 +1,5 @@
 using Common;
-using Elrolor.DataHub.Models.Models.Bond;
+using Efir.DataHub.Models.Models.Bond;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

@@ -1,5 +1,5 @@
-using Elrolor.DataHub.Models.Models.Risk;
-using Elrolor.DataHub.Models.Requests.V2.Risk;
+using Efir.DataHub.Models.Models.Risk;
+using Efir.DataHub.Models.Requests.V2.Risk;
 using DataHubAdapter;
 using System;
 

@@ -1,4 +1,4 @@
-using Elrolor.DataHub.Models.Models.CorporateAction;
+using Efir.DataHub.Models.Models.CorporateAction;
 using RennoTra.Models;
 using System.Collections.Generic;
 using System.Threading.Tasks;

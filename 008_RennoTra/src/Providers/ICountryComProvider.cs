@@ -1,6 +1,6 @@
-using Elrolor.DataHub.Models;
-using Elrolor.DataHub.Models.Models.Dictionary;
-using Elrolor.DataHub.Models.Models.Info;
+using Efir.DataHub.Models;
+using Efir.DataHub.Models.Models.Dictionary;
+using Efir.DataHub.Models.Models.Info;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

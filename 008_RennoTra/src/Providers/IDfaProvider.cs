@@ -1,5 +1,5 @@
-using Elrolor.DataHub.Models;
-using Elrolor.DataHub.Models.Models.Dfa;
+using Efir.DataHub.Models;
+using Efir.DataHub.Models.Models.Dfa;
 using RennoTra.Models;
 using RennoTra.Models.DhModelsExtensions;
 using System;

@@ -1,5 +1,5 @@
-using Elrolor.DataHub.Models.Models.Dictionary;
-using Elrolor.DataHub.Models.Models.Info;
+using Efir.DataHub.Models.Models.Dictionary;
+using Efir.DataHub.Models.Models.Info;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

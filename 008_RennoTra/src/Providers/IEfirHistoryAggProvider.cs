@@ -7,11 +7,9 @@ using System.Net.Http;
 using Efir.DataHub.Models.Internal;
 using Newtonsoft.Json;
 using DataHubAdapter;
-using DataHubAdapter.Service;
 using Common;
 using Autofac;
 using RennoTra.Models;
-using RDSourceAgregator.Exceptions;
 using RennoTra.SystemEx;
 using Microsoft.Extensions.Configuration;
 
@@ -29,7 +27,7 @@ namespace RennoTra.Providers
 		/// <summary>
 		/// Try pattern: check the return value before handing request to GetData or GetResultAsync.
 		/// </summary>
-		bool TryCreateRequest(Common.CallInfo call, out HistoryAggRequest request);
+		bool TryCreateRequest(global::Common.CallInfo call, out HistoryAggRequest request);
 		Task<DataHubAdapter.IQueryResult<object[]>> GetResultAsync(HistoryAggRequest request);
 	}
 }

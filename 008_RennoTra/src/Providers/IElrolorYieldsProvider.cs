@@ -2,7 +2,7 @@ using System;
 using RennoTra.Models;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Elrolor.DataHub.Models;
+using Efir.DataHub.Models;
 using Common;
 
 namespace RennoTra.Providers
@@ -15,7 +15,7 @@ namespace RennoTra.Providers
         /// <summary>
         /// Асинхронный метод получения данных доходностей
         /// </summary>
-        Task<BondYieldsFieldsEx> GetDataAsync(ElrolorYieldsRequest request);
+        Task<BondYieldsFieldsEx> GetDataAsync(EfirYieldsRequest request);
 
         /// <summary>
         /// Прогрев кэша
@@ -25,7 +25,7 @@ namespace RennoTra.Providers
         /// <summary>
         /// Попытаться создать запрос
         /// </summary>
-        bool TryCreateRequest(CallInfo call, out ElrolorYieldsRequest request);
+        bool TryCreateRequest(CallInfo call, out EfirYieldsRequest request);
         /// <summary>
         /// Возвращает статистическую доходность для инструментов по выбранным датам
         /// </summary>

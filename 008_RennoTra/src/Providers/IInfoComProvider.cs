@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Common.Extensions;
 using DataHubAdapter;
 using Efir.DataHub.Models;
 using Efir.DataHub.Models.Models.Info;
 using Efir.DataHub.Models.Models.Risk;
 using RennoTra.Caches;
-using RennoTra.Dto;
 using RennoTra.Models;
-using RennoTra.Sdk;
 
 namespace RennoTra.Providers
 {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Common;
 using Common.TableExtensions;
 using RennoTra.Models;
-using RennoTra.Sdk;
 
 namespace RennoTra.Providers
 {

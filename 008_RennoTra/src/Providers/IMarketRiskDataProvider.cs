@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models.Risk;
 using RennoTra.Caches;
-using RennoTra.Dto;
 
 namespace RennoTra.Providers
 {

@@ -7,7 +7,6 @@ using Efir.DataHub.Models.Models.Moex;
 using Efir.DataHub.Models.Requests.V2.Moex;
 using RennoTra.Caches;
 using RennoTra.Models;
-using RennoTra.Sdk;
 
 namespace RennoTra.Providers
 {

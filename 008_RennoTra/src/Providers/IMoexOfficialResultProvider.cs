@@ -7,7 +7,6 @@ using Efir.DataHub.Models;
 using Efir.DataHub.Models.Models.Moex;
 using RennoTra.Caches;
 using RennoTra.Models;
-using RennoTra.Sdk;
 
 namespace RennoTra.Providers
 {

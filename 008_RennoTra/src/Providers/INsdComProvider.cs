@@ -1,9 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Efir.DataHub.Models;
 using Efir.DataHub.Models.Models.Nsd;
 using RennoTra.Models;
-using RennoTra.Sdk;
 
 namespace RennoTra.Providers
 {

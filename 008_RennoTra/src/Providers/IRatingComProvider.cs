@@ -153,7 +153,7 @@ namespace RennoTra.Providers
         /// <summary>
         /// Try pattern: returns false when the call cannot be turned into a request.
         /// </summary>
-        bool TryCreateRequest(Common.CallInfo call, out InstrumentRatingsRequest request);
+        bool TryCreateRequest(global::Common.CallInfo call, out InstrumentRatingsRequest request);
 
         Task<IEnumerable<ListRatingsFieldsEx>> GetRatingsExAsync();
 

@@ -1,7 +1,7 @@
+using Common;
+using Common.TableExtensions;
 namespace RennoTra.Providers
 {
-    using Common;
-    using Common.TableExtensions;
 
     /// <summary>
     /// Company reference data, available both as a table definition and as raw Excel arrays.

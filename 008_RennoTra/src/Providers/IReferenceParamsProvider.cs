@@ -1,7 +1,7 @@
+using Common;
+using Common.TableExtensions;
 namespace RennoTra.Providers
 {
-    using Common;
-    using Common.TableExtensions;
 
     public interface IReferenceParamsProvider
     {

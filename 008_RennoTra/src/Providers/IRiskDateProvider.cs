@@ -1,8 +1,8 @@
+using Common;
 namespace RennoTra.Providers
 {
     using System.Threading.Tasks;
     using RennoTra.Providers.RiskDate;
-    using Common;
 
     /// <summary>
     /// Provider for timing-group results of a risk date request.

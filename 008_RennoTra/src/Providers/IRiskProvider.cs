@@ -1,8 +1,8 @@
+using Common;
 namespace RennoTra.Providers
 {
     using System;
     using System.Threading.Tasks;
-    using Common;
     using Efir.DataHub.Models.Models.Risk;
     using Efir.DataHub.Models.Requests.V2.Risk;
     using Efir.DataHub.Models;

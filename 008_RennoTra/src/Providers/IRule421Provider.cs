@@ -1,7 +1,7 @@
+using Common;
 namespace RennoTra.Providers
 {
     using System.Threading.Tasks;
-    using Common;
 
     /// <summary>
     /// Rule 421 results from an Excel call, in synchronous and asynchronous forms.

@@ -1,8 +1,8 @@
+using Common;
 namespace RennoTra.Providers
 {
     using System;
 
-    using Common;
     using Efir.DataHub.Models.Models;
 
     /// <summary>

@@ -1,5 +1,6 @@
 namespace RennoTra.Providers
 {
+    using System;
     using System.Collections.Generic;
     using System.Threading.Tasks;
     using RennoTra.Models;

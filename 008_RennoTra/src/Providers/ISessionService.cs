@@ -15,7 +15,7 @@ namespace RennoTra.Providers
         /// <summary>
         /// With no settings passed, the check uses whatever settings the implementation chooses.
         /// </summary>
-        bool TestConnect(ConnectionSettings settings = null);
+        bool TestConnect(RennoTra.Models.Connection.ConnectionSettings settings = null);
         Version ServerModelsVersion { get; }
     }
 }

@@ -1,4 +1,4 @@
-using Elrolor.DataHub.Models.Models.Sppi;
+using Efir.DataHub.Models.Models.Sppi;
 using RennoTra.Models;
 using System;
 using System.Collections.Generic;

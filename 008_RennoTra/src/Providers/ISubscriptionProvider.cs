@@ -1,4 +1,4 @@
-using Elrolor.DataHub.Models.Models.Account;
+using Efir.DataHub.Models.Models.Account;
 using RennoTra.Models;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -12,7 +12,7 @@ namespace RennoTra.Providers
         /// Several optional arguments change the output: dateField chooses which date the start and
         /// end bounds filter on, and isZeroAfterRedemption controls values after redemption.
         /// </summary>
-        Task<IEnumerable<TimeTableFieldsEx>> GetTimeTableAsync(TypedId[] instrumentCodes, string[] eventTypes, bool isShowDefault, DateTime? startDate, DateTime? endDate, FintoolType? fintoolType = null, TimeTableDateField dateField = TimeTableDateField.PeriodDate, DateTime? calcDate = null, UnknownCouponAction unknownCoupons = UnknownCouponAction.None, bool isZeroAfterRedemption = false);
+        Task<IEnumerable<TimeTableFieldsEx>> GetTimeTableAsync(TypedId[] instrumentCodes, string[] eventTypes, bool isShowDefault, DateTime? startDate, DateTime? endDate, RennoTra.Models.FintoolType? fintoolType = null, TimeTableDateField dateField = TimeTableDateField.PeriodDate, DateTime? calcDate = null, UnknownCouponAction unknownCoupons = UnknownCouponAction.None, bool isZeroAfterRedemption = false);
         /// <summary>
         /// Both date bounds are optional, and filtering uses the period date unless another field
         /// is given.

@@ -587,7 +587,7 @@ namespace RennoTra.Providers
 			IEnumerable<ClassificationCodes> classTypesOrdered = hasCodes
 				? classTypes.In(classificationCodes, (code, id) => code.ClassificatorId == id)
 				: classTypes;
-			Type rowType = Common.TypeFactory.CreateType<CommonClassificationFields>(
+			Type rowType = global::Common.TypeFactory.CreateType<CommonClassificationFields>(
 				classTypesOrdered
 					.OrderBy(v => hasCodes ? classCodesOrder.IndexOf(v.ClassificatorId) : v.ClassificatorId)
 					.Select(v => (GetClassificationCodeColumn(v.ClassificatorId), typeof(string)))

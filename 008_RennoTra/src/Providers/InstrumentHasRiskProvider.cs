@@ -1,8 +1,8 @@
 using System;
 using System.Threading.Tasks;
 using DataHubAdapter;
-using Elrolor.DataHub.Models.Models.Risk;
-using Elrolor.DataHub.Models.Requests.V2.Risk;
+using Efir.DataHub.Models.Models.Risk;
+using Efir.DataHub.Models.Requests.V2.Risk;
 
 namespace RennoTra.Providers
 {

@@ -5,7 +5,7 @@ namespace RennoTra.Providers
     /// <summary>
     /// Parameters for a ratings request about one instrument identified by ISIN.
     /// </summary>
-    public class InstrumentRatingsRequest : Common.ExcelInvokeParams, IRatingsRequest
+    public class InstrumentRatingsRequest : global::Common.ExcelInvokeParams, IRatingsRequest
     {
         public InstrumentRatingsRequest()
         {
@@ -23,6 +23,6 @@ namespace RennoTra.Providers
         public CompanyFlags CompanyFlags { get; set; }
         public string[] RatingFields { get; set; }
         public bool AutoClear { get; set; }
-        public Common.TableExtensions.ShowHeader ShowHeader { get; set; }
+        public global::Common.TableExtensions.ShowHeader ShowHeader { get; set; }
     }
 }

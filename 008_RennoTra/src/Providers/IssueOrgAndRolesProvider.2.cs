@@ -75,13 +75,13 @@ namespace RennoTra.Providers
 
         public Orientation GeneralOrientation => Layout == DataLayout.Vertical ||
                                                  Layout == DataLayout.VerticalRight
-            ? Common.TableExtensions.Orientation.Vertical
-            : Common.TableExtensions.Orientation.Horizontal;
+            ? global::Common.TableExtensions.Orientation.Vertical
+            : global::Common.TableExtensions.Orientation.Horizontal;
 
         public Orientation TableOrientation => Layout == DataLayout.LeftTopCorner ||
                                                Layout == DataLayout.VerticalRight
-            ? Common.TableExtensions.Orientation.Vertical
-            : Common.TableExtensions.Orientation.Horizontal;
+            ? global::Common.TableExtensions.Orientation.Vertical
+            : global::Common.TableExtensions.Orientation.Horizontal;
 
         public class GeneralData
         {

@@ -6,11 +6,9 @@ using Autofac.Features.AttributeFilters;
 using Common;
 using Common.TableExtensions;
 using DataHubAdapter;
-using DataHubAdapter.ElrolorDataHub;
-using Elrolor.DataHub.Models.Requests.V2.Info;
+using Efir.DataHub.Models.Requests.V2.Info;
 using RennoTra.Caches;
 using RennoTra.Models;
-using RennoTra.Models.InputRequests.Info;
 using RennoTra.SystemEx;
 
 namespace RennoTra.Providers
@@ -31,14 +29,14 @@ namespace RennoTra.Providers
         private readonly IEnumerable<OrgRoleGroup> _orgRoleGroups;
         private readonly IEnumerable<CompanyColumn> _companyFields;
         private readonly IEnumerable<CompanyColumnGroup> _companyFieldGroups;
-        private readonly IElrolorMapper _mapper;
+        private readonly IEfirMapper _mapper;
         private readonly ICompaniesCache _companiesCache;
 
         public IssueOrgAndRolesProvider(
             IResourceFieldsProvider resourceFieldsProvider,
             IInfoApi infoApi,
             IFinToolCache finToolCache,
-            IElrolorMapper mapper,
+            IEfirMapper mapper,
             ICompaniesCache companiesCache )
         {
             this._resourceFieldsProvider = resourceFieldsProvider;

@@ -6,7 +6,7 @@ namespace RennoTra.Providers
     /// <summary>
     /// Adds the add-in's row and field interfaces to the response type without adding members.
     /// </summary>
-    public class LiquidityAdjustmentResponseExt: LiquidityAdjustmentResponse, Common.RowExtensions.IExcelRow, IFields
+    public class LiquidityAdjustmentResponseExt: LiquidityAdjustmentResponse, global::Common.RowExtensions.IExcelRow, IFields
     {
     }
 }

@@ -1,10 +1,10 @@
 using DataHubAdapter;
 using RennoTra.Caches;
 using RennoTra.Log;
-using Elrolor.DataHub.Models.Models;
-using Elrolor.DataHub.Models.Models.Dictionary;
-using Elrolor.DataHub.Models.Models.Risk;
-using Elrolor.DataHub.Models.Requests.V2.Risk;
+using Efir.DataHub.Models.Models;
+using Efir.DataHub.Models.Models.Dictionary;
+using Efir.DataHub.Models.Models.Risk;
+using Efir.DataHub.Models.Requests.V2.Risk;
 using System;
 using System.Collections.Generic;
 using System.Linq;

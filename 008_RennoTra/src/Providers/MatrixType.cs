@@ -6,6 +6,10 @@ namespace RennoTra.Providers
     public enum MatrixType
     {
         Correlation,
-        Covariance
+        Covariance,
+        /// <summary>
+        /// The covariance matrix, taken from the service's EMA covariance.
+        /// </summary>
+        EMA = Covariance
     }
 }

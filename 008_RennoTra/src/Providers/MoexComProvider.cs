@@ -4,6 +4,7 @@ using Efir.DataHub.Models;
 using Efir.DataHub.Models.Models.Moex;
 using Efir.DataHub.Models.Requests.V2.Moex;
 using Efir.DataHub.Models.Requests.V2.Risk;
+using DataHubAdapter.Extensions;
 using RennoTra.Caches;
 using RennoTra.Log;
 using RennoTra.LocalStorage;

@@ -8,8 +8,6 @@ using Common;
 using DataHubAdapter;
 using RennoTra.LocalStorage;
 using RennoTra.Models;
-using RennoTra.Models.ArgumentParsers;
-using RennoTra.Models.Exceptions;
 using RennoTra.SystemEx;
 using RennoTra.Caches;
 using Efir.DataHub.Models.Models.Archive;
@@ -23,7 +21,6 @@ using RennoTra.Log;
 using Newtonsoft.Json;
 using BridaZo.Common;
 using HistoryRequest = Efir.DataHub.Models.Requests.V2.Moex.HistoryRequest;
-using RennoTra.Providers.ArgumentsParsers;
 using Microsoft.Extensions.Configuration;
 
 namespace RennoTra.Providers

@@ -1,8 +1,8 @@
 using DataHubAdapter;
 using RennoTra.Models;
-using Elrolor.DataHub.Models.Models.Dictionary;
-using Elrolor.DataHub.Models.Models.Risk;
-using Elrolor.DataHub.Models.Requests.V2.Risk;
+using Efir.DataHub.Models.Models.Dictionary;
+using Efir.DataHub.Models.Models.Risk;
+using Efir.DataHub.Models.Requests.V2.Risk;
 using System;
 using System.Collections.Generic;
 using System.Linq;

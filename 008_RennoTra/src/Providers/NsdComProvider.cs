@@ -1,3 +1,4 @@
+using System;
 using Autofac;
 using DataHubAdapter;
 using RennoTra.Caches;

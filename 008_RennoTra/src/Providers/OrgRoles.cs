@@ -12,6 +12,7 @@ namespace RennoTra.Providers
         Offeror = 64, // Оферент
         ServAgent = 54, // Агент по обслуживанию облигаций, SERVAGENT 
         ReservServAgent = 56, // Резервный агент по обслуживанию облигаций, RESERVSERVAGENT 
-        Subsid_Guarant = 57 // Субсидиарный гарант SUBSID_GUARANT 
+        Subsid_Guarant = 57, // Субсидиарный гарант SUBSID_GUARANT 
+        CreditEnhancement = Surety // Обеспечение по выпуску: поручитель
     }
 }

@@ -1,7 +1,7 @@
 using System.Collections.Concurrent;
 using System.ComponentModel;
 using Autofac;
-using Elrolor.DataHub.Models.Models.Account;
+using Efir.DataHub.Models.Models.Account;
 using RennoTra.Models;
 
 namespace RennoTra.Providers
@@ -23,6 +23,8 @@ namespace RennoTra.Providers
         [Description("POST /Dfa/org-roles")]
         Dfa,
         [Description("POST /Archive/MoexCurrentSnapshot")]
-        ArchiveMoexCurrentSnapshot
+        ArchiveMoexCurrentSnapshot,
+        [Description("POST /Dfa/org-roles")]
+        DataHubForExcelDfa = Dfa
     }
 }

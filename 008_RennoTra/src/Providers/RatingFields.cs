@@ -9,7 +9,7 @@ namespace RennoTra.Providers
     /// Row exposed both as a spreadsheet row and as a field set; Name and Role are read-only
     /// aliases of CodeName and CompanyRole, so setting those two is enough.
     /// </summary>
-    public class RatingValue : Common.RowExtensions.IExcelRow, Efir.DataHub.Models.Models.IFields
+    public class RatingValue : global::Common.RowExtensions.IExcelRow, Efir.DataHub.Models.Models.IFields
     {
         public string Name => CodeName;
         public string Role => CompanyRole;

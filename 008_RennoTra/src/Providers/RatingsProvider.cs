@@ -7,7 +7,6 @@ using DataHubAdapter;
 using Efir.DataHub.Models.Models.Rating;
 using Efir.DataHub.Models.Requests.V2.Rating;
 using RennoTra.Caches;
-using RennoTra.Converters.Extensions;
 using RennoTra.Log;
 using RennoTra.Models;
 using RennoTra.Models.Ratings;

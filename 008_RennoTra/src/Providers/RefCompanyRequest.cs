@@ -30,11 +30,11 @@ namespace RennoTra.Providers
         {
             get
             {
-                return Orientation == Common.TableExtensions.Orientation.Horizontal;
+                return Orientation == global::Common.TableExtensions.Orientation.Horizontal;
             }
             set
             {
-                Orientation = value ? Common.TableExtensions.Orientation.Horizontal : Common.TableExtensions.Orientation.Vertical;
+                Orientation = value ? global::Common.TableExtensions.Orientation.Horizontal : global::Common.TableExtensions.Orientation.Vertical;
             }
         }
 

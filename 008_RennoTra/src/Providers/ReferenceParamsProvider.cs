@@ -26,7 +26,7 @@ namespace RennoTra.Providers
             set
             {
                 _displayMode = value;
-                Orientation = value == ReferenceParamsProvider.DisplayMode.Row ? Common.TableExtensions.Orientation.Horizontal : Common.TableExtensions.Orientation.Vertical;
+                Orientation = value == ReferenceParamsProvider.DisplayMode.Row ? global::Common.TableExtensions.Orientation.Horizontal : global::Common.TableExtensions.Orientation.Vertical;
             }
         }
     }

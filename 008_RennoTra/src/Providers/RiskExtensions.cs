@@ -1,4 +1,4 @@
-using Elrolor.DataHub.Models.Requests.V2.Risk;
+using Efir.DataHub.Models.Requests.V2.Risk;
 
 namespace RennoTra.Providers
 {

@@ -1,15 +1,15 @@
 using Autofac;
 using Common;
 using DataHubAdapter;
-using Elrolor.DataHub.Models.Models;
-using Elrolor.DataHub.Models.Models.System;
+using Efir.DataHub.Models.Models;
+using Efir.DataHub.Models.Models.System;
 using RennoTra.LocalStorage;
 using RennoTra.Log;
 using RennoTra.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Elrolor.DataHub.Models.Models.Account;
+using Efir.DataHub.Models.Models.Account;
 using RennoTra.Models.Connection;
 
 namespace RennoTra.Providers
@@ -51,7 +51,7 @@ namespace RennoTra.Providers
         /// </summary>
         public bool TestConnect(RennoTra.Models.Connection.ConnectionSettings connectionSettings = null)
         {
-            var settings = (connectionSettings ?? ElrolorContainer.ConnectionSettings).GetDataHubSettings();
+            var settings = (connectionSettings ?? EfirContainer.ConnectionSettings).GetDataHubSettings();
             if(settings == null) return false;
             
             // An unset UseSystemProxySettings means the system proxy is used whenever no explicit
@@ -85,11 +85,11 @@ namespace RennoTra.Providers
         /// </summary>
         public IClientAdapter CreateSession(ILoginHandler loginHandler, string appVersion, bool refreshToken)
         {
-            var connectSettings = ElrolorContainer.ConnectionSettings.GetDataHubSettings();
+            var connectSettings = EfirContainer.ConnectionSettings.GetDataHubSettings();
             if (connectSettings == null) return null;
             _connectionSettings = connectSettings;
             
-            _cancellation.SetTimout(ElrolorContainer.AppSettings.TimeoutSeconds);
+            _cancellation.SetTimout(EfirContainer.AppSettings.TimeoutSeconds);
             // Reuses the stored session row for this login so its token survives, unless
             // refreshToken clears it.
             var l = _localStorage.SessionRepository.GetData("Login=@Login",
@@ -112,7 +112,7 @@ namespace RennoTra.Providers
             // the session repository.
             _localStorage.SessionRepository.TrySaveData(new[] { l });
 
-            var stateObj = ElrolorContainer.Container.Resolve<StateObject>();
+            var stateObj = EfirContainer.Container.Resolve<StateObject>();
 
             stateObj.UpdateStateObject(loginHandler,
                 connectSettings, _memoryCache,

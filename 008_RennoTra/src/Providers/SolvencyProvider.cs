@@ -1,6 +1,5 @@
 using Autofac;
 using Common;
-using Common.Math;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models.Rating;
 using Efir.DataHub.Models.Models.Solvency;

@@ -7,7 +7,6 @@ using Efir.DataHub.Models.Requests.V2;
 using RennoTra.Caches;
 using RennoTra.Models;
 using RennoTra.Models.Ratings;
-using RennoTra.Models.Tasks;
 using RennoTra.SystemEx;
 
 namespace RennoTra.Providers

@@ -16,13 +16,13 @@ namespace RennoTra.Providers
 /// </summary>
 public class StressTestProvider : IStressTestProvider
 {
-    private readonly IEfirYieldsProvider _efirYieldsProvider;
+    private readonly IElrolorYieldsProvider _efirYieldsProvider;
     private readonly IRiskGroupParamsProvider _riskGroupParamsProvider;
     private readonly INominalCurrencyProvider _nominalCurrencyProvider;
 
     private readonly IFinToolCache _finToolCache;
 
-    public StressTestProvider(IEfirYieldsProvider efirYieldsProvider, IRiskGroupParamsProvider riskGroupParamsProvider,
+    public StressTestProvider(IElrolorYieldsProvider efirYieldsProvider, IRiskGroupParamsProvider riskGroupParamsProvider,
         INominalCurrencyProvider nominalCurrencyProvider, IFinToolCache finToolCache)
     {
         _efirYieldsProvider = efirYieldsProvider;
@@ -56,8 +56,8 @@ public class StressTestProvider : IStressTestProvider
     /// pfiArray and pfiInstrTypes may be null; then the PFI marks are null and the PFI result is
     /// null.
     /// </summary>
-    public async Task<(IEnumerable<BaseStressResult> mainResult, IEnumerable<BaseStressResult> pfiResult,
-            IEnumerable<BaseStressResult> totalRowResult)>
+    public async Task<(IEnumerable<BaseStressResult> instruments, IEnumerable<BaseStressResult> pfisDetails,
+            IEnumerable<BaseStressResult> pfis)>
         CalcStressScenariosAsync(object[,] portfolioArray,
             object[,] pfiArray,
             object[,] scenariosArray,

@@ -1,5 +1,5 @@
 using DataHubAdapter;
-using Elrolor.DataHub.Models.Models.Account;
+using Efir.DataHub.Models.Models.Account;
 using RennoTra.Caches;
 using RennoTra.LocalStorage;
 using RennoTra.Models;

@@ -10,7 +10,6 @@ using RennoTra.Providers.Calendars;
 
 using BridaZo.Common;
 
-using SystemEx;
 
 namespace RennoTra.Providers
 {

@@ -14,18 +14,18 @@ namespace RennoTra.Providers
         /// </summary>
         public T Parse<T>(object val, T missingValue = default)
         {
-            return Common.BaseParamsParser.Parse<T>(val, missingValue);
+            return global::Common.BaseParamsParser.Parse<T>(val, missingValue);
         }
 
         public bool TryParse(Type t, object val, out object result)
         {
             // Passes false as the last option of the shared parser, unlike the generic overload.
-            return Common.BaseParamsParser.TryParse(t, val, out result, false);
+            return global::Common.BaseParamsParser.TryParse(t, val, out result, false);
         }
 
         public bool TryParse<T>(object val, out T result)
         {
-            return Common.BaseParamsParser.TryParse<T>(val, out result);
+            return global::Common.BaseParamsParser.TryParse<T>(val, out result);
         }
     }
 }

@@ -103,7 +103,7 @@ public class UniversalFieldsProvider : IUniversalFieldsProvider
 	/// Запустить явно команду, по значению generic типа, для которого чудодейственно создаётся экземпляр <see cref="UniversalFieldsProvider"/> через магию контейнеров ЕФИР.EXCEL
 	/// </summary>
 	/// <param name="commandTypes">Типы колонок</param>
-	public void RunFieldsCommand((Type CommandType, Type ColumnType) commandTypes)
+	public void RunFieldsCommand((Type, Type) commandTypes)
 	{
 		_addin.RunCommand(commandTypes);
 	}

@@ -1,7 +1,6 @@
 using RennoTra.Models;
 using Common;
 using BridaZo.Common.Extensions;
-using SystemEx.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -17,13 +17,11 @@ using Efir.DataHub.Models.Requests.V2.Info;
 using RennoTra.Caches;
 using RennoTra.Log;
 using RennoTra.Models;
-using RennoTra.SystemEx.Extensions;
 using Newtonsoft.Json;
 using BridaZo.Common;
 using BridaZo.Common.Extensions;
 using BridaZo.Common.Models;
 using BridaZo.Common.ValueAtRisk;
-using RennoTra.Extensions;
 
 namespace RennoTra.Providers
 {
@@ -202,7 +200,7 @@ namespace RennoTra.Providers
                 .Item1.Values
                 .FirstOrDefault();
 
-            if (Common.BaseParamsParser.TryParse(id, out long idIss))
+            if (global::Common.BaseParamsParser.TryParse(id, out long idIss))
                 return (idIss, fintool);
 
             return (fintool?.id_iss ?? 0, fintool);

@@ -89,7 +89,7 @@ namespace System
         public static IEnumerable<string> Isin144aToIsin(this IFinToolCache finToolCache, IEnumerable<string> codes)
         {
             var tcodes = codes.ToTypedIds();
-            var map = finToolCache.FindItems(tcodes).Results.Untyped();
+            var map = finToolCache.FindItems(tcodes).Item1.Untyped();
             return tcodes.Select(code =>
             {
                 var fintool = map.GetValueOrDefault(code);
@@ -106,7 +106,7 @@ namespace System
             => cache.FillIdsTypes(codes).Distinct();
 
         public static IEnumerable<TypedId> FillIdsTypes<T>(this ITypedCache<T> cache, IEnumerable<TypedId> codes) where T : class, ICacheItem
-            => cache.FillTypes(codes).Select(v => v.Key);
+            => cache.FillTypes(codes).Select(v => v.Item1);
 
         public static IEnumerable<long> GetPrimaryIds<T>(this (IDictionary<TypedId, T> Results, IDictionary<TypedId, FindResult> NotFoundResults) findResult) where T : ICacheItem
             => findResult.Results.Values.Select(f => f.GetPrimaryId()).Distinct();
@@ -135,9 +135,9 @@ namespace System
 
                 // NotSet from a validator means the code passed; the id is rebuilt carrying the
                 // validator's matches so later lookups can use them.
-                return validateResult.Result != FindResult.NotSet
-                    ? (v, validateResult.Result)
-                    : (new TypedId(v.Id, v.Type, validateResult.ValidateMatches), FindResult.NotSet);
+                return validateResult.Item1 != FindResult.NotSet
+                    ? (v, validateResult.Item1)
+                    : (new TypedId(v.Id, v.Type, validateResult.Item2), FindResult.NotSet);
             });
 
             // ToList forces every validator to run exactly once here instead of on each
@@ -155,13 +155,13 @@ namespace System
             var found = cache.FindAllItems(instrumentTypedIds.FillTypesDistinct(cache));
 
             return
-                (found.Results
+                (found.Item1
                     .SelectMany(group =>
                         group.SelectMany(x =>
-                            x.Issues.Prepend(x.Fintool)
+                            x.Item3.Prepend(x.Item2)
                                 .Select(value => (group.Key, value))
                         ))
-                    .ToLookup(x => x.Key, x => x.value), found.Errors);
+                    .ToLookup(x => x.Key, x => x.value), found.Item2);
         }
     }
 }

@@ -329,7 +329,7 @@ namespace RennoTra.Forms {
             // 
             // columnsControl1
             // 
-            this.columnsControl1.CodesSource = Providers.InputSource.UI;
+            this.columnsControl1.CodesSource = InputSource.UI;
             this.columnsControl1.ColsetsVisible = true;
             this.columnsControl1.DisplayMember = RennoTra.Models.HeaderTypes.Name;
             this.columnsControl1.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -410,16 +410,16 @@ namespace RennoTra.Forms {
         private ColumnsControl columnsControl1;
         private System.Windows.Forms.TabPage settingsTabPage;
         private System.Windows.Forms.Label label4;
-        private Controls.RefEdit.ComboRef crSortField;
-        private Controls.RefEdit.ComboRef crSortDirection;
+        private UI.Controls.RefEdit.ComboRef crSortField;
+        private UI.Controls.RefEdit.ComboRef crSortDirection;
         private System.Windows.Forms.Label label8;
         private System.Windows.Forms.Label label7;
-        private Controls.RefEdit.ComboRef crStep;
+        private UI.Controls.RefEdit.ComboRef crStep;
         private System.Windows.Forms.TabPage outputTabPage;
-        private Controls.OutputRefEdit outputRefEdit1;
-        private Controls.RefEdit.TextRef trInstrument;
-        private Controls.RefEdit.DateFromToRef dateFromToRef1;
-        private Controls.RefEdit.CheckRef chrOfficial;
+        private UI.Controls.OutputRefEdit outputRefEdit1;
+        private UI.Controls.RefEdit.TextRef trInstrument;
+        private UI.Controls.RefEdit.DateFromToRef dateFromToRef1;
+        private UI.Controls.RefEdit.CheckRef chrOfficial;
         private UI.Controls.RefEdit.TextRef trMaxRecords;
         private UI.Controls.RefEdit.TextRef trTradeSite;
         private System.Windows.Forms.Label label3;

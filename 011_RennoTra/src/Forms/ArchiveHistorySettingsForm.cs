@@ -27,7 +27,7 @@ namespace RennoTra.Forms {
         public Action ExchangeTree { get; set; }
         public Action MoexBoards { get; set; }
 
-        public ArchiveHistorySettingsForm(FormRequirements requirements, ICompaniesCache companiesCache
+        public ArchiveHistorySettingsForm(IEfirContainer requirements, ICompaniesCache companiesCache
             , IUniversalFieldsProvider fieldsProvider
             , IRatingsProvider ratingsProvider, IRatingComProvider ratingComProvider, IHistoryProvider historyProvider) : base(requirements) {
 

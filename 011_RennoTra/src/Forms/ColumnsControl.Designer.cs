@@ -5,6 +5,7 @@ using RennoTra.Models;
 using RennoTra.Providers;
 using RennoTra.UI;
 using RennoTra.UI.Controls;
+using RennoTra.UI.PagingForm;
 
 namespace RennoTra.Forms
 {

@@ -16,7 +16,7 @@ namespace RennoTra.Forms
 
         public CompanyGroupsType GroupsType { get; set; }
 
-        public CompanyGroupsSettingsForm(IElrolorContainer requirements, IUniversalFieldsProvider universalFieldsProvider) : base(requirements)
+        public CompanyGroupsSettingsForm(IEfirContainer requirements, IUniversalFieldsProvider universalFieldsProvider) : base(requirements)
         {
             InitializeComponent();
             _fieldsProvider = universalFieldsProvider;

@@ -7,7 +7,6 @@ using RennoTra.Models;
 using RennoTra.Providers;
 using RennoTra.UI;
 using RennoTra.UI.Controls;
-using RennoTra.UI.Properties;
 using Efir.DataHub.Models.Models.CorporateAction;
 using DataHubAdapter;
 using RikTheVeggie;

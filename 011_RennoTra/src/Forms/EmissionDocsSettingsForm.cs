@@ -29,7 +29,7 @@ namespace RennoTra.Forms
 		private GroupBox gbTypeInstruments;
 		private RadioButton rbDfa;
 		private RadioButton rbGlobal;
-		private ColumnsTreeControl columnsTreeControl1;
+		private ColumnsControl columnsTreeControl1;
 
 		public EmissionDocsSettingsForm(IEfirContainer requirements, IUniversalFieldsProvider fieldsProvider, ISubscriptionProvider subscriptionProvider) : base(requirements)
 		{
@@ -169,7 +169,7 @@ namespace RennoTra.Forms
 			tabPageCodes = new TabPage();
 			objectRefEdit1 = new ObjectRefEdit();
 			tabPageFields = new TabPage();
-			columnsTreeControl1 = new ColumnsTreeControl();
+			columnsTreeControl1 = new ColumnsControl();
 			okCancelHelp1 = new OkCancelHelp();
 			gbTypeInstruments = new GroupBox();
 			rbDfa = new RadioButton();

@@ -10,7 +10,6 @@ using ExcelDna.Integration;
 using RennoTra.Caches;
 using RennoTra.Common;
 using RennoTra.Models;
-using RennoTra.NetOfficeProvider;
 using RennoTra.Providers;
 using RennoTra.UI;
 
@@ -31,7 +30,7 @@ namespace RennoTra.Forms
         private class GenericFieldsSettings : BaseSettings, IFieldsSettings
         {
             public string[] SelectedFields { get; set; }
-            public (Type commands, Type codes) CommandTypes { get; set; }
+            public (Type CommandType, Type DependentCommand) CommandTypes { get; set; }
             public HeaderCaseEnum HeaderCase { get; set; }
 
             public string SelectedFieldsAddress { get; set; }

@@ -52,12 +52,12 @@ namespace RennoTra.Forms
             this.menuItemClearAll = new System.Windows.Forms.ToolStripMenuItem();
             this.lblBoards = new System.Windows.Forms.Label();
             this.tabPage2 = new System.Windows.Forms.TabPage();
-            this.objectRefEdit1 = new RennoTra.UI.Controls.RefEdit.ObjectRefEdit();
+            this.objectRefEdit1 = new RennoTra.Forms.ObjectRefEdit();
             this.tabPage1 = new System.Windows.Forms.TabPage();
             this.panel1 = new System.Windows.Forms.Panel();
             this.dateFromToRef1 = new RennoTra.UI.Controls.RefEdit.DateFromToRef();
             this.tabPageFields = new System.Windows.Forms.TabPage();
-            this.columnsControl1 = new RennoTra.UI.Controls.ColumnsControl();
+            this.columnsControl1 = new RennoTra.Forms.ColumnsControl();
             this.okCancelHelp1 = new RennoTra.UI.Controls.OkCancelHelp();
             this.tabControl.SuspendLayout();
             this.tabPageFilter.SuspendLayout();
@@ -367,7 +367,7 @@ namespace RennoTra.Forms
             // 
             // columnsControl1
             // 
-            this.columnsControl1.CodesSource = RennoTra.Models.InputSource.UI;
+            this.columnsControl1.CodesSource = RennoTra.Forms.InputSource.UI;
             this.columnsControl1.ColsetsVisible = true;
             this.columnsControl1.DisplayMember = RennoTra.Models.HeaderTypes.Ru;
             this.columnsControl1.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -435,14 +435,14 @@ namespace RennoTra.Forms
         private System.Windows.Forms.ToolStripMenuItem menuItemClearAll;
         private System.Windows.Forms.ContextMenuStrip menuBoards;
         private RefEditControl.RefEditDotNet refBoards;
-        private UI.Controls.ColumnsControl columnsControl1;
+        private ColumnsControl columnsControl1;
         private System.Windows.Forms.ToolStrip toolStrip1;
         private System.Windows.Forms.ToolStripButton btnCheckAll;
         private System.Windows.Forms.ToolStripButton btnUncheckAll;
         private System.Windows.Forms.ToolStripButton btnInvert;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
         private System.Windows.Forms.TabPage tabPage2;
-        private UI.Controls.RefEdit.ObjectRefEdit objectRefEdit1;
+        private ObjectRefEdit objectRefEdit1;
         private System.Windows.Forms.TabPage tabPage1;
         private System.Windows.Forms.Panel panelMarket;
         private MoexMarkets moexMarkets;

@@ -28,7 +28,7 @@ namespace RennoTra.Forms
 		public Action<MultipliersSettings, object> OnSuccess { get; set; }
 
 
-		public MultipliersSettingsForm(IElrolorContainer requirements, IUniversalFieldsProvider fieldsProvider) : base(requirements)
+		public MultipliersSettingsForm(IEfirContainer requirements, IUniversalFieldsProvider fieldsProvider) : base(requirements)
 		{
 			InitializeComponent();
 

@@ -15,6 +15,7 @@ using Models;
 using Providers;
 using RefEditControl;
 using UI;
+using UI.PagingForm;
 using Worksheet = NetOffice.ExcelApi.Worksheet;
 using MessageBox = RennoTra.UI.MessageBox;
 using DialogResult = RennoTra.UI.DialogResult;

@@ -25,7 +25,7 @@ namespace RennoTra.Forms
         private GroupBox gbTypeInstruments;
         private RadioButton rbDfa;
         private RadioButton rbGlobal;
-        private ColumnsTreeControl columnsTreeControl1;
+        private ColumnsControl columnsTreeControl1;
         private TabPage tabPageOutput;
         private OutputRefEdit outputRefEdit1;
 
@@ -57,7 +57,7 @@ namespace RennoTra.Forms
             rbFull = new RadioButton();
             rbAll = new RadioButton();
             tabPageFields = new TabPage();
-            columnsTreeControl1 = new ColumnsTreeControl();
+            columnsTreeControl1 = new ColumnsControl();
             tabPageOutput = new TabPage();
             outputRefEdit1 = new OutputRefEdit();
             tabPageRoles.SuspendLayout();

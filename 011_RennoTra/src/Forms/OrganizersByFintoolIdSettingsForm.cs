@@ -32,7 +32,7 @@ namespace RennoTra.Forms
 
         public Action<BaseOrganizersByIdsSettings, object> OnSuccess { get; set; }
 
-        public OrganizersByFintoolIdSettingsForm(IElrolorContainer requirements, IInfoComProvider infoComProvider, ISubscriptionProvider subscriptionProvider, IUniversalFieldsProvider fieldsProvider)
+        public OrganizersByFintoolIdSettingsForm(IEfirContainer requirements, IInfoComProvider infoComProvider, ISubscriptionProvider subscriptionProvider, IUniversalFieldsProvider fieldsProvider)
             : base(requirements)
         {
             // form design

@@ -4,6 +4,7 @@ using RennoTra.Models.UI;
 using RennoTra.Providers;
 using RennoTra.UI;
 using RennoTra.UI.Controls;
+using RennoTra.UI.PagingForm;
 using NetOffice.ExcelApi;
 using System;
 using System.Collections.Generic;

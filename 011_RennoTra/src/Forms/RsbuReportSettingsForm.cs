@@ -49,7 +49,7 @@ namespace RennoTra.Forms
 				{
 					return;
 				}
-				System.Collections.Generic.IOrderedEnumerable<DateTime> orderedEnumerable = ReportsListLoader(ids)?.Select((Efir.DataHub.Models.Models.Emitent.RsbuReportListFields v) => v.period_date).Distinct().OrderBy((DateTime v) => v);
+				System.Linq.IOrderedEnumerable<DateTime> orderedEnumerable = ReportsListLoader(ids)?.Select((Efir.DataHub.Models.Models.Emitent.RsbuReportListFields v) => v.period_date).Distinct().OrderBy((DateTime v) => v);
 				if (!orderedEnumerable.HasAny())
 				{
 					return;

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using RennoTra.Models;
-using RennoTra.SystemEx.Helpers;
 using RennoTra.UI.Controls;
 
 namespace RennoTra.Forms

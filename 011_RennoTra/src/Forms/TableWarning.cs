@@ -1,4 +1,4 @@
-using RennoTra.SystemEx.Forms;
+using RennoTra.Forms;
 
 using System.Windows.Forms;
 
@@ -27,6 +27,6 @@ public partial class TableWarning : BaseForm, ITableWarningForm {
         }
 
         // The new-sheet option is checked by default, so a plain Continue picks a new sheet.
-        return rbNewSheet.Checked ? TableAction.NewSheet : TableAction.ReplaceSheet;
+        return rbNewSheet.Checked ? TableAction.NewSheet : TableAction.Overwrite;
     }
 }

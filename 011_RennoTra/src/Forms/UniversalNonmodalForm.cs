@@ -39,7 +39,7 @@ namespace RennoTra.Forms
         public Action<Type> RunCommand { get; set; }
         public Func<ICommandSettings, (bool Valid, string ErrorMessage, object Object)> ValidateSettings { get; set; }
 
-        public UniversalNonmodalForm(IElrolorContainer requirements) : base(requirements)
+        public UniversalNonmodalForm(IEfirContainer requirements) : base(requirements)
         {
             InitializeComponent();
             okCancelHelp1.OnOk += TryValidateSettings;
@@ -98,7 +98,7 @@ namespace RennoTra.Forms
             }
             ISettingValidator resolved(Type t, Control c)
             {
-                if (ElrolorContainer.Resolve(t) is ISettingValidator r)
+                if (EfirContainer.Resolve(t) is ISettingValidator r)
                 {
                     return r;
                 }
@@ -440,7 +440,7 @@ namespace RennoTra.Forms
             if (res is IControlWithInitializer controlWitInitializer && controlWitInitializer.Initializer == null)
             {
                 var initType = attr?.ControlInitializer ?? pi.GetCustomAttribute<ControlInitializerAttribute>()?.Initializer;
-                controlWitInitializer.Initializer = ElrolorContainer.Resolve(initType) as IControlInitializer;
+                controlWitInitializer.Initializer = EfirContainer.Resolve(initType) as IControlInitializer;
             }
             if (res is IValueControl valueControl)
             {
@@ -458,9 +458,9 @@ namespace RennoTra.Forms
                 (typeof(IMoexSecuritiesAddress), () => ControlType.MoexTree.ControlByControlType()),
                 (typeof(IFullHeader), () =>
                 {
-                    var columnsTree = new ColumnsTreeControl()
+                    var columnsTree = new ColumnsControl()
                     {
-                        FieldsProvider = ElrolorContainer.Resolve<IUniversalFieldsProvider>(),
+                        FieldsProvider = EfirContainer.Resolve<IUniversalFieldsProvider>(),
                         FieldsCommand = FieldsCommand,
                     };
                     // The factory runs inside CreateTabs, so FieldsType and FieldsCommand must be

@@ -11,7 +11,7 @@ using RennoTra.Caches;
 using RennoTra.Models;
 using RennoTra.Providers;
 using RennoTra.SystemEx;
-using RennoTra.UI.Controls.ColumnsTree;
+using static RennoTra.UI.Controls.ColumnsTree;
 
 using ExcelDna.Integration;
 

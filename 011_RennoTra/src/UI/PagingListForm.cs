@@ -8,6 +8,7 @@ using DataHubAdapter;
 using Efir.DataHub.Models.Models;
 using Efir.DataHub.Models.Requests.V2;
 using RennoTra.Forms;
+using RennoTra.UI.PagingForm;
 using RennoTra.Models;
 
 namespace RennoTra.UI

@@ -33,7 +33,22 @@ namespace BridaZo.BondCalculator.Enums
         /// <summary>
         ///     Прогноз купона
         /// </summary>
-        ForecastCoupon = 6
+        ForecastCoupon = 6,
+
+        /// <summary>
+        ///     Купоны по графику выплат
+        /// </summary>
+        Original = 0,
+
+        /// <summary>
+        ///     Фиксированное значение
+        /// </summary>
+        Fix = 7,
+
+        /// <summary>
+        ///     Прогноз
+        /// </summary>
+        Forecast = 8
     }
 
     /// <summary>

@@ -7,7 +7,7 @@ namespace BridaZo.BondCalculator.Extensions
     /// Flags are compared with exact Russian strings and integer codes. A null field always gives
     /// false.
     /// </summary>
-    internal static class FintoolExtensions
+    static partial class FintoolExtensions
     {
         public static bool AccruedIntCalcTypeIsRate(this FintoolDto fintool)
         {

@@ -7,7 +7,7 @@ namespace BridaZo.BondCalculator.Extensions
     /// Classifies instruments by their FinTypeGroupID; most checks return false for a null
     /// instrument.
     /// </summary>
-    public static class FintoolExtensions
+    public static partial class FintoolExtensions
     {
         public static bool AccruedIntCalcTypeIsRate(this IFintool fintool)
         {

@@ -2,7 +2,7 @@ using BridaZo.Common.GCurve;
 
 namespace BridaZo.BondCalculator.Extensions
 {
-    public static class GCurveExtensions
+    public static partial class GCurveExtensions
     {
         /// <summary>
         /// Yield minus the curve value at the given term, in basis points; the curve is in percent,

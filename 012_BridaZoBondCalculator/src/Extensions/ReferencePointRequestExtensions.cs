@@ -11,7 +11,7 @@ namespace BridaZo.BondCalculator.Extensions
         /// </summary>
         public static ReferencePointRequest GetReplacedWithMaturity(this ReferencePointRequest request, ReferencePointType type)
         {
-            return request.GetMaturityReplacedWith(request.Type, type);
+            return request.GetMaturityReplacedWith(request.Request, type);
         }
     }
 }

@@ -5,7 +5,7 @@ using BridaZo.BondCalculator.Models;
 
 namespace BridaZo.BondCalculator.Extensions
 {
-    internal static class TimeTableFieldsExtensions
+    static partial class TimeTableFieldsExtensions
     {
         public static bool IsMaturity(this TimeTableFieldsDto cashFlowEvent)
         {

@@ -1,6 +1,4 @@
 using System;
-using BridaZo.BondCalculator.Calc.FindTools;
-using BridaZo.BondCalculator.Calc.FindTools.Json;
 using BridaZo.BondCalculator.Extensions;
 using BridaZo.Common;
 

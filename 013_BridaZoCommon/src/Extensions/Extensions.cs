@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace BridaZo.Common.Extensions
 {
@@ -22,5 +23,11 @@ namespace BridaZo.Common.Extensions
         /// Uses Math.Round defaults, which means banker's rounding on midpoint values.
         /// </summary>
         public static double Round(this double num, int prec) => Math.Round(num, prec);
+
+        /// <summary>
+        /// Value of the date, or NaN when the history has none for it.
+        /// </summary>
+        public static double GetValueOrNaN(this Dictionary<DateTime, double> history, DateTime date)
+            => history != null && history.TryGetValue(date, out var value) ? value : double.NaN;
     }
 }

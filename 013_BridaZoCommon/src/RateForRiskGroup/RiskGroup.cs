@@ -46,6 +46,10 @@ namespace BridaZo.Common.RateForRiskGroup
         /// с амортизацией
         /// </summary>
         LowAmortisation = 7,
+        /// <summary>
+        /// Номер группы с амортизацией
+        /// </summary>
+        Group7 = LowAmortisation,
 
 
 

@@ -1,3 +1,4 @@
+using System;
 using BridaZo.Common.TimingGroup;
 
 namespace BridaZo.Common.StressCalculator

@@ -8,6 +8,8 @@ namespace BridaZo.Common.TimingGroup
     /// </summary>
     public enum TimingGroup
     {
+        /// <summary> Фактическая группа инструмента </summary>
+        Fact = -2,
         /// <summary> Решение при CalcStatus/Code=0 </summary>
         InvalidGroup = -1,
         /// <summary> Денежные средства и их эквиваленты, переданные в доверительное управление </summary>
@@ -85,6 +87,15 @@ namespace BridaZo.Common.TimingGroup
         AverageFloatingRate = 9,
         /// <summary> Ключевая ставка </summary>
         [Description("Ключевая ставка")]
-        KeyRate = 10
+        KeyRate = 10,
+        /// <summary> Долг (пользовательский инструмент) </summary>
+        [Description("Долг")]
+        Debt = 11,
+        // Names of the rule codes ISSUE_FLOATINGRATE and MBD_CBRF, and of an unknown code.
+        [Description("Ставка")]
+        IssueFloatingRate = FloatingRate,
+        [Description("Ключевая ставка")]
+        MbdCbrf = KeyRate,
+        Undefined = NoRule
     }
 }

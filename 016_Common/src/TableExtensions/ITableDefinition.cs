@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Elrolor.DataHub.Models.Models;
+using Efir.DataHub.Models.Models;
 
 namespace Common.TableExtensions
 {

@@ -1,4 +1,4 @@
-using Elrolor.DataHub.Models.Models;
+using Efir.DataHub.Models.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -185,8 +185,8 @@ namespace Common.TableExtensions
                 var header = ShowHeader == ShowHeader.Captions ? GetCaptions() : GetFields();
                 var value = (header
                             ?? (ShowHeader == ShowHeader.Captions
-                                ? GetColumnCaptions(typeof(T), null)
-                                : GetPropertyNames(typeof(T))))
+                                ? typeof(T).GetColumnCaptions(null)
+                                : typeof(T).GetPropertyNames()))
                             .FirstOrDefault();
                 return HeaderUppercase ? value?.ToUpper() : value;
             }
@@ -248,8 +248,8 @@ namespace Common.TableExtensions
 
         public IEnumerable<string> GetFields()
             => FieldsUsage == DataUsage.Provided
-                ? Fields ?? GetExactPropertyNames(DataType) 
-                : GetExactPropertyNames(DataType);
+                ? Fields ?? DataType.GetExactPropertyNames() 
+                : DataType.GetExactPropertyNames();
           
         public IEnumerable<string> GetCaptions()
             => CaptionsUsage == DataUsage.Provided 
@@ -264,7 +264,7 @@ namespace Common.TableExtensions
         private IEnumerable<string> GetFromModel(DataUsage usage)
         {
             var fields = usage == DataUsage.FromModelAttributes 
-                ? GetColumnCaptions(DataType, GetFields()) 
+                ? DataType.GetColumnCaptions(GetFields()) 
                 : GetFields();
             // Upper-casing applies to model-derived captions and comments only, not to provided
             // ones.

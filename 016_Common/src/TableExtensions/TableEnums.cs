@@ -6,18 +6,41 @@ namespace Common.TableExtensions
 	public enum Orientation
 	{
 		Vertical,
-		Horizontal
+		Horizontal,
+		Horisontal = Horizontal,
+		Row = Horizontal,
+		Column = Vertical
 	}
 	public enum ShowHeader
 	{
 		None,
 		Codes,
-		Captions
+		Captions,
+		No = None,
+		Hide = None,
+		Hidden = None,
+		Default = None,
+		Code = Codes,
+		Yes = Captions,
+		Show = Captions,
+		Visible = Captions,
+		Always = Captions,
+		Top = Captions,
+		Both = Captions,
+		OnlyOnce = Captions,
+		WithTitles = Captions,
+		Use = Captions,
+		Name = Captions,
+		Names = Captions,
+		Caption = Captions,
+		ShowCaption = Captions,
+		UserCaptions = Captions
 	}
 	public enum TypeUsage
 	{
 		Actual,
-		Generic
+		Generic,
+		Declared = Generic
 	}
 	/// <summary>
 	/// Selects which range property receives written values.
@@ -25,7 +48,9 @@ namespace Common.TableExtensions
 	public enum ValuePropertyUsage
 	{
 		Value,
-		Value2
+		Value2,
+		Yes = Value,
+		ValueColumn = Value
 	}
 
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using RennoTra.Models;
 using RennoTra.Providers;
+using FintoolType = RennoTra.Models.FintoolType;
 
 namespace RennoTra.Commands.DictionariesHandler
 {

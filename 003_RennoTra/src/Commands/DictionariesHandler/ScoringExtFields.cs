@@ -1,8 +1,7 @@
 using System.Windows.Forms;
 using DataHubAdapter;
-using RennoTra.Colorer.DataGrid.Model.Commands;
 using RennoTra.SystemEx;
-using Elrolor.DataHub.Models.Models.Emitent;
+using Efir.DataHub.Models.Models.Emitent;
 
 namespace RennoTra.Commands.DictionariesHandler
 {

@@ -1,4 +1,3 @@
-using RennoTra.Extensions;
 using RennoTra.Forms;
 using RennoTra.Models;
 using RennoTra.Providers;

@@ -1,5 +1,4 @@
 using RennoTra.Common;
-using RennoTra.Common.Extensions;
 using RennoTra.Models;
 using RennoTra.Providers;
 using System.Threading.Tasks;

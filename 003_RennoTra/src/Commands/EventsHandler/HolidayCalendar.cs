@@ -1,5 +1,4 @@
 using RennoTra.Common;
-using RennoTra.Common.Extensions;
 using RennoTra.Forms;
 using RennoTra.Models;
 using RennoTra.Providers;

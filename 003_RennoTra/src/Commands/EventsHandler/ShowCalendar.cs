@@ -1,6 +1,5 @@
 using RennoTra.Commands.DictionariesHandler;
 using RennoTra.Common;
-using RennoTra.Common.Extensions;
 using RennoTra.Models;
 using RennoTra.Providers;
 

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using DataHubAdapter;
 using DocumentationToolbox;
 using DocumentationToolbox.Attributes;
-using Elrolor.DataHub.Models.Models.Moex;
+using Efir.DataHub.Models.Models.Moex;
 using RennoTra.Commands.BaseCommands;
 using RennoTra.Commands.SearchHandler;
 using RennoTra.Models;

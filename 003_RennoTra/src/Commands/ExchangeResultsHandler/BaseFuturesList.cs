@@ -2,7 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using DocumentationToolbox;
 using DocumentationToolbox.Attributes;
-using Elrolor.DataHub.Models.Models.Info;
+using Efir.DataHub.Models.Models.Info;
 using RennoTra.Commands.BaseCommands;
 using RennoTra.Models;
 using RennoTra.Providers;

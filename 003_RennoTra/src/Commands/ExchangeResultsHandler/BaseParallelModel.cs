@@ -9,7 +9,7 @@ namespace RennoTra.Commands.ExchangeResultsHandler
     /// Hidden from COM, so these rows are never exposed to Excel automation.
     /// </summary>
     [ComVisible(false)]
-    public abstract class BaseParallelModel: RowExtensions.IExcelRow, IFields
+    public abstract class BaseParallelModel: global::Common.RowExtensions.IExcelRow, IFields
     {
         #region Additional fields
 

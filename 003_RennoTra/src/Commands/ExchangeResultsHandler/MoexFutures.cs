@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using DataHubAdapter;
 using DocumentationToolbox;
 using DocumentationToolbox.Attributes;
-using Elrolor.DataHub.Models.Models.Moex;
+using Efir.DataHub.Models.Models.Moex;
 using RennoTra.Caches;
 using RennoTra.Commands.BaseCommands;
 using RennoTra.Forms;
@@ -32,9 +32,9 @@ namespace RennoTra.Commands.ExchangeResultsHandler
         private readonly IUniversalFieldsProvider _fieldsProvider;
         private readonly ICurrenciesCache _currenciesCache;
         private readonly IMoexApi _moexApi;
-        private readonly IElrolorMapper _mapper;
+        private readonly IEfirMapper _mapper;
 
-        public MoexFutures(IUniversalFieldsProvider fieldsProvider, ICurrenciesCache currenciesCache, IMoexApi moexApi, IElrolorMapper mapper)
+        public MoexFutures(IUniversalFieldsProvider fieldsProvider, ICurrenciesCache currenciesCache, IMoexApi moexApi, IEfirMapper mapper)
         {
             _fieldsProvider = fieldsProvider;
             _currenciesCache = currenciesCache;

@@ -9,7 +9,6 @@ using RennoTra.Forms;
 using RennoTra.Log;
 using RennoTra.Models;
 using RennoTra.Models.UI;
-using RennoTra.Properties;
 using RennoTra.Providers;
 using RennoTra.SystemEx;
 using Efir.DataHub.Models.Models.Moex;

@@ -7,13 +7,11 @@ using RennoTra.Commands.TradingResultsHandler;
 using RennoTra.Forms;
 using RennoTra.Log;
 using RennoTra.Models;
-using RennoTra.Properties;
 using RennoTra.Providers;
 using RennoTra.SystemEx;
-using RennoTra.UI.Common;
 using Efir.DataHub.Models.Models.Moex;
-using RennoTra.Localization;
 using NetOffice.ExcelApi;
+using JetBrains.Annotations;
 
 namespace RennoTra.Commands.ExchangeResultsHandler
 {

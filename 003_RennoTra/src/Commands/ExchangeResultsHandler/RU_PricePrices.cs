@@ -1,10 +1,8 @@
 using RennoTra.Caches;
-using RennoTra.Extensions;
 using RennoTra.Forms;
 using RennoTra.LocalStorage;
 using RennoTra.Models;
 using RennoTra.Providers;
-using RennoTra.Studio.Code;
 using Efir.DataHub.Models.Models.RUPrice;
 using NetOffice.ExcelApi;
 using Serilog;

@@ -1,6 +1,5 @@
 using RennoTra.Caches;
 using RennoTra.Models;
-using RennoTra.Studio.Code;
 using System.Linq;
 using System.Threading.Tasks;
 

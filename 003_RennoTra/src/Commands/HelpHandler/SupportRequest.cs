@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using DataHubAdapter;
 using DocumentationToolbox;
 using DocumentationToolbox.Attributes;
-using Elrolor.DataHub.Models.Models.BridaZo;
+using Efir.DataHub.Models.Models.BridaZo;
 using RennoTra.Commands.BaseCommands;
 using RennoTra.Forms;
 using RennoTra.Helpers;
@@ -16,7 +16,7 @@ using RennoTra.Log;
 using RennoTra.Models;
 using RennoTra.Providers;
 using RennoTra.UI;
-using Elrolor.DataHub.Models.Models;
+using Efir.DataHub.Models.Models;
 using Newtonsoft.Json;
 using NetOffice.ExcelApi;
 
@@ -32,7 +32,7 @@ namespace RennoTra.Commands.HelpHandler
         ExampleText = "@@SupportRequest.Table@@",
         RemarkText = "",
         DescriptionText = "Создает запрос в поддержку. Открывается HTML-форма, на которой необходимо ввести данные запроса и имя пользователя.@@SupportRequest.Form@@")]
-    internal class SupportRequest : BaseNonmodalSystemCommand, INonbindableCommand, IElrolorCommand, ICommandWithForm
+    internal class SupportRequest : BaseNonmodalSystemCommand, INonbindableCommand, IEfirCommand, ICommandWithForm
     {
         private readonly IAddInLogger _log;
         private readonly IBridaZoApi _bridaZoApi;
@@ -42,7 +42,7 @@ namespace RennoTra.Commands.HelpHandler
         private readonly Version _templatesVersion;
         private ClientSupportRequest _request;
 
-        public SupportRequest(IElrolorAddin elrolorAddin, IAddInLogger log, IBridaZoApi bridaZoApi, ISubscriptionProvider subscriptionProvider, LogManager logManager)
+        public SupportRequest(IEfirAddin elrolorAddin, IAddInLogger log, IBridaZoApi bridaZoApi, ISubscriptionProvider subscriptionProvider, LogManager logManager)
         {
             _addinVersion = elrolorAddin.Version;
             _templatesVersion = elrolorAddin.TemplatesVersion;
@@ -91,7 +91,7 @@ namespace RennoTra.Commands.HelpHandler
             var subscriptionUser = await _subscriptionProvider.GetUserAsync();
             var formData = new SupportRequestFormData
             {
-                UserLogin = ElrolorContainer.ConnectionSettings.UserSettings.Name,
+                UserLogin = EfirContainer.ConnectionSettings.UserSettings.Name,
                 UserEmail = data?.UserEmail ?? subscriptionUser?.Email,
                 UserName = data?.UserName ?? subscriptionUser?.FullName,
                 UserPhone = data?.UserPhone,
@@ -188,7 +188,7 @@ namespace RennoTra.Commands.HelpHandler
             
             // The cast runs only when the gatherer returned a value; a null result leaves AppInfo
             // null.
-            result.AppInfo = (Elrolor.DataHub.Models.Requests.V2.System.StatisticsInfo)EnvironmentInfoGatherer.GetEnvironmentInfo(_addinVersion, _templatesVersion)?.Info;
+            result.AppInfo = (Efir.DataHub.Models.Requests.V2.System.StatisticsInfo)EnvironmentInfoGatherer.GetEnvironmentInfo(_addinVersion, _templatesVersion)?.Info;
             
             return result;
         }

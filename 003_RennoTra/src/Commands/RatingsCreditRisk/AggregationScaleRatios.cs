@@ -25,7 +25,7 @@ namespace RennoTra.Commands.RatingsCreditRisk
         public async Task<ListObjectUpdateOptions> GetUpdateOptionsAsync()
         {
             var scaleRatios = await _ratingComProvider.GetScaleRatiosAsync();
-            return _universalFieldsProvider.GetFields<Elrolor.DataHub.Models.Models.Rating.AggregationScaleMappingFields>()
+            return _universalFieldsProvider.GetFields<Efir.DataHub.Models.Models.Rating.AggregationScaleMappingFields>()
                 .GetSelectedTuple(HeaderTypes.Name)
                 .GetCommonOptions(scaleRatios);
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Elrolor.DataHub.Models.Requests.V2.Rating;
+using Efir.DataHub.Models.Requests.V2.Rating;
 using RennoTra.Common;
 using RennoTra.Forms;
 using RennoTra.Models;
@@ -52,7 +52,7 @@ namespace RennoTra.Commands.RatingsCreditRisk
                     RennoTra.Models.RatingObjType.REMASTER, settings.DateValueAddress?.Value)).Result;
             form.AggregationScaleRatios = () => RunCommand<AggregationScaleRatios>();
             form.RatingsDictionary = () => RunCommand<RatingQualifier>();
-            form.RatingsList = () => RunCommand<CompanyRatingsList>();
+            form.RatingsList = () => RunCommand<CompanyRatingLists>();
         }
         public override async Task<ListObjectUpdateOptions> GetUpdateOptionsAsync(CompanyAggregatedRatingsSettings settings)
         {

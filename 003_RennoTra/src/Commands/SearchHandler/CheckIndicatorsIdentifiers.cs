@@ -5,6 +5,7 @@ using RennoTra.Forms;
 using RennoTra.Models;
 using DataHubAdapter;
 using RennoTra.Providers;
+using System;
 
 namespace RennoTra.Commands.SearchHandler
 {

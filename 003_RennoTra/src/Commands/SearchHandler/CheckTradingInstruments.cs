@@ -22,7 +22,7 @@ namespace RennoTra.Commands.SearchHandler
 
 		protected override void SetForm(ISelectObjectsForm form, CheckTradingInstrumentsSettings settings, NetOffice.ExcelApi.Worksheet worksheet)
 		{
-			form.SetColumns<TradingInstrumentsFields>();
+			form.SetColumns<RennoTra.Models.TradingInstrumentsFields>();
 			form.ResolveCache<ITradingInstrumentsCache>();
 			// Replaces the form's object search with a remote check, so typed codes are resolved
 			// by the provider rather than the cache.
@@ -49,7 +49,7 @@ namespace RennoTra.Commands.SearchHandler
 		{
 			var instruments = await _infoComProvider.CheckTradingInstrumentsAsync(settings.Codes);
 
-			return CommandsExt.GetCommonOptions(CommandsExt.GetSelectedTuple<BaseColumns>(_fieldsProvider.GetFields<TradingInstrumentsFields>(), settings.SelectedFields, settings.HeaderType), instruments, settings);
+			return CommandsExt.GetCommonOptions(CommandsExt.GetSelectedTuple<BaseColumns>(_fieldsProvider.GetFields<RennoTra.Models.TradingInstrumentsFields>(), settings.SelectedFields, settings.HeaderType), instruments, settings);
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using System.Threading.Tasks;
 using DataHubAdapter;
@@ -53,6 +54,18 @@ namespace RennoTra.Commands.SearchHandler
             var (selectedFields, options) = await GetUpdateOptionsWithFieldsAsync(settings);
 
             return options;
+        }
+
+        /// <summary>
+        /// Companies matching the filter from the companies cache, or page by page from the
+        /// service while the cache is not ready, with the chosen categories and classificators as
+        /// extra columns.
+        /// </summary>
+        private Task<(IEnumerable<BaseColumns> fields, ListObjectUpdateOptions opts)> GetUpdateOptionsWithFieldsAsync(CompaniesSettings settings)
+        {
+            return settings.GetClassifiedUpdateOptionsAsync<EmitentsFieldsReduced, EmitentsCacheFieldsEx, CompaniesSettings, EmitentsCacheRequest>(
+                new EmitentsCacheRequest(), ClassificationType.Company, _infoApi.EmitentClassificationAsync, _companiesCache,
+                _fieldsProvider.GetFields<EmitentsFieldsReduced>(), _bridaZoApi.SelectCompaniesCacheAsync, FinishPaging);
         }
     }
 }

@@ -1,6 +1,5 @@
 using Common;
 using DataHubAdapter;
-using RennoTra.Commands.UniversalInputForm;
 using RennoTra.Models;
 using System.Threading.Tasks;
 using RennoTra.Common;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DataHubAdapter;
 using RennoTra.Forms;
 using RennoTra.Models;
@@ -50,6 +51,18 @@ namespace RennoTra.Commands.SearchHandler
             var (selectedFields, options) = await GetUpdateOptionsWithFieldsAsync(settings);
 
             return options;
+        }
+
+        /// <summary>
+        /// Digital-asset instruments matching the filter from their cache, or page by page from
+        /// the service while the cache is not ready, with the chosen categories and classificators
+        /// as extra columns.
+        /// </summary>
+        private Task<(IEnumerable<BaseColumns> fields, ListObjectUpdateOptions opts)> GetUpdateOptionsWithFieldsAsync(DfaInstrumentsSettings settings)
+        {
+            return settings.GetClassifiedUpdateOptionsAsync<DfaCommonDataFields, DfaCommonDataFieldsEx, DfaInstrumentsSettings, DfaCommonDataCacheRequest>(
+                new DfaCommonDataCacheRequest(), ClassificationType.DfaInstruments, _dfaApi.CommonClassificationAsync, _dfaInstrumentsCache,
+                _fieldsProvider.GetFields<DfaCommonDataFields>(), _dfaApi.CommonDataPagingAsync, FinishPaging);
         }
     }
 }

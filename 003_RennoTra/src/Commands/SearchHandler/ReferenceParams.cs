@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DataHubAdapter;
 using RennoTra.Commands.DictionariesHandler;
 using RennoTra.Forms;
@@ -69,5 +70,24 @@ namespace RennoTra.Commands.SearchHandler
                     }
                 }
             };
+
+        public override async Task<ListObjectUpdateOptions> GetUpdateOptionsAsync(ReferenceParamsSettings settings)
+        {
+            var (selectedFields, options) = await GetUpdateOptionsWithFieldsAsync(settings);
+
+            return options;
+        }
+
+        /// <summary>
+        /// Instruments matching the filter from the instruments cache, or page by page from the
+        /// service while the cache is not ready, with the chosen categories and classificators as
+        /// extra columns.
+        /// </summary>
+        private Task<(IEnumerable<BaseColumns> fields, ListObjectUpdateOptions opts)> GetUpdateOptionsWithFieldsAsync(ReferenceParamsSettings settings)
+        {
+            return settings.GetClassifiedUpdateOptionsAsync<FintoolFieldsReduced, SelectFintoolCacheFieldsEx, ReferenceParamsSettings, FintoolsCacheRequest>(
+                new FintoolsCacheRequest(), ClassificationType.RuCode, _infoApi.FintoolClassificationAsync, _fintoolCache,
+                _fieldsProvider.GetFields<FintoolFieldsReduced>(), _bridaZoApi.SelectFintoolCacheAsync, FinishPaging);
+        }
     }
 }

@@ -1,6 +1,5 @@
 using Common;
 using DataHubAdapter;
-using DataHubAdapter.Exceptions;
 using Efir.DataHub.Models.Models.Common;
 using Efir.DataHub.Models.Models.Info;
 using RennoTra.Caches;
@@ -9,14 +8,12 @@ using RennoTra.EfirFunctions;
 using RennoTra.Forms;
 using RennoTra.Log;
 using RennoTra.Models;
-using RennoTra.Models.Infos;
-using RennoTra.Models.RatingDataModels;
-using RennoTra.Models.Securities;
 using RennoTra.Providers;
 using RennoTra.UI;
 using NetOffice.ExcelApi;
 using System.Linq;
 using System.Threading.Tasks;
+using System;
 
 namespace RennoTra.Commands.SearchHandler
 {

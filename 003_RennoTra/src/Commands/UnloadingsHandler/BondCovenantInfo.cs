@@ -87,7 +87,7 @@ namespace RennoTra.Commands.UnloadingsHandler
             });
 
             var headerType = settings.HeaderType;
-            IEnumerable<UniversalFieldEx> fields = _fieldsProvider.GetFields<UniversalFieldEx>();
+            IEnumerable<BaseColumns> fields = _fieldsProvider.GetFields<CovenantsInfoFieldsEx>();
             // Short-name headers drop the covenant type name column, and full-name headers drop
             // the short type column. Any other header style keeps both columns.
             fields = headerType == HeaderTypes.ShortNames ? fields.Where(v => v.Code != $"CovenantsInfo.{nameof(CovenantsInfoFieldsEx.CovenantTypeName)}")
@@ -95,12 +95,12 @@ namespace RennoTra.Commands.UnloadingsHandler
                 : fields;
             // Status rank is the primary key. Ties are then broken by security type, face name,
             // nickname, ISIN and covenant type.
-            var options = covenantsInfo.OrderBy(GetStatusOrder)
+            var options = fields.GetCommonOptions(covenantsInfo.OrderBy(GetStatusOrder)
                 .ThenBy(v => v.SecurityType)
                 .ThenBy(v => v.FaceFTName)
                 .ThenBy(v => v.NickName)
                 .ThenBy(v => v.ISINcode)
-                .ThenBy(v => v.covenant_type_name).GetCommonOptions(fields, settings);
+                .ThenBy(v => v.covenant_type_name), settings);
             return options;
         }
     }

@@ -8,12 +8,10 @@ using System.Threading.Tasks;
 using DataHubAdapter;
 using RennoTra.Log;
 using RennoTra.Caches;
-using RennoTra.CommandsHandling;
 using RennoTra.Forms;
 using RennoTra.Models;
 using RennoTra.Providers;
-using RennoTra.Utils;
-using Elrolor.DataHub.Models.Models.Info;
+using Efir.DataHub.Models.Models.Info;
 using Common;
 
 namespace RennoTra.Commands.UnloadingsHandler

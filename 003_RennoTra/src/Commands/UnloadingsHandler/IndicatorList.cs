@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using Elrolor.DataHub.Models.Models.Indicator;
+using Efir.DataHub.Models.Models.Indicator;
 using RennoTra.Models;
 using RennoTra.Providers;
 namespace RennoTra.Commands.UnloadingsHandler

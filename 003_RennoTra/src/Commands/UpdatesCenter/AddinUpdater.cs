@@ -43,7 +43,7 @@ namespace RennoTra.Commands.UpdatesCenter
         public static Process UpdaterProcess { get; set; }
         protected override UpdateSettings UpdateSettings => UpdatesSettings.AddinSettings;
         protected override string CatalogFileName => _customCatalogFileName ?? "AddinsCatalog.json";
-        protected override UpdatesCenterState UpdatesCenterState => UpdatesCenterState.Addin;
+        protected override UpdatesCenterState UpdatesCenterState => UpdatesCenterState.UCS_DownloadingAddin;
 
         protected override StorageSettings LatestVersionSetting => StorageSettings.LatestAddinVersion;
 

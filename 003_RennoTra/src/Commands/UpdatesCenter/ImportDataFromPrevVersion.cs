@@ -1,5 +1,6 @@
 using RennoTra.Models;
 using System.IO;
+using System;
 
 namespace RennoTra.Commands.UpdatesCenter
 {

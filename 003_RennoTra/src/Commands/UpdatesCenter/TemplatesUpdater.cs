@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using DataHubAdapter;
 using RennoTra.Caches;
-using RennoTra.Commands.Sheets;
 using RennoTra.LocalStorage;
 using RennoTra.Log;
 using RennoTra.Models;
@@ -40,9 +39,9 @@ namespace RennoTra.Commands.UpdatesCenter
 		/// The custom catalog name, when set, takes priority over the default catalog file.
 		/// </summary>
 		protected override string CatalogFileName => _customCatalogFileName ?? "TemplatesCatalog.json";
-		protected override UpdatesCenterState UpdatesCenterState => UpdatesCenterState.Templates;
+		protected override UpdatesCenterState UpdatesCenterState => UpdatesCenterState.UCS_DownloadingTemplates;
 
-		protected override StorageSettings LatestVersionSetting => StorageSettings.TemplatesVersion;
+		protected override StorageSettings LatestVersionSetting => StorageSettings.LatestTemplatesVersion;
 
 		/// <summary>
 		/// With no local catalog file the installed version is an empty Version, so any published

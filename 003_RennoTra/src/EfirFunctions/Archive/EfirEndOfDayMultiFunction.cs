@@ -5,6 +5,7 @@ using RennoTra.Providers;
 using System;
 using System.Linq;
 using static System.StringExtensions;
+using TableExtensions = Common.TableExtensions;
 
 namespace RennoTra.EfirFunctions.Archive
 {

@@ -9,12 +9,10 @@ using Common;
 using DataHubAdapter;
 using RennoTra.Common;
 using RennoTra.Models;
-using RennoTra.Models.Helpers;
 using RennoTra.Models.Ratings;
 using RennoTra.Providers;
 using Efir.DataHub.Models.Models.Rating;
 using ExcelDna.Integration;
-using RennoTra.Models.Attributes;
 using RennoTra.Operations;
 
 namespace RennoTra.EfirFunctions.Rating
@@ -104,7 +102,7 @@ namespace RennoTra.EfirFunctions.Rating
             var listFields = new List<string>();
             // The company name column is added only when a name is to be shown, and it comes
             // before the scale columns.
-            if (request.CompanyName != ShowCompanyName.NoShow)
+            if (request.CompanyName != ShowCompanyName.Skip)
             {
                 listFields.Add(DefaultCompanyField);
             }

@@ -103,7 +103,7 @@ namespace RennoTra.EfirFunctions.Rating
             var tableRatingFields = request.Fields.ToList();
             // When the company name is shown it takes the first column, so rating columns start
             // one column to the right.
-            var colShift = request.ShowCompanyName == ShowCompanyName.Hide ? 0 : 1;
+            var colShift = request.ShowCompanyName == ShowCompanyName.Skip ? 0 : 1;
             var rowShift = request.ShowTitleFields == CaptionShowMode.Hide ? -1 : -2;
 
             for (var levelIndex = 0; levelIndex < levelToGroupsAndCounters.Count; levelIndex++)

@@ -6,7 +6,7 @@ using ExcelDna.Integration;
 using RennoTra.Models;
 using RennoTra.Operations;
 using RennoTra.Providers;
-using static Common.TableExtensions;
+using Common.TableExtensions;
 
 namespace RennoTra.EfirFunctions.Rating
 {

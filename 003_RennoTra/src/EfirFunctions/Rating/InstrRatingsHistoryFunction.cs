@@ -12,7 +12,7 @@ using Efir.DataHub.Models.Requests.V2.Rating;
 using RennoTra.Models.SheetFunctions;
 using RennoTra.Operations;
 using RennoTra.Providers;
-using static Common.TableExtensions;
+using Common.TableExtensions;
 
 namespace RennoTra.EfirFunctions.Rating
 {

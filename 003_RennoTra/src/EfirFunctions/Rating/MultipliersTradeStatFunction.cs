@@ -1,7 +1,6 @@
 using Common;
 using Common.RowExtensions;
 using Efir.DataHub.Models.Extensibility;
-using RennoTra.Mapping;
 using RennoTra.Models;
 using RennoTra.Providers;
 using RennoTra.SystemEx;

@@ -44,7 +44,7 @@ namespace RennoTra.EfirFunctions.Rating
                         _ => "FULLNAME_ENG_NRD",
                     };
                 // Short, and any unlisted value, use the plain short name.
-                case ShowCompanyName.Short:
+                case ShowCompanyName.ShortBridaZo:
                 default:
                     return language switch
                     {

@@ -5,6 +5,7 @@ using RennoTra.Providers;
 using ExcelDna.Integration;
 using System;
 using System.Reflection;
+using RennoTra.EfirFunctions;
 
 namespace RennoTra.ElrolorFunctions.BridaZo
 {

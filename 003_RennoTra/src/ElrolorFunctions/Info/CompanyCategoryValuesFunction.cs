@@ -2,15 +2,15 @@ using Common;
 using RennoTra.Providers;
 using ExcelDna.Integration;
 using System;
-using BConsts = RennoTra.Models.BondConstants;
 using DataHubAdapter;
 using System.Linq;
 using RennoTra.Models;
 using RennoTra.Caches;
 using System.Collections.Generic;
-using Elrolor.DataHub.Models.Requests.V2.Info;
-using Elrolor.DataHub.Models.Models.Dictionary;
-using Common.SystemEx;
+using Efir.DataHub.Models.Requests.V2.Info;
+using Efir.DataHub.Models.Models.Dictionary;
+using RennoTra.SystemEx;
+using RennoTra.EfirFunctions;
 
 namespace RennoTra.ElrolorFunctions.Info
 {

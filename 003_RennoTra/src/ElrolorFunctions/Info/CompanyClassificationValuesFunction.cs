@@ -2,14 +2,14 @@ using Common;
 using RennoTra.Providers;
 using ExcelDna.Integration;
 using System;
-using BConsts = RennoTra.Models.BondConstants;
 using DataHubAdapter;
 using System.Linq;
 using RennoTra.Models;
 using RennoTra.Caches;
 using System.Collections.Generic;
-using Elrolor.DataHub.Models.Requests.V2.Info;
-using Common.SystemEx;
+using Efir.DataHub.Models.Requests.V2.Info;
+using RennoTra.SystemEx;
+using RennoTra.EfirFunctions;
 
 namespace RennoTra.ElrolorFunctions.Info
 {

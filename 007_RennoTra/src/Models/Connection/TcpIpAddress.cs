@@ -30,5 +30,10 @@ namespace RennoTra.Models.Connection
         /// </summary>
         [Description("HTTPS")]
         gtHTTPS = 1,
+
+        [Description("None")]
+        None = gtNone,
+        [Description("None")]
+        NoProxy = gtNone,
     }
 }

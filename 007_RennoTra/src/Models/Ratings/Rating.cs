@@ -12,6 +12,11 @@ namespace RennoTra.Models.Ratings
     public enum MinMaxAggregationMethod
     {
         Max,
-        Min
+        Min,
+
+        LAST,
+        MinMax,
+        Minimum,
+        ByMinimumRatings,
     }
 }

@@ -81,6 +81,41 @@ namespace RennoTra.Models.UI
             /// </summary>
             [Description("Аргумент функции листа")]
             WorksheetArgument = 10,
+
+            [Description("Команда")]
+            Button = Command,
+            [Description("Команда")]
+            ButtonCommand = Command,
+            [Description("Команда")]
+            CommandMenu = Command,
+            [Description("Параметр команды")]
+            CommandSetting = CommandParameter,
+            [Description("Параметр команды")]
+            Parameter = CommandParameter,
+            [Description("COM-библиотека")]
+            Assembly = ComNamespace,
+            [Description("COM-класс")]
+            COMClass = ComClass,
+            [Description("COM-функция")]
+            COMMethod = ComFunction,
+            [Description("COM-функция")]
+            ComMethod = ComFunction,
+            [Description("COM-функция")]
+            Method = ComFunction,
+            [Description("COM-аргумент")]
+            COMParameter = ComArgument,
+            [Description("COM-свойство")]
+            Property = ComProperty,
+            [Description("Функция листа")]
+            Function = WorksheetFunction,
+            [Description("Функция листа")]
+            UDF = WorksheetFunction,
+            [Description("Аргумент функции листа")]
+            FunctionArgument = WorksheetArgument,
+            [Description("Класс")]
+            Class = 11,
+            [Description("Класс констант")]
+            ConstClass = 12,
         }
 
         /// <summary>

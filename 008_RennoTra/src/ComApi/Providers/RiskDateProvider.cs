@@ -12,6 +12,7 @@ using Efir.DataHub.Models.Requests.V2;
 using Efir.DataHub.Models.Requests.V2.Risk;
 using RennoTra.Caches;
 using RennoTra.EfirFunctions;
+using RennoTra.ElrolorFunctions;
 using RennoTra.Log;
 using RennoTra.Models;
 using RennoTra.Providers;

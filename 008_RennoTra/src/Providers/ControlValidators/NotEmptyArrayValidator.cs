@@ -15,7 +15,7 @@ namespace RennoTra.Providers.ControlValidators
 
             if (value == null) return false;
 
-            if (Common.BaseParamsParser.TryParse<Object[]>(value, out var arr) && arr.Length > 0)
+            if (global::Common.BaseParamsParser.TryParse<Object[]>(value, out var arr) && arr.Length > 0)
             {
                 errMesage = null;
                 return true;
@@ -28,7 +28,7 @@ namespace RennoTra.Providers.ControlValidators
 
                 if (value == null) return false;
 
-                if (Common.BaseParamsParser.TryParse<object[]>(value, out arr) && arr.Length > 0)
+                if (global::Common.BaseParamsParser.TryParse<object[]>(value, out arr) && arr.Length > 0)
                 {
                     errMesage = null;
                     return true;

@@ -147,7 +147,7 @@ namespace RennoTra.Providers.Risk
             _riskGroupParamsProvider.Clear();
         }
 
-        public async Task<(IEnumerable<RiskGroupParamValueEx> RiskParams, IEnumerable<TypedId> IncorrectCodes)> GetRiskParamsAsync(
+        public async Task<(IEnumerable<RiskGroupParamValueEx>, IEnumerable<TypedId>)> GetRiskParamsAsync(
             IEnumerable<TypedId> typedIds, DateTime date, IEnumerable<string> paramNames, bool useFrozenDates, string marketRiskEdition, bool useCacheOnly = false)
         {
             // Duplicate codes are removed first so that building the dictionary cannot throw on a

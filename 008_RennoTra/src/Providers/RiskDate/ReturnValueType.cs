@@ -9,6 +9,14 @@ namespace RennoTra.Providers.RiskDate
         GroupNumber,
         GroupName,
         GroupDate,
-        DateCriteria
+        DateCriteria,
+        /// <summary>
+        /// The timing group (number), the function's default.
+        /// </summary>
+        Timing = GroupNumber,
+        /// <summary>
+        /// The date criterion translated into text; a custom instrument answers "custom".
+        /// </summary>
+        TranslatedValue = DateCriteria
     }
 }

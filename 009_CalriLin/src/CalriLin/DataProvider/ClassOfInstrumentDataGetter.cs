@@ -1,3 +1,4 @@
+using DataHubAdapter;
 using Efir.DataHub.Models.Models.Risk;
 using RennoTra.Caches;
 using RennoTra.Models;

@@ -1,5 +1,4 @@
 using Common;
-using Desktop;
 using RennoTra.Caches;
 using RennoTra.Forms;
 using RennoTra.Models;

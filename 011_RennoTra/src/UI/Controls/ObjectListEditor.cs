@@ -1,7 +1,7 @@
 using Common;
 using RennoTra.Forms;
 using RennoTra.SystemEx;
-using Elrolor.DataHub.Models;
+using Efir.DataHub.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -144,7 +144,7 @@ namespace RennoTra.UI.Controls
             using (var vform = new QueryValueMsgBox())
             {
                 vform.TextMessage = "Введите наименование списка";
-                if (vform.ShowDialog(_parentHandle().ToInt32()) != System.Windows.Forms.DialogResult.OK)
+                if (vform.ShowDialog(_parentHandle().ToInt32()) != DialogResult.OK)
                     return null;
                 var set_name = vform.Value.ToString();
                 // Duplicate names are rejected here, so the store is asked to add only names it

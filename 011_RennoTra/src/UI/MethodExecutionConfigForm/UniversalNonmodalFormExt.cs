@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using RennoTra.Forms;
 using RennoTra.Models;
-using RennoTra.Models.MethodExecutionConfigForm;
 using RennoTra.Providers;
 using RennoTra.UI.Controls.RefEdit;
 using RennoTra.UI.MethodExecutionConfigForm;

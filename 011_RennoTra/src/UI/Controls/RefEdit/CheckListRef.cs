@@ -2,7 +2,7 @@ using Common;
 using RennoTra.Caches;
 using RennoTra.Models;
 using RennoTra.SystemEx;
-using Elrolor.DataHub.Models;
+using Efir.DataHub.Models;
 using Newtonsoft.Json;
 using NetOffice;
 using NetOffice.ExcelApi;

@@ -1,5 +1,5 @@
 using RennoTra.Models;
-using RennoTra.UI.Forms;
+using RennoTra.UI.MethodExecutionConfigForm;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

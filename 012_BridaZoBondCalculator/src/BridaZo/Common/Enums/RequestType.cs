@@ -30,6 +30,18 @@ namespace BridaZo.Common.Enums
         /// Прогнозируемое событие
         /// </summary>
         [Description("Прогноз события")]
-        Estimated
+        Estimated,
+
+        /// <summary>
+        /// Ближайшая оферта (бессрочные облигации)
+        /// </summary>
+        [Description("Ближайшее событие среди указанных типов событий")]
+        Offer = Nearest,
+
+        /// <summary>
+        /// Прогнозируемый колл-опцион (бессрочные облигации без оферты)
+        /// </summary>
+        [Description("Прогноз события")]
+        Call = Estimated
     }
 }

@@ -1,0 +1,11 @@
+using RennoTra.Models;
+
+namespace RennoTra.Caches
+{
+    /// <summary>
+    /// Дерево типов инструментов торговых площадок.
+    /// </summary>
+    public interface IExchangeTypesInitializer : ITreeInitializer
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using RennoTra.Models;
+
+namespace RennoTra.Forms
+{
+    /// <summary>
+    /// Модальная форма выбора классификаторов и категорий.
+    /// </summary>
+    public interface IClassificationCodesSettingsForm : IModalForm<ClassificationCodesSettings>
+    {
+    }
+}

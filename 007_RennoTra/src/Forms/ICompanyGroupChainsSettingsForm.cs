@@ -1,0 +1,11 @@
+using RennoTra.Models;
+
+namespace RennoTra.Forms
+{
+    /// <summary>
+    /// Форма настроек цепочек групп компаний.
+    /// </summary>
+    public interface ICompanyGroupChainsSettingsForm : INonModalForm<CompanyGroupChainsSettings>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using RennoTra.Models;
+
+namespace RennoTra.Forms
+{
+    /// <summary>
+    /// Форма настроек дефолтов по облигациям.
+    /// </summary>
+    public interface IDefaultsSettingsForm : INonModalForm<DefaultsSettings>
+    {
+    }
+}

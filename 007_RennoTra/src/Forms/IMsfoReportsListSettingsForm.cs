@@ -1,0 +1,11 @@
+using RennoTra.Models;
+
+namespace RennoTra.Forms
+{
+    /// <summary>
+    /// Форма настроек списка отчетов МСФО.
+    /// </summary>
+    public interface IMsfoReportsListSettingsForm : INonModalForm<MsfoReportsListSettings>
+    {
+    }
+}

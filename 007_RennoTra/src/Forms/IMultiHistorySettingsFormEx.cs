@@ -1,0 +1,11 @@
+using RennoTra.Models;
+
+namespace RennoTra.Forms
+{
+    /// <summary>
+    /// Форма настроек мультиистории торгов.
+    /// </summary>
+    public interface IMultiHistorySettingsFormEx : INonModalForm<MultiHistorySettings>
+    {
+    }
+}

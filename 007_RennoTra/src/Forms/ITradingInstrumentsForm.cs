@@ -1,0 +1,11 @@
+using RennoTra.Models;
+
+namespace RennoTra.Forms
+{
+    /// <summary>
+    /// Форма настроек торговых инструментов.
+    /// </summary>
+    public interface ITradingInstrumentsForm : INonModalForm<TradingInstrumentsSettings>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace RennoTra.Models
+{
+    /// <summary>
+    /// Поля сортировки календаря денежных потоков.
+    /// </summary>
+    public interface ICashFlowSortFieldInitializer : IValueTextInitializer
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace RennoTra.Models
+{
+    /// <summary>
+    /// Коды компаний по ссылке на диапазон.
+    /// </summary>
+    public interface ICompaniesAddress : IObjectsAddressSettings
+    {
+    }
+}

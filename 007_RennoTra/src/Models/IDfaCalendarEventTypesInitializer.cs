@@ -1,0 +1,9 @@
+namespace RennoTra.Models
+{
+    /// <summary>
+    /// Типы событий календаря ЦФА.
+    /// </summary>
+    public interface IDfaCalendarEventTypesInitializer : IValueTextInitializer
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace RennoTra.Models
+{
+    /// <summary>
+    /// Типы профессиональных участников.
+    /// </summary>
+    public interface IProfParticipantsTypesInitializer : IValueTextInitializer
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using RennoTra.Models;
+
+namespace RennoTra.Providers.ControlValidators
+{
+    /// <summary>
+    /// Проверка, что значение указано
+    /// </summary>
+    public interface INotEmptyValidator : ISettingValidator<object>
+    {
+    }
+}

@@ -1,0 +1,47 @@
+// Stand-in for the DataHub service's model package (Efir.DataHub.Models), which its maker does not serve:
+// only the types and members that the project uses, written from the project's callers.
+using Efir.DataHub.Models.Models;
+
+namespace Efir.DataHub.Models.Models.Dictionary
+{
+    public class CommodityCodeFields : IFields
+    {
+        public string UserCode { get; set; }
+        public string EfirCode { get; set; }
+        public int PercentRiskType { get; set; }
+        public bool HasFondRisk { get; set; }
+        public bool HasCommodityRisk { get; set; }
+        public string FintoolType { get; set; }
+        public string FinToolShortNameRus { get; set; }
+        public string NominalCurrency { get; set; }
+        public string FinToolShortNameEng { get; set; }
+    }
+
+    public class CountriesFields : IFields
+    {
+        public string shortname_rus { get; set; }
+        public long? country_id { get; set; }
+    }
+
+    public class EmitentTypeCategoryFields : IFields
+    {
+        public long id { get; set; }
+        public string shortname_rus { get; set; }
+        public string fullname_rus { get; set; }
+    }
+
+    public class FintoolCategoryFields : IFields
+    {
+        public long? id_type_category { get; set; }
+        public string shortname_rus { get; set; }
+        public string fullname_rus { get; set; }
+        public int id { get; set; }
+    }
+
+    public class FintoolTypeCategoryFields : IFields
+    {
+        public long id { get; set; }
+        public string shortname_rus { get; set; }
+        public string fullname_rus { get; set; }
+    }
+}

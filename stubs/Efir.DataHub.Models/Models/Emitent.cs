@@ -1,0 +1,261 @@
+// Stand-in for the DataHub service's model package (Efir.DataHub.Models), which its maker does not serve:
+// only the types and members that the project uses, written from the project's callers.
+using System;
+using System.Collections.Generic;
+using Efir.DataHub.Models.Models;
+using Efir.DataHub.Models.Models.Affiliates;
+
+namespace Efir.DataHub.Models.Models.Emitent
+{
+    public class BankruptListFields : IFields
+    {
+        public long? fininstid { get; set; }
+    }
+
+    public class CompaniesFields : IFields
+    {
+    }
+
+    public class CompanyGroupChainLinkBase
+    {
+        public string parent_inn { get; set; }
+        public string child_inn { get; set; }
+        public long? child_counterpartyid { get; set; }
+        public long parent_sparkid { get; set; }
+        public long parent_fininstid { get; set; }
+        public bool parent_ishead { get; set; }
+        public long child_sparkid { get; set; }
+        public long child_fininstid { get; set; }
+        public bool child_ismanaged { get; set; }
+        public long chainlink_num { get; set; }
+    }
+
+    public class CompanyGroupMembersRequest
+    {
+        public CompanyGroupsResultTypeAffilates? ResultTypeId { get; set; }
+        public string[] MemberInns { get; set; }
+        public DateTime? ActualDate { get; set; }
+    }
+
+    public class CompanyGroupsChainsFieldsBase
+    {
+        public string member_inn { get; set; }
+        public int group_id { get; set; }
+        public IEnumerable<CompanyGroupChainLinkBase> chain_links { get; set; }
+    }
+
+    public class CompanyGroupsMembersFields : IFields
+    {
+        public string member_inn { get; set; }
+        public long? member_fininstid { get; set; }
+        public string member_short_name { get; set; }
+        public int? group_id { get; set; }
+    }
+
+    public class EmitentClassificationFields : IFields
+    {
+    }
+
+    public class EmitentShortInfoFields : IFields
+    {
+        public long fininstId { get; set; }
+    }
+
+    public class EmitentsExtFields : IFields
+    {
+    }
+
+    public class EmitentsFields : IFields
+    {
+    }
+
+    public class KmvEmitentDatesFields : IFields
+    {
+    }
+
+    public class KmvPdFields : IFields
+    {
+    }
+
+    public class MsfoBankReportFields : IFields
+    {
+        public string shortname_rus { get; set; }
+        public int? period_begin { get; set; }
+        public int? period_end { get; set; }
+    }
+
+    public class MsfoBankReportListFields : IFields
+    {
+    }
+
+    public class MsfoExtendedReportFields : IFields
+    {
+        public string shortname_rus { get; set; }
+        public int? period_begin { get; set; }
+        public int? period_end { get; set; }
+    }
+
+    public class MsfoExtendedReportListFields : IFields
+    {
+    }
+
+    public class MsfoReportFields : IFields
+    {
+        public string shortname_rus { get; set; }
+        public int? period_begin { get; set; }
+        public int? period_end { get; set; }
+        public string source_link { get; set; }
+    }
+
+    public class MsfoReportListFields : IFields
+    {
+        public string inn { get; set; }
+        public int fininstId { get; set; }
+        public DateTime period_date { get; set; }
+        public string period_name { get; set; }
+        public int? counterpartyid { get; set; }
+    }
+
+    public class MultipliersFields : IFields
+    {
+        public DateTime? dt { get; set; }
+        public long? fininstId { get; set; }
+    }
+
+    public class MultipliersListFields : IFields
+    {
+        public string code { get; set; }
+        public long? id { get; set; }
+        public string groupname { get; set; }
+        public string note { get; set; }
+        public string shortname { get; set; }
+        public string fullname { get; set; }
+        public string calcPeriod { get; set; }
+        public string unit { get; set; }
+        public bool? ismcapbased { get; set; }
+        public bool? ismsfobased { get; set; }
+    }
+
+    public class MultipliersTradeStatisticsFields : IFields
+    {
+        public DateTime? dt { get; set; }
+        public long? fininstId { get; set; }
+        public long? fintoolId { get; set; }
+    }
+
+    public class PDMultipliersFields : IFields
+    {
+    }
+
+    public class PitCoefficientResponse
+    {
+        public int? pit_coefficient { get; set; }
+    }
+
+    public class ProfileFields : IFields
+    {
+    }
+
+    public class RsbuReportListFields : IFields
+    {
+        public DateTime period_date { get; set; }
+    }
+
+    public class ScoringCoeffWeightsFields : IFields
+    {
+    }
+
+    public class ScoringExtFields : IFields
+    {
+        public string code { get; set; }
+        public IEnumerable<ScoringExtTransformed> Transformed { get; set; }
+        public IEnumerable<ScoringExtForecast> Forecasts { get; set; }
+    }
+
+    public class ScoringExtFieldsFields : IFields
+    {
+    }
+
+    public class ScoringExtForecast
+    {
+        public int? horizon { get; set; }
+    }
+
+    public class ScoringExtForecastBase
+    {
+    }
+
+    public class ScoringExtHistoryFields : IFields
+    {
+        public decimal? values { get; set; }
+        public long? fininstId { get; set; }
+        public string inn { get; set; }
+        public string ogrn { get; set; }
+        public string sector { get; set; }
+        public string source { get; set; }
+        public DateTime? last_reported_date { get; set; }
+        public DateTime? update_date { get; set; }
+        public int is_filtered { get; set; }
+    }
+
+    public class ScoringExtStatsFields : IFields
+    {
+    }
+
+    public class ScoringExtTransformed
+    {
+    }
+
+    public class ScoringFields : IFields
+    {
+        public string code { get; set; }
+        public long? fininstId { get; set; }
+    }
+
+    public class ScoringHistoryFields : IFields
+    {
+        public string code { get; set; }
+        public DateTime? last_reported_date { get; set; }
+        public long? fininstId { get; set; }
+    }
+
+    public enum ScoringModel
+    {
+        CorporatesIfrs,
+    }
+
+    public enum ScoringResult
+    {
+    }
+
+    public class ScoringScaleFields : IFields
+    {
+    }
+
+    public class ScoringSectorWeightsFields : IFields
+    {
+    }
+
+    public class ScoringSlopesResponse
+    {
+        public decimal? slope { get; set; }
+    }
+
+    public enum ScoringSource
+    {
+        Efir,
+    }
+
+    public class ScoringStatsFields : IFields
+    {
+    }
+
+    public class ScoringTransformant
+    {
+    }
+
+    public class ScoringTransformantsResponse
+    {
+        public IEnumerable<ScoringTransformant> transformants { get; set; }
+    }
+}

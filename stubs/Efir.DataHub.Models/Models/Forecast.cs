@@ -1,0 +1,32 @@
+// Stand-in for the DataHub service's model package (Efir.DataHub.Models), which its maker does not serve:
+// only the types and members that the project uses, written from the project's callers.
+using Efir.DataHub.Models.Models;
+
+namespace Efir.DataHub.Models.Models.Forecast
+{
+    public class AnalystsFields : IFields
+    {
+        public string name_rus { get; set; }
+    }
+
+    public class EmitentsFields : IFields
+    {
+    }
+
+    public class MarketMakersFields : IFields
+    {
+        public int id { get; set; }
+    }
+
+    public class PriceConsensusFields : IFields
+    {
+    }
+
+    public class SecuritiesFields : IFields
+    {
+    }
+
+    public class TargetPricesFields : IFields
+    {
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for the DataHub service's model package (Efir.DataHub.Models), which its maker does not serve:
+// only the types and members that the project uses, written from the project's callers.
+using System;
+using Efir.DataHub.Models.Models.Affiliates;
+using Efir.DataHub.Models.Requests.V2;
+
+namespace Efir.DataHub.Models.Requests.V2.Affiliates
+{
+    public class CompanyGroupRelationsRequest : PagedRequest
+    {
+        public CompanyGroupsResultTypeAffilates? ResultTypeId { get; set; }
+        public DateTime? ActualDate { get; set; }
+    }
+
+    public class ListRequest : Request
+    {
+        public DateTime ActualDate { get; set; }
+    }
+
+    public class ReportsRequest : Request
+    {
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the DataHub service's model package (Efir.DataHub.Models), which its maker does not serve:
+// only the types and members that the project uses, written from the project's callers.
+using Efir.DataHub.Models.Requests.V2;
+
+namespace Efir.DataHub.Models.Requests.V2.Nsd
+{
+    public class CommonDataRequest : PagedRequest
+    {
+        public string filter { get; set; }
+    }
+
+    public class EmitentsRequest : PagedRequest
+    {
+        public string filter { get; set; }
+    }
+}
