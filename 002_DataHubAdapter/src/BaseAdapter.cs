@@ -1,7 +1,10 @@
 using RennoTra;
 using RennoTra.Models;
+using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace DataHubAdapter
 {
@@ -36,5 +39,28 @@ namespace DataHubAdapter
         /// source.
         /// </summary>
         protected CancellationToken DefaultToken => _cancellation.GetToken();
+
+        /// <summary>
+        /// Выполняет каждый запрос отдельно (параллельно, до конца пакета независимо от ошибок) и
+        /// собирает ответы и ошибки. Отмена <paramref name="token"/> прекращает запуск оставшихся запросов.
+        /// </summary>
+        protected async Task<BatchQueryResult<TRequest, TResponse>> FetchEachAsync<TRequest, TResponse>(
+            IEnumerable<TRequest> requests, Func<TRequest, Task<IQueryResult<TResponse>>> fetch, CancellationToken token)
+        {
+            var result = new BatchQueryResult<TRequest, TResponse>();
+            await requests.ForEachAsync(async (request, t) =>
+            {
+                var response = await fetch(request).ConfigureAwait(false);
+                lock (result)
+                {
+                    if (response.Success)
+                        result.Values.Add(response.Value);
+                    else
+                        result.Errors[request] = response.Exception?.Message;
+                }
+                return true;
+            }, token).ConfigureAwait(false);
+            return result;
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
+using Efir.DataHub.Models.Models.System;
 using RennoTra.Models.Connection;
 
 namespace DataHubAdapter
@@ -61,6 +62,17 @@ namespace DataHubAdapter
 				httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token.ToString());
 			// With an invalid token the client is returned without an Authorization header.
 			return httpClient;
+		}
+
+		/// <summary>
+		/// Выполняет запрос ping к серверу из настроек без авторизации (с ожиданием ответа)
+		/// </summary>
+		public static PingResponse GetPing(this ConnectionSettings settings)
+		{
+			using (var client = settings.GetUnauthorizedHttpClient())
+			{
+				return Task.Run(() => client.GetPingAsync()).Result;
+			}
 		}
 
 		internal static HttpClient GetUnauthorizedHttpClient(this ConnectionSettings settings)

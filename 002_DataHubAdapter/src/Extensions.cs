@@ -1,5 +1,5 @@
 using BondCalculator.AccruedInterest.Models;
-using Efir.DataHub.Models.Models.Affilaites;
+using Efir.DataHub.Models.Models.Affiliates;
 using Efir.DataHub.Models.Models.Bond;
 using Efir.DataHub.Models.Models.Rating;
 using Efir.DataHub.Models.Requests.V2.Affiliates;

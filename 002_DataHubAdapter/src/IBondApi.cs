@@ -45,6 +45,16 @@ namespace DataHubAdapter
         Task<IQueryResult<IEnumerable<CovenantsInfoFieldsEx>>> CovenantInfoAsync(CovenantRequest request);
 
         /// <summary>
+        /// Получить данные о Covenant-условиях облигаций по каждому запросу; первая ошибка - ошибка всего пакета
+        /// </summary>
+        Task<IQueryResult<IEnumerable<CovenantsInfoFieldsEx>>> CovenantsInfoAsync(IEnumerable<CovenantRequest> requests);
+
+        /// <summary>
+        /// Пустые строки параметров дат для кодов, не найденных в кэше, с описанием причины
+        /// </summary>
+        Task<IEnumerable<RennoTra.Models.DateParamsTableFieldsEx>> DateOptionsTableEmptyAsync(IEnumerable<KeyValuePair<TypedId, RennoTra.Caches.FindResult>> notFound);
+
+        /// <summary>
         /// Опционы на дату
         /// </summary>
         /// <typeparam name="TRequest">Запрос</typeparam>

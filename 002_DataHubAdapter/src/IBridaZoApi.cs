@@ -15,7 +15,7 @@ namespace DataHubAdapter
     public interface IBridaZoApi
     {
         //Получение календарных данных по последнему купону, дата выплаты нового купона, прогнозы ставки и т.д.
-        Task<IQueryResult<IEnumerable<Efir.DataHub.Models.Models.Bond.TimeTableFields>>> CalendarAsync(
+        Task<IQueryResult<IEnumerable<Efir.DataHub.Models.Models.Bond.TimeTableFields>>> CalendarV2Async(
             CalendarRequest request);
 
         //Расчет параметров кривой бескупонной доходности
@@ -36,6 +36,6 @@ namespace DataHubAdapter
         /// accept a token.
         /// </summary>
         Task<IQueryResult<IEnumerable<EmitentsFieldsReduced>>> SelectCompaniesCacheAsync(EmitentsCacheRequest request, CancellationToken? token = null);
-        Task<IQueryResult<IEnumerable<GroupedFieldDescription>>> GetMetadataAsync(MetadataRequest request);
+        Task<IQueryResult<IEnumerable<GroupedFieldDescription<MetadataField>>>> GetMetadataAsync(MetadataRequest request);
     }
 }

@@ -20,6 +20,11 @@ namespace DataHubAdapter
         Task<IQueryResult<IEnumerable<ActionsFields>>> ActionsAsync(ActionsRequest request, CancellationToken? token = default);
 
         /// <summary>
+        /// Корпоративные действия с токеном отмены по умолчанию (с ожиданием ответа)
+        /// </summary>
+        IQueryResult<IEnumerable<ActionsFields>> GetActionsDefault(ActionsRequest request);
+
+        /// <summary>
         /// Список показателей по корпорантивному действию 
         /// </summary>
         /// <param name="request">Параметры списка показателей</param>

@@ -7,7 +7,7 @@ using Efir.DataHub.Models.Models.Dfa;
 using Efir.DataHub.Models.Requests.V2.Dfa;
 using RennoTra.Models;
 using RennoTra.Models.DhModelsExtensions;
-using CommonClassificationRequest = Efir.DataHub.Models.Requests.CommonClassificationRequest;
+using CommonClassificationRequest = DataHubAdapter.CommonClassificationRequest;
 
 namespace DataHubAdapter
 {

@@ -3,6 +3,9 @@ using System.Threading.Tasks;
 using Efir.DataHub.Models.Models.Info;
 using Efir.DataHub.Models.Requests.V2.Info;
 using Efir.DataHub.Models.Models.Dictionary;
+using RennoTra.Models;
+using EmitentCategoryFields = Efir.DataHub.Models.Models.Dictionary.EmitentCategoryFields;
+using FintoolCategoryFields = Efir.DataHub.Models.Models.Dictionary.FintoolCategoryFields;
 
 namespace DataHubAdapter
 {

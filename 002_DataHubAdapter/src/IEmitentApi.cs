@@ -246,7 +246,7 @@ namespace DataHubAdapter
         /// </summary>
         /// <param name="request">Запрос мультипликаторов</param>
         /// <returns>Мультипликаторы инструмента </returns>
-        Task<IQueryResult<IEnumerable<MultipliersFieldsEx>>> MultipliersAsync(MultipliersRequest request);
+        Task<IQueryResult<IEnumerable<MultipliersFieldsEx>>> GetMultipliersAsync(MultipliersRequest request);
 
         /// <summary>
         /// Получить статистику торгов по мультипликаторам за период

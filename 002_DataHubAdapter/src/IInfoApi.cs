@@ -66,6 +66,10 @@ namespace DataHubAdapter
 
 		Task<IQueryResult<IEnumerable<ProfParticipantsFields>>> ProfParticipantsAsync();
         Task<IQueryResult<ResidualFaceValueResponse>> ResidualFaceValueAsync(ResidualFaceValueRequest request);
+        /// <summary>
+        /// Остаточная номинальная стоимость по каждому запросу пакета (без ответов на неуспешные запросы)
+        /// </summary>
+        Task<IEnumerable<ResidualFaceValueResponse>> GetResidualFaceValueAsync(IEnumerable<ResidualFaceValueRequest> requests, CancellationToken cancellationToken);
         Task<IQueryResult<IEnumerable<SecuritiesFields>>> SecuritiesAsync();
 
 		Task<IQueryResult<IEnumerable<ShareDividendFields>>> ShareDividendAsync(ShareDividendRequestExt request);
@@ -95,6 +99,12 @@ namespace DataHubAdapter
 		Task<IQueryResult<IEnumerable<FintoolCategoryValueFields>>> FintoolCategoryValueAsync(IEnumerable<long> fintoolIds, IEnumerable<int> categoryTypeIds = null);
 
 		Task<IQueryResult<IEnumerable<TimeTableV2FieldsEx>>> CalendarV2Async(CalendarV2Request request);
+
+		/// <summary>
+		/// Платёжный календарь для кэша: по инструментам (null - по всем) и типам событий (null - по всем),
+		/// с событиями начиная с даты последнего обновления (null - все)
+		/// </summary>
+		Task<IEnumerable<TimeTableV2FieldsEx>> TimeTableCacheAsync(IEnumerable<long> fintoolIds, IEnumerable<string> eventTypes, DateTime? updateDate);
 
 		/// <summary>
 		/// Securities deleted as of the given date.

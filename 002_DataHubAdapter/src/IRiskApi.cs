@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using Efir.DataHub.Models.Models.Risk;
 using Efir.DataHub.Models.Requests.V2.Risk;
@@ -86,5 +87,17 @@ namespace DataHubAdapter
         Task<IQueryResult<IEnumerable<RiskGroupParamsListFields>>> RiskGroupParamsListAsync();
         //Вычет из стоимости обеспечения сделки РЕПО 139.1.1.17 Положения Банка России №242-П
         Task<IQueryResult<RepoDiscount139Response>> RepoDiscount139Async(string isin, DateTime date, bool useFrozenDates = false);
+        //Амортизации по каждому запросу пакета (ошибки собираются, не прерывая пакет)
+        Task<BatchQueryResult<AmortisationsRequest, AmortisationsResponse>> GetAmortisationAsync(IEnumerable<AmortisationsRequest> requests, CancellationToken cancellationToken);
+        //Параметры ПФИ по каждому запросу пакета (без ответов на неуспешные запросы)
+        Task<IEnumerable<PfiParamsResponseEx>> GetPfiParamsAsync(IEnumerable<PfiParamsRequestEx> requests, CancellationToken cancellationToken);
+        //Справедливая стоимость по каждому запросу пакета (без ответов на неуспешные запросы)
+        Task<IEnumerable<FairValueResponseEx>> GetFairValueAsync(IEnumerable<FairValueRequestEx> requests, CancellationToken cancellationToken);
+        //Замороженные параметры групп риска по каждому запросу пакета (без ответов на неуспешные запросы)
+        Task<IEnumerable<FrozenRiskParam>> GetFrozenRiskGroupParamsAsync(IEnumerable<FrozenRiskGroupParamRequest> requests, CancellationToken cancellationToken);
+        //Параметры ПФИ по инструментам; первая ошибка - ошибка всего пакета
+        Task<IQueryResult<IEnumerable<PfiParamsResponseEx>>> GetPfiParamsFintoolAsync(PfiParamsRequestEx[] requests);
+        //Стоимости опционов; первая ошибка - ошибка всего пакета
+        Task<IQueryResult<IEnumerable<OptionValuesFieldsEx>>> GetOptionValuesAsync(OptionValuesRequestEx[] requests);
     }
 }

@@ -1,6 +1,7 @@
 using Efir.DataHub.Models;
 using Efir.DataHub.Models.Models.Indicator;
 using Efir.DataHub.Models.Models.Rating;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 

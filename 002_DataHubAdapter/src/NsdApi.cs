@@ -3,6 +3,7 @@ namespace DataHubAdapter
     using Efir.DataHub.Models.Requests.V2.Nsd;
     using RennoTra.LocalStorage;
     using RennoTra.Models;
+    using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Net.Http;

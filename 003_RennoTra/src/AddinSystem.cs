@@ -282,7 +282,7 @@ namespace RennoTra
                 if (!BaseParamsParser.TryParse(codes, out TypedId[] ids))
                     throw new ArgumentException("Список кодов указан некорректно");
 
-                return new TableResult(GetCacheItems(cType, ids));
+                return new TableResult(GetCacheItems(cType, ids), new ErrorMessage(null));
             }
             catch(Exception e)
             {

@@ -4,6 +4,9 @@ using RennoTra.Providers;
 using System;
 using AutoMapper.Configuration;
 using Common;
+using System.Reflection;
+using RennoTra.Common;
+using RennoTra.Helpers;
 
 namespace RennoTra
 {
@@ -38,5 +41,13 @@ namespace RennoTra
         /// Resolved from the container when each COM instance is constructed.
         /// </summary>
         private readonly IBankBaselComProvider _provider = Container.Resolve<IBankBaselComProvider>();
+
+        [Description("Получить классификацию банков по классам Базель III")]
+        public ITableResult GetBankBaselClassByIds(object fininstIds, DateTime dateFrom, DateTime dateTo, [Optional] [DefaultParameterValue(null)] string filter)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetBankBaselClassByIdsAsync, fininstIds, dateFrom, dateTo, filter).GetTableResult();
+
+        [Description("Получить классификацию банков по классам Базель III")]
+        public ITableResult GetBankBaselClassByCodes(object codes, DateTime dateFrom, DateTime dateTo, [Optional] [DefaultParameterValue(null)] string filter)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetBankBaselClassByCodesAsync, codes, dateFrom, dateTo, filter).GetTableResult();
     }
 }

@@ -89,7 +89,7 @@ namespace RennoTra
         /// <param name="func">Основной метод логики работы в контроллере</param>
         /// <param name="arguments">Список аргументов вызова</param>
         /// <returns>CallResult с результатами работы метода IBondComApi</returns>
-        public static CallResult MakeComCallAsync<TFunc>(this MethodBase classMethod, IComHelper errorsCatcher, TFunc func, params object[] arguments) where TFunc : Delegate
+        public static CallResult MakeComCallAsync<TFunc>(this MethodBase classMethod, IComHelper errorsCatcher, TFunc func, params object[] arguments) where TFunc : MulticastDelegate
         {
             var callInfo = classMethod.PrepareComCall(errorsCatcher, arguments);
             return callInfo.ReturnCallAsync(func);

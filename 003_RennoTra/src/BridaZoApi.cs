@@ -11,6 +11,7 @@ using DataHubAdapter;
 using Common;
 
 using BridaZo.Common;
+using RennoTra.Models;
 
 namespace RennoTra
 {
@@ -73,5 +74,46 @@ namespace RennoTra
 
             return Data.SendUnknownCodes(typedCodes, header, phone, email);
         }
+
+        [Description("Возвращает классификатор инструментов по одному, двум или трем уровням иерархии")]
+        public ITableResult GetSecQualifier(int depth)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetSecQualifierAsync, depth).GetTableResult();
+
+        [Description("Возвращает значения енумератора и их описания.")]
+        public ITableResult GetEnumValues(string name)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetEnumValuesAsync, name).GetTableResult();
+
+        [Description("Возвращает данные для расчета Value at Risk и Expected Shortfall")]
+        public object GetVaRData(string id, DateTime date, [Optional, DefaultParameterValue(0.99)] double alpha, [Optional, DefaultParameterValue(10)] int tVar, [Optional, DefaultParameterValue(false)] bool curRisk, [Optional, DefaultParameterValue(null)] string fields, [Optional, DefaultParameterValue(-1)] int modelId, bool lastKnownData = true)
+            => MethodBase.GetCurrentMethod().PrepareComCall(this, id, date, alpha, tVar, curRisk, fields, modelId, lastKnownData).ReturnComCall(out _, _provider.GetVaRData);
+
+        [Description("Возвращает двумерный массив - корреляционную матрицу факторов риска VaR")]
+        public object GetVaRMatrix([Optional, DefaultParameterValue(-1)] int modelId, [Optional, DefaultParameterValue(null)] object date, [Optional, DefaultParameterValue(0)] int matrixType, [Optional, DefaultParameterValue(null)] object riskFactors)
+            => MethodBase.GetCurrentMethod().PrepareComCall(this, modelId, date, matrixType, riskFactors).ReturnComCall(out _,
+                (long model, DateTime d, MatrixType type, int[] factors) => _provider.GetVaRMatrix(model == -1 ? null : (long?)model, d, type, factors));
+
+        [Description("Расчет точки G-curve Мосбиржи")]
+        public IGCurvePoint GCurve(object date, [Optional, DefaultParameterValue(90)] object days)
+            => MethodBase.GetCurrentMethod().PrepareComCall(this, date, days).ReturnComCall(out _, _provider.GCurve<GCurvePoint>) as IGCurvePoint;
+
+        [Description("Расчет G-спреда к КБД Мосбиржи")]
+        public object GSpread(string id, object calcDate, [Optional, DefaultParameterValue(null)] object curveDate, [Optional, DefaultParameterValue("YIELD_AGG")] object yieldType)
+            => MethodBase.GetCurrentMethod().PrepareComCall(this, id, calcDate, curveDate, yieldType).ReturnComCall(out _, _provider.GSpread);
+
+        [Description("Проверяет, входит ли страна в одно или несколько объединений")]
+        public bool CheckUnion(string oksmCode, object unions)
+            => MethodBase.GetCurrentMethod().PrepareComCall(this, oksmCode, unions).ReturnComCall(out _, _provider.CheckUnion) is true;
+
+        [Description("Расчет кривых доходности")]
+        public object YCurve([Optional, DefaultParameterValue(null)] object beginDate, object endDate, [Optional, DefaultParameterValue("RU")] string curveName, [Optional, DefaultParameterValue("Y")] string typeYield, [Optional, DefaultParameterValue("Y")] string typePeriod, [Optional, DefaultParameterValue(null)] object periods)
+            => MethodBase.GetCurrentMethod().PrepareComCall(this, beginDate, endDate, curveName, typeYield, typePeriod, periods).ReturnComCall(out _, _provider.YCurve);
+
+        [Description("Возвращает данные отчета по рыночной активности")]
+        public ITableResult GetMarketActivity(object instrumentsCodes, object tradeSites, object periods, [Optional, DefaultParameterValue(null)] object date)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetMarketActivityAsync, instrumentsCodes, tradeSites, periods, date).GetTableResult();
+
+        [Description("Возвращает параметры КБД за заданный период")]
+        public ITableResult GetGCurveParams(object dateFrom = null, object dateTo = null)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _bondComProvider.GetGCurvePeriodAsync, dateFrom, dateTo).GetTableResult();
     }
 }

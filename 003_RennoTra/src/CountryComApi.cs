@@ -2,6 +2,9 @@ using RennoTra.Models;
 using RennoTra.Providers;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
+using System.Reflection;
+using RennoTra.Common;
+using RennoTra.Helpers;
 
 namespace RennoTra
 {
@@ -20,5 +23,13 @@ namespace RennoTra
         /// once per instance and kept.
         /// </summary>
         private readonly ICountryComProvider _provider = Container.Resolve<ICountryComProvider>();
+
+        [Description("Возвращает список стран")]
+        public ITableResult GetCountries([Optional] [DefaultParameterValue(null)] object codes)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetCountriesAsync, codes).GetTableResult();
+
+        [Description("Возвращает список валют")]
+        public ITableResult GetCurrencies([Optional] [DefaultParameterValue(null)] object codes, [Optional] [DefaultParameterValue(null)] object date, [Optional] [DefaultParameterValue(true)] bool addKKV)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetCurrenciesAsync, codes, date, addKKV).GetTableResult();
     }
 }

@@ -3,6 +3,9 @@ using RennoTra.Providers;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
+using System.Reflection;
+using RennoTra.Common;
+using RennoTra.Helpers;
 
 namespace RennoTra
 {
@@ -21,5 +24,25 @@ namespace RennoTra
         /// this object.
         /// </summary>
         private readonly IDictionaryComProvider _provider = Container.Resolve<IDictionaryComProvider>();
+
+        [Description("Возвращает справочник литеров")]
+        public ITableResult GetLiterList()
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetLiterListAsync).GetTableResult();
+
+        [Description("Возвращает категории компаний")]
+        public ITableResult GetEmitentCategory()
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetEmitentCategoryAsync).GetTableResult();
+
+        [Description("Возвращает категории инструментов")]
+        public ITableResult GetFintoolCategory()
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetFintoolCategoryAsync).GetTableResult();
+
+        [Description("Возвращает типы категорий компаний")]
+        public ITableResult GetEmitentTypeCategory()
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetEmitentTypeCategoryAsync).GetTableResult();
+
+        [Description("Возвращает типы категорий инструментов")]
+        public ITableResult GetFintoolTypeCategory()
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetFintoolTypeCategoryAsync).GetTableResult();
     }
 }

@@ -60,7 +60,7 @@ namespace RennoTra
 		[Description("Возвращает перечень методов датахаба, к которым пользователь имеет доступ")]
 		public ITableResult GetSubscriptions()
 		{
-			var callInfo = this.PrepareComCall(MethodBase.GetCurrentMethod());
+			var callInfo = MethodBase.GetCurrentMethod().PrepareComCall(this);
 
 			// Unlike HasRole and HasPrivilege, failures are not thrown to the COM caller but
 			// returned inside the result.

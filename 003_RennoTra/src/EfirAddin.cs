@@ -44,6 +44,10 @@ namespace RennoTra
             _logger = Container.Resolve<IAddInLogger>();
             _logger.Info(RS.AddInStarting);
 
+            // The COM classes BondCalculator and CalriLinApi find their data sources here.
+            ComDataSource.Sources[nameof(BondCalculator.BondCalculatorDataSource)] = new BondCalculator.BondCalculatorDataSource(EfirContainer.Container);
+            ComDataSource.Sources[nameof(global::CalriLin.DataProvider.CalriLinCommand)] = new global::CalriLin.DataProvider.CalriLinCommand(EfirContainer.Container);
+
             Session = OpenSession(false);
 
             var appSettings = EfirContainer.AppSettings;

@@ -27,6 +27,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
+using RennoTra.UI.PagingForm;
 using TasksConsole = RennoTra.UI.TasksConsole;
 
 namespace RennoTra

@@ -7,6 +7,7 @@ namespace RennoTra
     using global::Common;
     using Efir.DataHub.Models.Models;
     using RennoTra.Common;
+    using System.Linq;
 
     public class EfirDataHubCommand : IEfirDataHubCommand
     {

@@ -11,6 +11,7 @@ using RennoTra.Commands;
 using RennoTra.Log;
 using RennoTra.UI;
 using NetOffice.ExcelApi;
+using RennoTra.UI.PagingForm;
 using Application = NetOffice.ExcelApi.Application;
 
 namespace RennoTra

@@ -5,6 +5,7 @@ using ExcelDna.Integration;
 using RennoTra.Providers;
 using RennoTra.SystemEx;
 using NetOffice.ExcelApi.Enums;
+using System.Linq;
 using TableExtensions = Common.TableExtensions;
 
 namespace RennoTra

@@ -2,6 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using RennoTra.Providers;
+using System.Reflection;
+using RennoTra.Common;
+using RennoTra.Helpers;
 
 namespace RennoTra
 {
@@ -14,5 +17,12 @@ namespace RennoTra
         /// </summary>
         private readonly IInfoComProvider _infoComProvider = EfirContainer.Resolve<IInfoComProvider>();
 
+        [Description("Возвращает выходные дни указанной организации")]
+        public ITableResult GetCompanyHolidays(object companyTypedId, object dateFrom = null, object dateTo = null)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _infoComProvider.GetCompanyHolidaysAsync, companyTypedId, dateFrom, dateTo).GetTableResult();
+
+        [Description("Возвращает выходные дни указанной страны")]
+        public ITableResult GetCountryHolidays(object countryTypedId, object dateFrom = null, object dateTo = null, bool onlyBannerDays = false)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _infoComProvider.GetCountryHolidaysAsync, countryTypedId, dateFrom, dateTo, onlyBannerDays).GetTableResult();
     }
 }

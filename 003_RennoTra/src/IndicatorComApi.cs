@@ -4,6 +4,9 @@ using System.Runtime.InteropServices;
 using RennoTra.ComApi.Interfaces;
 
 using RennoTra.Providers;
+using System.Reflection;
+using RennoTra.Common;
+using RennoTra.Helpers;
 
 namespace RennoTra
 {
@@ -21,5 +24,21 @@ namespace RennoTra
         /// provider is registered.
         /// </summary>
         private readonly IIndicatorComProvider _provider = Container.Resolve<IIndicatorComProvider>();
+
+        [Description("Возвращает индексы, в которые входит финансовый инструмент.")]
+        public ITableResult GetIndexesBySecurity(object id, object dateFrom = null, object dateTo = null, bool isActive = true)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetIndexesBySecurity, id, dateFrom, dateTo, isActive).GetTableResult();
+
+        [Description("Состав индексов по нескольким кодам")]
+        public ITableResult GetIndexConstituents(object ids, object dateFrom = null, object dateTo = null, bool isActive = true)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetIndexConstituentsAsync, ids, dateFrom, dateTo, isActive).GetTableResult();
+
+        [Description("Cправочник индикаторов")]
+        public ITableResult GetIndexes()
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, () => _provider.GetIndexesAsync()).GetTableResult();
+
+        [Description("Значения безрисковых кривых на дату")]
+        public ITableResult GetRiskFree(object date, string curveCode, int numDecimals = 4, string dateType = "ACTUAL")
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetRiskFreeAsync, date, curveCode, numDecimals, dateType).GetTableResult();
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -69,6 +70,16 @@ namespace RennoTra
             Telemetry.AddCOMRecord(System.Reflection.MethodBase.GetCurrentMethod(), TemplatesTelemetry);
             return ImporterCBReport.Import(worksheet);
         }
+
+		[Description("Рассчитывает стресс-тест")]
+		public IStressTestResult CalculateStressTest(object portfolioRange, [Optional][DefaultParameterValue(null)] object pfiRange, object scenariosRange, object date, object edition, object instrumentTypes, object pfiTypes, object gBondTypes, object cBondTypes, object shareTypes, object moneyTypes)
+		{
+			var (revaluation, pfiRevaluation, totals) = MethodBase.GetCurrentMethod().MakeComCallAsync(this, _stressTestProvider.CalcStressScenariosAsync,
+					portfolioRange, pfiRange, scenariosRange, date, edition, instrumentTypes, pfiTypes, gBondTypes, cBondTypes, shareTypes, moneyTypes)
+				.GetValue<(IEnumerable<StressTestProvider.BaseStressResult>, IEnumerable<StressTestProvider.BaseStressResult>, IEnumerable<StressTestProvider.BaseStressResult>)>();
+			// Without PFI types the provider gives no PFI revaluation.
+			return new StressTestResult { Revaluation = revaluation.GetTableResult(), PfiRevaluation = pfiRevaluation?.GetTableResult(), Totals = totals.GetTableResult() };
+		}
 
 		/// <summary>
 		/// Resolved from the container when the instance is created.

@@ -4,6 +4,9 @@ using System.Runtime.InteropServices;
 using RennoTra.ComApi.Interfaces;
 
 using RennoTra.Providers;
+using System.Reflection;
+using RennoTra.Common;
+using RennoTra.Helpers;
 
 namespace RennoTra
 {
@@ -20,5 +23,17 @@ namespace RennoTra
 		/// Resolved from the container when the instance is created.
 		/// </summary>
 		private readonly IMarkingProvider _provider = Container.Resolve<IMarkingProvider>();
+
+		[Description("Cправочник кодов, используемых для значений маркировки")]
+		public ITableResult GetCodes(object date = null)
+			=> MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetCodesAsync, date).GetTableResult();
+
+		[Description("Справочник правил выполнения маркировки")]
+		public ITableResult GetRules(string filter = null)
+			=> MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetRulesAsync, filter).GetTableResult();
+
+		[Description("Информация о маркировках инструментов, отрезки действия которых пересекаются с заданным")]
+		public ITableResult GetValues(object instrumentTypedIds, object dateFrom = null, object dateTo = null, string filter = null)
+			=> MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetValuesAsync, instrumentTypedIds, dateFrom, dateTo, filter).GetTableResult();
 	}
 }

@@ -4,6 +4,10 @@ using System.Runtime.InteropServices;
 using RennoTra.ComApi.Interfaces;
 
 using RennoTra.Providers;
+using System;
+using System.Reflection;
+using RennoTra.Common;
+using RennoTra.Helpers;
 
 namespace RennoTra
 {
@@ -20,5 +24,21 @@ namespace RennoTra
 		/// Resolved from the container when the instance is created.
 		/// </summary>
 		private readonly IMifidComProvider _provider = Container.Resolve<IMifidComProvider>();
+
+		[Description("Возвращает статистику сделок за указанный период времени")]
+		public ITableResult GetTradeStatsAggregated(object codes, DateTime tradeDateStart, object tradeDateEnd = null, object actualOnDate = null, object tradeGroupCode = null, bool useFilters = false, bool useRestoredVolumes = true)
+			=> MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetTradeStatsAggregatedAsync, codes, tradeDateStart, tradeDateEnd, actualOnDate, tradeGroupCode, useFilters, useRestoredVolumes).GetTableResult();
+
+		[Description("Возвращает характеристики фильтров")]
+		public ITableResult GetTradeFilters(object codes, DateTime tradeDateStart, object tradeDateEnd = null, object actualOnDate = null)
+			=> MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetTradeFiltersAsync, codes, tradeDateStart, tradeDateEnd, actualOnDate).GetTableResult();
+
+		[Description("Возвращает торговые статистики по календарным дням")]
+		public ITableResult GetTradeStatsByDays(object codes, DateTime tradeDateStart, object tradeDateEnd = null, object actualOnDate = null, object tradeGroupCode = null, bool useFilters = false, bool useRestoredVolumes = true)
+			=> MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetTradeStatsByDaysAsync, codes, tradeDateStart, tradeDateEnd, actualOnDate, tradeGroupCode, useFilters, useRestoredVolumes).GetTableResult();
+
+		[Description("Возвращает перечень бумаг с указанием самых ранних торговых дней, по которым есть статистика")]
+		public ITableResult GetTradeStatStartDates(object codes)
+			=> MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetTradeStatStartDatesAsync, codes).GetTableResult();
 	}
 }

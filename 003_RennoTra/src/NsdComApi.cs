@@ -3,6 +3,9 @@ using System.Runtime.InteropServices;
 
 using RennoTra.ComApi.Interfaces;
 using RennoTra.Providers;
+using System.Reflection;
+using RennoTra.Common;
+using RennoTra.Helpers;
 
 namespace RennoTra
 {
@@ -19,5 +22,13 @@ namespace RennoTra
 		/// Resolved from the container when the instance is created.
 		/// </summary>
 		private readonly INsdComProvider _provider = Container.Resolve<INsdComProvider>();
+
+		[Description("Возвращает общие данные по инструментам из базы НРД")]
+		public ITableResult GetCommonData(object codes = null)
+			=> MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetCommonDataAsync, codes).GetTableResult();
+
+		[Description("Возвращает данные эмитентов из базы НРД")]
+		public ITableResult GetNsdEmitents(object companyCodes = null)
+			=> MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetNsdEmitentsAsync, companyCodes).GetTableResult();
     }
 }

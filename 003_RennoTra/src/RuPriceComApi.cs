@@ -7,6 +7,10 @@ using Common;
 using RennoTra.Providers;
 
 using BridaZo.Common;
+using System.Reflection;
+using RennoTra.Common;
+using RennoTra.Helpers;
+using Efir.DataHub.Models.Models.RUPrice;
 
 namespace RennoTra
 {
@@ -24,5 +28,11 @@ namespace RennoTra
         /// Resolved once per COM object instance.
         /// </summary>
         private readonly IRuPriceComProvider _provider = Container.Resolve<IRuPriceComProvider>();
+
+        [Description("Позволяет получить таблицу с историческими данными по одному или нескольким инструментам за заданный период времени")]
+        public ITableResult GetHistory([Optional, DefaultParameterValue(null)] object instrumentIds, [Optional, DefaultParameterValue(null)] object dateFrom, [Optional, DefaultParameterValue(null)] object dateTo, [Optional, DefaultParameterValue(null)] object version)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this,
+                (TypedId[] ids, DateTime? from, DateTime? to, RuPriceHistoryMethodVersion? v) => _provider.GetHistoryAsync(ids, from, to, v),
+                instrumentIds, dateFrom, dateTo, version).GetTableResult();
     }
 }

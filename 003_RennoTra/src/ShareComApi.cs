@@ -6,6 +6,8 @@ using RennoTra.Models;
 using RennoTra.Providers;
 
 using Common;
+using System.Reflection;
+using RennoTra.Common;
 
 namespace RennoTra
 {
@@ -22,5 +24,9 @@ namespace RennoTra
         /// Resolved from the container at construction.
         /// </summary>
         private readonly IMoexComProvider _provider = Container.Resolve<IMoexComProvider>();
+
+        [Description("Возвращает сведения о дивидендной доходности, получаемые с Московской Биржи")]
+        public ITableResult MoexDividendYield(object codes)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetDividendYieldAsync, codes).GetTableResult();
     }
 }

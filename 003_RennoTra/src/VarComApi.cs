@@ -7,6 +7,7 @@ using RennoTra.Helpers;
 using RennoTra.Providers;
 
 using Common;
+using RennoTra.Common;
 
 namespace RennoTra
 {
@@ -48,10 +49,24 @@ namespace RennoTra
             }
 
             // Every row is treated as data, so the range passed must not include a header row.
-            var model = data.ToModel<VarPortfolioRow>(headers: false);
+            var model = data.ToModel<VarPortfolioRow>(withHeader: false);
             // TypedId is built after mapping from the Isin and Type columns.
             model.ForEach(v => v.TypedId = new TypedId(v.Isin, v.Type));
             return new VarPortfolio(model);
         }
+
+        [Description("Переоценка портфеля")]
+        public double GetRevaluation(object portfolio, object date, double alpha, int tVar, bool curRisk)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.GetPortfolioRevaluationAsync, portfolio, date, alpha, tVar, curRisk).GetValue<double>();
+
+        [Description("Расчет величины X, числа превышений переоценки портфеля над VaR на заданной глубине")]
+        public double GetAdjustedVarError(object portfolio, int depth, object date, double alpha, bool curRisk)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this,
+                (object[,] p, int d, DateTime calcDate, double a, bool risk) => _provider.GetExceedanceAsync(p, calcDate, a, risk, d),
+                portfolio, depth, date, alpha, curRisk).GetValue<double>();
+
+        [Description("Выгружает историю торгов по портфелю")]
+        public ITableResult GetArchiveHistory(IVarPortfolio portfolio, DateTime from, DateTime to, string step = "D", string sort = "TIME=D", bool official = false)
+            => MethodBase.GetCurrentMethod().MakeComCallAsync(this, _provider.ArchiveHistoryAsync<IVarPortfolioRow>, portfolio, from, to, step, sort, official).GetTableResult();
     }
 }

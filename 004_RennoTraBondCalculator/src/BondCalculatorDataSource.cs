@@ -79,7 +79,7 @@ namespace RennoTra.BondCalculator
                 data,
                 usePayDate: usePayDate,
                 useFixDate: useFixDate,
-                shiftInDays: shiftInDays,
+                shiftDays: shiftInDays,
                 couponMethod: CouponMethod.Original,
                 epsilon: epsilon,
                 commission: commission,

@@ -297,5 +297,12 @@ namespace RennoTra.LocalStorage
                 return GetDBRepository<IDfaInstrumentsRepository>(() => new DfaInstrumentsRepository(this));
             }
         }
+        public IUserConfigurationRepository UserConfigurationRepository
+        {
+            get
+            {
+                return GetDBRepository<IUserConfigurationRepository>(() => new UserConfigurationRepository(this));
+            }
+        }
     }
 }

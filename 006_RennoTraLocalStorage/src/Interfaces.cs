@@ -34,6 +34,7 @@ namespace RennoTra.LocalStorage
         ISubscriptionRolesRepository SubscriptionRolesRepository { get; }
         ITelemetryRepository TelemetryRepository { get; }
         ITradingInstrumentsRepository TradingInstrumentsRepository { get; }
+        IUserConfigurationRepository UserConfigurationRepository { get; }
         IDfaInstrumentsRepository DfaInstrumentsRepository { get; }
         void CheckModelsVersion(Version currentVersion);
         IRepository<T> GetRepository<T>();

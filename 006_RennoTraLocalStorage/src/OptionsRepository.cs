@@ -1,4 +1,4 @@
-using Efir.DataHub.Models.Models.MOEX;
+using Efir.DataHub.Models.Models.Moex;
 using RennoTra.Models;
 
 namespace RennoTra.LocalStorage

@@ -1,4 +1,4 @@
-using Efir.DataHub.Models.Models.Listing;
+using Efir.DataHub.Models.Models.Info;
 using RennoTra.Models;
 
 namespace RennoTra.LocalStorage
@@ -10,6 +10,6 @@ namespace RennoTra.LocalStorage
         internal TradingInstrumentsRepository(IConnection connection) : base(connection) { }
 
         public override string RepoTableName => "dh_InfoInstruments";
-        public override string PrimaryKey => nameof(InstrumentsFields.Id_iss);
+        public override string PrimaryKey => nameof(InstrumentsFieldsEx.Id_iss);
     }
 }

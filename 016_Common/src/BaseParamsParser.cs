@@ -21,7 +21,7 @@ namespace Common
         public const string AllItems = "*";
         public const string ExistingItems = "#";
 
-        public static bool IsMissing(object val)
+        public static bool IsMissing(this object val)
         {
             if (val == null)
                 return true;
@@ -1387,7 +1387,7 @@ namespace Common
 
         private static bool IsAddress(this string address) => address.StartsWith("=");
 
-        private static Worksheet GetWorksheet(ExcelReference reference)
+        public static Worksheet GetWorksheet(ExcelReference reference)
         {
             return SystemExtensions.SuppressException<Worksheet>(() =>
             {

@@ -100,6 +100,11 @@ namespace Common
         public TableExtensions.Orientation? Orientation { get; set; }
 
         /// <summary>
+        /// Вывод строкой: поля по столбцам, записи по строкам
+        /// </summary>
+        public bool IsRow => Orientation == TableExtensions.Orientation.Row;
+
+        /// <summary>
         /// Decided once: skipped if orientation is already set, either list is empty, or the counts
         /// match. Width and height are span differences, so caller B2:D5 gives 2 and 3. The result
         /// is horizontal only when these equal the object and field counts.

@@ -79,6 +79,16 @@ namespace Common
                 };
         }
 
+        /// <summary>
+        /// Строки умной таблицы в модели <typeparamref name="T"/>: колонки сопоставляются по заголовкам
+        /// из <see cref="ExcelColumnAttribute"/>; колонки без заголовка в таблице не заполняются.
+        /// </summary>
+        public static IList<T> ReadTable<T>(this ListObject listObject) where T : new()
+        {
+            var columns = ExcelTableReader.CreateMap<T>().Select(v => v.Value.Value);
+            return listObject.DataBodyRange.ToModel<T>(listObject.HeaderRowRange.GetMatchedHeaders(columns));
+        }
+
         public static MatchedTable FindTable(this Worksheet worksheet, IEnumerable<ExcelColumnAttribute> columns, string firstCaption)
         {
             if (worksheet == null || columns == null || firstCaption.IsNone())

@@ -46,7 +46,7 @@ namespace ExcelDna.Integration
         {
             var eval = NetOffice.ExcelApi.Application.FormulaEvaluator;
             var cell = Host.Sheet(caller.SheetId).Find(caller.RowFirst + 1, caller.ColumnFirst + 1);
-            if (eval != null && cell?.Formula != null) cell.Value = eval(caller.ToRange());
+            if (eval != null && cell?.Formula != null) cell.Value = eval(caller.ToCells());
         }
 
         private static string Key(object p) => p is IEnumerable e && !(p is string)

@@ -38,15 +38,15 @@ namespace ExcelDna.Integration
         public List<ExcelReference> InnerReferences => _areas ?? new List<ExcelReference> { this };
 
         /// <summary>The value of the cell, or an object[,] of the values of a block.</summary>
-        public object GetValue() => Values.FromCell(ToRange().Value);
+        public object GetValue() => Values.FromCell(ToCells().Value);
 
         public bool SetValue(object value)
         {
-            ToRange().Value = Values.ToCell(value);
+            ToCells().Value = Values.ToCell(value);
             return true;
         }
 
-        internal Range ToRange() => Host.Range(Host.Sheet(SheetId), RowFirst, ColumnFirst, RowLast, ColumnLast);
+        internal Range ToCells() => Host.Range(Host.Sheet(SheetId), RowFirst, ColumnFirst, RowLast, ColumnLast);
 
         public bool Equals(ExcelReference other) => other != null && RowFirst == other.RowFirst && RowLast == other.RowLast
             && ColumnFirst == other.ColumnFirst && ColumnLast == other.ColumnLast && SheetId == other.SheetId;

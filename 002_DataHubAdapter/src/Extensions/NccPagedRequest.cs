@@ -33,6 +33,11 @@ namespace DataHubAdapter.Extensions
         /// Количество
         /// </summary>
         public int? count { get; set; }
+
+        /// <summary>
+        /// Дата расчёта
+        /// </summary>
+        public DateTime? Date { get; set; }
     }
 
     /// <summary>

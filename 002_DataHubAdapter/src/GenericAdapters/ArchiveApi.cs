@@ -11,7 +11,6 @@ using Efir.DataHub.Models.Models.Archive;
 using Efir.DataHub.Models.Requests;
 using Efir.DataHub.Models.Requests.V2.Archive;
 using RennoTra.Models;
-using static RennoTra.Models.ModelsExtensions;
 
 namespace DataHubAdapter.GenericAdapters
 {

@@ -1,5 +1,5 @@
 using Efir.DataHub.Models.Models.Bond;
-using Efir.DataHub.Models.Responses;
+using RennoTra.Caches;
 using RennoTra.Models;
 using System;
 using System.Collections.Generic;
@@ -50,14 +50,14 @@ namespace DataHubAdapter.GenericAdapters
                                             : "-1";
 
             return AddToCache<CalculateBondExRequestExt, TResponse>(
-                "CalculateBondEx", DefaultToken, request, Client.Post);
+                "CalculateBondEx", DefaultToken, request, Client.Post<IEnumerable<TResponse>>);
         }
 
         public Task<IQueryResult<IEnumerable<TResponse>>> CalculateBondMultiAsync<TResponse>(
             CalculateBondMultiRequest request) where TResponse : CalculateBondMultiResponse, new()
         {
             return AddToCache<CalculateBondMultiRequest, TResponse>(
-                "CalculateBondMulti", DefaultToken, request, Client.Post);
+                "CalculateBondMulti", DefaultToken, request, Client.Post<IEnumerable<TResponse>>);
         }
 
         [Cacheable]
@@ -65,7 +65,7 @@ namespace DataHubAdapter.GenericAdapters
             where TRequest : DateOptionsRequest, new()
             where TResponse : DateOptionsResponse, new()
         {
-            return AddToCache<TRequest, TResponse>("DateOptions", DefaultToken, request, Client.Post);
+            return AddToCache<TRequest, TResponse>("DateOptions", DefaultToken, request, Client.Post<TResponse>);
         }
 
         [Cacheable]
@@ -75,14 +75,14 @@ namespace DataHubAdapter.GenericAdapters
                 "DateOptionsFields",
                 DefaultToken,
                 new DateOptionsFieldsRequest(),
-                Client.Post);
+                Client.Post<IEnumerable<DateOptionsFieldsFields>>);
         }
 
         [Cacheable]
         public async Task<IQueryResult<IEnumerable<DateParamsTableFieldsEx>>> DateOptionsTableAsync(DateOptionsTableRequestEx request)
         {
             var result = await AddToCache<DateOptionsTableRequestEx, DateParamsTableFieldsEx>(
-                "DateOptionsTable", DefaultToken, request, Client.Post);
+                "DateOptionsTable", DefaultToken, request, Client.Post<IEnumerable<DateParamsTableFieldsEx>>);
 
             if (result.Fail)
                 return result;
@@ -136,7 +136,7 @@ namespace DataHubAdapter.GenericAdapters
         public Task<IQueryResult<IEnumerable<EmissionDocsFields>>> EmissionDocsAsync(string filter)
         {
             return AddToCache<EmissionDocsRequest, EmissionDocsFields>(
-                "EmissionDocs", DefaultToken, new EmissionDocsRequest { filter = filter }, Client.Post);
+                "EmissionDocs", DefaultToken, new EmissionDocsRequest { filter = filter }, Client.Post<IEnumerable<EmissionDocsFields>>);
         }
 
         public Task<IQueryResult<IEnumerable<ProgramsFields>>> ProgramsAsync(string filter = null)
@@ -153,7 +153,7 @@ namespace DataHubAdapter.GenericAdapters
             // The fintool id travels in the route segment, so no request body is sent; the cached
             // rows therefore carry no id and it is stamped back below.
             var result = await AddToCache<
-                CovenantRequest, CovenantsInfoFieldsEx>($"{request.fintoolId}/CovenantInfo", DefaultToken, null, Client.Post);
+                CovenantRequest, CovenantsInfoFieldsEx>($"{request.fintoolId}/CovenantInfo", DefaultToken, null, Client.Post<IEnumerable<CovenantsInfoFieldsEx>>);
 
             if (result.Fail)
                 return result;
@@ -170,6 +170,14 @@ namespace DataHubAdapter.GenericAdapters
                 }), result);
         }
 
+        public Task<IQueryResult<IEnumerable<CovenantsInfoFieldsEx>>> CovenantsInfoAsync(IEnumerable<CovenantRequest> requests)
+            => AllPagesFetcher.FetchAsync(requests, CovenantInfoAsync).ValueOrFail();
+
+        public Task<IEnumerable<DateParamsTableFieldsEx>> DateOptionsTableEmptyAsync(IEnumerable<KeyValuePair<TypedId, FindResult>> notFound)
+            => Task.FromResult<IEnumerable<DateParamsTableFieldsEx>>(notFound
+                .Select(v => v.Key.NewBlancRequestedItem<DateParamsTableFieldsEx>(v.Value.GetEnumDescription(), true))
+                .ToList());
+
         [Cacheable]
         public Task<IQueryResult<IEnumerable<GCurveOFZResponseEx>>> GCurveOfzAsync(IEnumerable<DateTime> dates)
         {
@@ -177,7 +185,7 @@ namespace DataHubAdapter.GenericAdapters
             // service once. An empty date list sends nothing.
             return AllPagesFetcher
                 .FetchAsync(dates.Select(d => new GCurveOFZRequest { Date = d }), r => AddToCache<
-                GCurveOFZRequest, GCurveOFZResponseEx>("g-curve-ofz", DefaultToken, r, Client.Post))
+                GCurveOFZRequest, GCurveOFZResponseEx>("g-curve-ofz", DefaultToken, r, Client.Post<GCurveOFZResponseEx>))
                 .ValueOrFail();
         }
 
@@ -195,7 +203,7 @@ namespace DataHubAdapter.GenericAdapters
                      ShowFuturePeriods = showFuturePeriods
                  }), batch => AddToCache<
                      FloaterDataRequest, FloaterDataFields>("FloaterData", DefaultToken, batch,
-                     Client.Post))
+                     Client.Post<IEnumerable<FloaterDataFields>>))
                .ValueOrFail();
         }
 

@@ -32,7 +32,7 @@ namespace DataHubAdapter.GenericAdapters
         }
 
         /// <inheritdoc/>>
-        public async Task<IQueryResult<IEnumerable<TimeTableFields>>> CalendarAsync(CalendarRequest request)
+        public async Task<IQueryResult<IEnumerable<TimeTableFields>>> CalendarV2Async(CalendarRequest request)
         {
             // The calendar endpoint returns a wrapper, so only its TimeTableFields list is passed
             // on; on failure the exception is kept only if it is a DataHubException, otherwise the
@@ -46,7 +46,7 @@ namespace DataHubAdapter.GenericAdapters
         /// <inheritdoc/>
         [Cacheable(Method = nameof(GCurveAsync))]
         public Task<IQueryResult<GCurveOFZResponse>> GCurveAsync(GCurveOFZRequest request) =>
-            AddToCache<GCurveOFZRequest, GCurveOFZResponse>("g-curve-ofz", DefaultToken, request, Client.Post);
+            AddToCache<GCurveOFZRequest, GCurveOFZResponse>("g-curve-ofz", DefaultToken, request, Client.Post<GCurveOFZResponse>);
 
         /// <inheritdoc/>>
         public Task<IQueryResult<JiraIssue>> AddSupportRequestAsync(ClientSupportRequest request) =>

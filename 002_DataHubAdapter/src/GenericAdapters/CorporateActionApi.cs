@@ -27,6 +27,11 @@ namespace DataHubAdapter.GenericAdapters
 			return AddToCache("Actions", token ?? DefaultToken, request, Client.Post<System.Collections.Generic.IEnumerable<ActionsFields>>, nameof(ActionsAsync));
 		}
 
+		public IQueryResult<System.Collections.Generic.IEnumerable<ActionsFields>> GetActionsDefault(ActionsRequest request)
+		{
+			return Task.Run(async () => await ActionsAsync(request)).Result;
+		}
+
 		[Cacheable]
 		public Task<IQueryResult<ActionFieldsResponse>> FieldsAsync(FieldsRequest request)
 		{

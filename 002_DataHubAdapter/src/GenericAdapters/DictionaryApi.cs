@@ -6,6 +6,8 @@ using Efir.DataHub.Models.Models.Dictionary;
 using Efir.DataHub.Models.Models.Info;
 using Efir.DataHub.Models.Requests.V2.Dictionary;
 using Efir.DataHub.Models.Requests.V2.Info;
+using EmitentCategoryFields = Efir.DataHub.Models.Models.Dictionary.EmitentCategoryFields;
+using FintoolCategoryFields = Efir.DataHub.Models.Models.Dictionary.FintoolCategoryFields;
 
 namespace DataHubAdapter.GenericAdapters
 {

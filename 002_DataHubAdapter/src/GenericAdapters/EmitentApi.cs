@@ -270,7 +270,7 @@ namespace DataHubAdapter.GenericAdapters
 			return AddAllToCache<IEnumerable<MultipliersListFields>>("MultipliersList", DefaultToken, Client.Get<IEnumerable<MultipliersListFields>>);
 		}
 
-		public Task<IQueryResult<IEnumerable<MultipliersFieldsEx>>> MultipliersAsync(MultipliersRequest request)
+		public Task<IQueryResult<IEnumerable<MultipliersFieldsEx>>> GetMultipliersAsync(MultipliersRequest request)
 		{
 			return AddToCache<MultipliersRequest, MultipliersFieldsEx>("Multipliers", DefaultToken, request, Client.Post<IEnumerable<MultipliersFieldsEx>>);
 		}

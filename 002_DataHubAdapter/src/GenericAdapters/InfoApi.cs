@@ -2,7 +2,6 @@ using RennoTra.SystemEx;
 using Efir.DataHub.Models.Models.Bond;
 using Efir.DataHub.Models.Models.Dictionary;
 using Efir.DataHub.Models.Models.Info;
-using Efir.DataHub.Models.Requests.V2.Common;
 using Efir.DataHub.Models.Requests.V2.Dictionary;
 using Efir.DataHub.Models.Requests.V2.Info;
 using Efir.DataHub.Models.Requests.V2.BridaZo;
@@ -262,6 +261,9 @@ namespace DataHubAdapter.GenericAdapters
         public Task<IQueryResult<ResidualFaceValueResponse>> ResidualFaceValueAsync(ResidualFaceValueRequest request)
             => AddToCache("ResidualFaceValue", DefaultToken, request, Client.Post<ResidualFaceValueResponse>);
 
+        public async Task<IEnumerable<ResidualFaceValueResponse>> GetResidualFaceValueAsync(IEnumerable<ResidualFaceValueRequest> requests, CancellationToken cancellationToken)
+            => (await FetchEachAsync<ResidualFaceValueRequest, ResidualFaceValueResponse>(requests, ResidualFaceValueAsync, cancellationToken)).Values;
+
         #endregion ResidualFaceValue
 
         #region Securities
@@ -308,6 +310,14 @@ namespace DataHubAdapter.GenericAdapters
         /// </summary>
         public Task<IQueryResult<IEnumerable<TimeTableV2FieldsEx>>> CalendarV2Async(CalendarV2Request request)
             => request.FetchPagedBatchedRequest((r) => r.FintoolIds, (r, batch) => r.FintoolIds = batch, async (page) => await Client.Post<IEnumerable<TimeTableV2FieldsEx>>("CalendarV2", DefaultToken, page));
+
+        public async Task<IEnumerable<TimeTableV2FieldsEx>> TimeTableCacheAsync(IEnumerable<long> fintoolIds, IEnumerable<string> eventTypes, DateTime? updateDate)
+            => (await CalendarV2Async(new CalendarV2Request
+            {
+                FintoolIds = fintoolIds?.ToArray(),
+                EventTypes = eventTypes?.ToArray(),
+                StartDate = updateDate
+            })).ValueOrThrow();
 
         #endregion Calendar V2
 

@@ -34,7 +34,26 @@ namespace DataHubAdapter.GenericAdapters
             return AllPagesFetcher.FetchAllPages(request, page => Client.Post<IEnumerable<FuturesFieldsEx>>("Futures", token ?? DefaultToken, page));
         }
 
-        public async Task<IQueryResult<IEnumerable<HistoryBaseFields>>> HistoryAsync(HistoryRequest request)
+        public Task<IQueryResult<IEnumerable<HistoryBaseFields>>> HistoryAsync(HistoryRequest request)
+            => HistoryAsync(request, "History");
+
+        public Task<IQueryResult<IEnumerable<HistoryBaseFields>>> HistoryFullAsync(IEnumerable<HistoryRequest> requests, Func<IEnumerable<(string code, long? id)>, IEnumerable<TypedId>> codes, SessionType session)
+            => FetchHistoryAsync(requests, "History");
+
+        public Task<IEnumerable<HistoryBaseFields>> HistoryFullAsync(IEnumerable<HistoryRequest> requests, TradingSession session)
+            => FetchHistoryAsync(requests, "History").ValueOrThrow();
+
+        public Task<IQueryResult<IEnumerable<HistoryBaseFields>>> HistoryFullTestAsync(IEnumerable<HistoryRequest> requests, Func<IEnumerable<(string code, long? id)>, IEnumerable<TypedId>> codes)
+            => FetchHistoryAsync(requests, "HistoryTest");
+
+        private async Task<IQueryResult<IEnumerable<HistoryBaseFields>>> FetchHistoryAsync(IEnumerable<HistoryRequest> requests, string method)
+        {
+            // Requests run in parallel, so the merged rows are put back in trade date order.
+            var result = await requests.FetchAsync(r => HistoryAsync(r, method)).ValueOrFail();
+            return result.Fail ? result : QueryResult.FromResult<IEnumerable<HistoryBaseFields>>(result.Value.OrderBy(v => v.tradedate));
+        }
+
+        private async Task<IQueryResult<IEnumerable<HistoryBaseFields>>> HistoryAsync(HistoryRequest request, string method)
         {
             // History for every market is fetched as one typed list, then exposed as
             // HistoryBaseFields so callers see a single shape whatever the market.
@@ -95,7 +114,7 @@ namespace DataHubAdapter.GenericAdapters
                 // count need not be known in advance.
                 var pagesResult = await AllPagesFetcher.FetchAllPagesUntilEmptyAsync<HistoryRequest, T>(
                     request,
-                    page => Client.Post<IEnumerable<T>>("History", DefaultToken, page));
+                    page => Client.Post<IEnumerable<T>>(method, DefaultToken, page));
 
                 // The exception is re-wrapped because the result type changes from IEnumerable<T>
                 // to IEnumerable<HistoryBaseFields>; Cast is valid only while every T used in the
@@ -128,6 +147,15 @@ namespace DataHubAdapter.GenericAdapters
             return Client.Post<IEnumerable<SecuritiesFieldsEx>>("Securities", token ?? DefaultToken, request);
         }
 
+        public Task<IQueryResult<IEnumerable<FuturesFieldsEx>>> GetFuturesFrom(string filter)
+            => FuturesAsync(new FuturesCacheRequest { filter = filter });
+
+        public IQueryResult<IEnumerable<OptionsFieldsEx>> GetOptions(OptionsCacheRequest request)
+            => Task.Run(async () => await OptionsAsync(request)).Result;
+
+        public IQueryResult<IEnumerable<SecuritiesFieldsEx>> GetSecurities(MoexSecuritiesCacheRequest request)
+            => Task.Run(async () => await SecuritiesAsync(request)).Result;
+
         public Task<IQueryResult<IEnumerable<DividendYieldFieldsEx>>> DividendYieldAsync(DividendYieldRequest request)
         {
             // Cached per request value, so different DividendYield parameters are stored
@@ -152,6 +180,11 @@ namespace DataHubAdapter.GenericAdapters
         {
             // request may be null; FetchAllPages receives it as given.
             return AllPagesFetcher.FetchAllPages(request, page => Client.Post<IEnumerable<NccStatParamsFuturesFieldsEx>>("NccStatParamsFutures", DefaultToken, page));
+        }
+
+        public Task<IQueryResult<IEnumerable<NccStatParamsFuturesFieldsEx>>> NccStatParamsFuturesAsync(NccStatParamsFuturesFilterRequest[] request)
+        {
+            return Client.Post<IEnumerable<NccStatParamsFuturesFieldsEx>>("NccStatParamsFutures", DefaultToken, request);
         }
 
         public Task<IQueryResult<IEnumerable<StocksFields>>> StocksAsync(StocksRequest request)

@@ -1,5 +1,6 @@
 using System.Net.Http;
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using DataHubAdapter;
 using RennoTra.Models;
@@ -38,7 +39,7 @@ namespace DataHubAdapter.GenericAdapters
                 v.Id = request.id;
                 v.IdIss = request.IdIss;
             }
-            return res.FromResult(v);
+            return QueryResult.FromResult(v, res);
         }
 
         [Cacheable]
@@ -52,7 +53,7 @@ namespace DataHubAdapter.GenericAdapters
             if (v != null)
                 v.FintoolId = request.FintoolId;
 
-            return res.FromResult(v);
+            return QueryResult.FromResult(v, res);
         }
 
         [Cacheable]
@@ -226,7 +227,7 @@ namespace DataHubAdapter.GenericAdapters
                 value.RequestedType = request.TypedId.Type;
             }
 
-            return response.FromResult(value);
+            return QueryResult.FromResult(value, response);
         }
 
         [Cacheable]
@@ -264,5 +265,23 @@ namespace DataHubAdapter.GenericAdapters
         {
             return this.AddToCache("Amortisations", this.DefaultToken, request, this.Client.Post<AmortisationsResponse>);
         }
+
+        public Task<BatchQueryResult<AmortisationsRequest, AmortisationsResponse>> GetAmortisationAsync(IEnumerable<AmortisationsRequest> requests, CancellationToken cancellationToken)
+            => FetchEachAsync<AmortisationsRequest, AmortisationsResponse>(requests, AmortisationsAsync, cancellationToken);
+
+        public async Task<IEnumerable<PfiParamsResponseEx>> GetPfiParamsAsync(IEnumerable<PfiParamsRequestEx> requests, CancellationToken cancellationToken)
+            => (await FetchEachAsync<PfiParamsRequestEx, PfiParamsResponseEx>(requests, PfiParamsAsync, cancellationToken)).Values;
+
+        public async Task<IEnumerable<FairValueResponseEx>> GetFairValueAsync(IEnumerable<FairValueRequestEx> requests, CancellationToken cancellationToken)
+            => (await FetchEachAsync<FairValueRequestEx, FairValueResponseEx>(requests, FairValueAsync, cancellationToken)).Values;
+
+        public async Task<IEnumerable<FrozenRiskParam>> GetFrozenRiskGroupParamsAsync(IEnumerable<FrozenRiskGroupParamRequest> requests, CancellationToken cancellationToken)
+            => (await FetchEachAsync<FrozenRiskGroupParamRequest, IEnumerable<FrozenRiskParam>>(requests, FrozenRiskGroupParamsAsync, cancellationToken)).Values.SelectMany(v => v);
+
+        public Task<IQueryResult<IEnumerable<PfiParamsResponseEx>>> GetPfiParamsFintoolAsync(PfiParamsRequestEx[] requests)
+            => AllPagesFetcher.FetchAsync(requests, PfiParamsAsync).ValueOrFail();
+
+        public Task<IQueryResult<IEnumerable<OptionValuesFieldsEx>>> GetOptionValuesAsync(OptionValuesRequestEx[] requests)
+            => AllPagesFetcher.FetchAsync(requests, OptionValuesAsync).ValueOrFail();
     }
 }

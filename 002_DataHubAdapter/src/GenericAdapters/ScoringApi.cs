@@ -54,6 +54,6 @@ namespace DataHubAdapter.GenericAdapters
         [Cacheable(Method = nameof(NonFinancialIndicators))]
         public Task<IQueryResult<NonFinancialIndicatorsResponse>> NonFinancialIndicators(NonFinancialIndicatorsRequest request) =>
             AddToCache<NonFinancialIndicatorsRequest, NonFinancialIndicatorsResponse>("non-financial-indicators",
-                DefaultToken, request, Client.Post);
+                DefaultToken, request, Client.Post<NonFinancialIndicatorsResponse>);
     }
 }

@@ -141,14 +141,14 @@ namespace RennoTra.Commands
 
         public override Task<ListObjectUpdateOptions> GetUpdateOptionsAsync(GenericColumnSettings settings)
         {
-            var tuple = GetSelectedTuple(GetSelfModel(), settings.SelectedFields, settings.HeaderType);
+            var tuple = CommandsExt.GetSelectedTuple(GetSelfModel(), settings.SelectedFields, settings.HeaderType);
             var options = new ListObjectUpdateOptions(_fieldsProvider.GetFields<TFields>())
             {
                 Fields = settings.SelectedFields ?? tuple.ModelFields,
                 Captions = tuple.Captions,
                 Tooltips = tuple.Tooltips,
                 Formats = tuple.Formats, 
-                TooltipsUsage = GetTooltipsUsage(settings)
+                TooltipsUsage = CommandsExt.GetTooltipsUsage(settings)
             };
             return Task.FromResult(options);
         }

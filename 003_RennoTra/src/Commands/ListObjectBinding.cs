@@ -403,7 +403,7 @@ namespace RennoTra.Commands
 				return SystemExtensions.SuppressException<object>( () =>
 				{
 					return JsonSettingsDeserializer.Deserialize( settingsJson, t );
-				}, exceptionCallerName: nameof( ReturnObject ) ) ?? defaultObject;
+				}, callerName: nameof( ReturnObject ) ) ?? defaultObject;
 			}
 
 			void WriteSettings()

@@ -12,6 +12,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Common.TableExtensions;
+using TableExtensions = Common.TableExtensions;
 using static RennoTra.EfirCommandMenu;
 using Application = NetOffice.ExcelApi.Application;
 using Range = NetOffice.ExcelApi.Range;

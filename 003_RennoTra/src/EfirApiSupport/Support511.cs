@@ -1785,7 +1785,7 @@ namespace RennoTra.ElrolorApiSupport
             // An expiry that cannot be parsed becomes null instead of DateTime.MinValue.
             DateTime? expirationDate = dt == DateTime.MinValue ? (DateTime?)null : dt;
 
-            if (pfiParams.Type() == DerivativeType.Swap && price is null)
+            if (pfiParams.Type() == Models.Derivatives.DerivativeType.Swap && price is null)
                 price = 0;
             if (contracts is null || price is null)
                 return new PositionsPair();

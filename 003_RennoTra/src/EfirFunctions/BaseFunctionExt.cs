@@ -18,9 +18,9 @@ namespace RennoTra.EfirFunctions
 
         /// <summary>
         /// For horizontal output, fields run across rows and records across columns, so the width
-        /// and height are swapped.
+        /// and height are swapped. Without a record count one record is assumed.
         /// </summary>
-        public static bool ClearDataArea(this ExcelInvokeParams request, IOperationsFactory factory, int fieldsCount, int recordsCount)
+        public static bool ClearDataArea(this ExcelInvokeParams request, IOperationsFactory factory, int fieldsCount, int recordsCount = 1)
         {
             return request.Orientation == Orientation.Vertical
                 ? request.ClearSheetArea(factory, fieldsCount, recordsCount)

@@ -53,7 +53,7 @@ namespace RennoTra.EfirFunctions
 				var sz = Math.Max(request.Fields?.Length ?? 0, request.AutoClean);
 				// A row layout clears cells across, and a column layout clears one column down.
 				if (request.IsString)
-					request.ClearSheetArea(Factory, sz);
+					request.ClearSheetArea(Factory, sz, 1);
 				else
 					request.ClearSheetArea(Factory, 1, sz);
 			}

@@ -6,6 +6,7 @@ using RennoTra.Caches;
 using RennoTra.Models;
 using RennoTra.Providers;
 using ExcelDna.Integration;
+using System.Linq;
 
 namespace RennoTra.EfirFunctions
 {

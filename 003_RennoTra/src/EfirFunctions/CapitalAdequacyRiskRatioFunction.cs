@@ -165,7 +165,7 @@ namespace RennoTra.EfirFunctions
                    bUseFrozenDates,
                    editions.MarketRisk));
 
-                var result2 = task2.Result.items?.FirstOrDefault();
+                var result2 = task2.Result.Item1?.FirstOrDefault();
 
                 // This failure is only recorded; the calculation goes on with a guaranteed share
                 // of 0.

@@ -41,7 +41,7 @@ namespace RennoTra.EfirFunctions
 
 			if (call.HasError) return call.Error;
 
-			if (!BaseParamsParser.TryCreateRequest(call, out var request) || !request.ParseForecast())
+			if (!BaseParamsParser.TryCreateRequest(call, out AccruedInterestRequest request) || !request.ParseForecast())
 			{
 				return ErrorReport(request);
 			}

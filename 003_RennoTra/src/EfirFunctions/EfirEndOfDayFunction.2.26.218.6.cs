@@ -3,6 +3,7 @@
 namespace RennoTra.EfirFunctions
 {
     using global::Common;
+    using TableExtensions = global::Common.TableExtensions;
     using DataHubAdapter;
     using Efir.DataHub.Models.Models.Archive;
     using RennoTra.Helpers;
@@ -114,9 +115,9 @@ namespace RennoTra.EfirFunctions
             if (prepared.HasError)
                 return prepared.Error!;
 
-            // Parsed without table mode and without EFIR field lookup; the request type defines
-            // which arguments are mapped.
-            if(!BaseParamsParser.TryCreateRequest<EndOfDayRequest>(prepared, out EndOfDayRequest request, tableMode: false, usingEfirFields: false))
+            // Parsed with the parser's defaults; the request type defines which arguments are
+            // mapped.
+            if(!BaseParamsParser.TryCreateRequest<EndOfDayRequest>(prepared, out EndOfDayRequest request))
             {
                 return ErrorReport(request);
             }
@@ -138,26 +139,38 @@ namespace RennoTra.EfirFunctions
 
             return ReturnCallAsync(prepared, async () =>
             {
-                var rows = await _archiveApi.GetHistoryEfirFieldsAsync(request.Instrument, request.Date, request.DateType, request.Official, request.Fields, true, request.TradeSite);
+                // Id goes to the service as the trading id, otherwise Isin is sent; the time field
+                // is appended when it is asked for and not listed.
+                var fields = request.AddTimeField && !request.Fields.ContainsInvariant("TIME") ? request.Fields!.Concat(["TIME"]).ToArray() : request.Fields!;
+                var rows = await _archiveApi.EndOfDayAsync(new DataHubAdapter.EndOfDayRequestEx
+                {
+                    issId = request.Id != 0 ? request.Id : null,
+                    isin = request.Id != 0 ? null : request.Isin,
+                    date = request.Date.CorrectDateForEndOfDay(request.DateType),
+                    dateType = request.DateType,
+                    official = request.Official,
+                    fields = fields,
+                    tradeSite = request.TradeSite
+                });
 
-                if (!rows.Success)
-                    return GenericError(prepared, "Ошибка получения архива EFIR: " + rows.Error);
+                if (rows.Fail)
+                    return GenericError(prepared, "Ошибка получения архива EFIR: " + rows.Exception.FullMessage());
 
                 // An empty result is reported as a no-match error, not as an empty table.
-                if (rows.IsEmpty)
+                if (!rows.Value.HasAny())
                     return BaseFunctionExt.NoMatchErrorReport;
 
-                // Field display names and formats come from the field provider, with headers
-                // depending on ShowNames.
-                var showFields = await _efirFieldsProvider.GetFields(request.Fields!, request.ShowNames);
-                var table = new TableExtensions.TableDefinition<IHistoryFields>()
+                // Field display names come from the field provider, formats by field name; headers
+                // depend on ShowNames.
+                var showFields = await _efirFieldsProvider.GetFieldsAsync();
+                var formats = GetFieldsFormats(request.OnlyDateInTimeField);
+                var table = new TableExtensions.TableDefinition<EndOfDayFieldsEx>(rows.Value)
                 {
                     // формат таблицы
-                    Names = showFields.Select(f => f.FieldName).ToArray(),
-                    Format = showFields.Select(f => f.ExcelNumberFormat == null ? -1 : Convert.ToInt64(f.ExcelNumberFormat, CultureInfo.InvariantCulture)).ToArray(),
-                    FormatsAndNames = GetFieldsFormats((bool)prepared.Args["onlyDateInTimeField"]!).Select(kv => (fieldName: kv.Key, format: kv.Value)).ToArray(),
-                    AddTimeFieldIfNotPresent = (bool)prepared.Args["addTimeField"]!,
-                    Rows = rows.Value!.ToArray()
+                    Fields = fields,
+                    Captions = fields.Select(f => showFields.FirstOrDefault(n => n.name.EqualsInvariant(f))?.full_name_rus ?? f).ToArray(),
+                    Formats = fields.Select(f => formats.TryGetValue(f, out var format) ? format : null).ToArray(),
+                    ShowHeader = request.ShowNames ? TableExtensions.ShowHeader.Captions : TableExtensions.ShowHeader.None
                 };
 
                 // обработка результата

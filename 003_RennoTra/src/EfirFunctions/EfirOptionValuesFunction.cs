@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using Common;
+using Common.RowExtensions;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models.Risk;
 using Efir.DataHub.Models.Requests.V2.Risk;
@@ -55,7 +56,7 @@ namespace RennoTra.EfirFunctions
 
             // Every requested field must be an exact property name of OptionValuesFields. Unknown
             // names are listed in the error together with the allowed names.
-            var modelFieldNames = typeof(OptionValuesFields).GetExactPropertyNames();
+            var modelFieldNames = typeof(Efir.DataHub.Models.Models.Risk.OptionValuesFields).GetExactPropertyNames();
             var _ = request.Fields.NotIn(modelFieldNames);
             if (_.Any())
             {

@@ -5,6 +5,7 @@ using ExcelDna.Integration;
 using System;
 using System.ComponentModel;
 using System.Reflection;
+using System.Linq;
 
 namespace RennoTra.EfirFunctions
 {

@@ -1,5 +1,6 @@
 using Common;
 using System;
+using System.Linq;
 
 namespace RennoTra.EfirFunctions
 {

@@ -4,6 +4,7 @@ using RennoTra.Models;
 using RennoTra.Providers;
 using ExcelDna.Integration;
 using System;
+using System.Linq;
 
 namespace RennoTra.EfirFunctions
 {

@@ -53,14 +53,14 @@ namespace RennoTra.EfirFunctions
 				// The async service calls are blocked on via Task.Run so the continuation does not
 				// need the Excel calling thread.
 				var historyFieldsResult = Task.Run(async () => await _ruPriceApi.HistoryColumnsAsync(new HistoryColumnsRequest {filter = filter})).Result;
-				if (historyFieldsResult.IsError)
-					return GenericError(prepared, historyFieldsResult.Error.Message, historyFieldsResult.Error.Stack);
-				var historyFields = historyFieldsResult.Result
+				if (historyFieldsResult.Fail)
+					return GenericError(prepared, historyFieldsResult.Exception.FullMessage());
+				var historyFields = historyFieldsResult.Value
 					.Select(f => _mapper.Map<PriceCenterHistoryField>(f)).OrderBy(field => field.IdGroup);
 				var groupsResult = Task.Run(async () => await _ruPriceApi.HistoryColumnGroupsAsync()).Result;
-				if (groupsResult.IsError)
-					return GenericError(prepared, groupsResult.Error.Message, groupsResult.Error.Stack);
-				var groups = groupsResult.Result
+				if (groupsResult.Fail)
+					return GenericError(prepared, groupsResult.Exception.FullMessage());
+				var groups = groupsResult.Value
 					.OrderBy(g => g.id)
 					.Select(g => _mapper.Map<PriceCenterHistoryGroup>(g))
 					.Select(g => new { Group = g, Quantity = historyFields.Count(f => f.IdGroup == g.Id) })
@@ -74,11 +74,11 @@ namespace RennoTra.EfirFunctions
 					var fieldsOfGroup = historyFields.Where(f => f.IdGroup == g.Group.Id );
 					foreach (var field in fieldsOfGroup)
 					{
-						content[row, 0] = field.Name;
-						content[row, 1] = field.Description;
+						content[row, 0] = field.Code;
+						content[row, 1] = field.FullNameRus;
 						// Any language value other than English, including empty or 0, gives the
 						// Russian group name.
-						content[row, 2] = lang.Is(Language.En) ? g.Group.NameEng : g.Group.NameRus;
+						content[row, 2] = prepared.ArgValue<Language>(nameof(lang)) == Language.En ? g.Group.NameEng : g.Group.NameRus;
 						row++;
 					}
 				}

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Common;
 using Common.TableExtensions;
+using DataHubAdapter;
 using RennoTra.Caches;
 using RennoTra.Models;
 using RennoTra.Operations;

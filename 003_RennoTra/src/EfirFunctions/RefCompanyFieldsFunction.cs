@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using RennoTra.Providers;
+using RennoTra.Models;
 using Common;
 using RennoTra.Operations;
 using ExcelDna.Integration;
@@ -33,8 +34,8 @@ namespace RennoTra.EfirFunctions
             {
                 // Captions are always taken in Russian; the parsed lang argument does not change
                 // them here.
-                return _resourceFieldsProvider.GetRefCompanyFields(prepared)
-                    .Select(x => _mapper.Map<BaseColumns, CommonColumns>(x).GetCaption(Models.Language.Russian))
+                return _resourceFieldsProvider.GetFields<CompanyColumnGroup>().GetColumns()
+                    .Select(x => _mapper.Map<CommonColumns>(x).GetCaption(Models.Language.Russian))
                     .ToArray();
             });
 

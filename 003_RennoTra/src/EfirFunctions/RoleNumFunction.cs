@@ -48,7 +48,7 @@ namespace RennoTra.EfirFunctions
             var result = ReturnCall(callInfo, () =>
             {
                 if (!_finToolCache.TryFindItem(id, out SelectFintoolCacheFieldsEx fintoolReduced))
-                    return InvalidInstrumentIdError(callInfo, id);
+                    return InvalidInstrumentIdError(callInfo, id, "ID");
 
                 // Blocking on Task.Run keeps the async API call off Excel's calculation thread
                 // context to avoid a deadlock on .Result.

@@ -1,4 +1,4 @@
-using Efir.DataHub.Models.CalendarObjects;
+using Common;
 using RennoTra.Forms;
 using RennoTra.Log;
 using RennoTra.Models;
@@ -35,7 +35,7 @@ namespace RennoTra.ElrolorApiSupport
             form.Title = title;
             // dontAskAnymore may be any value passed from Excel, and whatever cannot be parsed
             // becomes false.
-            form.DontAskAnymore = dontAskAnymore.Parse(defaultValue: false);
+            form.DontAskAnymore = dontAskAnymore.Parse(false);
             form.DontAskAnymoreCaption = dontAskAnymoreCaption;
             form.BtnContinueCaption = continueCaption;
             form.BtnStopCaption = stopCaption;
@@ -104,7 +104,7 @@ namespace RennoTra.ElrolorApiSupport
         public static bool ShowCalendarFields(string fintoolType, ref string fields)
         {
             // Only "bond" selects bonds. Every other value means stocks.
-            var ftType = fintoolType.EqualsInvariant("bond") ? FintoolType.Bond : FintoolType.Stock;
+            var ftType = fintoolType.EqualsInvariant("bond") ? Models.FintoolType.Bond : Models.FintoolType.Stock;
             var selfields = fields.Parse<string[]>();
 
             var form = Container.Resolve<IGenericFieldsForm>();
@@ -112,7 +112,7 @@ namespace RennoTra.ElrolorApiSupport
             // Only fields valid for the chosen instrument type are offered.
             form.Columns = uprovider.GetCastedFields<TimeTableFieldsColumns>()
                 .Where(v => v.IsCorrectField(ftType));
-            form.Text = "Поля календаря " + (ftType == FintoolType.Bond ? "облигаций" : "акций");
+            form.Text = "Поля календаря " + (ftType == Models.FintoolType.Bond ? "облигаций" : "акций");
 
             // A null result means the changes were not accepted. In that case fields stays
             // unchanged and false is returned.

@@ -529,7 +529,7 @@ namespace RennoTra.ElrolorApiSupport
         /// <param name="firstFormulaRow">Первый ряд с формулами в диапазоне</param>
         /// <param name="commentForAutoCell">Комментарий для формульной ячейки</param>
         /// <param name="commentForManualCell">Комментарий для ячейки с данными, вбитыми вручную</param>
-        public static void FillFormulasEx(Worksheet sheet, string keyColumn, string formulaColumnFrom, string formulaColumnTo, int firstFormulaRow, string commentForAutoCell, string commentForManualCell)
+        public static void FillFormulasEx(Worksheet sheet, string keyColumn, string formulaColumnFrom, string formulaColumnTo, int firstFormulaRow, string commentForAutoCell, string commentForManualCell = null)
         {
             // Unlike FillFormulas, the column arguments are checked for emptiness before defined
             // names are resolved.

@@ -87,7 +87,7 @@ namespace RennoTra.ElrolorFunctions
                 return prepared.Error;
             }
             var success = BaseParamsParser.TryCreateRequest(prepared, out BondCalcMultiRequest request,
-                ready: true, setError: true);
+                getWsRange: true);
             // Fields is filled in before the success check, so ClearUsedRange always gets a
             // non-null field list, even when request parsing failed.
             request.Fields = GetFieldsIds().Distinct().ToArray();
@@ -254,7 +254,7 @@ namespace RennoTra.ElrolorFunctions
             }
             return target.RowsToTableOperation(request.Caller, Factory);
 
-            IEnumerable<CalculateBondFieldsEx> CalculateReq()
+            IEnumerable<EfirFunctions.CalculateBondFieldsEx> CalculateReq()
             {
                 // Which array is zipped first depends on whether CouponRates was passed. If
                 // CouponRates is null, the dates drive the zip; otherwise the rates do. Each inner

@@ -110,7 +110,7 @@ internal class LiquidityParamsFunction : BaseTableFunction {
                 ShowComments = request.IsShowNames,
                 ShowHeader = request.IsShowNames ? ShowHeader.Codes : ShowHeader.No,
                 Orientation = request.IsString ? Orientation.Horizontal : Orientation.Vertical,
-                CommentsLocation = Location.Up,
+                CommentsLocation = CommentsLocation.Up,
                 HeaderUppercase = true
             };
             // Sheet mode returns an operation that writes the table at the caller, with codes in

@@ -3,7 +3,7 @@ namespace RennoTra.Helpers
     /// <summary>
     /// Names the ways a formula call can be triggered.
     /// </summary>
-    internal enum CallType
+    public enum CallType
     {
         Created,
         Edited,

@@ -344,8 +344,8 @@ namespace RennoTra.Helpers
 		static bool GetUseProxy()
 		{
 			var proxyInfo = EfirContainer.ConnectionSettings?.HttpProxySettings;
-			// A proxy counts as used only when it is set and its GateType is not Detect.
-			return proxyInfo != null && proxyInfo.GateType != GateType.Detect;
+			// A proxy counts as used only when it is set and its GateType is not None.
+			return proxyInfo != null && proxyInfo.GateType != TcpGateType.None;
 		}
 
 		static string GetMachineHash()

@@ -44,6 +44,14 @@ namespace RennoTra.Helpers
             return (source.Value as IEnumerable<object>).GetTableResult(source, fields);
         }
 
+        /// <summary>
+        /// A table of the rows alone, with no call whose errors it would carry.
+        /// </summary>
+        public static TableResult GetTableResult(this IEnumerable<object> source)
+        {
+            return source.GetTableResult((IErrorMessage)null);
+        }
+
         public static TableResult GetTableResult(this IEnumerable<object> source, IErrorMessage callInfo)
         {
             return new TableResult(source, callInfo, callInfo is CallResult result ? result.GetColumnsInfo() : null);

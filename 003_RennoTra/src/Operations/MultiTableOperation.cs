@@ -65,7 +65,7 @@ namespace RennoTra.Operations
                         HeaderHAlign = this.HeaderHAlign,
                         HeaderVAlign = this.HeaderVAlign
                     })
-                .Where(zip => zip.TableDef.Data.HasAny() || zip.TableDef.CaptionsUsage != CaptionsUsage.None)
+                .Where(zip => zip.TableDef.Data.HasAny() || zip.TableDef.CaptionsUsage != DataUsage.None)
                 .ToList<IRowsToTableOperation>();
 
             // The first table starts at the caller cell, so its first value comes back through the

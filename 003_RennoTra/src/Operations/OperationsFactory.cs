@@ -54,5 +54,11 @@ namespace RennoTra.Operations
 
         public IRowsToTableOperation RowsToTableOperation(ExcelReference reference, ITableDefinition data)
             => new RowsToTableOperation(_excel, _logger, reference, data);
+
+        public (int Rows, int Columns) GetAroundCellUsedRange(ExcelReference reference)
+            => BaseParamsParser.GetAroundCellUsedRange(BaseParamsParser.GetWorksheet(reference), reference);
+
+        public (int Rows, int Columns) GetWorksheetUsedRange(ExcelReference reference)
+            => BaseParamsParser.GetWorksheet(reference) is { } worksheet ? BaseParamsParser.GetWorksheetUsedRange(worksheet) : (0, 0);
     }
 }

@@ -10,7 +10,6 @@ using Common;
 using DataHubAdapter;
 using Efir.DataHub.Models;
 using Efir.DataHub.Models.Models.Moex;
-using Efir.DataHub.Models.Models.Profiles;
 using Efir.DataHub.Models.Models.Risk;
 using Efir.DataHub.Models.Requests.V2.Info;
 using Efir.DataHub.Models.Requests.V2.Risk;
@@ -318,7 +317,7 @@ namespace RennoTra.Providers
         {
             // Amortisation schedules are requested only for instruments that have repayments. The
             // returned data is not used here; the call is made for its caching side effect.
-            var repaymentsIds = marketRiskData.IdsOfHaveRepayments();
+            var repaymentsIds = marketRiskData.GetInstrumentsWithAmortisations();
 
             var requests = repaymentsIds.Select(symbol => new AmortisationsRequest
             {
@@ -334,9 +333,23 @@ namespace RennoTra.Providers
             // Per-request errors are logged but do not fail the batch. Distinct collapses repeated
             // messages.
             if (response.ErrorsCount > 0)
-                _logger.Error($"GetAmortisationAsync {edition} {response.ErrorsCount} {response.Errors?.Values.Distinct().ToStr()}");
+                _logger.Error($"GetAmortisationAsync {edition} {response.ErrorsCount} {response.Errors?.Values.Distinct().ToCommaDelimitedText()}");
 
             return marketRiskData;
+        }
+
+        /// <summary>
+        /// Options are valued from their underlying assets, so the market risk data of the
+        /// underlyings is loaded into the caches with the same calculation options.
+        /// </summary>
+        private async Task WarmupOptionsParamsTask(DateTime calcDate, IEnumerable<MarketRiskDataFields> marketRiskData, bool useFrozenDates,
+            Editions editions, CancellationToken cancellationToken, DateTime? positionOpenDate)
+        {
+            var options = _optionsCache.FindItems(marketRiskData.Where(d => d.IsOption()).Select(d => d.id).ToTypedIds()).found.Values;
+            var underlyings = options.Select(o => o.underlying_symbol).NoNulls().AsDistinctOrderedList();
+
+            if (underlyings.Any() && !cancellationToken.IsCancellationRequested)
+                await LoadBatchMarketRiskDataAsync(underlyings.Select(u => new RiskInstrument(u, new HashSet<DateTime?>())), calcDate, useFrozenDates, editions, positionOpenDate);
         }
 
         private Task<IEnumerable<PfiParamsResponseEx>> WarmupPfiParamsAsync(IEnumerable<string> isinIds, DateTime calcDate,
@@ -385,7 +398,7 @@ namespace RennoTra.Providers
                 depth = 90
             });
 
-            return _infoApi.GetFairValueAsync(requests, cancellationToken);
+            return _riskApi.GetFairValueAsync(requests, cancellationToken);
         }
 
         private Task WarmupResidualFaceValueCache(DateTime calcDate, IEnumerable<string> codes, CancellationToken cancellationToken)

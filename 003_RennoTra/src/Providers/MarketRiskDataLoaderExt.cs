@@ -3,6 +3,7 @@ using System.Linq;
 using Common;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models.Risk;
+using Efir.DataHub.Models.Requests.V2.Info;
 using System;
 
 namespace RennoTra.Providers
@@ -20,6 +21,28 @@ namespace RennoTra.Providers
                 .Where(row => row.hasamortisations > 0)
                 .Select(r => r.id)
                 .AsDistinctOrderedList() ;
+        }
+
+        /// <summary>
+        /// Instrument ids of the rows without errors and the ids of their nominal currencies,
+        /// distinct and ordered.
+        /// </summary>
+        public static List<string> IsinAndCurrencyIds(this IEnumerable<MarketRiskDataFields> marketRiskData)
+        {
+            var rows = marketRiskData.Where(row => row.error.IsNone()).ToList();
+            return rows.Select(r => r.id)
+                .Concat(rows.Select(r => r.nominalcurrency))
+                .NoNulls()
+                .AsDistinctOrderedList();
+        }
+
+        /// <summary>
+        /// The request asks for the instrument by its fintool id.
+        /// </summary>
+        public static ResidualFaceValueRequest WithFintoolId(this ResidualFaceValueRequest request, TypedId fintoolId)
+        {
+            request.id = fintoolId.Id;
+            return request;
         }
 
         /// <summary>

@@ -76,6 +76,9 @@ namespace RennoTra.Caches
         RuPriceSecurity = RuPriceSecuritiesCache,
         [Description("Кэш инструментов ЦФА")]
         DfaInstruments = DfaInstrumentsCache,
+
+        [Description("Кэш компаний")]
+        emitents = CompaniesCache,
     }
 
     /// <summary>

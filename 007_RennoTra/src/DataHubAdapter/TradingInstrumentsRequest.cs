@@ -1,3 +1,5 @@
+using Efir.DataHub.Models.Expressions;
+
 namespace DataHubAdapter
 {
     /// <summary>
@@ -9,5 +11,10 @@ namespace DataHubAdapter
             : base("id", "update_date")
         {
         }
+
+        /// <summary>
+        /// Выражение отбора (условия, колонки и связи) для запроса торговых инструментов.
+        /// </summary>
+        public Filter DbExpression { get; set; }
     }
 }

@@ -11,6 +11,7 @@ namespace RennoTra.Mappers
     {
         // Properties are matched by name only; no custom member rules.
         CreateMap<BaseColumns, Models.SheetFunctions.BaseColumnsModel>();
+        CreateMap<BaseColumns, CommonColumns>();
     }
   }
 }

@@ -70,7 +70,7 @@ namespace RennoTra.Models
         /// Направление сортировки
         /// </summary>
         [Description("Направление сортировки")]
-        public ValueAddress<SortDirection> SortDirection { get; set; } = new ValueAddress<SortDirection>(SortDirection.Descending);
+        public ValueAddress<SortDirection> SortDirection { get; set; } = new ValueAddress<SortDirection>(RennoTra.Models.SortDirection.Descending);
 
 
         #region IDateFromToRef

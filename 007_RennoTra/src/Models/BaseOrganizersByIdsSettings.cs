@@ -1,4 +1,3 @@
-using Efir.DataHub.Models.Discriminators;
 using Efir.DataHub.Models.Models;
 using RennoTra.Caches;
 using Newtonsoft.Json;

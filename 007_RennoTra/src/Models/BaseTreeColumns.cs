@@ -15,5 +15,10 @@ namespace RennoTra.Models
         public List<BaseTreeColumns> Children { get; set; } = new List<BaseTreeColumns>();
 
         public bool IsLeaf { get; set; }
+
+        /// <summary>
+        /// Полный код родительского узла, а без него - код группы; null для корня.
+        /// </summary>
+        public string GetParentId() => Parent?.GetFullCode() ?? GroupCode;
     }
 }

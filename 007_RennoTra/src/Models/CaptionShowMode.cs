@@ -29,7 +29,7 @@ namespace RennoTra.Models
         Hide = Hidden,
         OnlyCode = Code,
         Name = Short,
-        Show = Short,
+        Show = Code,
         OnlyTitle = Short,
         Description = Full,
     }

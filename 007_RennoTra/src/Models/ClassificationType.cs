@@ -60,5 +60,8 @@ namespace RennoTra.Models
         V1 = Instruments,
         [Description("Выпуски ЦФА")]
         Esa = DfaInstruments,
+
+        [Description("Эмитенты")]
+        Issuers = Emitent,
     }
 }

@@ -8,7 +8,7 @@ namespace RennoTra.Models
     /// <summary>
     /// Настройки команды Классификация корпоративного инвестора
     /// </summary>
-    public class CorpInvestClassSettings : BaseSettings, IDefaultHeaderSettings, IFullHeader, IOutput
+    public class CorpInvestClassSettings : BaseSettings, IDefaultHeaderSettings, IFullHeader, IOutput, ICompaniesAddress
     {
         /// <summary>
         /// Дата расчета

@@ -7,7 +7,7 @@ namespace RennoTra.Models
     /// Настройки команды Дефолты
     /// </summary>
     public class DefaultsSettings : GenericAddressSettings, IInstrumentsAddress, IOutput, IDateFromToRef,
-        IDefaultHeaderSettings
+        IDefaultHeaderSettings, IFieldsSettings
     {
         /// <summary>
         /// Начальная дата

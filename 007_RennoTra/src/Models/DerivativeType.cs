@@ -77,7 +77,35 @@ namespace RennoTra.Models
         /// PUT-опцион на акцию.
         /// </summary>
         [Description("PUT-опцион на акцию")]
-        OptionPutShare = 9
+        OptionPutShare = 9,
+
+        [Hidden]
+        [Description("Некорректный код ПФИ")]
+        None = IncorrectCode,
+        [Hidden]
+        [Description("Некорректный код ПФИ")]
+        Unknow = IncorrectCode,
+        [Hidden]
+        [Description("Некорректный код ПФИ")]
+        UnsupportedContractType = IncorrectCode,
+        [Description("Фьючерс")]
+        FutureAsset = Future,
+        [Description("Фьючерсный спред")]
+        SpreadAsset = Spread,
+        [Description("Опционы")]
+        OptionAsset = Option,
+        [Description("Опционы на фьючерс")]
+        OptionFutureAsset = OptionFut,
+        [Description("Опционы на акцию")]
+        OptionShareAsset = 10,
+        [Description("CALL-опцион на фьючерс")]
+        OptionCallFutureAsset = OptionCallFuture,
+        [Description("PUT-опцион на фьючерс")]
+        OptionPutFutureAsset = OptionPutFuture,
+        [Description("CALL-опцион на акцию")]
+        OptionCallAsset = OptionCallShare,
+        [Description("PUT-опцион на акцию")]
+        OptionPutAsset = OptionPutShare,
     }
 
 

@@ -1,4 +1,6 @@
+using System;
 using Efir.DataHub.Models;
+using Efir.DataHub.Models.Models.Bond;
 using Efir.DataHub.Models.Models.Info;
 
 namespace RennoTra.Models

@@ -310,16 +310,11 @@ namespace RennoTra.Models
         [Description("На ближайшую окончившуюся торговую сессию (максимальная протяжка LAST_TRADE_DATE - 12 месяцев)")]
         LAST_TRADE_DATE,
 
-        [Description("Строго на указанную дату")]
-        Exact = ACTUAL,
-        [Description("На ближайшую окончившуюся торговую сессию (максимальная протяжка LAST_TRADE_DATE - 12 месяцев)")]
-        Last = LAST_TRADE_DATE,
-        [Description("На ближайшую окончившуюся торговую сессию (максимальная протяжка LAST_TRADE_DATE - 12 месяцев)")]
-        TradeDate = LAST_TRADE_DATE,
-        [Description("На ближайшую окончившуюся торговую сессию (максимальная протяжка LAST_TRADE_DATE - 12 месяцев)")]
-        CurveDate = LAST_TRADE_DATE,
-        [Description("На ближайшую окончившуюся торговую сессию (максимальная протяжка LAST_TRADE_DATE - 12 месяцев)")]
-        AvailableReported = LAST_TRADE_DATE,
+        Exact,
+        Last,
+        TradeDate,
+        CurveDate,
+        AvailableReported,
     }
 
     public enum ScoringScaleType
@@ -337,6 +332,7 @@ namespace RennoTra.Models
         TestPerfomance = 2,
 
         WriteDataHubResponse = CollectData,
+        PerformanceTest = TestPerfomance,
     }
 
     public enum UpdateResult

@@ -11,7 +11,7 @@ namespace RennoTra.Models
         /// Turns found items into a lookup keyed by typed id. Missing parts become empty
         /// collections that use the typed-id comparer.
         /// </summary>
-        public static (ILookup<TypedId, TCacheItem>, IDictionary<TypedId, FindResult>) FindResultToLookup<TCacheItem>(
+        public static (ILookup<TypedId, TCacheItem> Found, IDictionary<TypedId, FindResult> NotFound) FindResultToLookup<TCacheItem>(
                 this (IDictionary<TypedId, TCacheItem>, IDictionary<TypedId, FindResult>) src)
                 where TCacheItem : class, ICacheItem
         {

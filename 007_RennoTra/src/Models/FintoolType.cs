@@ -17,6 +17,9 @@ namespace RennoTra.Models
         /// Акции
         /// </summary>
         [Description("Акция")]
-        Share
+        Share,
+
+        [Description("Акция")]
+        Stock = Share
     }
 }

@@ -1,7 +1,9 @@
+using RennoTra.Caches;
+
 namespace RennoTra.Models
 {
     /// <summary>
-    /// Представление листов и книг в виде интерфейса. Единственное необходимое свойство - название.
+    /// Представление листов и книг в виде интерфейса: название и тип кэша элементов.
     /// </summary>
     public interface ICustomList
     {
@@ -9,5 +11,10 @@ namespace RennoTra.Models
         /// Название.
         /// </summary>
         string ListName { get; }
+
+        /// <summary>
+        /// Кэш, к которому относятся элементы списка.
+        /// </summary>
+        CacheType ListType { get; }
     }
 }

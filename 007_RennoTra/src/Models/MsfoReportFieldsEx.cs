@@ -1,3 +1,4 @@
+using System;
 using Efir.DataHub.Models;
 using Efir.DataHub.Models.Models.Emitent;
 

@@ -1,4 +1,3 @@
-using Efir.DataHub.Models.Discriminators;
 
 namespace RennoTra.Models
 {

@@ -8,7 +8,7 @@ namespace RennoTra.Models
 	/// <summary>
 	/// Option values row linked through IdIss.
 	/// </summary>
-	public class OptionValuesFieldsEx : OptionValuesFields, IRequestedCode
+	public class OptionValuesFieldsEx : Efir.DataHub.Models.Models.Risk.OptionValuesFields, IRequestedCode
 	{		
 		#region IRequestedCode
 		public bool IsEmpty { get; set; }

@@ -1,7 +1,7 @@
-using Efir.DataHub.Models.Discriminators;
 using RennoTra.Caches;
 using Newtonsoft.Json;
 using System;
+using System.ComponentModel;
 
 namespace RennoTra.Models
 {
@@ -22,5 +22,20 @@ namespace RennoTra.Models
 		public Action DfaInstrumentByCompanyFieldsCmd { get; set; }
 		#endregion
 		public override CacheType CacheType => CacheType.CompaniesCache;
+
+		[Description("Роль организации")]
+		public ValueAddress<long?> RoleId { get; set; }
+
+		[Description("Дата начала")]
+		public ValueAddress<DateTime?> StartDate { get; set; }
+
+		[Description("Дата окончания")]
+		public ValueAddress<DateTime?> EndDate { get; set; }
+
+		[Description("Дата выпуска")]
+		public ValueAddress<DateTime?> IssueDate { get; set; }
+
+		[Description("Язык")]
+		public ValueAddress<Language> Lang { get; set; }
 	}
 }

@@ -1,6 +1,7 @@
 using RennoTra.Caches;
 using Newtonsoft.Json;
 using System;
+using System.ComponentModel;
 
 namespace RennoTra.Models
 {
@@ -24,5 +25,11 @@ namespace RennoTra.Models
 		/// Drives IsInstruments in the base class.
 		/// </summary>
 		public override CacheType CacheType => CacheType.FintoolCache;
+
+		[Description("Тип запроса")]
+		public int? RequestTypeId { get; set; }
+
+		[Description("Тип результата")]
+		public int? ResultTypeId { get; set; }
 	}
 }

@@ -1,4 +1,3 @@
-using Efir.DataHub.Models.V2.Doc;
 using Newtonsoft.Json;
 using System;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Efir.DataHub.Models.Discriminators;
 using Efir.DataHub.Models.Requests.V2.Rating;
 
 namespace RennoTra.Models

@@ -1,4 +1,5 @@
 using Efir.DataHub.Models.Models.Solvency;
+using RatingAggCompanyFields = Efir.DataHub.Models.Models.Solvency.RatingAggCompanyFields;
 using Efir.DataHub.Models.Models.Rating;
 using RennoTra.Caches;
 using RennoTra.EfirFunctions;

@@ -1,4 +1,3 @@
-using Efir.DataHub.Models.Discriminators;
 using Efir.DataHub.Models.Requests.V2.Rating;
 using System;
 using System.ComponentModel;

@@ -1,4 +1,5 @@
 using Efir.DataHub.Models.Models.Solvency;
+using RatingAggSecurityFields = Efir.DataHub.Models.Models.Solvency.RatingAggSecurityFields;
 using Efir.DataHub.Models.Models.Rating;
 using RennoTra.Caches;
 using RennoTra.EfirFunctions;

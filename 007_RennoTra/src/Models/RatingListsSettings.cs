@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Efir.DataHub.Models.Discriminators;
 
 namespace RennoTra.Models
 {

@@ -39,6 +39,18 @@ namespace RennoTra.Models
             return data.UpdateRequestedCodes(foundLookup, mapToUntyped, cache.IdFields.Select(f=>f.FieldName).ToList(), noEmpty, requestedCodeSelector, cacheType: cache.CacheType);
         }
 
+        /// <summary>
+        /// Rows paired with the code they were found by: each row goes to its own code, also when
+        /// the cache does not know the code.
+        /// </summary>
+        public static IEnumerable<T> UpdateRequestedCodes<T, TCacheItem>(this IEnumerable<(TypedId Code, T Item)> data, ITypedCache<TCacheItem> cache, IEnumerable<TypedId> mapTo, (IDictionary<TypedId, TCacheItem> Found, IDictionary<TypedId, FindResult> NotFound)? findResult = null)
+        where T : class, IRequestedCode, new()
+        where TCacheItem : class, ICacheItem
+        {
+            return data.Select(v => v.Item.With(row => row.RequestedCode = v.Code.Id)).ToArray()
+                .UpdateRequestedCodes(cache, mapTo, findResult, requestedCodeSelector: row => row.RequestedCode);
+        }
+
         public static IEnumerable<T> UpdateRequestedCodesDistinct<T, TCacheItem>(this IEnumerable<T> data, ITypedCache<TCacheItem> cache, IEnumerable<TypedId> mapTo, (IDictionary<TypedId, TCacheItem> Found, IDictionary<TypedId, FindResult> NotFound)? findResult = null, bool noEmpty = false)
             where T : class, IRequestedCode, new()
             where TCacheItem : class, ICacheItem
@@ -435,9 +447,9 @@ namespace RennoTra.Models
             IEnumerable<IRequestedCode> MapNotFound(TypedId code)
             {
                 if (findResult.NotFound.TryGetValue(code, out var reason))
-                    return NewRequestedItem(code, null, reason.GetErrorText(cacheName: cacheName));
+                    return NewRequestedItem(code, null, reason.GetErrorText(specialCacheName: cacheName));
 
-                return NewRequestedItem(code, null, FindResult.NotFound.GetErrorText(cacheName:cacheName));
+                return NewRequestedItem(code, null, FindResult.NotFound.GetErrorText(specialCacheName: cacheName));
             }
 
             // Same ordering scheme as GetCodesInfo. Codes are handled by preference so the first
@@ -578,7 +590,7 @@ namespace RennoTra.Models
                 .NoNulls().Join("; ");
         }
 
-        internal static string GetFintoolComment(object item, CodeInfo codeInfo)
+        internal static string GetFintoolComment(this object item, CodeInfo codeInfo)
         {
             // Warnings are given only for non-duplicate global instruments. They cover a missing
             // trading instrument (id_iss == 0) and bonds not marked as matched.

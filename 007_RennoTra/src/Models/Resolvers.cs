@@ -117,12 +117,12 @@ namespace RennoTra.Models
                 if (c.Type == JTokenType.Integer)
                 {
                     int val = c.Value<int>();
-                    return val == (int)FilterCondition.InList ||
-                           val == (int)FilterCondition.NotInList;
+                    return val == (int)FilterConditions.InList ||
+                           val == (int)FilterConditions.NotInList;
                 }
                 string name = (c.ToString() ?? "").Trim('"', ' ');
-                return name.EqualsInvariant(nameof(FilterCondition.InList)) ||
-                       name.EqualsInvariant(nameof(FilterCondition.NotInList));
+                return name.EqualsInvariant(nameof(FilterConditions.InList)) ||
+                       name.EqualsInvariant(nameof(FilterConditions.NotInList));
             }
         }
     }

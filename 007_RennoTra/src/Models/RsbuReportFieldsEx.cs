@@ -1,3 +1,4 @@
+using System;
 using Efir.DataHub.Models.Models.Emitent;
 using Efir.DataHub.Models.Models.Rating;
 using RennoTra.Caches;
@@ -8,7 +9,7 @@ namespace RennoTra.Models
 	/// <summary>
 	/// Report row whose source link becomes a "Скачать" hyperlink formula.
 	/// </summary>
-	public class RsbuReportFieldsEx : RsbuReportFields, IRequestedCode, IPeriodName
+	public class RsbuReportFieldsEx : Efir.DataHub.Models.Models.Emitent.RsbuReportFields, IRequestedCode, IPeriodName
 	{		
 		public new string source_link
 		{

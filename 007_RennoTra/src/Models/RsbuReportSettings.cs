@@ -1,4 +1,3 @@
-using Efir.DataHub.Models.Discriminators;
 using Newtonsoft.Json;
 using System;
 using System.ComponentModel;

@@ -1,5 +1,3 @@
-using Efir.DataHub.Models.Discriminators;
-using Efir.DataHub.Models.V2.Doc;
 using System;
 
 namespace RennoTra.Models

@@ -1,4 +1,3 @@
-using Efir.DataHub.Models.Discriminators;
 using System.ComponentModel;
 
 namespace RennoTra.Models

@@ -1,4 +1,5 @@
 using Efir.DataHub.Models.Models.Moex;
+using System.Linq;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,6 +1,5 @@
 using Efir.DataHub.Models.Models.Bond;
 using Efir.DataHub.Models.Models.Moex;
-using Efir.DataHub.Models.Requests.Common;
 using Efir.DataHub.Models.Requests.V2.Moex;
 using System;
 using System.Collections.Generic;

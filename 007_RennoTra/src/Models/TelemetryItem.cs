@@ -1,3 +1,5 @@
+using Efir.DataHub.Models.Models.System;
+using RennoTra.Helpers;
 using System;
 
 namespace RennoTra.Models
@@ -13,6 +15,38 @@ namespace RennoTra.Models
         /// Время события.
         /// </summary>
         public DateTime DateTime { get; set; }
+
+        /// <summary>
+        /// Вид объекта: системный вызов, команда, функция листа или шаблон.
+        /// </summary>
+        public ObjectType ObjectType { get; set; }
+
+        /// <summary>
+        /// Способ запуска (меню, горячие клавиши и т.п.), если известен.
+        /// </summary>
+        public CallType? CallType { get; set; }
+
+        /// <summary>
+        /// Время вызова.
+        /// </summary>
+        public DateTime CallTime { get; set; }
+
+        /// <summary>
+        /// Имя вызванного объекта (метода, команды, функции или шаблона).
+        /// </summary>
+        public string ObjectId { get; set; }
+
+        /// <summary>
+        /// Действие с объектом (для шаблонов).
+        /// </summary>
+        public string ObjectAction { get; set; }
+
+        /// <summary>
+        /// Имя и версия шаблона, из которого сделан вызов.
+        /// </summary>
+        public string ObjectTypeName { get; set; }
+
+        public string ObjectTypeVersion { get; set; }
     }
 
 }

@@ -68,7 +68,7 @@ namespace RennoTra.Models
                 var isShareField = _sharesFields.Contains(DbColumn);
 
                 return isBondField || isShareField
-                    ? isBondField ? Efir.DataHub.Models.FintoolType.Bonds : Efir.DataHub.Models.FintoolType.Shares
+                    ? isBondField ? RennoTra.Models.FintoolType.Bond : RennoTra.Models.FintoolType.Share
                     : (FintoolType?)null;
             }
         }

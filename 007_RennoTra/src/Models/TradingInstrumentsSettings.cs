@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using RennoTra.Caches;
-using Efir.DataHub.Models.Discriminators;
 
 namespace RennoTra.Models
 {
@@ -32,6 +31,12 @@ namespace RennoTra.Models
 		public ValueAddress<TypedId[]> ExchangeTypesValueAddress { get; set; } = new ValueAddress<TypedId[]>();
 
 		public FilterItem[] FilterItems { get; set; }
+
+		/// <summary>
+		/// Включать архивные инструменты; null - не включать.
+		/// </summary>
+		[Description("Включать архивные инструменты")]
+		public bool? IncludeArchiveInstruments { get; set; }
 
 		#endregion
 		/// <summary>

@@ -13,6 +13,11 @@ namespace System
     {
         static readonly TypedIdComparer _typedIdComparer = new TypedIdComparer();
 
+        /// <summary>
+        /// Тип кода ИНН, как его называет кэш компаний.
+        /// </summary>
+        public const string TYPE_INN = "inn";
+
         public static IEnumerable<TypedId> Distinct(this IEnumerable<TypedId> data)
             => data.Distinct(_typedIdComparer);
 

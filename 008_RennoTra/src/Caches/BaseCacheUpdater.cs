@@ -304,7 +304,7 @@ namespace RennoTra.Caches
                 }
                 // The key column is cast straight to long, so keys stored as another type would
                 // throw here.
-                HashSet<long> primaryKeys = _repository.GetDataArray(_repository.PrimaryKey).Select(v => (long)v[0]).ToHashSet();
+                HashSet<long> primaryKeys = _repository.GetDataArray(new[] { _repository.PrimaryKey }).Select(v => (long)v[0]).ToHashSet();
                 long? PrimaryKey(TRepoItem item)
                 {
                     object key = pkeyProp.GetValue(item);

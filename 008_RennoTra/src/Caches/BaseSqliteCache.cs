@@ -287,8 +287,7 @@ namespace RennoTra.Caches
                                          }
 
                                          return GetDataFromRepo(filter);
-                                     },
-                                     v => v)
+                                     })
                              .SelectMany(v => v)
                              .ToArray();
             AddPrimaryIds(items);

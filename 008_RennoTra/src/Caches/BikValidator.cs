@@ -1,5 +1,4 @@
-using Efir.DataHub.Models.Models.CalculatedFields;
-using Efir.DataHub.Models.Requests.V2.CalculatedFields;
+using System;
 using RennoTra.Models;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

@@ -100,8 +100,8 @@ namespace RennoTra.Caches
                     var validation = idField.Validator.ValidateCode(code.Id);
                     // Fields marked as possibly holding invalid values keep every code; the others
                     // keep only codes the validator found, carrying its corrected form.
-                    if (idField.MayHaveInvalidValues || validation.result == FindResult.Found)
-                        yield return new TypedId(code.Id, code.Type, validation.corrected);
+                    if (idField.MayHaveInvalidValues || validation.Item1 == FindResult.Found)
+                        yield return new TypedId(code.Id, code.Type, validation.Item2);
                     continue;
                 }
 

@@ -54,7 +54,7 @@ namespace RennoTra.Caches
             // requested. A full load passes null to request all of them.
             IEnumerable<TimeTableV2FieldsEx> timeTable = await _infoApi().TimeTableCacheAsync(lastUpdate.HasValue ? finToolIds : null, null, lastUpdate);
 
-            return timeTable.ToFakeResult();
+            return QueryResult.FromResult<IEnumerable<TimeTableV2Fields>>(timeTable);
         }
     }
 }

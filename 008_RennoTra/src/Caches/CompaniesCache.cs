@@ -98,6 +98,13 @@ namespace RennoTra.Caches
         }
 
 
+        /// <summary>
+        /// Companies by fininstid; ids missing from the cache are looked up in DataHub.
+        /// </summary>
+        public Task<IDictionary<long, EmitentsCacheFieldsEx>> FindByIdAsync(long[] ids) =>
+            Task.Run(() => (IDictionary<long, EmitentsCacheFieldsEx>)FindItems(ids.ToTypedIds("fininstid")).Item1.Values
+                .ToDistinctDictionary(v => v.GetPrimaryId(), v => v));
+
         protected override IEnumerable<object[]> GetKeyValues()
         {
             // kpp is appended after the id fields so the key rows can be ordered with branches

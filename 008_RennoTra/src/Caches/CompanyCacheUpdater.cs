@@ -23,7 +23,7 @@ namespace RennoTra.Caches
         /// The maximum update_date across the loaded companies drives _saveDate, and so the next
         /// incremental request.
         /// </summary>
-        public override string UpdateTimeField => nameof(EmitentsFields.update_date);
+        public override string UpdateTimeField => nameof(EmitentsFieldsReduced.update_date);
 
         protected override Task<IQueryResult<IEnumerable<EmitentsFieldsReduced>>> GetDataAsync(DateTime? lastUpdate)
         {

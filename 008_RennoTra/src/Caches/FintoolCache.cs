@@ -150,9 +150,9 @@ namespace RennoTra.Caches
             // A null status or an unparsable date gives a null key. OrderBy puts nulls first,
             // while ThenByDescending puts them last.
             var sortedKeyValues = keyItems
-                .OrderBy(v => v[statusIndex]?.ToString().GetFintoolStatus())
+                .OrderBy(v => v[statusIndex] == null ? (SelectFintoolCacheFieldsExt.FintoolStatus?)null : SelectFintoolCacheFieldsExt.GetFintoolStatus(v[statusIndex].ToString()))
                 .ThenByDescending(v => DateTime.TryParse(v[regdateIndex]?.ToString(), out var t) ? t : (DateTime?)null)
-                .ThenBy(v => v[fintooltypeIndex]?.ToString().GetShareOrder(v[secTypeIndex]?.ToString(), v[statusIndex]?.ToString()))
+                .ThenBy(v => v[fintooltypeIndex] == null ? (int?)null : SelectFintoolCacheFieldsExt.GetShareOrder(v[fintooltypeIndex].ToString(), v[secTypeIndex]?.ToString(), v[statusIndex]?.ToString()))
                 .ToList();
 
             return sortedKeyValues;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
-using Efir.DataHub.Models.Models.CalculatedFields;
 using RennoTra.LocalStorage;
 using RennoTra.Log;
 using RennoTra.Models;

@@ -1,5 +1,3 @@
-using Efir.DataHub.Models.Models.CalculatedFields;
-using Efir.DataHub.Models.Requests.V2.CalculatedFields;
 using System.Diagnostics.CodeAnalysis;
 using static RennoTra.Caches.FindResult;
 

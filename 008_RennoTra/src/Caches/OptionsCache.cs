@@ -82,6 +82,12 @@ namespace RennoTra.Caches
             return await AllPagesFetcher.FetchAsync(requestSets, CacheUpdater.SelectOptionsAsync).ValueOrThrow();
         }
 
+        /// <summary>
+        /// Options of the requests' codes; codes missing from the cache are loaded from DataHub.
+        /// </summary>
+        public Task<IEnumerable<OptionsFieldsEx>> FindValuesAsync(IEnumerable<OptionValuesRequestEx> requests) =>
+            Task.Run(() => (IEnumerable<OptionsFieldsEx>)FindItems(requests.Select(r => new TypedId(r.id))).Item1.Values.ToList());
+
         protected override IEnumerable<object[]> GetKeyValues()
         {
             // The expiry date is appended after the id fields, so its index in each row equals the

@@ -23,6 +23,10 @@ namespace RennoTra.Caches
             .Where(v => v.Key.Type.EqualsInvariant(_idFields.First()))
             .Select(v => v.Value);
 
+        public VeryLightCache(IEnumerable<T> data, params string[] idFields) : this(data, (IEnumerable<string>)idFields)
+        {
+        }
+
         public VeryLightCache(IEnumerable<T> data, IEnumerable<string> idFields)
         {
             _typedCache = new Dictionary<TypedId, T>(_comparer);
@@ -44,6 +48,31 @@ namespace RennoTra.Caches
                // value in that field are ignored.
                if (value != null) _typedCache.TryAdd(new TypedId(value.ToString(), f), v);
             }));
+        }
+
+        private VeryLightCache(IEqualityComparer<TypedId> comparer)
+        {
+            _typedCache = new Dictionary<TypedId, T>(comparer);
+            _idFields = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
+            _properties = typeof(T).GetPropertiesDict();
+        }
+
+        /// <summary>
+        /// Кэш по готовым ключам: каждая строка даёт свой ключ и элемент, типы ключей становятся
+        /// полями идентификаторов. Без throwOnDuplicate повторный ключ пропускается (первый выигрывает).
+        /// </summary>
+        public static VeryLightCache<T> Create<TSource>(IEnumerable<TSource> data, Func<TSource, TypedId> keySelector,
+            Func<TSource, T> itemSelector, bool throwOnDuplicate, IEqualityComparer<TypedId> comparer)
+        {
+            var cache = new VeryLightCache<T>(comparer);
+            foreach (var row in data ?? Enumerable.Empty<TSource>())
+            {
+                var key = keySelector(row);
+                if (!cache._typedCache.TryAdd(key, itemSelector(row)) && throwOnDuplicate)
+                    throw new ArgumentException($"Повторный ключ {key.Type}:{key.Id}", nameof(data));
+                cache._idFields.Add(key.Type);
+            }
+            return cache;
         }
 
         public (IDictionary<TypedId, T> entity, IDictionary<TypedId, FindResult> errors) FindItems(IEnumerable<TypedId> codes)

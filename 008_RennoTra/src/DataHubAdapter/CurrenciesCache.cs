@@ -69,7 +69,7 @@ namespace DataHubAdapter
 			// Identifier 211 is answered with "RUB" directly, without a lookup.
 			if (((int?)id) == 211)
 				return "RUB";
-			var result = FindItems(new[] { new TypedId(id, "id") }).Items
+			var result = FindItems(new[] { new TypedId(id, "id") }).Item1
 				.Values
 				.FirstOrDefault();
 			return result?.code;
@@ -80,7 +80,7 @@ namespace DataHubAdapter
 			// With codes given, only found items are filtered; a failed lookup yields an empty
 			// sequence rather than all currencies.
 			var allCurrencies = codes.HasAny() ?
-				(this.TryFindItems(codes, out var findResult) ? findResult.Items.Values : Enumerable.Empty<CurrenciesFieldsEx>())
+				(this.TryFindItems(codes, out var findResult) ? findResult.Item1.Values : Enumerable.Empty<CurrenciesFieldsEx>())
 				:
 				GetAll();
 			// When addKKV is false, only entries with not_okv set are kept.

@@ -147,8 +147,7 @@ namespace RennoTra.Models {
 			if (item.Condition == FilterConditions.InList || item.Condition == FilterConditions.NotInList) {
 				var arrayType = prop.PropertyType.MakeArrayType();
 				var parsed = global::Common.BaseParamsParser.ParseType(arrayType, item.Values, null);
-				var values = ((System.Array)parsed)
-					.EnumerateArray()
+				var values = EnumerableExtensions.EnumerateArray(parsed)
 					.Select(v => arrayType.ToSqlValue(v, forSqlite))
 					.Join(",");
 				return item.Condition == FilterConditions.NotInList ? $"{field} not in ({values})" : $"{field} in ({values})";

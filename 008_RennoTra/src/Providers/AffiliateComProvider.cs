@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models.Affiliates;
+using Efir.DataHub.Models.Models.Emitent;
 using RennoTra.Caches;
 using RennoTra.Models;
 

@@ -166,7 +166,7 @@ namespace RennoTra.Providers
 
             found = found.Untyped();
 
-            var results = await AllPagesFetcher.FetchAsync(found.Values, v => _archiveApi.CurrencyRateHistoryAsync(v.code, curTo, dateFrom.Value, dateTo.Value))
+            var results = await AllPagesFetcher.FetchAsync(found.Values, v => _archiveApi.CurrencyRateHistoryAsync(new CurrencyRateHistoryRequest { BaseCurrency = v.code, QuotedCurrency = curTo, DateFrom = dateFrom.Value, DateTo = dateTo.Value }))
                 .ValueOrThrow(nameof(RatesToCurOnPeriodAsync));
 
             var resultsLookup = results.ToLookup(v => v.CurFrom, v => v);
@@ -184,6 +184,95 @@ namespace RennoTra.Providers
 
                 return resultsLookup[code].OrderByDescending(v => v.dt).ToArray();
             });
+        }
+
+        /// <summary>
+        /// One row per currency in the order of curFrom; a rate the service could not give leaves
+        /// the row empty.
+        /// </summary>
+        public async Task<IEnumerable<CurrencyRateResponseEx>> RatesToCurOnDateAsync(string[] curFrom, string curTo = DEFAULT_CURRENCY_TO, DateTime? date = null)
+        {
+            var onDate = date ?? DateTime.Today.ToUnspecified();
+            var rates = await curFrom.Distinct().FetchAsync(async from =>
+            {
+                var result = await _archiveApi.CurrencyRateAsync(new CurrencyRateRequest { date = onDate, from = from, to = curTo });
+                var rate = result.Unsuccessful(_logger, nameof(RatesToCurOnDateAsync)) || result.Value == null ? new CurrencyRateResponseEx() : result.Value;
+                rate.from = from;
+                rate.to = curTo;
+                rate.date = onDate;
+                return rate;
+            });
+
+            var byCurrency = rates.ToDistinctDictionary(v => v.from, v => v);
+            return curFrom.Select(v => byCurrency[v]).ToList();
+        }
+
+        /// <summary>
+        /// Fair value of each code on the date; instruments found in the cache are asked by their
+        /// ISIN, other codes as given.
+        /// </summary>
+        public async Task<IEnumerable<FairValueResponseEx>> FairValueOnDateAsync(TypedId[] codes,
+            DateTime date, string priceType = DEFAULT_PRICETYPE, bool isCloseRegister = false,
+            bool isPercent = false, bool ignoreAccruedInt = false, int depth = DEFAULT_DEPTH)
+        {
+            var (found, _) = _fintoolCache.FindItems(codes);
+            var values = await codes.Distinct().FetchAsync(async code =>
+            {
+                found.TryGetValue(code, out var fintool);
+                var fintoolId = fintool?.GetPrimaryId() ?? 0;
+                var result = await _riskApi.FairValueAsync(new FairValueRequestEx
+                {
+                    symbol = fintool?.isincode ?? code.Id,
+                    date = date,
+                    priceType = priceType,
+                    isCloseRegister = isCloseRegister,
+                    isPercent = isPercent,
+                    ignoreAccruedInt = ignoreAccruedInt,
+                    depth = depth,
+                    fintoolId = fintoolId,
+                    TypedId = code
+                });
+                var value = result.Success && result.Value != null
+                    ? result.Value
+                    : new FairValueResponseEx { IsEmpty = true, RequestedCodeError = result.Exception?.Message };
+                value.RequestedCode = code.Id;
+                value.RequestedType = code.Type;
+                value.fintoolId = fintoolId;
+                return value;
+            });
+
+            var byCode = values.ToDistinctDictionary(v => v.GetTypedId(), v => v, new TypedIdComparer());
+            return codes.Distinct().Select(v => byCode[v]).ToList();
+        }
+
+        public Task<IEnumerable<BondYieldsFieldsEx>> GetBondYieldsAsync(TypedId[] instrumentTypedIds, DateTime date) =>
+            instrumentTypedIds.GetByTwoCodeTypesAsync<BondYieldsRequestEx, BondYieldsFieldsEx>(_fintoolCache,
+                (code, isin, issId, error) => new BondYieldsRequestEx { Code = code, isin = isin, issId = issId, date = date, mode = 3, Error = error },
+                request => _archiveApi.BondYieldsAsync(request));
+
+        /// <summary>
+        /// End-of-day values on the date; trade sites, when given, go with the instruments by
+        /// position.
+        /// </summary>
+        public Task<IEnumerable<EndOfDayFieldsEx>> GetEndOfDayAsync(TypedId[] instrumentTypedIds, DateTime date, string dateType = DATETYPE_ACTUAL, bool official = false, TypedId[] tradeSites = null)
+        {
+            var tradeSiteByCode = tradeSites.HasAny()
+                ? instrumentTypedIds.Zip(tradeSites, (code, site) => (code.Id, site.Id)).ToDistinctDictionary(v => v.Item1, v => v.Item2)
+                : new Dictionary<string, string>();
+
+            return instrumentTypedIds.GetByTwoCodeTypesAsync<DataHubAdapter.EndOfDayRequestEx, EndOfDayFieldsEx>(_fintoolCache,
+                (code, isin, issId, error) => new DataHubAdapter.EndOfDayRequestEx
+                {
+                    Code = code,
+                    isin = isin,
+                    issId = issId,
+                    date = date.CorrectDateForEndOfDay(dateType),
+                    dateType = dateType,
+                    official = official,
+                    tradeSite = tradeSiteByCode.GetValueOrDefault(code.Id),
+                    Error = error
+                },
+                _archiveApi.EndOfDayAsync);
         }
 
         public async Task<IEnumerable<HistoryFullFieldsEx>> GetHistoryAsync(string code, string tradeSite, DateTime dateFrom, DateTime dateTo, string step, bool isOfficial)
@@ -224,7 +313,7 @@ namespace RennoTra.Providers
             var foundKey = found.First().Key;
             // Every row is stamped with the code and type as the cache resolved them, not the raw
             // input string.
-            return resultsList.ForEach(r =>
+            return resultsList.AsEnumerable().ForEach(r =>
             {
                 r.RequestedCode = foundKey.Id;
                 r.RequestedType = foundKey.Type;
@@ -265,7 +354,7 @@ namespace RennoTra.Providers
                 resultsList.Add(new HistoryFullFieldsEx());
             }
 
-            return resultsList.ForEach(r =>
+            return resultsList.AsEnumerable().ForEach(r =>
             {
                 r.RequestedCode = idIss.ToString();
                 r.RequestedType = idissCodeName;

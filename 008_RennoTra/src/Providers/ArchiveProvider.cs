@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models.Archive;
 using Efir.DataHub.Models.Requests.V2.Archive;
-using Efir.DataHub.Models.Responses.V2.Archive;
 using RennoTra.Caches;
 using RennoTra.Models;
 using Common;
@@ -266,9 +265,8 @@ namespace RennoTra.Providers
                         return default;
                     })
                     .NoNulls(),
-                    r => GetUpdatedData(r, query),
-                "GetByIsin")
-                .ValueOrThrow();
+                    r => GetUpdatedData(r, query))
+                .ValueOrThrow("GetByIsin");
 
             return data.SelectMany(v => v);
         }
@@ -283,9 +281,8 @@ namespace RennoTra.Providers
 
             var idissData = await AllPagesFetcher.FetchAsync(
                     idIss.Select(code => createRequest(code, null, long.Parse(code.Id), null)),
-                    r => GetUpdatedData(r, query),
-                    "GetByIdIss")
-                .ValueOrThrow();
+                    r => GetUpdatedData(r, query))
+                .ValueOrThrow("GetByIdIss");
 
             return idissData.SelectMany(v => v);
         }

@@ -1,3 +1,4 @@
+using System;
 using RennoTra.Caches;
 using RennoTra.LocalStorage;
 using RennoTra.Models;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Common;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models.Bond;
-using Efir.DataHub.Models.Requests.BridaZo.Models;
 using Efir.DataHub.Models.Requests.V2.Bond;
 using RennoTra.Caches;
 using RennoTra.Log;
@@ -205,7 +204,7 @@ namespace RennoTra.Providers
             int? commission
         )
         {
-            var findResult = _fintoolCache.BatchFind(instrumentTypedIds);
+            var findResult = _fintoolCache.FindItems(instrumentTypedIds);
             // Ids missing from the cache also count as not bonds, because the lookup falls back to
             // the default value.
             var notBonds = instrumentTypedIds.Where(k => !findResult.Item1.GetValueOrDefault(k).IsBond()).ToHashSet(); // сразу же определим, где точно не облигации
@@ -218,7 +217,7 @@ namespace RennoTra.Providers
                 .Where(fintoolId => fintoolId != null)
                 .ToList();
             // Bonds are split into groups of at most two per request, keyed by fintool id.
-            var batched = bonds.ToBatchesArray(2, fintoolId => (long) fintoolId);
+            var batched = bonds.Select(fintoolId => (long) fintoolId).PrepareBatch(2);
             // каждую часть отправляем в Datahub
             // сбор юнивёрсального запроса куда входит требуемое количество инструментов и флагов
             var calculateBondMultiRequests = batched.Select(batch => new CalculateBondMultiRequest
@@ -242,7 +241,7 @@ namespace RennoTra.Providers
             var resultTasks = calculateBondMultiRequests.Select(async request =>
             {
                 var calculateBondMultiResponseList =
-                    await _bondApi.CalculateBondMultiAsync(request).ValueOrThrow();
+                    await _bondApi.CalculateBondMultiAsync<CalculateBondMultiResponse>(request).ValueOrThrow();
                 return calculateBondMultiResponseList.SelectMany(r => r.dataList.Select(data =>
                 {
                     var fields = _mapper.Map<CalculateBondFieldsEx>(data);

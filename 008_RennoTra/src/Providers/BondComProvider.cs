@@ -618,14 +618,14 @@ namespace RennoTra.Providers
             TypeSearchEnum typeSearchDurationOrTermWa = default;
             // Enum parameters are checked against their types; the last argument is the default
             // when the key is absent.
-            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.Classifications), ref classifications, null);
-            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.TypeSector), ref typeSector, null);
-            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.TypeYieldOrGSpread), ref typeYieldOrGSpread, null);
-            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.TypePrice), ref typePrice, TypePriceEnum.AnalogsAveragePrice);
-            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.ReqForUseAvgYield), ref reqForUseAvgYield, ReqForUseAvgYieldEnum.CalculateAvgMarketYieldForAnalogs);
-            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.AddProcessing), ref processing, ProcessingEnum.OnlyAnalogs);
-            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.TypeDurationOrTermWa), ref typeDurationOrTermWa, null);
-            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.TypeSearchDurationOrTermWa), ref typeSearchDurationOrTermWa, TypeSearchEnum.DifferencesInAbsolutePayments);
+            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.Classifications), out classifications, null);
+            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.TypeSector), out typeSector, null);
+            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.TypeYieldOrGSpread), out typeYieldOrGSpread, null);
+            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.TypePrice), out typePrice, TypePriceEnum.AnalogsAveragePrice);
+            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.ReqForUseAvgYield), out reqForUseAvgYield, ReqForUseAvgYieldEnum.CalculateAvgMarketYieldForAnalogs);
+            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.AddProcessing), out processing, ProcessingEnum.OnlyAnalogs);
+            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.TypeDurationOrTermWa), out typeDurationOrTermWa, null);
+            BaseParamsParser.EnsureValid(searchParams, nameof(SearchAnalogRequest.TypeSearchDurationOrTermWa), out typeSearchDurationOrTermWa, TypeSearchEnum.DifferencesInAbsolutePayments);
 
             var request = new SearchAnalogRequest
             {

@@ -40,7 +40,7 @@ namespace RennoTra.Providers
             TypedId[] instrumentTypedIds, 
             DateTime? date = null)
         {
-            var (boundsResult, notFoundInstruments) = _finToolCache.FindInstruments(instrumentTypedIds);
+            var (boundsResult, notFoundInstruments) = _finToolCache.FindItems(instrumentTypedIds);
 
             var notBonds = boundsResult.Where(instrument => !instrument.Value.IsBond())
                 .Select(r => r.Key)
@@ -57,7 +57,7 @@ namespace RennoTra.Providers
                 })
                 .ToArray();
 
-            var rr = await _bondApi.DateOptionsTableAsync(instrumentsReq);
+            var rr = await instrumentsReq.FetchAsync(r => _bondApi.DateOptionsTableAsync(r)).ValueOrThrow();
 
             // Non-bond codes are not in the request, so this marks any returned row whose
             // requested code and type match one of them.
@@ -122,7 +122,7 @@ namespace RennoTra.Providers
             }
 
             // ToDictionary throws if two field definitions share a code, so codes must be unique.
-            var fieldDefinitions = fieldsResult.Value.ToBondDateFields().ToDictionary(f => f.Code);
+            var fieldDefinitions = fieldsResult.Value.Select((row, i) => new BondDateField(row, i)).ToDictionary(f => f.Code);
 
             // With no fields requested, every known field is shown in dictionary order.
             if (!request.Fields.HasAny())

@@ -94,6 +94,59 @@ namespace RennoTra.Providers
                 .NoNulls(v => v.fintooltype);
         }
 
+        /// <summary>
+        /// Market activity of the instruments: for each period (trading days back from the date)
+        /// and each trading site where the instrument is listed, the activity report from the
+        /// archive history. Sites and periods are the ids of the MarketActivityConfig and
+        /// MarketActivityReportConfig resources.
+        /// </summary>
+        public async System.Threading.Tasks.Task<IEnumerable<MarketActivityRow>> GetMarketActivityAsync(TypedId[] instrumentsCodes, int[] sites, int[] periods, DateTime? date = null)
+        {
+            var sitesConfig = _resourceFieldsProvider.GetObject<MarketActivityConfig>().TradingSites;
+            var periodsConfig = _resourceFieldsProvider.GetObject<MarketActivityReportConfig>().Periods;
+            var unknownSites = sites.Where(v => !sitesConfig.ContainsKey(v)).ToArray();
+            if (unknownSites.Any())
+                throw new ArgumentException("Некорректные торговые площадки: " + string.Join(", ", unknownSites), nameof(sites));
+            var unknownPeriods = periods.Where(v => periodsConfig.All(p => p.Id != v)).ToArray();
+            if (unknownPeriods.Any())
+                throw new ArgumentException("Некорректные периоды: " + string.Join(", ", unknownPeriods), nameof(periods));
+
+            var dateTo = (date ?? DateTime.Today).Date;
+            var (found, _) = _finToolCache.FindItems(instrumentsCodes);
+            var rows = new List<MarketActivityRow>();
+            foreach (var code in instrumentsCodes)
+            {
+                if (!found.TryGetValue(code, out var fintool))
+                {
+                    rows.Add(new MarketActivityRow { Code = code.Id, Periods = Enumerable.Empty<MarketActivityRowPeriod>() });
+                    continue;
+                }
+
+                var listings = await _infoProvider.FintoolListingAsync(new[] { code }, date, true);
+                var names = await GetInstrumentNamesAsync(fintool.fintoolid);
+                var rowPeriods = new List<MarketActivityRowPeriod>();
+                foreach (var periodId in periods)
+                {
+                    var dateFrom = dateTo.AddDays(1 - GetCalendarDays(dateTo, periodsConfig.First(p => p.Id == periodId).Days));
+                    var reports = new List<MarketActivityReport>();
+                    foreach (var siteId in sites)
+                    {
+                        var site = sitesConfig[siteId];
+                        var issId = GetIdIssOnSite(site, listings, names);
+                        if (issId == null)
+                            continue;
+
+                        var report = await GetMarketActivityReportAsync(issId.Value, dateFrom, dateTo, site.officialResults);
+                        report.SiteId = siteId;
+                        reports.Add(report);
+                    }
+                    rowPeriods.Add(new MarketActivityRowPeriod { Period = periodId, Reports = reports });
+                }
+                rows.Add(new MarketActivityRow { Code = code.Id, NickName = fintool.nickname, Periods = rowPeriods });
+            }
+            return rows;
+        }
+
         public object[] GetVaRData(string id, DateTime date, double alpha = 0.99, int tVar = 10, bool curRisk = false, string[] fields = null, int modelId = -1, bool lastKnownData = true)
         {
             // Packs the current method and its arguments into a call for the risk provider, so

@@ -62,13 +62,13 @@ namespace RennoTra.Providers
 			_updaters.Add(new CompanyCacheUpdater(() => GetCache<ICompaniesCache>(),
 				_localStorage,
 				_logger,
-				() => _session.CreateApi<BridaZoApi>()));
+				() => _session.CreateApi<DataHubAdapter.GenericAdapters.BridaZoApi>()));
 
 			_updaters.Add(new FintoolCacheUpdater(() => GetCache<IFinToolCache>(),
 				_localStorage,
 				_logger,
 				() => _session.CreateApi<InfoApi>(),
-				() => _session.CreateApi<BridaZoApi>()));
+				() => _session.CreateApi<DataHubAdapter.GenericAdapters.BridaZoApi>()));
 
 			_updaters.Add(new MoexSecuritiesCacheUpdater(() => GetCache<IMoexSecuritiesCache>(),
 				_localStorage,

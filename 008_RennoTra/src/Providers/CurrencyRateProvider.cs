@@ -45,7 +45,7 @@ namespace RennoTra.Providers
             return !string.IsNullOrEmpty(currency) && currency != "#ERROR";
         }
 
-        public async Task<IEnumerable<(DateTime Date, Double Value)>> GetCurrencyRatesHistoryAsync(string currencyFrom, string currencyTo, DateTime dateFrom, DateTime dateTo)
+        public async Task<IEnumerable<(DateTime date, double rate)>> GetCurrencyRatesHistoryAsync(string currencyFrom, string currencyTo, DateTime dateFrom, DateTime dateTo)
         {
             if (!IsValid(currencyFrom) || !IsValid(currencyTo)) return null;
             if (currencyFrom.EqualsInvariant(currencyTo))

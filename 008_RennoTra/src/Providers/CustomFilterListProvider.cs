@@ -1,5 +1,4 @@
 using DataHubAdapter;
-using Efir.DataHub.Models.Models.Reference;
 using RennoTra.Caches;
 using RennoTra.LocalStorage;
 using RennoTra.Log;

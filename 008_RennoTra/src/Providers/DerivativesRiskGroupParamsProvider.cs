@@ -1,6 +1,4 @@
 using RennoTra.Models;
-using Efir.DataHub.Models.Models.Fintools;
-using Efir.DataHub.Models.Models.Derivative;
 using Efir.DataHub.Models.Models.Risk;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
@@ -11,8 +9,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Efir.DataHub.Models.Models;
 using static DataHubAdapter.MarketRiskDataFieldsExtensions;
-using static DataHubAdapter.DataExtensions;
-using static DataHubAdapter.InterfaceExt;
 using DataHubAdapter;
 
 namespace RennoTra.Providers

@@ -131,7 +131,7 @@ namespace RennoTra.Providers
             // batches becomes one filtered query. For example, 250 fintools and 150 groups give 3
             // x 2 = 6 queries.
             var parallelClassificationQueries = fintoolIds
-                .Prepare100Batch()
+                .PrepareBatch(100)
                 .Select(ftBatch => typeGroupIds.Prepare100Batch(typeGroupIds =>
                         $"{ftBatch.CreateInFilter("Fintoolid", false)} and {typeGroupIds.CreateInFilter("IdTypeGroup", false)}")
                     .Select(filterTgBatch =>  _dfaApi.ClassificationAsync(filterTgBatch))
@@ -174,7 +174,7 @@ namespace RennoTra.Providers
             
             // A failed lookup returns the error rows only when ids were supplied. With no ids, the
             // query still runs for the whole period.
-            if (!_dfaInstrumentsCache.TryFindItems(instrumentTypedIds, out var findResult, out var errorResult)
+            if (!_dfaInstrumentsCache.TryFindItems<DfaDefaultEventsFieldsEx>(instrumentTypedIds, out var findResult, out var errorResult)
                 && instrumentTypedIds.HasAny())
                 return errorResult;
             
@@ -221,7 +221,7 @@ namespace RennoTra.Providers
             DateTime? date = null, bool showFuturePeriods = false)
         {
             // Unlike the default events method, any lookup failure here returns the error rows.
-            if (!_dfaInstrumentsCache.TryFindItems(instrumentTypedIds, out var findResult, out var errorResult))
+            if (!_dfaInstrumentsCache.TryFindItems<DfaFloaterDataFieldsEx>(instrumentTypedIds, out var findResult, out var errorResult))
                 return errorResult;
             
             var dateValue = date ?? DateTime.Today;
@@ -248,7 +248,7 @@ namespace RennoTra.Providers
 
         public Task<IEnumerable<CheckObjectResultInstrument>> CheckDfaIds(TypedId[] instrumentTypedIds)
         {
-            var dfaIds = instrumentTypedIds.CheckIdentifiers(_dfaInstrumentsCache);
+            var dfaIds = _dfaInstrumentsCache.CheckIdentifiers(instrumentTypedIds);
             // The check runs against the cache only, with no service call.
             return Task.FromResult(dfaIds.MapTo<CheckObjectResultInstrument>(_mapper));
         }
@@ -260,7 +260,7 @@ namespace RennoTra.Providers
             // even when the company codes are also invalid.
             var roleByIds = await EnsureValidRoles(roleIds);
 
-            if (!_companiesCache.TryFindItems(companyTypedIds, out var findResult, out var errorResult))
+            if (!_companiesCache.TryFindItems<DfaFintoolByCompanyOrganizersFieldsEx>(companyTypedIds, out var findResult, out var errorResult))
                 return errorResult;
 
             var organizer = (await _dfaApi.OrganizersByCompaniesAsync(
@@ -296,7 +296,7 @@ namespace RennoTra.Providers
         {
             var roleByIds = await EnsureValidRoles(roleIds);
 
-            if (!_dfaInstrumentsCache.TryFindItems(instrumentTypedIds, out var findResult, out var errorResult))
+            if (!_dfaInstrumentsCache.TryFindItems<DfaCompanyByFintoolOrganizersFieldsEx>(instrumentTypedIds, out var findResult, out var errorResult))
                 return errorResult;
             
             var result = (await _dfaApi.OrganizersByFintoolsAsync(
@@ -329,7 +329,7 @@ namespace RennoTra.Providers
 
         public async Task<IEnumerable<DfaEmissionDocsFieldsEx>> GetEmissionDocsAsync(TypedId[] instrumentTypedIds)
         {
-            if (!_dfaInstrumentsCache.TryFindItems(instrumentTypedIds, out var findResult, out var errorResult))
+            if (!_dfaInstrumentsCache.TryFindItems<DfaEmissionDocsFieldsEx>(instrumentTypedIds, out var findResult, out var errorResult))
                 return errorResult;
             
             var result = (await _dfaApi.EmissionDocsAsync(findResult.GetPrimaryIds().ToArray()).ValueOrThrow())

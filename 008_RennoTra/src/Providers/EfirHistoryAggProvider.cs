@@ -65,6 +65,69 @@ namespace RennoTra.Providers
 			};
 		}
 
+		/// <summary>
+		/// One row per instrument with a column per "field.aggregation" pair (e.g. CLOSE_LAST);
+		/// trade sites, when given, go with the instruments by position.
+		/// </summary>
+		public async Task<IEnumerable<EfirHistoryAggFields>> GetEfirHistoryAggAsync(
+				TypedId[] instrumentTypedIds, DateTime dateFrom, DateTime? dateTo,
+				string step, string[] fields, string[] tradeSites)
+		{
+			var parsedFields = (fields ?? new string[0])
+				.Select(f => f.Split(_partSeparator))
+				.Select(p => (p[0], p.Length > 1 ? p[1] : "LAST"))
+				.ToList();
+			if (!parsedFields.Any())
+				throw new ArgumentException("Не задан список полей", nameof(fields));
+			ValidateParsedFields(parsedFields);
+
+			var (stepValue, official) = ParseStep(step);
+			if (stepValue == null)
+				throw new ArgumentException($"Неподдерживаемый тип шага - {step}", nameof(step));
+
+			var columns = parsedFields.Select(v => (Name: $"{v.Item1}_{v.Item2}".Replace("%", "_PCT"), Type: typeof(object))).ToList();
+			var rowType = columns.CreateType<EfirHistoryAggFields>();
+			var properties = rowType.GetPropertiesDict();
+
+			var (found, notFound) = _tradingInstrumentsCache.FindItems(instrumentTypedIds);
+			var untyped = found.Untyped();
+			var rows = new List<EfirHistoryAggFields>();
+			foreach (var (code, i) in instrumentTypedIds.Select((v, i) => (v, i)))
+			{
+				var row = (EfirHistoryAggFields)Activator.CreateInstance(rowType);
+				row.RequestedCode = code.Id;
+				row.RequestedType = code.Type;
+				var instrument = found.GetValueOrDefault(code) ?? untyped.GetValueOrDefault(new TypedId(code.Id));
+				if (instrument == null)
+				{
+					row.IsEmpty = true;
+					row.RequestedCodeError = notFound.TryGetValue(code, out var result) ? result.GetEnumDescription() : FindResult.NotFound.GetEnumDescription();
+					rows.Add(row);
+					continue;
+				}
+
+				row.IdIss = instrument.Id_iss;
+				var values = await GetData(new HistoryAggRequest
+				{
+					Isin = instrument.isin,
+					IdIss = instrument.Id_iss,
+					DateFrom = dateFrom,
+					DateTo = dateTo ?? DateTime.Today,
+					Step = stepValue,
+					Official = official,
+					TradeSite = tradeSites?.Length > i ? tradeSites[i] : null,
+					Fields = parsedFields.Select(v => v.Item1).ToArray(),
+					Aggregations = parsedFields.Select(v => v.Item2).ToArray()
+				});
+				columns.ForEach((column, index) => properties[column.Name].SetValue(row, values[index]));
+				rows.Add(row);
+			}
+			return rows;
+		}
+
+		public Task GetEfirHistoryAggAsync(IEnumerable<HistoryAggRequest> requests, DateTime calcDate, System.Threading.CancellationToken cancellationToken)
+			=> requests.FetchAsync(GetResultAsync, null, 4, cancellationToken);
+
 		public async Task<IQueryResult<object?[]>> GetResultAsync(HistoryAggRequest request)
 		{
 			try
@@ -117,7 +180,7 @@ namespace RennoTra.Providers
 
 			if (prevClosingFields.Count > 0)
 			{
-				var eodRequest = new EndOfDayRequestEx
+				var eodRequest = new DataHubAdapter.EndOfDayRequestEx
 				{
 					isin = request.Isin,
 					date = request.DateFrom,

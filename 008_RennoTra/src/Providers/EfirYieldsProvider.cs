@@ -60,7 +60,7 @@ namespace RennoTra.Providers
                 .GroupBy(v => v.Id)
                 .ToDictionary(v => v.Key, v => v.Max(t => t.Type));
 
-            var responses = await _archiveApi.BondYieldsAsync(requests);
+            var responses = await requests.FetchAsync(request => _archiveApi.BondYieldsAsync(request));
 
             return responses
                 .Select(v =>
@@ -83,7 +83,7 @@ namespace RennoTra.Providers
 
         public bool TryCreateRequest(CallInfo call, out EfirYieldsRequest request)
         {
-            if (!BaseParamsParser.TryCreateRequest(call, out request, optionalArgumentsSupported: false))
+            if (!BaseParamsParser.TryCreateRequest(call, out request))
                 return false;
 
             // An unknown instrument only adds a warning; the request still goes ahead by Isin.

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models.Emitent;
-using Efir.DataHub.Mapper;
 using RennoTra.Models;
 using RennoTra.Caches;
 using RennoTra.Log;
@@ -157,7 +156,7 @@ public partial class EmitentComProvider : IEmitentComProvider
 
         var findResult = _companiesCache.FindItems(companyIds);
 
-        return (await findResult
+        return ((await findResult
                 .MakeDoubleQueryAsync<ScoringExtFields, EmitentsCacheFieldsEx>(
                     ids =>
                         _emitentApi.GetScoringExtAsync(
@@ -176,7 +175,7 @@ public partial class EmitentComProvider : IEmitentComProvider
                                 clone.FininstIds = null;
                                 clone.Codes = codes;
                             })))
-                .ValueOrThrow()
+                .ValueOrThrow())
                 .MapTo<ScoringExtFieldsEx>(_mapper)
                 .UpdateRequestedCodes(_companiesCache, companyIds, findResult, false, item => item.code))
             .ToList();
@@ -188,7 +187,7 @@ public partial class EmitentComProvider : IEmitentComProvider
         // so a request carrying both is resolved by codes alone.
         var codesOrIds = request.Codes.ToTypedIds() ?? request.FininstIds.ToTypedIds("fininstid");
 
-        return (await _companiesCache.FindItems(codesOrIds)
+        return ((await _companiesCache.FindItems(codesOrIds)
                 .MakeDoubleQueryAsync<ScoringFields, EmitentsCacheFieldsEx>(
                     batch => _emitentApi.GetScoringAsync(request.With(clone =>
                     {
@@ -200,7 +199,7 @@ public partial class EmitentComProvider : IEmitentComProvider
                         clone.FininstIds = null;
                         clone.Codes = batch;
                     })))
-                .ValueOrThrow()
+                .ValueOrThrow())
                 .MapTo<ScoringIFields>(_mapper)
                 .ForEach(v => v.code = v.fininstId.ToString()))
             .ToList();
@@ -216,6 +215,28 @@ public partial class EmitentComProvider : IEmitentComProvider
 
         return Convert.ToDouble(response?.pit_coefficient ?? 0);
     }
+
+    /// <inheritdoc />
+    public Task<IEnumerable<EmitentClassificationFields>> GetClassificationAsync(DateTime dateFrom, DateTime? dateTo, string filter)
+        => _emitentApi.GetClassificationAsync(new EmitentClassificationRequest { DateFrom = dateFrom, DateTo = dateTo, Filter = filter }).ValueOrThrow();
+
+    /// <inheritdoc />
+    public Task<IEnumerable<CompaniesFields>> GetCompaniesAsync(string filter = null)
+        => _emitentApi.GetCompaniesAsync(new CompaniesRequest { Filter = filter }).ValueOrThrow();
+
+    /// <inheritdoc />
+    public async Task<IEnumerable<UniversalCompanyGroupsMembersFields>> GetCompanyGroupsMembersAsync(int[] groupIds)
+        => groupIds.HasAny()
+            ? await _emitentApi.GetCompanyGroupMembersAsync(new CompanyGroupMembersRequest { GroupIds = groupIds }).ValueOrThrow()
+            : Enumerable.Empty<UniversalCompanyGroupsMembersFields>();
+
+    /// <inheritdoc />
+    public Task<IEnumerable<KmvEmitentDatesFields>> KmvEmitentDatesAsync(long[] fininstIds, DateTime? dateFrom, DateTime? dateTo)
+        => _emitentApi.KmvEmitentDatesAsync(new KmvEmitentDatesRequest { FininstIds = fininstIds, DateFrom = dateFrom, DateTo = dateTo }).ValueOrThrow();
+
+    /// <inheritdoc />
+    public Task<IEnumerable<KmvPdFields>> KmvPdAsync(long[] fininstIds, DateTime? date)
+        => _emitentApi.KmvPdAsync(new KmvPdRequest { FininstIds = fininstIds, Date = date }).ValueOrThrow();
 
     /// <inheritdoc />
     public long[] KmvEmitents()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using Common;
 using RennoTra.Log;
 using RennoTra.Models;
@@ -60,5 +61,59 @@ namespace RennoTra.Providers
                 .Select(v => new GenericComboRefItem {Text = v.NameRus, Value = v.Code})
                 .Cast<IComboRefItem>().ToDictionaryInvariant(v => v.Value);
         }
+
+        /// <summary>
+        /// Код фьючерса, по которому его находит сервис: отложенно вычисляемый код запроса
+        /// </summary>
+        public static string GetRealPrimaryId(this Func<TypedId> code) => code().Id;
+
+        /// <summary>
+        /// Код фьючерса в ответе: ISIN, если запрос был по ISIN, иначе SecId
+        /// </summary>
+        public static string GetRealPrimaryId(this (string secId, string isin) codes) => codes.isin ?? codes.secId;
+
+        /// <summary>
+        /// Найденные строки по одной на инструмент (первичный идентификатор), с ключом - запрошенным
+        /// кодом первой из них; строки с ошибкой запроса пропускаются.
+        /// </summary>
+        public static Dictionary<TypedId, T> ToPrimaryIdDictionary<T>(this IEnumerable<T> rows) where T : IRequestedCode, RennoTra.Caches.ICacheItem =>
+            rows.Where(v => v.RequestedCodeError.IsNone())
+                .GroupBy(v => v.GetPrimaryId())
+                .ToDictionary(g => new TypedId(g.First().RequestedCode, g.First().RequestedType), g => g.First(), new RennoTra.Caches.TypedIdComparer());
+
+        /// <summary>
+        /// Ожидает все задачи сразу; результаты в порядке задач
+        /// </summary>
+        public static async Task<IEnumerable<T>> SelectAsync<T>(this IEnumerable<Task<T>> tasks) =>
+            await Task.WhenAll(tasks).ConfigureAwait(false);
+
+        /// <summary>
+        /// Ожидает все задачи сразу и объединяет их результаты в порядке задач
+        /// </summary>
+        public static async Task<IEnumerable<T>> SelectManyAsync<T>(this IEnumerable<Task<IEnumerable<T>>> tasks) =>
+            (await Task.WhenAll(tasks).ConfigureAwait(false)).SelectMany(v => v);
+
+        /// <summary>
+        /// Запускает selector для всех элементов сразу и объединяет результаты в порядке элементов
+        /// </summary>
+        public static Task<IEnumerable<TResult>> SelectManyAsync<TSource, TState, TResult>(this IEnumerable<TSource> source,
+            TState state, Func<TState, TSource, Task<IEnumerable<TResult>>> selector) =>
+            source.Select(item => selector(state, item)).SelectManyAsync();
+
+        /// <summary>
+        /// Последовательность из одного элемента
+        /// </summary>
+        public static IEnumerable<T> Yield<T>(this T item) => new[] { item };
+
+        /// <summary>
+        /// Массив из одного элемента
+        /// </summary>
+        public static T[] AsArray<T>(this T item) => new[] { item };
+
+        /// <summary>
+        /// Элемент с наибольшим ключом (первый из равных); null для пустого набора
+        /// </summary>
+        public static T GetMaxItem<T>(this IEnumerable<T> items, Func<T, long> keySelector) where T : class =>
+            items.Aggregate((T)null, (max, item) => max == null || keySelector(item) > keySelector(max) ? item : max);
     }
 }

@@ -1,5 +1,4 @@
 using DataHubAdapter;
-using Efir.DataHub.Models.Enums;
 using Efir.DataHub.Models.Models.Risk;
 using Efir.DataHub.Models.Requests.V2.BridaZo;
 using RennoTra.Models;
@@ -126,6 +125,25 @@ namespace RennoTra.Providers
 					new CancellationController());
 			}
 		}
+
+		/// <summary>
+		/// Drops every parameter set this provider put into the memory cache.
+		/// </summary>
+		public void Clear()
+		{
+			lock (_cached)
+			{
+				foreach (var key in _cached)
+					_memoryCache.Remove(key);
+				_cached.Clear();
+			}
+		}
+
+		/// <summary>
+		/// Loads the parameters in batches of 100 instruments; a failed batch fails the whole load.
+		/// </summary>
+		private async Task<IEnumerable<FintoolsRiskGroupParams>> GetLargeData(long[] ids, Func<long[], SelectRiskParamCacheRequest> createRequest, CancellationController controller)
+			=> await ids.PrepareBatch(100, createRequest).FetchAsync(_bridaZoApi.GetRiskParamsAsync).ValueOrThrow();
 
 		/// <summary>
 		/// Stores under a key with useCacheOnly true, so only cache-only requests see these values.

@@ -148,7 +148,7 @@ namespace RennoTra.Providers
 
 		public bool TryCreateRequest(CallInfo callInfo, out FondMarketRatesRequest request)
 		{
-			if (!callInfo.TryCreateRequest(out request, validateId: false, validateFintoolId: false))
+			if (!callInfo.TryCreateRequest(out request))
 				return false;
 			if (request.Fields.HasAny())
 			{

@@ -69,7 +69,7 @@ namespace RennoTra.Providers
         /// </summary>
         /// <param name="forecast"></param>
         /// <returns></returns>
-        public static string ParseValues(IForecast forecast)
+        public static string ParseValues(this IForecast forecast)
         {
             // Ошибки возвращают сообщение об ошибке, успех возвращает null
 

@@ -95,7 +95,7 @@ namespace RennoTra.Providers
 
 		public bool TryCreateRequest(CallInfo call, out GSpreadRequest request)
 		{
-			if (!call.TryCreateRequest(out request, validateId: false, validateFintoolId: false))
+			if (!call.TryCreateRequest(out request))
 				return false;
 			// CurveDate is filled with CalcDate here, so it is never null when it reaches
 			// GetGSpread.

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using DataHubAdapter;
 using RennoTra.Log;
 using BridaZo.FinancialReportsConverter;
@@ -25,5 +27,13 @@ namespace RennoTra.Providers
                 return Math.Min(last.duration_n.Value, last.duration_on.Value);
             return last.duration_n ?? last.duration_on;
         }
+
+        /// <summary>
+        /// Запросы истории торгов Мосбиржи по площадкам рынка и периодам действия кодов
+        /// (без кодов - один запрос по всем инструментам площадок)
+        /// </summary>
+        internal static Efir.DataHub.Models.Requests.V2.Moex.HistoryRequest[] HistoryRequest(this IMoexApi moexApi, string engine, string market, string[] boards, DateTime dateFrom, DateTime dateTo,
+            IEnumerable<CodePeriod> codePeriods, TypedId[] codes, RennoTra.Models.SessionType tradingSession)
+            => MoexOfficialResultProvider.GetHistoryRequests(new BoardsData(engine, market, boards), dateFrom, dateTo, codePeriods).ToArray();
     }
 }

@@ -110,7 +110,7 @@ namespace RennoTra.Providers
 
         public bool TryCreateRequest(CallInfo call, out HistoryExcelRequest request)
         {
-            if (!BaseParamsParser.TryCreateRequest(call, out request, optionalArgumentsSupported: true))
+            if (!BaseParamsParser.TryCreateRequest(call, out request))
                 return false;
 
             // At least one of Id and Isin must be set; when Id is set, Isin is not checked against

@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Efir.DataHub.Adapter.Internal.Expressions;
 using Efir.DataHub.Models.Models.Affiliates;
 using RennoTra.SystemEx;
 using Newtonsoft.Json;
 using Efir.DataHub.Models;
-using Efir.DataHub.Models.Models.Catalogs;
 using RennoTra.Models;
 using RennoTra.LocalStorage;
-using Efir.DataHub.Models.Models.Files;
 using DataHubAdapter;
 
 namespace RennoTra.Providers

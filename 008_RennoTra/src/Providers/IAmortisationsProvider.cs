@@ -2,7 +2,6 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Efir.DataHub.Adapter.Internal.Expressions;
 using Microsoft.Extensions.Configuration;
 using Efir.DataHub.Models;
 using RennoTra.LocalStorage;

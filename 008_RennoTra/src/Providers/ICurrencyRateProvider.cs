@@ -26,6 +26,6 @@ namespace RennoTra.Providers
         /// <param name="dateFrom">Дата начала периода</param>
         /// <param name="dateTo">Дата окончания периода</param>
         /// <returns>История курса</returns>
-        Task<IEnumerable<(DateTime Date, Double Value)>> GetCurrencyRatesHistoryAsync(string currencyFrom, string currencyTo, DateTime dateFrom, DateTime dateTo);
+        Task<IEnumerable<(DateTime date, double rate)>> GetCurrencyRatesHistoryAsync(string currencyFrom, string currencyTo, DateTime dateFrom, DateTime dateTo);
     }
 }

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Efir.DataHub.Models;
 using RennoTra.LocalStorage;
 using System.Net.Http;
-using Efir.DataHub.Models.Internal;
 using Newtonsoft.Json;
 using DataHubAdapter;
 using Common;
@@ -23,6 +22,10 @@ namespace RennoTra.Providers
 		Task<IEnumerable<RennoTra.Models.EfirHistoryAggFields>> GetEfirHistoryAggAsync(
 				TypedId[] instrumentTypedIds, DateTime dateFrom, DateTime? dateTo,
 				string step, string[] fields, string[] tradeSites);
+		/// <summary>
+		/// Runs prepared requests so that the archive answers are cached for later calls.
+		/// </summary>
+		Task GetEfirHistoryAggAsync(IEnumerable<HistoryAggRequest> requests, DateTime calcDate, System.Threading.CancellationToken cancellationToken);
 		Task<object[]> GetData(HistoryAggRequest request);
 		/// <summary>
 		/// Try pattern: check the return value before handing request to GetData or GetResultAsync.

@@ -17,7 +17,7 @@ namespace RennoTra.Providers
 		/// <summary>
 		/// Все поля ELROLOR
 		/// </summary>
-		Task<IEnumerable<FieldsFieldsEx>> ElrolorFields { get; }
+		Task<IEnumerable<FieldsFieldsEx>> EfirFields { get; }
 
 		/// <summary>
 		/// Метод получения кодов всех полей

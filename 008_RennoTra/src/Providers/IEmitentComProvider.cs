@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using RennoTra.Models;
 using Efir.DataHub.Models.Models.Emitent;
 using Efir.DataHub.Models.Models.Info;
-using Efir.DataHub.Models.Base;
 using RennoTra.LocalStorage;
 
 namespace RennoTra.Providers

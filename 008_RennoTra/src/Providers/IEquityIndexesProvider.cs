@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Efir.DataHub.Models.Base;
 using Efir.DataHub.Models.Models.Indicator;
 
 namespace RennoTra.Providers

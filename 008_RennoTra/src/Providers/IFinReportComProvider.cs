@@ -5,7 +5,6 @@ using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using RennoTra.Models;
 using Efir.DataHub.Models.Models.Report;
-using Efir.DataHub.Models.Base;
 using Common;
 using Efir.DataHub.Models.Models.Emitent;
 using BridaZo.Common;

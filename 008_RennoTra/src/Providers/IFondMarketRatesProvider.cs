@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Net.Http;
 using RennoTra.Models;
-using Efir.DataHub.Models.Base;
 using Common;
 using Common.TableExtensions;
 using Newtonsoft.Json;

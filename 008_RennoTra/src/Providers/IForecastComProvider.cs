@@ -7,7 +7,6 @@ using RennoTra.Models;
 using Efir.DataHub.Models.Models.Forecast;
 using RennoTra.LocalStorage;
 using Common;
-using Efir.DataHub.Models.Base;
 
 namespace RennoTra.Providers
 {

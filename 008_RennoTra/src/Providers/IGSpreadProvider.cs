@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using Efir.DataHub.Models.Models.Indicator;
 using BondCalculator.AccruedInterest.Models;
 using Common;
-using Efir.DataHub.Models.Base;
 
 namespace RennoTra.Providers
 {

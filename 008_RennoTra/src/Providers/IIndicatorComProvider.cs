@@ -5,7 +5,6 @@ using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using RennoTra.Models;
 using Efir.DataHub.Models.Models.Indicator;
-using Efir.DataHub.Models.Base;
 
 namespace RennoTra.Providers
 {

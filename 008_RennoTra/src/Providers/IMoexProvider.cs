@@ -23,5 +23,10 @@ namespace RennoTra.Providers
         /// Synchronous check, unlike the async loaders in this interface.
         /// </summary>
         bool HasDerivativeUnderlyingAssets();
+
+        /// <summary>
+        /// Последний торговый день (не позже сегодняшнего)
+        /// </summary>
+        Task<System.DateTime> GetLastTradingDayAsync();
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Efir.DataHub.Models;
-using Efir.DataHub.Models.Requests.V2.SupDoc;
 using RennoTra.Models;
 
 namespace RennoTra.Providers

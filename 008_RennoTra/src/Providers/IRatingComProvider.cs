@@ -47,6 +47,11 @@ namespace RennoTra.Providers
         /// Builds the request object without sending it. Sort defaults to DefaultByActionType when
         /// no order is given.
         /// </summary>
+        /// <summary>
+        /// Sends a request made by CreateRatingsHistoryRequest and collects all its pages.
+        /// </summary>
+        Task<DataHubAdapter.IQueryResult<IEnumerable<Efir.DataHub.Models.Models.Rating.RatingsHistoryFields>>> GetRatingsHistory(RatingsHistoryRequest request);
+
         RatingsHistoryRequest CreateRatingsHistoryRequest(RatingObjType ratingObjType, DateTime dateFrom, DateTime? dateTo, bool including_gov_org,
             string[] ratingFilter, TypedId[] fintoolCodes = null, string[] roleFilter = null, TypedId[] companyCodes = null,
             RatingsHistorySortOrder sort = RatingsHistorySortOrder.DefaultByActionType);
@@ -111,7 +116,7 @@ namespace RennoTra.Providers
 
         Task<IEnumerable<AggregationListFieldsReduced>> GetAggregationListsCompositionAsync(RatingObjType ratingObjType = RatingObjType.All, DateTime? date = null);
 
-        Task<IEnumerable<Efir.DataHub.Models.Models.Rating.AggregationListFields>> GetAggregationListAsync(long id, DateTime? date);
+        Task<IEnumerable<Efir.DataHub.Models.Models.Rating.AggregationListFields>> GetAggregationListAsync(long id, DateTime? date = null);
 
         Task<IEnumerable<Efir.DataHub.Models.Models.Rating.AggregationScaleMappingFields>> GetScaleRatiosAsync();
 

@@ -31,7 +31,7 @@ namespace RennoTra.Providers
         {
             // The period is validated before defaults fill in; with neither date given, both
             // become today.
-            EnsureValidPeriod((dateFrom, dateTo));
+            SettingsValidator.EnsureValidPeriod((dateFrom, dateTo));
             dateTo ??= DateTime.Today.ToUnspecified();
             dateFrom ??= dateTo;
 
@@ -142,10 +142,10 @@ namespace RennoTra.Providers
             // offline form of the filter instead of the API.
             if (_indexesCache.CacheState == CacheState.FailedReload)
             {
-                string offlineFilter = filterItems.CreateAndFilter(true);
+                string offlineFilter = filterItems.CreateAndFilter<ListFields>(true);
                 return _localStorage.IndexesRepository.GetData(offlineFilter);
             }
-            string filter = filterItems.CreateAndFilter();
+            string filter = filterItems.CreateAndFilter<ListFields>();
             return await _indicatorApi.ListAsync(filter).ValueOrThrow();
         }
 

@@ -263,7 +263,7 @@ namespace RennoTra.Providers
 				var cc =
 					_countriesCache.FindItems(new[] { countryCode.Value }).Item1.Values.FirstOrDefault()
 					?? throw new ArgumentException("Указан неверный код страны");
-				request.CountryId = cc.country_id;
+				request.CountryId = (int?)cc.country_id;
 				request.CalendarTypeId = CalendarTypes.calendar_type_countries;
 			}
 			if (companyCode != null)
@@ -298,7 +298,7 @@ namespace RennoTra.Providers
 		/// </summary>
 		public async Task<IEnumerable<OrganizersFieldsEx>> FintoolByRoleAsync(TypedId[] companyIds, string[] roles)
 		{
-			if (!_companiesCache.TryFindItems(companyIds, out var findResult, out var emptyResult))
+			if (!_companiesCache.TryFindItems<OrganizersFieldsEx>(companyIds, out var findResult, out var emptyResult))
 			{
 				return emptyResult;
 			}
@@ -326,7 +326,7 @@ namespace RennoTra.Providers
 			string[] roles
 		)
 		{
-			if (!_fintoolCache.TryFindItems(instrumentIds, out var findResult, out var emptyResult))
+			if (!_fintoolCache.TryFindItems<OrganizersByFintoolIdForCom>(instrumentIds, out var findResult, out var emptyResult))
 			{
 				return Task.FromResult(emptyResult);
 			}
@@ -733,7 +733,7 @@ namespace RennoTra.Providers
 
 			// Every result's Id/Type pair must come from the requested codes, or the dictionary
 			// lookup throws.
-			return Task.FromResult(rde.OrderBy(v => coderOrder[new TypedId(v.Id, v.Type)]));
+			return Task.FromResult<IEnumerable<CheckObjectResultDerivative>>(rde.OrderBy(v => coderOrder[new TypedId(v.Id, v.Type)]));
 		}
 		private (IEnumerable<TypedId>, IEnumerable<TradingInstrumentsFields>) CheckDerivativeIds(TypedId[] codes)
 		{
@@ -888,7 +888,7 @@ namespace RennoTra.Providers
 
 			// The cache answers the filter when it can; otherwise every page is fetched from the
 			// service and replaces the cached result.
-			var requestTheData = !_fintoolCache.TryGetByFilter(filterExpr, ref items);
+			var requestTheData = !_fintoolCache.TryGetByFilter(filterExpr, out items);
 
 			var data = items.MapTo<FintoolFieldsReduced>(_mapper);
 
@@ -1449,6 +1449,89 @@ namespace RennoTra.Providers
 						 )
 				);
 			}
+		}
+
+		/// <summary>
+		/// Listings of the instruments on the exchanges on the date, with trading statistics when
+		/// withStat is set.
+		/// </summary>
+		public async Task<IEnumerable<FintoolListingFieldsEx>> FintoolListingAsync(IEnumerable<TypedId> instrumentTypedIds, DateTime? date = null, bool withStat = false)
+		{
+			var codes = instrumentTypedIds.ToArray();
+			var found = _fintoolCache.FindItems(codes);
+			var fintools = found.Item1.Values.DistinctBy(v => v.fintoolid).ToList();
+			var listings = await fintools.FetchAsync(fintool => _infoApi.FintoolListingAsync(new FintoolListingRequestEx
+				{
+					id = fintool.fintoolid.ToString(),
+					idType = "FINTOOLID",
+					date = date,
+					withStat = withStat ? 1 : 0
+				}))
+				.ValueOrThrow();
+
+			var byFintoolId = fintools.ToDistinctDictionary(v => v.fintoolid, v => v);
+			return listings
+				.ForEach(v =>
+				{
+					if (v.fintoolid != null && byFintoolId.TryGetValue(v.fintoolid, out var fintool))
+					{
+						v.isin = fintool.isincode;
+						v.nickName = fintool.nickname;
+					}
+				})
+				.UpdateRequestedCodes(_fintoolCache, codes, found);
+		}
+
+		/// <summary>
+		/// Organizers of the instruments' issues in the given roles (all roles when none are
+		/// given), with the role names.
+		/// </summary>
+		public async Task<IEnumerable<OrganizersFieldsExRequested>> GetIssueOrgAndRolesAsync(IEnumerable<TypedId> instrumentTypedIds, IEnumerable<TypedId>? roles = null)
+		{
+			var codes = instrumentTypedIds.ToArray();
+			var found = _fintoolCache.FindItems(codes);
+			var ids = found.Item1.GetPrimaryIds().ToArray();
+			if (!ids.Any())
+			{
+				return Enumerable.Empty<OrganizersFieldsExRequested>().UpdateRequestedCodes(_fintoolCache, codes, found);
+			}
+
+			var filter = new[]
+				{
+					ids.CreateInFilter("fintoolid"),
+					roles.HasAny() ? GetRoleIds(roles.GetIds().ToArray()).CreateInFilter("id_org_role") ?? "id_org_role in (0)" : null,
+				}
+				.NoNulls()
+				.Join(" and ");
+			var organizers = await _infoApi.OrganizersAsync<OrganizersFieldsExRequested>(new OrganizersField { filter = filter }).ValueOrThrow();
+
+			var roleNames = (await GetOrgRolesAsync()).MapTo<OrgRole>(_mapper)
+				.Where(v => v.RoleId.HasValue)
+				.ToDistinctDictionary(v => v.RoleId.Value, v => v.ShortNameRus);
+			return organizers
+				.ForEach(v => v.RoleName = roleNames.GetValueOrDefault(v.id_org_role ?? 0))
+				.UpdateRequestedCodes(_fintoolCache, codes, found);
+		}
+
+		/// <summary>
+		/// Classification codes of the instruments or companies (by the cache type) for the given
+		/// classificators and period; the period starts today when no start is given.
+		/// </summary>
+		public async Task<IEnumerable<CommonClassificationFields>> GetClassificationDataAsync<T>(TypedId[] codes, long[] classificationCodes, DateTime? dateFrom, DateTime? dateTo, ITypedCache<T> cache, ClassificationType classification) where T : class, ICacheItem
+		{
+			var ids = cache.GetPrimaryIds(codes).ToArray();
+			if (!ids.Any())
+			{
+				return Enumerable.Empty<CommonClassificationFields>();
+			}
+
+			var idField = typeof(T) == typeof(EmitentsCacheFieldsEx) ? "fininstid" : "fintoolid";
+			var codesFilter = classificationCodes.CreateInFilter("id_code");
+			var periodRequest = new CommonClassificationRequest { dateFrom = dateFrom ?? DateTime.Today.ToUnspecified(), dateTo = dateTo };
+			return await AllPagesFetcher.FetchAsync(
+					ids.PrepareInBatch(batch => periodRequest.With(r => r.filter = new[] { batch.CreateInFilter(idField), codesFilter }.NoNulls().Join(" and "))),
+					v => idField == "fininstid" ? _infoApi.EmitentClassificationAsync(v) : _infoApi.FintoolClassificationAsync(v))
+				.ValueOrThrow<CommonClassificationFields>();
 		}
 
 		public async Task<IEnumerable<EmitentCategoryFields>> GetEmitentsCategoriesAsync(TypedId[] codes)

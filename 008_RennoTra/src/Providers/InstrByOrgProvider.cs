@@ -93,7 +93,7 @@ namespace RennoTra.Providers
 
             var notFound = new List<string>();
             // The exchange tree is tried first; an item matched there is replaced by its tree id.
-            var foundInCache = exchTree.FindItems(items.ToTypedIds()).foundItems.Untyped();
+            var foundInCache = exchTree.FindItems(items.ToTypedIds()).Item1.Untyped();
             // выходим только при полном совпадении, если не все совпали - то проверим по списку бордов
             // если все равно не нашли - сообщим об ошибке  
             var result = items.Select(item =>

@@ -420,7 +420,7 @@ namespace RennoTra.Providers
             if ( !_finToolCache.TryFindItem( new TypedId( request.Id ), out var fintoolInfo ) )
             {
                 // Null tells GetTable to stop. The error is already set on the request.
-                request.SetGenericError( request.Id.InvalidInstrumentId() );
+                request.SetGenericError( global::Common.BaseParamsParser.InvalidInstrumentId( request.Id ) );
                 return null;
             }
 

@@ -61,7 +61,7 @@ namespace RennoTra.Providers
         {
             // Requests are sent in batches and awaited together; any failed batch throws instead
             // of returning partial data.
-            var portions = await _riskApi.AllPagesFetcher((string[] batch) => new MarketRiskDataRequest
+            var portions = await notQueued.Prepare100Batch(batch => new MarketRiskDataRequest
             {
                 ids = batch,
                 calcDate = _date,
@@ -69,14 +69,13 @@ namespace RennoTra.Providers
                 useFrozenDates = _useFrozenDates,
                 edition = _editions?.MarketRisk,
                 cbrInstructions = _editions?.ToNameValuePairs(),
-            }).WhenAllAsync(v => v.ValueOrThrow<MarketRiskDataFields>(true, $"{nameof(GetDataAsync)}"));
+            }).FetchAsync(request => _riskApi.MarketRiskDataAsync(request)).ValueOrThrow(nameof(GetDataAsync));
 
             // Commodities are looked up for all requested codes once, then used to overwrite the
             // service rows that match.
             var commodities = getCommodities();
 
             return portions
-                .SelectMany(v => v.Value)
                 .Select(row => (row.id, complement(row)))
                 .ToArray();
 

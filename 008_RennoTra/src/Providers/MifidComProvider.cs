@@ -8,6 +8,7 @@ using RennoTra.SystemEx;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
@@ -46,7 +47,7 @@ namespace RennoTra.Providers
             // Lookup failure returns the cache's error rows in place of data, and the API is not
             // called.
             if (!_fintoolCache
-                .TryFindItems(instrumentTypedIds, out var findResult, out var errorResult))
+                .TryFindItems<TradeStatsAggregatedFieldsEx>(instrumentTypedIds, out var findResult, out var errorResult))
                 return errorResult;
 
             // The API is queried by primary ids, so rows come back keyed by those ids;
@@ -67,7 +68,7 @@ namespace RennoTra.Providers
             DateTime? actualOnDate = null)
         {
             if (!_fintoolCache
-                .TryFindItems(instrumentTypedIds, out var findResult, out var errorResult))
+                .TryFindItems<TradeFiltersFieldsEx>(instrumentTypedIds, out var findResult, out var errorResult))
                 return errorResult;
 
             var resultData = (await _mifidApi
@@ -89,7 +90,7 @@ namespace RennoTra.Providers
             bool useRestoredVolumes = true)
         {
             if (!_fintoolCache
-                .TryFindItems(instrumentTypedIds, out var findResult, out var errorResult))
+                .TryFindItems<TradeStatsByDaysFieldsEx>(instrumentTypedIds, out var findResult, out var errorResult))
                 return errorResult;
 
             var resultData = (await _mifidApi
@@ -108,7 +109,7 @@ namespace RennoTra.Providers
         public async Task<IEnumerable<TradeStatStartDatesFieldsEx>> GetTradeStatStartDatesAsync(TypedId[] instrumentTypedIds)
         {
             if (!_fintoolCache
-                .TryFindItems(instrumentTypedIds, out var findResult, out var errorResult))
+                .TryFindItems<TradeStatStartDatesFieldsEx>(instrumentTypedIds, out var findResult, out var errorResult))
                 return errorResult;
 
             var resultData = (await _mifidApi

@@ -99,8 +99,8 @@ namespace RennoTra.Providers
                         FintoolIds = batch
                     }
                 )
-                .FetchAsync(rq => _moexApi.DividendYieldAsync(rq), "GetDividendYieldAsync")
-                .ValueOrThrow();
+                .FetchAsync(rq => _moexApi.DividendYieldAsync(rq))
+                .ValueOrThrow("GetDividendYieldAsync");
 
             var resItems = resItemsChunks
                 .OrderBy(v => v.year);
@@ -573,7 +573,7 @@ namespace RennoTra.Providers
                     IsIsin = true
                 });
             
-            var allFutursCache = new VeryLightCache<BaseFuturesListFieldsEx>(cachedFutursWithIsin.Concat(cachedFutursNotTransformedIsin),
+            var allFutursCache = VeryLightCache<BaseFuturesListFieldsEx>.Create(cachedFutursWithIsin.Concat(cachedFutursNotTransformedIsin),
                 v => v.TypedId ,
                 v => v.Item,
                 false,
@@ -609,20 +609,20 @@ namespace RennoTra.Providers
                 .Select(v=> checkPrimaryIds.Item1.ContainsKey(v)
                     ? checkPrimaryIds.Item1[v]
                     : null)
-                .Where(v=> v != null)
-                .Select(v => v.StatParamFuturesId)
+                .Where(v=> v?.StatParamFuturesId != null)
+                .Select(v => v.StatParamFuturesId.Value)
                 .PrepareBatch(100,
                     batch => new NccStatParamsFuturesFilterRequest { StatFuturesParamsIds = batch.ToArray() }.AsArray()
                 )
-                .FetchAsync(rq => _moexApi.NccStatParamsFuturesAsync(rq), $"{nameof(GetNccStatParamsFuturesAsync)}")
-                .ValueOrThrow();
+                .FetchAsync(rq => _moexApi.NccStatParamsFuturesAsync(rq))
+                .ValueOrThrow($"{nameof(GetNccStatParamsFuturesAsync)}");
 
 
             // Several stat-param rows may match one future. The one with the latest
             // StatParamsEndDate is kept, and a null end date counts as 0 ticks. Futures with no
             // matching rows are dropped.
             var d = allBaseFutList
-                .GroupJoin(allStatParamFutures ?? Enumerable.Empty<NccStatParamsFuturesFields>(),
+                .GroupJoin(allStatParamFutures ?? Enumerable.Empty<NccStatParamsFuturesFieldsEx>(),
                     v => v.GetRealPrimaryId(),
                     outer => (outer.SecId, outer.RequestIsIsin == true ? outer.Isin : null).GetRealPrimaryId(),
                     (inner, outer) => new
@@ -694,8 +694,8 @@ namespace RennoTra.Providers
                             Filter = CreateStocksAndBoardsFilter(batch, filterMain)
                         }
                     )
-                    .FetchAsync(rq => _moexApi.StockBoardsAsync(rq), nameof(GetStockBoardsAsync) + ".1")
-                    .ValueOrThrow()
+                    .FetchAsync(rq => _moexApi.StockBoardsAsync(rq))
+                    .ValueOrThrow(nameof(GetStockBoardsAsync) + ".1")
                 )
                 .Where(v => v.fintoolId != null)
                 .DistinctBy(v => v.fintoolId)
@@ -723,6 +723,18 @@ namespace RennoTra.Providers
             return instrumentTypedIds.HasAny()
                 ? d.UpdateRequestedCodesDistinct(_fintoolCache, instrumentTypedIds, instruments)
                 : d;
+        }
+
+        /// <summary>
+        /// Акции по идентификаторам инструментов (партиями по 20) с общим фильтром; без
+        /// идентификаторов - все акции, проходящие фильтр.
+        /// </summary>
+        private async Task<IEnumerable<StocksFields>> GetStocksAsync(IEnumerable<long> fintoolIds, string filterMain)
+        {
+            var requests = fintoolIds.HasAny()
+                ? fintoolIds.PrepareBatch(20, batch => new StocksRequest { Filter = CreateStocksAndBoardsFilter(batch, filterMain) })
+                : new[] { new StocksRequest { Filter = filterMain } };
+            return await requests.FetchAsync(rq => _moexApi.StocksAsync(rq)).ValueOrThrow(nameof(GetStocksAsync));
         }
 
         private static string GetMainStocksFilter(bool? isTraded, IEnumerable<string> validCurrencies = null, bool? isPrimary = null, DateTime? listedFrom = null, DateTime? listedTo = null,

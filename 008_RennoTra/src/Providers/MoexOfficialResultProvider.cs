@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using BondCalculator.Models.Api.FinancialManagement;
 using Common;
 using DataHubAdapter;
 using RennoTra.LocalStorage;
@@ -277,13 +276,13 @@ namespace RennoTra.Providers
 			// characters, so a long id list becomes several paged classification requests instead
 			// of one filter that is too long.
 			IEnumerable<CommonClassificationFields> commonCodes = await AllPagesFetcher.FetchAsync(nonFuturesFound.Values.PrepareInBatch(idsBatch => idsBatch.ToCommaDelimited(FILTER_MAX_CHARACTERS).Select(batch => periodRequest.With(r => r.filter = $"id_code={MB_CLASS_CODE} and fintoolid in ({batch})")).Select(v => v))
-																						 .SelectMany(v => v), v => _infoApi.CommonClassificationAsync(v))
+																						 .SelectMany(v => v), v => _infoApi.FintoolClassificationAsync(v))
 									 .ValueOrThrow<CommonClassificationFields>();
 
 			ILookup<long, CodePeriod> codesByFintoolids = commonCodes.NoNulls(p => p.fintoolid).ToLookup(v => v.fintoolid.Value, v => new CodePeriod(v.code, Find(v.fintoolid), v.from_date, v.up_to_date));
 			// Also looks the raw codes up directly. Single quotes are doubled so a code like O'X
 			// becomes 'O''X' inside the filter literal.
-			commonCodes = await AllPagesFetcher.FetchAsync(codes.Select(id => "'" + id.Id?.Replace("'", "''") + "'").PrepareInBatch(idsBatch => idsBatch.ToCommaDelimited(FILTER_MAX_CHARACTERS).Select(batch => periodRequest.With(r => r.filter = $"id_code={MB_CLASS_CODE} and code in ({batch})")).Select(v => v)).SelectMany(v => v), v => _infoApi.CommonClassificationAsync(v)).ValueOrThrow<CommonClassificationFields>();
+			commonCodes = await AllPagesFetcher.FetchAsync(codes.Select(id => "'" + id.Id?.Replace("'", "''") + "'").PrepareInBatch(idsBatch => idsBatch.ToCommaDelimited(FILTER_MAX_CHARACTERS).Select(batch => periodRequest.With(r => r.filter = $"id_code={MB_CLASS_CODE} and code in ({batch})")).Select(v => v)).SelectMany(v => v), v => _infoApi.FintoolClassificationAsync(v)).ValueOrThrow<CommonClassificationFields>();
 
 			if (nonFuturesFound.HasNothing() && commonCodes.HasNothing() && codes.HasAny())
 				_logger.Warning("Ошибка в аргументе SecIds (код инструмента на Мосбирже). Не удалось найти инструменты по заданным кодам", nameof(GetSecIdsAsync));
@@ -329,7 +328,7 @@ namespace RennoTra.Providers
 			return ff.Distinct().ToArray();
 		}
 
-		private IEnumerable<HistoryRequest> GetHistoryRequests(BoardsData boardsData, DateTime dateFrom, DateTime? dateTo, IEnumerable<CodePeriod> codePeriods)
+		internal static IEnumerable<HistoryRequest> GetHistoryRequests(BoardsData boardsData, DateTime dateFrom, DateTime? dateTo, IEnumerable<CodePeriod> codePeriods)
 		{
 			IEnumerable<HistoryRequestEx> BuildRequests()
 			{

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -15,13 +16,21 @@ namespace RennoTra.Providers
 		private readonly IMoexApi _moexApi;
 		private readonly IAddInLogger _logger;
 		private readonly ILocalStorage _localStorage;
+		private readonly IWorkingDaysProvider _workingDaysProvider;
 
-		public MoexProvider(IMoexApi moexApi, IAddInLogger logger, ILocalStorage localStorage)
+		public MoexProvider(IMoexApi moexApi, IAddInLogger logger, ILocalStorage localStorage, IWorkingDaysProvider workingDaysProvider)
 		{
 			_moexApi = moexApi;
 			_logger = logger;
 			_localStorage = localStorage;
+			_workingDaysProvider = workingDaysProvider;
 		}
+
+		/// <summary>
+		/// Последний торговый день: сегодня, если это рабочий день, иначе предыдущий рабочий день
+		/// </summary>
+		public Task<DateTime> GetLastTradingDayAsync()
+			=> _workingDaysProvider.GetPreviousOrCurrentAsync(DateTime.Today.ToUnspecified());
 
 		/// <summary>
 		/// Keeps only engines that have at least one supported market with at least one board.

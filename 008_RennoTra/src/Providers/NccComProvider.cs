@@ -56,7 +56,7 @@ namespace RennoTra.Providers
                 return Enumerable.Empty<NccPercentRiskFields>();
             }
             // A cache hit is assumed to carry a fintoolid; a null value would throw here.
-            return await _moexApi.GetNccPercentRiskFondAsync(item.v2.fintoolid.Value, startDate, endDate).ValueOrThrow();
+            return await _moexApi.GetNccPercentRiskFondAsync(item.Item2.fintoolid.Value, startDate, endDate).ValueOrThrow();
         }
 
         /// <summary>

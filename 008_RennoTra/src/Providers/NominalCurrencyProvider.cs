@@ -47,8 +47,8 @@ namespace RennoTra.Providers
 
             // Only a cached entry with a non-null value counts; otherwise the lookup falls
             // through.
-            if (currencyDic.fromCache.Any() &&
-                currencyDic.fromCache.First().Value is { } cur)
+            if (currencyDic.Item1.Any() &&
+                currencyDic.Item1.First().Value is { } cur)
             {
                 return responce(cur.code, null);
             }

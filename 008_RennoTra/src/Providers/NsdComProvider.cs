@@ -28,7 +28,7 @@ namespace RennoTra.Providers
             // the returned rows back to the codes as requested.
             var findResult = _finToolCache.FindItems(instrumentCodes);
             var data =
-                (await _nsdApi.GetCommonDataAsync(findResult.foundItem.GetPrimaryIds()).ValueOrThrow())
+                (await _nsdApi.GetCommonDataAsync(findResult.Item1.GetPrimaryIds()).ValueOrThrow())
                 .UpdateRequestedCodes(_finToolCache, instrumentCodes, findResult);
             return data;
         }
@@ -38,7 +38,7 @@ namespace RennoTra.Providers
             // Same flow as GetCommonDataAsync, with codes resolved through the companies cache.
             var findResult = _companiesCache.FindItems(companyCodes);
             var data =
-                (await _nsdApi.GetEmitentsAsync(findResult.foundItem.GetPrimaryIds()).ValueOrThrow())
+                (await _nsdApi.GetEmitentsAsync(findResult.Item1.GetPrimaryIds()).ValueOrThrow())
                 .UpdateRequestedCodes(_companiesCache, companyCodes, findResult);
             return data;
         }

@@ -95,13 +95,13 @@ namespace RennoTra.Providers
             where T : IOrganizersBy
         {
             var foundInstr = finToolCache.FindItems(data.Distinct(v => TypedId.FintoolId(v.fintoolid)))
-                .foundItem.ToPrimaryIdDictionary();
+                .Item1.ToPrimaryIdDictionary();
 
             var foundComp = companiesCache.FindItems(data.Distinct(v => TypedId.FininstId(v.fininstid)))
-                .foundItem.ToPrimaryIdDictionary();
+                .Item1.ToPrimaryIdDictionary();
 
             var foundRoles = rolesCache.FindItems(data.Distinct(v => new TypedId(v.id_org_role)))
-                .foundItem.Untyped();
+                .Item1.Untyped();
 
             // Sets the fields on the items themselves, so the caller's objects change.
             return data.ForEach(v =>
@@ -111,15 +111,15 @@ namespace RennoTra.Providers
 
                     if (foundInstr.TryGetValue(v.fintoolid, out var instr))
                     {
-                        v.FintoolName = instr.v2.GetPrimaryName();
-                        v.ISIN = instr.v2.isincode;
-                        v.GuaranteeAmount = instr.v2.guaranteeamount;
+                        v.FintoolName = instr.Item2.GetPrimaryName();
+                        v.ISIN = instr.Item2.isincode;
+                        v.GuaranteeAmount = instr.Item2.guaranteeamount;
                     }
 
                     if (foundComp.TryGetValue(v.fininstid, out var comp))
                     {
-                        v.OrgName = comp.v2.GetPrimaryName();
-                        v.INN = comp.v2.inn;
+                        v.OrgName = comp.Item2.GetPrimaryName();
+                        v.INN = comp.Item2.inn;
                     }
                 });
         }

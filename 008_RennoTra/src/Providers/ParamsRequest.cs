@@ -2,8 +2,6 @@ using System;
 using System.Net.Http;
 using BondCalculator.AccruedInterest.Models;
 using Common;
-using Efir.DataHub.Models.Requests.BridaZo.Models;
-using Efir.DataHub.Models.Models.Funds;
 
 namespace RennoTra.Providers
 {

@@ -410,11 +410,31 @@ namespace RennoTra.Providers {
             return await _ratingApi.CompanyRatingsHistAsync(request).ValueOrThrow();
         }
 
+        /// <summary>
+        /// History of the companies' ratings, one request per company found in the cache; the
+        /// rating filter takes ids or code names.
+        /// </summary>
+        public async Task<IEnumerable<CompanyRatingsHistoryFieldsEx>> GetCompanyRatingsHistoryAsync(TypedId[] companyTypedIds, DateTime dateFrom, DateTime? dateTo = null, TypedId[] ratingCodes = null) {
+            var findResult = _companiesCache.FindItems(companyTypedIds);
+            var ratings    = ratingCodes?.Select(v => v.Id).ToArray();
+            var rows       = new List<CompanyRatingsHistoryFieldsEx>();
+            foreach (var fininstid in findResult.Item1.GetPrimaryIds().Distinct()) {
+                var history = await _ratingApi.CompanyRatingsHistAsync(new CompanyRatingsHistRequestExt {
+                    Id       = fininstid.ToString(),
+                    dateFrom = dateFrom,
+                    dateTo   = dateTo ?? DateTime.Today,
+                    ratings  = ratings
+                }).ValueOrThrow();
+                rows.AddRange(history.MapTo<CompanyRatingsHistoryFieldsEx>(_mapper).ForEach(r => r.fininstid = fininstid));
+            }
+            return rows.UpdateRequestedCodes(_companiesCache, companyTypedIds, findResult);
+        }
+
         private class RatingResult {
             public string              Key      { get; set; }
             public List<RatingByCode>  Values   { get; set; }
 
-            public RatingValue GetOrAddValueForRating(int hid, string codeName) {
+            public RatingValue GetOrAddValueForRating(long hid, string codeName) {
                 // With a null Values list there is nowhere to store a value, and null is returned.
                 // Callers here always create Values, so this branch is not reached from them.
                 if (Values == null) {

@@ -50,7 +50,7 @@ namespace RennoTra.Providers
         public Task<(double?, IEnumerable<CreditRisk710PGroup>)> CalculateCreditRiskAsync(IRiskData[] riskData, double quantile, double defaultProb = 0.1917, double recovery = 0.35,
             int groupsCalculation = 0)
         {
-            var result = riskData.CalculateCreditRisk(quantile, defaultProb, recovery, (CreditRisk710P.GroupsCalculation)groupsCalculation);
+            var result = riskData.CalculateCreditRisk(quantile, defaultProb, recovery, (BridaZo.Common.CreditRisk.CreditRisk710P.GroupsCalculation)groupsCalculation);
             // A portfolio that could not be calculated gives no value and no groups.
             if (!result.Calculated)
                 return Task.FromResult<(double?, IEnumerable<CreditRisk710PGroup>)>((null, Enumerable.Empty<CreditRisk710PGroup>()));

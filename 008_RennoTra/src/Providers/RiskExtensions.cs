@@ -1,3 +1,4 @@
+using System;
 using Efir.DataHub.Models.Requests.V2.Risk;
 
 namespace RennoTra.Providers

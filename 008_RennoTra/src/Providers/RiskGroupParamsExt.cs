@@ -9,7 +9,7 @@ namespace RennoTra.Providers
         /// <summary>
         /// Builds the error text put on rows for unknown parameter names.
         /// </summary>
-        public static string GetIncorrectParamErrorMessage(string paramName)
+        public static string GetIncorrectParamErrorMessage(this string paramName)
             => "У заданного инструмента нет параметра " + paramName + ".";
     }
 }

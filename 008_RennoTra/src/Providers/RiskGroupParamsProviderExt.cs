@@ -1,6 +1,8 @@
+using System;
 using Common;
 using RennoTra.Models;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace RennoTra.Providers
 {

@@ -131,7 +131,7 @@ namespace RennoTra.Providers
             alpha = Convert.ToDecimal(request.Alpha),
             curRisk = Convert.ToInt32(request.CURrisk),
             date = request.Date,
-            modelId = request.ModelID == -1 ? null : request.ModelID,
+            modelId = request.ModelID == -1 ? null : (int?)request.ModelID,
             t_var = request.TVar,
             LastKnownData = request.LastKnownData
         };

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -48,7 +49,7 @@ namespace RennoTra.Providers
             var result = (
                 await _ruPriceApi
                     .HistoryAsync(
-                        cacheFindResult.items.GetPrimaryIds(),
+                        cacheFindResult.Item1.GetPrimaryIds(),
                         dateFrom,
                         dateTo,
                         version ?? RuPriceHistoryMethodVersion.GcHistoryProc,

@@ -142,7 +142,7 @@ namespace RennoTra.Providers
                 .Where(v => v.Value.sparkid.HasValue || v.Value.inn != null || v.Value.ogrn != null)
                 .ToDistinctDictionary(v => RequestedCodeToSparkIdCode(v.Key, v.Value), v => v.Value.fininstid, new TypedIdComparer());
 
-            var userDefinedEmitents = findResult.state.Where(v => v.Value == FindResult.UserDefined && _sparkIdTypes.Contains(v.Key.Type)).ToList();
+            var userDefinedEmitents = findResult.Item2.Where(v => v.Value == FindResult.UserDefined && _sparkIdTypes.Contains(v.Key.Type)).ToList();
             // Each user-defined emitent gets a distinct negative fininstid (-1, -2, -3 …), so it
             // can still be keyed in codesMap and the found dictionary. The negative value is later
             // cleared by UpdateNonSparked, which is why the sequence starts at -1 and not at zero.
@@ -158,7 +158,7 @@ namespace RennoTra.Providers
                 codesMap.Add(v.Key,v2.fininstid);
                 // The entry is moved from state to found, so the shared pipeline treats it as a
                 // found company instead of reporting an error for it.
-                findResult.state.Remove(v);
+                findResult.Item2.Remove(v);
                 findResult.found.Add(v.Key, v2);
             });
 
@@ -168,7 +168,7 @@ namespace RennoTra.Providers
             findResult.found.Where(v => !v.Value.sparkid.HasValue && v.Value.inn == null && v.Value.ogrn == null).ToList()
                 .ForEach(v =>
                 {
-                    findResult.state.Add(v.Key, FindResult.UserDefinedMulticodes);
+                    findResult.Item2.Add(v.Key, FindResult.UserDefinedMulticodes);
                     findResult.found.Remove(v.Key);
                 })
                 ;
@@ -277,14 +277,14 @@ namespace RennoTra.Providers
         public async Task<IEnumerable<CustomScoringFields>> GetCustomScoringAsync(string calculationId, TypedId[] companyCodes, DateTime? date, ScoringSource source)
         {
             var request = GetScoringRequest(calculationId, companyCodes, date, source);
-            var result = await _scoringApi.GetCustomScoringAsync(request);
+            var result = await _customReportsApi.GetCustomScoringAsync(request).ValueOrThrow();
             return SetGradeProbabilitiesFininstId(result);
         }
 
         public async Task<IEnumerable<CustomScoringExtFields>> GetCustomScoringExtAsync(string calculationId, TypedId[] companyCodes, DateTime? date, ScoringSource source)
         {
             var request = GetScoringRequest(calculationId, companyCodes, date, source);
-            return await _scoringApi.GetCustomScoringExtAsync(request);
+            return await _customReportsApi.GetCustomScoringExtAsync(request).ValueOrThrow();
         }
 
         private CustomScoringRequest GetScoringRequest(string calculationId, TypedId[] companyCodes, DateTime? date, ScoringSource source)
@@ -455,7 +455,7 @@ namespace RennoTra.Providers
             rows[9].Value = result.Factors.IsStrategic.ToString();
             rows[10].Value = result.Factors.IsSystemic.ToString();
             rows[11].Value = result.Factors.IsMonopoly.ToString();
-            return rows
+            return rows.AsEnumerable()
                 .ForEach(r => r.FininstId = fininstId)
                 .UpdateRequestedCodesDistinct(_companiesCache, new[] { companyTypedId });
         }

@@ -3,6 +3,8 @@ using Common;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models.Rating;
 using Efir.DataHub.Models.Models.Solvency;
+using ScaleFields = Efir.DataHub.Models.Models.Solvency.ScaleFields;
+using ScaleValueFields = Efir.DataHub.Models.Models.Solvency.ScaleValueFields;
 using Efir.DataHub.Models.Requests.V2.Rating;
 using Efir.DataHub.Models.Requests.V2.Solvency;
 using RennoTra.Caches;
@@ -47,8 +49,8 @@ namespace RennoTra.Providers
 				Filter = filter,
 			};
 			var ratings = await findResult.MakeDoubleQueryAsync(
-				batch => request.With(clone => clone.Ids = batch.ToCounterparty()),
-				batch => request.With(clone => clone.Ids = batch.ToCounterparty()))
+				batch => _solvencyApi.CounterpartyAsync(request.With(clone => clone.Ids = batch.ToCounterparty())),
+				batch => _solvencyApi.CounterpartyAsync(request.With(clone => clone.Ids = batch.ToCounterparty())))
 				.ValueOrThrow();
 			// Removes from the not-found map every code that now has a resolved item, including
 			// the placeholders added in FindCounterparty, so the same code does not show up both
@@ -74,8 +76,8 @@ namespace RennoTra.Providers
 				Filter = filter,
 			};
 			var licenses = await findResult.MakeDoubleQueryAsync(
-				batch => request.With(clone => clone.Ids = batch.ToTypedIds("FININSTID").ToCounterparty()),
-				batch => request.With(clone => clone.Ids = batch.ToCounterparty()))
+				batch => _solvencyApi.LicensesAsync(request.With(clone => clone.Ids = batch.ToTypedIds("FININSTID").ToCounterparty())),
+				batch => _solvencyApi.LicensesAsync(request.With(clone => clone.Ids = batch.ToCounterparty())))
 				.ValueOrThrow();
 			// Only one licence is kept per (source_id, license_number). The lowest license_type
 			// wins, then the earliest from_date.
@@ -130,7 +132,7 @@ namespace RennoTra.Providers
 			// the service by code in the second query of MakeDoubleQueryAsync.
 			var findResult = _companiesCache.FindItems(codes);
 			return (await findResult.MakeDoubleQueryAsync(
-				batch => new RatingAggCompanyRequest
+				batch => _solvencyApi.RatingAggCompanyAsync(new RatingAggCompanyRequest
 				{
 					FininstIds = batch,
 					Date = date,
@@ -138,8 +140,8 @@ namespace RennoTra.Providers
 					UseReinsurerRatings = useReinsurerRatings,
 					UseFreezing = freezingType.HasValue,
 					FreezingType = freezingType.GetValueOrDefault(),
-				},
-				batch => new RatingAggCompanyRequest
+				}),
+				batch => _solvencyApi.RatingAggCompanyAsync(new RatingAggCompanyRequest
 				{
 					Codes = batch,
 					Date = date,
@@ -147,15 +149,15 @@ namespace RennoTra.Providers
 					UseReinsurerRatings = useReinsurerRatings,
 					UseFreezing = freezingType.HasValue,
 					FreezingType = freezingType.GetValueOrDefault(),
-				})
-				.ValueOrThrow()).UpdateRequestedCodes(_companiesCache, codes, findResult);
+				}))
+				.ValueOrThrow()).MapTo<RatingAggCompanyFieldsEx>(_mapper).UpdateRequestedCodes(_companiesCache, codes, findResult);
 		}
 
 		public async Task<IEnumerable<RatingAggSecurityFieldsEx>> GetRatingAggSecurityAsync(IEnumerable<TypedId> codes, bool useReinsurerRatings, DateTime? date, int scaleCode = 2, FreezingType? freezingType = null, bool useExpectedRatings = false)
 		{
 			var findResult = _fintoolCache.FindItems(codes);
 			return (await findResult.MakeDoubleQueryAsync(
-				batch => new RatingAggSecurityRequest
+				batch => _solvencyApi.RatingAggSecurityAsync(new RatingAggSecurityRequest
 				{
 					FintoolIds = batch,
 					Date = date,
@@ -164,8 +166,8 @@ namespace RennoTra.Providers
 					UseFreezing = freezingType.HasValue,
 					FreezingType = freezingType.GetValueOrDefault(),
 					UseExpectedRatings = useExpectedRatings,
-				},
-				batch => new RatingAggSecurityRequest
+				}),
+				batch => _solvencyApi.RatingAggSecurityAsync(new RatingAggSecurityRequest
 				{
 					Codes = batch,
 					Date = date,
@@ -174,15 +176,15 @@ namespace RennoTra.Providers
 					UseFreezing = freezingType.HasValue,
 					FreezingType = freezingType.GetValueOrDefault(),
 					UseExpectedRatings = useExpectedRatings,
-				})
-				.ValueOrThrow()).UpdateRequestedCodes(_fintoolCache, codes, findResult);
+				}))
+				.ValueOrThrow()).MapTo<RatingAggSecurityFieldsEx>(_mapper).UpdateRequestedCodes(_fintoolCache, codes, findResult);
 		}
 
 		public async Task<IEnumerable<RatingAggSecurityByRoleFieldsEx>> GetRatingAggSecurityByRoleAsync(IEnumerable<TypedId> codes, bool useReinsurerRatings, DateTime? date, int scaleCode = 2, FreezingType? freezingType = null)
 		{
 			var findResult = _fintoolCache.FindItems(codes);
 			return (await findResult.MakeDoubleQueryAsync(
-				batch => new RatingAggSecurityByRoleRequest
+				batch => _solvencyApi.RatingAggSecurityByRoleAsync(new RatingAggSecurityByRoleRequest
 				{
 					FintoolIds = batch,
 					Date = date,
@@ -190,8 +192,8 @@ namespace RennoTra.Providers
 					UseReinsurerRatings = useReinsurerRatings,
 					UseFreezing = freezingType.HasValue,
 					FreezingType = freezingType.GetValueOrDefault()
-				},
-				batch => new RatingAggSecurityByRoleRequest
+				}),
+				batch => _solvencyApi.RatingAggSecurityByRoleAsync(new RatingAggSecurityByRoleRequest
 				{
 					Codes = batch,
 					Date = date,
@@ -199,7 +201,7 @@ namespace RennoTra.Providers
 					UseReinsurerRatings = useReinsurerRatings,
 					UseFreezing = freezingType.HasValue,
 					FreezingType = freezingType.GetValueOrDefault()
-				})
+				}))
 				.ValueOrThrow()).UpdateRequestedCodes(_fintoolCache, codes, findResult);
 		}
 
@@ -217,7 +219,7 @@ namespace RennoTra.Providers
 			var findResult = _companiesCache.FindItems(companyTypedIds);
 			// The triple await unwraps, in order, the batched query, the combined service result
 			// after ValueOrThrow and mapping, and finally the asynchronous rating-code fill.
-			return await (await await findResult.MakeBatchQueryAsync(batch => new CompanyRatingByAgenciesRequest
+			return await (await findResult.MakeBatchQueryAsync(batch => new CompanyRatingByAgenciesRequest
 			{
 				FininstIds = batch,
 				Date = date,
@@ -227,7 +229,7 @@ namespace RennoTra.Providers
 			ratings => _solvencyApi.RatingAggCompanyByAgencyAsync(ratings)))
 				.ValueOrThrow()
 				.MapTo<RatingCompanyByAgenciesFieldsEx>(_mapper)
-				.MapTo<RatingCompanyByAgenciesParallelFields>()
+				.MapTo<RatingCompanyByAgenciesParallelFields>(_mapper)
 				.UpdateRequestedCodes(_companiesCache, companyTypedIds, findResult)
 				.FillRatingCodeFieldAsync(RatingObjType.Company, _ratingComProvider);
 		}
@@ -236,11 +238,11 @@ namespace RennoTra.Providers
 		{
 			var securityRatingCodes = await _ratingComProvider.ValidateRatingCodes(ratingCodes, RatingObjType.Security);
 			var findResult = _fintoolCache.FindItems(securityTypedIds);
-			return await (await await findResult.MakeBatchQueryAsync(batch => new SecurityRatingByAgenciesRequest
+			return await (await findResult.MakeBatchQueryAsync(batch => new SecurityRatingByAgenciesRequest
 			{
 				FintoolIds = batch,
 				Date = date,
-				RatingCodes = ratingCodes.HasAny() ? securityRatingCodes.Select(r => r.code_name) : null,
+				RatingCodes = ratingCodes.HasAny() ? securityRatingCodes.Select(r => r.code_name).ToArray() : null,
 				AggType = aggDir.ToString(),
 				UseExpectedRatings = useExpectedRatings,
 			},

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using DataHubAdapter;
 using Efir.DataHub.Models.Models.Rating;
 using Efir.DataHub.Models.Requests.V2;
 using RennoTra.Caches;
@@ -27,6 +28,16 @@ static class SolvencyProviderExt
     /// </summary>
     public static IEnumerable<long[]> GetIdsBatches<T>(this IEnumerable<T> items) where T : ICacheItem =>
         items.Select(v => v.GetPrimaryId()).Distinct().PrepareBatch(MAX_IDS_QTY);
+
+    /// <summary>
+    /// Найденные в кэше коды запрашиваются партиями по 100 первичных идентификаторов, по 4 запроса
+    /// параллельно; результат - ответы всех партий.
+    /// </summary>
+    public static Task<IEnumerable<TResponse>> MakeBatchQueryAsync<TCacheItem, TRequest, TResponse>(
+        this (IDictionary<TypedId, TCacheItem> found, IDictionary<TypedId, FindResult> notFound) findResult,
+        Func<long[], TRequest> createRequest,
+        Func<TRequest, Task<TResponse>> query) where TCacheItem : ICacheItem =>
+        findResult.found.Values.GetIdsBatches().Select(createRequest).FetchAsync(query);
 
     /// <summary>
     /// Bare numeric ids are sent with the FININSTID code type.

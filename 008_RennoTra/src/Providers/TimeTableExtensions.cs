@@ -53,12 +53,12 @@ namespace RennoTra.Providers
                 // null entry gives one empty row without an error.
                 if (!findResult.Cache.TryGetValue(requestedCode, out var requestedCodeRow))
                 {
-                    return requestedCode.NewItem<TimeTableFieldsEx>(errorText: FindResult.NotFound.GetErrorText(CacheType.Fintool), data: null);
+                    return requestedCode.NewItem<TimeTableFieldsEx>(errorDesc: FindResult.NotFound.GetErrorText(CacheType.Fintool), obj: null);
                 }
                 else if (requestedCodeRow == null)
                 {
                     //не нашли код - одно пустое значение
-                    return requestedCode.NewItem<TimeTableFieldsEx>(errorText: null, data: null);
+                    return requestedCode.NewItem<TimeTableFieldsEx>(errorDesc: null, obj: null);
                 }
 
                 // Collects the fintoolids of securities converted into the requested one, plus the
@@ -74,7 +74,7 @@ namespace RennoTra.Providers
 
                 // A found security with no events still yields one empty row, so every requested
                 // code appears in the output.
-                return rows.HasAny() ? rows : requestedCode.NewItem<TimeTableFieldsEx>(errorText: null, data: null);
+                return rows.HasAny() ? rows : requestedCode.NewItem<TimeTableFieldsEx>(errorDesc: null, obj: null);
             }
 
             long GetFintoolId(string key)

@@ -22,6 +22,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
+using AuctionDataFields = Efir.DataHub.Models.Models.Bond.AuctionDataFields;
 
 namespace RennoTra.Providers;
 
@@ -238,7 +239,7 @@ public class UniversalFieldsProvider : IUniversalFieldsProvider
 			.ToArray();
 
 		// Request columns are added only for IRequestedCode types; Order is then set to position.
-		return (!typeof(IRequestedCode).IsAssignableFrom(tFields) ? columns : columns.WithRequested(withIsDefault: false))
+		return (!typeof(IRequestedCode).IsAssignableFrom(tFields) ? columns : columns.WithRequested(withCheckIdentifier: false))
 			.ForEach(delegate (GenericColumnDefinition v, int i)
 			{
 				v.Order = i;
@@ -492,7 +493,7 @@ public class UniversalFieldsProvider : IUniversalFieldsProvider
 	}
 
 	private IEnumerable<BaseColumns> GetRSBUColumns() =>
-		_modelFieldsProvider.GetFields<RsbuReportFields>()
+		_modelFieldsProvider.GetFields<Efir.DataHub.Models.Models.Emitent.RsbuReportFields>()
 			.Where(v => v.Key != "Rows")
 			.Select(v => new RsbuColumns
 			{
@@ -517,7 +518,7 @@ public class UniversalFieldsProvider : IUniversalFieldsProvider
 				NameRus = f.NameRus,
 			});
 
-		return defaults.Concat(model).WithRequested(withIsDefault: false);
+		return defaults.Concat(model).WithRequested(withCheckIdentifier: false);
 	}
 
 	private async Task<IEnumerable<MoexHistoryColumn>> GetMoexHistoryColumnsAsync()

@@ -472,14 +472,13 @@ namespace RennoTra.Providers
         {
             var workDays =
                 (await _infoApi.HolidaysAsync(
-                    new Period(from, to),
-                    p => new HolidaysRequest
+                    new HolidaysRequest
                     {
-                        BeginDate = p.DateFrom,
-                        EndDate = p.DateTo,
+                        BeginDate = from,
+                        EndDate = to,
                         CountryId = InfoApi.RUSSIA_ID,
                         FininstId = InfoApi.MOEX_FININSTID
-                    }))
+                    }).ValueOrThrow())
                 .Where(row => row.event_date.IsInRange(from, to))
                 .Select(v => v.event_date);
 
@@ -540,7 +539,7 @@ namespace RennoTra.Providers
             bool official = false
         ) where T : IVarPortfolioRow
         {
-            var rows = portfolio.GetRows();
+            var rows = portfolio.ToList();
 
             var hasExchTools = _fintoolCache.FindItems(rows.Select(v => v.TypedId));
 
@@ -553,7 +552,7 @@ namespace RennoTra.Providers
                         ? $"fintoolid={fintool.fintoolid} and exch={v.ExchId}"
                         : null).NoNulls().Distinct();
 
-            var instruments = await AllPagesFetcher.FetchAsync(new TradingInstrumentsRequest
+            var instruments = await AllPagesFetcher.FetchAllPages(new TradingInstrumentsRequest
                 {
                     DbExpression = new Filter(InstrumentsFields.Expression)
                     {
@@ -603,7 +602,7 @@ namespace RennoTra.Providers
                     FintoolId = v.Item1,
                 }).ToList();
 
-            return await _archiveApi.HistoryAsync(queries);
+            return await queries.FetchAsync(q => _archiveApi.HistoryAsync(q)).ValueOrThrow(nameof(ArchiveHistoryAsync));
         }
     }
 }

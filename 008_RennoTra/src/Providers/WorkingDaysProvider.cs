@@ -4,6 +4,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models.Info;
+using Efir.DataHub.Models.Requests.V2.Info;
+using Efir.DataHub.Models.Models.Bond;
+using DataHubAdapter.GenericAdapters;
 using BridaZo.Common;
 using BridaZo.Common.Extensions;
 
@@ -55,6 +58,20 @@ namespace RennoTra.Providers
         {
             var holidays = await GetHolidaysFields(from, to);
             return WorkingDays.FromHolidays(from, to, holidays);
+        }
+
+        /// <summary>
+        /// Праздничные дни календаря России в периоде
+        /// </summary>
+        private Task<IEnumerable<HolidaysFields>> GetHolidaysFields(DateTime from, DateTime to)
+        {
+            return _infoApi.HolidaysAsync(new HolidaysRequest
+            {
+                BeginDate = from,
+                EndDate = to,
+                CountryId = InfoApi.RUSSIA_ID,
+                CalendarTypeId = CalendarTypes.calendar_type_countries
+            }).ValueOrThrow();
         }
     }
 }

@@ -145,7 +145,7 @@ namespace System
             return false;
         }
 
-        public static bool TryParseDate(object val, out DateTime? result, DateTimeStyles styles = DateTimeStyles.RoundtripKind, string format = null)
+        public static bool TryParseDate(this object val, out DateTime? result, DateTimeStyles styles = DateTimeStyles.RoundtripKind, string format = null)
         {
             result = null;
 
@@ -189,10 +189,18 @@ namespace System
         }
 
         /// <summary>
+        /// Дата из текста в одном из известных форматов; null, если текст не является датой.
+        /// </summary>
+        public static DateTime? TryParseDateTime(this string val)
+        {
+            return val.TryParseDate(out var result) ? result : null;
+        }
+
+        /// <summary>
         /// Casts are unchecked: an int 70000 wraps instead of failing, and a double is truncated
         /// toward zero.
         /// </summary>
-        public static bool TryParseShort(object val, out short result)
+        public static bool TryParseShort(this object val, out short result)
         {
             switch (val)
             {
@@ -221,7 +229,7 @@ namespace System
             return true;
         }
 
-        public static bool TryParseInt(object val, out int result)
+        public static bool TryParseInt(this object val, out int result)
         {
             switch (val)
             {
@@ -262,7 +270,7 @@ namespace System
             return true;
         }
 
-        public static bool TryParseLong(object val, out long result)
+        public static bool TryParseLong(this object val, out long result)
         {
             switch (val)
             {
@@ -300,7 +308,7 @@ namespace System
         /// Numbers use the current culture's ToString; strings are trimmed; null and other types
         /// fail with an empty result.
         /// </summary>
-        public static bool TryParseString(object val, out string result)
+        public static bool TryParseString(this object val, out string result)
         {
             switch (val)
             {
@@ -321,7 +329,7 @@ namespace System
             return true;
         }
 
-        public static bool TryParseDecimal(object valItem, out decimal result)
+        public static bool TryParseDecimal(this object valItem, out decimal result)
         {
             switch (valItem)
             {
@@ -357,7 +365,7 @@ namespace System
             }
         }
 
-        public static bool TryParseBool(object val, out bool result)
+        public static bool TryParseBool(this object val, out bool result)
         {
             result = false;
             switch (val)
@@ -391,7 +399,7 @@ namespace System
             return true;
         }
 
-        public static bool TryParseDouble(object val, out double result)
+        public static bool TryParseDouble(this object val, out double result)
         {
             result = 0;
             switch (val)
@@ -432,7 +440,7 @@ namespace System
         /// <summary>
         /// Accepts an enum value of the exact type, an int, a name, or a Description text.
         /// </summary>
-        public static bool TryParseEnum(Type t, object val, out object result)
+        public static bool TryParseEnum(this Type t, object val, out object result)
         {
             result = null;
 

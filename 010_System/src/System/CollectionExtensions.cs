@@ -46,5 +46,18 @@ namespace System
             values = Enumerable.Empty<TElement>();
             return false;
         }
+
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (T item in items)
+                collection.Add(item);
+        }
+
+        public static IEnumerable<T> Yield<T>(this T item)
+        {
+            yield return item;
+        }
+
+        public static TR Pipe<T, TR>(this T value, Func<T, TR> func) => func(value);
     }
 }

@@ -9,7 +9,7 @@ namespace System
     {
         public static IEnumerable<T> GetValues<T>() where T : struct
         {
-            return (T[])Enum.GetValues(typeof(T));
+            return ((T[])Enum.GetValues(typeof(T))).Distinct();
         }
 
         public static string GetEnumDescription<T>(this T value)
@@ -54,7 +54,7 @@ namespace System
         public static IEnumerable<IEnumItem> GetEnumItems(this Type type)
         {
             return type.IsEnum ?
-                Enum.GetValues(type).Cast<object>().Select<object, IEnumItem>(v => new EnumItem<object>
+                Enum.GetValues(type).Cast<object>().Distinct().Select<object, IEnumItem>(v => new EnumItem<object>
                 {
                     Val = v,
                     Descr = type.GetEnumDescription(v),

@@ -34,7 +34,7 @@ namespace System
         /// array) into a list of trimmed texts. Returns false for any other type, and otherwise
         /// true only if at least one entry is non-null.
         /// </summary>
-        public static bool TryParseToStringArray(object val, out string[] result)
+        public static bool TryParseToStringArray(this object val, out string[] result)
         {
             switch (val)
             {

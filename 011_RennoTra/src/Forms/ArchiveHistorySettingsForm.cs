@@ -155,8 +155,8 @@ namespace RennoTra.Forms {
                 return false;
             }
 
-            // Runs last because it depends on the trade site that was checked above.
-            var valid = _historyProvider.ValidateInstrument(settings.Instrument.Value, settings.TradeSite.Value
+            // Runs last; the instrument is looked up in the trading instruments cache.
+            var valid = _historyProvider.ValidateInstrument(settings.Instrument.Value
                 , out var instId, out var secid, out var tsid);
             if (!valid) {
                 ShowWarning("Задано некорректное значение в настройке \"Инструмент\". Инструмент не найден");

@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using MessageBox = RennoTra.UI.MessageBox;
 
 namespace RennoTra.Forms
 {
@@ -10,5 +11,19 @@ namespace RennoTra.Forms
         public string HelpLink { get; set; }
 
         public bool TestMode { get; set; }
+
+        /// <summary>
+        /// Показывает форму немодально поверх окна Excel (hwnd или главного окна); в тестовом режиме форма не показывается.
+        /// </summary>
+        protected void ShowOverExcel(int? hwnd = null)
+        {
+            if (TestMode)
+                return;
+            var owner = MessageBox.GetOwner(hwnd);
+            if (owner == null)
+                Show();
+            else
+                Show(owner);
+        }
     }
 }

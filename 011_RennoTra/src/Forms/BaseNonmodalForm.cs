@@ -40,14 +40,7 @@ namespace RennoTra.Forms
         protected void ShowForm(object worksheet)
         {
             Worksheet = worksheet;
-            if (TestMode)
-                return;
-
-            var owner = MessageBox.GetOwner((worksheet as NetOffice.ExcelApi.Worksheet)?.Application.Hwnd);
-            if (owner == null)
-                Show();
-            else
-                Show(owner);
+            ShowOverExcel((worksheet as NetOffice.ExcelApi.Worksheet)?.Application.Hwnd);
         }
 
         /// <summary>

@@ -165,6 +165,16 @@ namespace RennoTra.Forms
 		}
 
 		/// <summary>
+		/// Добавление полей в колонки; resetSelected - выбранными становятся поля по умолчанию
+		/// </summary>
+		public void SetFields(IEnumerable<BaseColumns> allFields, bool resetSelected)
+		{
+			SetFields(allFields);
+			if (resetSelected)
+				SetDefaultSelected();
+		}
+
+		/// <summary>
 		/// Добавление полей в колонки
 		/// </summary>
 		/// <param name="allFields">Все доступные поля</param>

@@ -95,7 +95,7 @@ namespace RennoTra.Forms
 			columnsControl1.SetFields(fieldsProvider.GetFields<CompanyAggRatingsFields>());
 
 			usingTypeComboRef.SetEnumValues<UsingTypePriority>();
-			aggTypeComboRef.SetEnumValues<Ratings.MinMaxAggregationMethod>();
+			aggTypeComboRef.SetEnumValues<Models.Ratings.MinMaxAggregationMethod>();
 			priorityAgencyComboRef.SetEnumValues<AgencyCode>(true);
 			freezingTypeComboRef.SetEnumValues<FreezingType>(true);
 
@@ -166,7 +166,7 @@ namespace RennoTra.Forms
 			// If a control holds a value of a different type, "as" stores null instead of
 			// throwing.
 			settings.UsingType = usingTypeComboRef.Value as ValueAddress<UsingTypePriority?>;
-			settings.AggType = aggTypeComboRef.Value as ValueAddress<Ratings.MinMaxAggregationMethod?>;
+			settings.AggType = aggTypeComboRef.Value as ValueAddress<Models.Ratings.MinMaxAggregationMethod?>;
 			settings.PriorityAgency = priorityAgencyComboRef.Value as ValueAddress<AgencyCode?>;
 			settings.AtLeast2RA = atLeast2RACheckBoxRef.Value;
 			settings.DepthInMonths = depthInMonthsTextRef.Value as ValueAddress<int?>;
@@ -196,7 +196,7 @@ namespace RennoTra.Forms
 			}
 			if (!aggTypeComboRef.IsValueCorrect())
 			{
-				ShowWarning("Задано некорректное значение в настройке \"Метод агрегации\". Доступные значения: " + Enum.GetNames(typeof(Ratings.MinMaxAggregationMethod)).Join(", "));
+				ShowWarning("Задано некорректное значение в настройке \"Метод агрегации\". Доступные значения: " + Enum.GetNames(typeof(Models.Ratings.MinMaxAggregationMethod)).Join(", "));
 				settingsTabPage.Select();
 				return false;
 			}
@@ -241,7 +241,7 @@ namespace RennoTra.Forms
 
 		private void InitializeComponent()
 		{
-			components = new Container();
+			components = new System.ComponentModel.Container();
 			toolTip = new ToolTip(components);
 			okCancelHelp1 = new OkCancelHelp();
 			tabControl1 = new TabControl();

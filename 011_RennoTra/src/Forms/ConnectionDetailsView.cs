@@ -4,6 +4,7 @@ using RennoTra.Models.Connection;
 using RennoTra.UI;
 using RennoTra.SystemEx;
 using MessageBox = RennoTra.UI.MessageBox;
+using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace RennoTra.Forms;
 

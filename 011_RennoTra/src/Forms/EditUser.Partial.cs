@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using RennoTra.Models.Connection;
 using RennoTra.UI;
 using MessageBox = RennoTra.UI.MessageBox;
+using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace RennoTra.Forms;
 

@@ -72,7 +72,7 @@ namespace RennoTra.Forms
             // Blocks the UI thread until the classifications arrive. Task.Run moves the async call
             // to the thread pool, so its continuation does not need the UI thread that is waiting
             // here. An empty result leaves the control's fields as they were.
-            var classifications = Task.Run<IEnumerable<ClassificationColumnDefinition>>(async () => await _infoComProvider.GetClassificationAsync(cCode.Value)).GetAwaiter().GetResult();
+            var classifications = Task.Run<IEnumerable<ClassificationColumnDefinition>>(async () => await _infoComProvider.GetClassificationAsync((Efir.DataHub.Models.Requests.V2.Info.ClassificationCodesUsage)cCode.Value)).GetAwaiter().GetResult();
             if (classifications.HasAny())
             {
                 this.ccClassification.SetFields(classifications);

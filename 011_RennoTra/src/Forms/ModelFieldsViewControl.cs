@@ -48,11 +48,11 @@ namespace RennoTra.Forms
                 if (_settings == null)
                     return;
                 // A value matching none of the three leaves the current choice as it is.
-                if (_settings.ModelFieldsView==ModelFieldsView.Name)
+                if (_settings.ModelFieldsView==ModelFieldsView.Names)
                     rbDescr.Checked = true;
-                if (_settings.ModelFieldsView == ModelFieldsView.NameAndDescr)
+                if (_settings.ModelFieldsView == ModelFieldsView.CodesAndComments)
                     rbCodesNotes.Checked = true;
-                if (_settings.ModelFieldsView == ModelFieldsView.Code)
+                if (_settings.ModelFieldsView == ModelFieldsView.Codes)
                     rbCodes.Checked = true;
             }
         }
@@ -61,17 +61,17 @@ namespace RennoTra.Forms
             get
             {
                 if (rbDescr.Checked)
-                    return ModelFieldsView.Name;
+                    return ModelFieldsView.Names;
                 if (rbCodesNotes.Checked)
-                    return ModelFieldsView.NameAndDescr;
-                return  ModelFieldsView.Code;
+                    return ModelFieldsView.CodesAndComments;
+                return  ModelFieldsView.Codes;
             }
             set
             {
                 switch(value)
                 {
-                    case ModelFieldsView.Code: rbCodes.Checked = true;return;
-                    case ModelFieldsView.NameAndDescr: rbCodesNotes.Checked = true;return;
+                    case ModelFieldsView.Codes: rbCodes.Checked = true;return;
+                    case ModelFieldsView.CodesAndComments: rbCodesNotes.Checked = true;return;
                     // Any value other than Code or NameAndDescr selects descriptions.
                     default: rbDescr.Checked = true;return;
                 }

@@ -141,7 +141,8 @@ namespace RennoTra.Forms
         public void InitForm(MoexHistorySettings settings, dynamic worksheet)
         {
             _settings = settings;
-            CommonFunc.SetWorksheet(new IWorksheet[] { objectRefEdit1, refEngine, refMarket, dateFromToRef1, refBoards, columnsControl1 }, worksheet);
+            CommonFunc.SetWorksheet(new IWorksheet[] { objectRefEdit1, dateFromToRef1, columnsControl1 }, worksheet);
+            refEngine.Worksheet = refMarket.Worksheet = refBoards.Worksheet = (NetOffice.ExcelApi.Worksheet)worksheet;
             _columns = columnsControl1.FieldsProvider.GetCastedFields<MoexHistoryColumn>();
             LoadColumns(settings);
             // Task.Run keeps the async call off the UI synchronization context, so blocking on

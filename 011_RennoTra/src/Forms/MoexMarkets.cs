@@ -1,3 +1,4 @@
+using System;
 using Efir.DataHub.Models.Models.Moex;
 using System.Linq;
 using System.Windows.Forms;

@@ -16,6 +16,8 @@ using Providers;
 using RefEditControl;
 using UI;
 using UI.PagingForm;
+using global::Common;
+using Clipboard = System.Windows.Forms.Clipboard;
 using Worksheet = NetOffice.ExcelApi.Worksheet;
 using MessageBox = RennoTra.UI.MessageBox;
 using DialogResult = RennoTra.UI.DialogResult;

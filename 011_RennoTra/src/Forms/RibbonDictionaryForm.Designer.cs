@@ -36,7 +36,7 @@ namespace RennoTra.Forms
         /// </summary>
         private void InitializeComponent()
         {
-            components = new Container();
+            components = new System.ComponentModel.Container();
             ComponentResourceManager resources = new ComponentResourceManager(typeof(RibbonDictionaryForm));
             this.btnOK = new Button();
             this.btnCancel = new Button();

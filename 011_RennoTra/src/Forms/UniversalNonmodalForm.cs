@@ -3,6 +3,7 @@ using RennoTra.Providers;
 using RennoTra.UI;
 using RennoTra.UI.Controls;
 using RennoTra.UI.Controls.RefEdit;
+using RennoTra.UI.MethodExecutionConfigForm;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -439,7 +440,7 @@ namespace RennoTra.Forms
             // from ControlTypeAttribute is preferred over ControlInitializerAttribute.
             if (res is IControlWithInitializer controlWitInitializer && controlWitInitializer.Initializer == null)
             {
-                var initType = attr?.ControlInitializer ?? pi.GetCustomAttribute<ControlInitializerAttribute>()?.Initializer;
+                var initType = attr?.ControlInitializer ?? pi.GetCustomAttribute<ControlInitializerAttribute>()?.InitializerType;
                 controlWitInitializer.Initializer = EfirContainer.Resolve(initType) as IControlInitializer;
             }
             if (res is IValueControl valueControl)
@@ -455,7 +456,7 @@ namespace RennoTra.Forms
                 (typeof(IInstrumentsAddress), () => ControlType.InstrumentsTree.ControlByControlType()),
                 (typeof(ICompaniesAddress), () => ControlType.CompaniesTree.ControlByControlType()),
                 (typeof(IIndexesAddress), () => ControlType.IndexesTree.ControlByControlType()),
-                (typeof(IMoexSecuritiesAddress), () => ControlType.MoexTree.ControlByControlType()),
+                (typeof(IMoexSecuritiesAddress), () => ControlType.MoexSecuritiesRef.ControlByControlType()),
                 (typeof(IFullHeader), () =>
                 {
                     var columnsTree = new ColumnsControl()

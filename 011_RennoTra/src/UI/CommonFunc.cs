@@ -391,7 +391,7 @@ namespace RennoTra.UI
             // Items are keyed by rating ID and by code name, and both keys are matched
             // case-insensitively.
             return new VeryLightCache<RatingCacheItem>(ratings.Select(v => new RatingCacheItem { RatingItem = v, ID = v.rating_id, Code = v.code_name }), 
-                useCaseInsensiveKeys: new[] { nameof(RatingCacheItem.ID), nameof(RatingCacheItem.Code) });
+                new[] { nameof(RatingCacheItem.ID), nameof(RatingCacheItem.Code) });
         }
 
         /// <summary>
@@ -412,6 +412,43 @@ namespace RennoTra.UI
             // Throws InvalidCastException when the Tag is of another type, and
             // NullReferenceException when T is a value type and the Tag is null.
             return (T)control.Tag;
+        }
+
+        /// <summary>
+        /// Выполняет действие в потоке элемента управления; для уничтоженного элемента ничего не делает.
+        /// </summary>
+        public static void InvokeExt<T>(this T control, Action<T> action) where T : Control
+        {
+            if (control.IsDisposed || control.Disposing)
+                return;
+            if (control.InvokeRequired)
+                control.Invoke(action, control);
+            else
+                action(control);
+        }
+
+        /// <summary>
+        /// Заполняет список значениями перечисления в порядке объявления: элемент строит createItem
+        /// по значению и описанию, без него в список идет описание.
+        /// </summary>
+        public static void FillCombo<T>(this ComboBox combo, Func<T, string, object> createItem) where T : struct
+        {
+            combo.Items.Clear();
+            combo.Items.AddRange(EnumExtensions.GetEnumItems<T>().Select(v => createItem?.Invoke(v.Val, v.Descr) ?? v.Descr).ToArray());
+        }
+
+        /// <summary>
+        /// Показывает направление сортировки стрелкой в заголовке колонки; у остальных колонок стрелка снимается.
+        /// </summary>
+        public static void SetSortIcon(this ListView listView, int column, SortOrder order)
+        {
+            foreach (ColumnHeader header in listView.Columns)
+            {
+                var text = header.Text.TrimEnd(' ', '▲', '▼');
+                header.Text = header.Index == column && order != SortOrder.None
+                    ? text + (order == SortOrder.Ascending ? " ▲" : " ▼")
+                    : text;
+            }
         }
 
         /// <summary>

@@ -145,7 +145,7 @@ namespace RennoTra.UI
             var selected = SelectedItems;
             if (selected.Count == 0)
                 return;
-            var indexes = selected.Select(Items.IndexOf).ToList();
+            var indexes = selected.Select(v => Items.IndexOf(v)).ToList();
             if (indexes.Min() + shift < 0 || indexes.Max() + shift >= Items.Count)
                 return;
             foreach (var item in shift < 0 ? selected : Enumerable.Reverse(selected))

@@ -21,7 +21,7 @@ namespace RennoTra.UI
         public static DialogResult ShowWarning(this string text, string caption = WARNING_CAPTION)
             => Show(null, text, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
-        public static DialogResult ShowError(string text, string caption = ERROR_CAPTION)
+        public static DialogResult ShowError(this string text, string caption = ERROR_CAPTION)
             => Show(null, text, caption, MessageBoxButtons.OK, MessageBoxIcon.Error);
 
         public static DialogResult ShowError(int hwnd, string text, string caption = ERROR_CAPTION)

@@ -45,4 +45,11 @@ namespace Common.TableExtensions
 		IEnumerable<string> GetComments();
 
 	}
+
+	/// <summary>
+	/// Таблица записей типа <typeparamref name="T"/>
+	/// </summary>
+	public interface ITableDefinition<T> : ITableDefinition
+	{
+	}
 }

@@ -13,7 +13,7 @@ namespace Common.TableExtensions
     /// Describes how typed records are laid out as a 2D grid: which fields, their captions, header
     /// style and orientation.
     /// </summary>
-    public class TableDefinition<T> : ITableDefinition
+    public class TableDefinition<T> : ITableDefinition<T>
         where T : IFields
     {
         public IList<IFields> Data { get; private set; }

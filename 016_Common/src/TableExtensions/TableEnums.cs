@@ -7,9 +7,11 @@ namespace Common.TableExtensions
 	{
 		Vertical,
 		Horizontal,
-		Horisontal = Horizontal,
-		Row = Horizontal,
-		Column = Vertical
+		// Records one under another (a record is a row, its fields across the columns), as
+		// RowsToTableOperation, LiqRatingParams and IsRow read these names.
+		Horisontal = Vertical,
+		Row = Vertical,
+		Column = Horizontal
 	}
 	public enum ShowHeader
 	{

@@ -4,7 +4,7 @@ namespace Efir.DataHub.Common.Enums
 {
     public enum AccruedIntCalcType
     {
-        Rate,
+        Rate = 1,
     }
 
     public enum FinTypeGroup

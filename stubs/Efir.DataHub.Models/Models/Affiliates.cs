@@ -36,13 +36,13 @@ namespace Efir.DataHub.Models.Models.Affiliates
     {
     }
 
-    public class StopWhen
+    public enum StopWhen
     {
-        public StopWhen Sole { get; set; }
-        public StopWhen NoMore { get; set; }
-        public StopWhen NotConsolidated { get; set; }
-        public StopWhen EndOfRelations { get; set; }
-        public StopWhen Limit20Pct { get; set; }
+        Sole,
+        Limit20Pct = 1,
+        NoMore,
+        NotConsolidated,
+        EndOfRelations,
     }
 
     public class TypesFields : IFields

@@ -1,7 +1,6 @@
 // Stand-in for the DataHub service's model package (Efir.DataHub.Models), which its maker does not serve:
 // only the types and members that the project uses, written from the project's callers.
 using System;
-using System.Collections.Generic;
 using Efir.DataHub.Models.Models;
 
 namespace Efir.DataHub.Models.Models.Archive
@@ -11,16 +10,18 @@ namespace Efir.DataHub.Models.Models.Archive
         public decimal? duration { get; set; }
         public int? duration_n { get; set; }
         public int? convexity { get; set; }
+        public decimal? yield_last { get; set; }
     }
 
     public class CurrencyRateHistoryFields : IFields
     {
+        public DateTime? dt { get; set; }
     }
 
     public class CurrencyRateResponse
     {
         public string Error { get; set; }
-        public decimal Rate { get; set; }
+        public decimal? Rate { get; set; }
     }
 
     public class EndOfDayOnExchangeFields : IFields
@@ -33,7 +34,7 @@ namespace Efir.DataHub.Models.Models.Archive
     public class HistoryFullFields : IFields, IHistoryFields
     {
         public DateTime? time { get; set; }
-        public object[] id_iss { get; set; }
+        public long? id_iss { get; set; }
         public decimal? bid { get; set; }
         public decimal? ask { get; set; }
         public decimal? last { get; set; }
@@ -41,23 +42,29 @@ namespace Efir.DataHub.Models.Models.Archive
         public long? vol_acc { get; set; }
         public decimal? val_acc { get; set; }
         public long? deal_acc { get; set; }
-        public int? duration_n { get; set; }
-        public int? duration_on { get; set; }
-        public int last_yield { get; set; }
+        public decimal? duration_n { get; set; }
+        public decimal? duration_on { get; set; }
+        public decimal? last_yield { get; set; }
         public long fintoolId { get; set; }
     }
 
-    public class HistoryOfficialFullFields : IFields
+    public class HistoryOfficialFullFields : IFields, IHistoryFields
     {
         public string isin { get; set; }
         public string boardid { get; set; }
         public string time { get; set; }
+        public long fintoolId { get; set; }
+        public DateTime? time_dt { get; set; }
+        public string mat_date { get; set; }
+        public DateTime? last_time { get; set; }
+        public string seccode { get; set; }
+        public string shortname_rus { get; set; }
     }
 
     public class HistoryOfficialFullFieldsV2 : IFields, IHistoryFields
     {
         public DateTime? time { get; set; }
-        public object[] id_iss { get; set; }
+        public long? id_iss { get; set; }
         public decimal? bid { get; set; }
         public decimal? ask { get; set; }
         public decimal? last { get; set; }
@@ -69,23 +76,20 @@ namespace Efir.DataHub.Models.Models.Archive
         public decimal? lowoffer { get; set; }
     }
 
-    public interface IHistoryFields
+    public interface IHistoryFields : IFields
     {
     }
 
     public class MultiHistoryFields : HistoryFullFields
     {
-        public decimal? bid { get; set; }
-        public decimal? ask { get; set; }
-        public decimal? last { get; set; }
-        public decimal? avge_prce { get; set; }
         public decimal? high { get; set; }
         public decimal? low { get; set; }
+        public decimal? lclose { get; set; }
     }
 
     public class MultiHistoryGroup
     {
-        public IEnumerable<object> History { get; set; }
+        public MultiHistoryFields[] History { get; set; }
         public string Id { get; set; }
         public long? IdIss { get; set; }
         public string Name { get; set; }

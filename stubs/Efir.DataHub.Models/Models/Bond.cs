@@ -44,8 +44,25 @@ namespace Efir.DataHub.Models.Models.Bond
     public class CalculateBondExFields : IFields
     {
         public bool is_offer { get; set; }
-        public string offer_id { get; set; }
+        public int? offer_id { get; set; }
         public decimal? durmd { get; set; }
+        public decimal? price_pct { get; set; }
+        public decimal? accrint_pct { get; set; }
+        public decimal? fullprice_pct { get; set; }
+        public string facevalcur { get; set; }
+        public decimal? price { get; set; }
+        public decimal? accrint { get; set; }
+        public decimal? fullprice { get; set; }
+        public decimal? cfaceval { get; set; }
+        public DateTime? date { get; set; }
+        public decimal? yield { get; set; }
+        public int? dur { get; set; }
+        public decimal? convx { get; set; }
+        public decimal? pvbp { get; set; }
+        public decimal? cyield { get; set; }
+        public decimal? syield { get; set; }
+        public decimal? accrint_at_date { get; set; }
+        public decimal? faceval_at_date { get; set; }
     }
 
     public class CalculateBondFields : IFields
@@ -75,6 +92,7 @@ namespace Efir.DataHub.Models.Models.Bond
     public class CalculateBondMultiResponse
     {
         public string id { get; set; }
+        public CalculateBondFields[] dataList { get; set; }
     }
 
     public enum CalendarTypes
@@ -85,6 +103,7 @@ namespace Efir.DataHub.Models.Models.Bond
 
     public class CashFlowCalendarFields : IFields
     {
+        public long FintoolId { get; set; }
     }
 
     public class ClassificationEnum
@@ -113,6 +132,12 @@ namespace Efir.DataHub.Models.Models.Bond
 
     public class DateOptionsFieldsFields : IFields
     {
+        public string group { get; set; }
+        public string codename { get; set; }
+        public string shortname_rus { get; set; }
+        public string fullname_rus { get; set; }
+        public string shortname_eng { get; set; }
+        public string fullname_eng { get; set; }
     }
 
     public class DateOptionsResponse
@@ -133,6 +158,7 @@ namespace Efir.DataHub.Models.Models.Bond
     {
         public DateTime? pay_date { get; set; }
         public long? id_fintool { get; set; }
+        public DateTime? real_pay_date { get; set; }
     }
 
     public class DeletedSecuritiesFields : IFields
@@ -145,17 +171,28 @@ namespace Efir.DataHub.Models.Models.Bond
         public long? id_fintool { get; set; }
         public string link { get; set; }
         public string caption { get; set; }
+        public long? fintoolid { get; set; }
+        public string id { get; set; }
+        public string nickname { get; set; }
+        public string status { get; set; }
+        public string securitykind { get; set; }
+        public string securitytype { get; set; }
+        public string fintooltype { get; set; }
+        public string nrdcode { get; set; }
+        public string regcode { get; set; }
+        public string isincode { get; set; }
     }
 
     public class FloaterDataBases
     {
-        public long? fintoolId { get; set; }
+        public long fintoolId { get; set; }
+        public int? base_no { get; set; }
     }
 
     public class FloaterDataFields : IFields
     {
-        public long? fintoolId { get; set; }
-        public IEnumerable<object> Bases { get; set; }
+        public long fintoolId { get; set; }
+        public IEnumerable<FloaterDataBases> Bases { get; set; }
         public DateTime? beg_period { get; set; }
         public DateTime? end_period { get; set; }
         public string start_point { get; set; }
@@ -168,10 +205,12 @@ namespace Efir.DataHub.Models.Models.Bond
 
     public class ListAnalogFields : IFields
     {
+        public long Fintoolid { get; set; }
     }
 
     public class OfferorsGuarantsFields : IFields
     {
+        public long fintoolId { get; set; }
     }
 
     public class OffersFields : IFields
@@ -185,7 +224,7 @@ namespace Efir.DataHub.Models.Models.Bond
 
     public class ProgramsFields : IFields
     {
-        public string id { get; set; }
+        public long? id { get; set; }
     }
 
     public class SearchAnalogFields : IFields
@@ -204,7 +243,7 @@ namespace Efir.DataHub.Models.Models.Bond
 
     public class TimeTableFields : IFields
     {
-        public long? Convert2FinToolID { get; set; }
+        public string Convert2FinToolID { get; set; }
         public decimal? CouponRate { get; set; }
         public decimal? Value { get; set; }
         public long? ID { get; set; }
@@ -232,6 +271,8 @@ namespace Efir.DataHub.Models.Models.Bond
 
     public class TimeTableV2Fields : IFields
     {
+        public DateTime? EventDate { get; set; }
+        public long? FinToolID { get; set; }
     }
 
     public class TypeDurationEnum

@@ -7,7 +7,7 @@ namespace Efir.DataHub.Models.Models.CustomScoring
 {
     public class CompanyCode
     {
-        public decimal? value { get; set; }
+        public string value { get; set; }
         public string kind { get; set; }
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for the DataHub service's model package (Efir.DataHub.Models), which its maker does not serve:
 // only the types and members that the project uses, written from the project's callers.
 using System;
+using System.Collections.Generic;
 using Efir.DataHub.Models.Models;
 
 namespace Efir.DataHub.Models.Models.Dfa
@@ -13,19 +14,26 @@ namespace Efir.DataHub.Models.Models.Dfa
 
     public class ClassificationFields : IFields
     {
-        public string IdTypeFintool { get; set; }
+        public long IdTypeFintool { get; set; }
         public long? IdTypeGroup { get; set; }
+        public long Fintoolid { get; set; }
     }
 
     public class CommonDataFields : IFields
     {
         public DateTime? UpdateDate { get; set; }
         public string RegCode { get; set; }
+        public string ShortNameRus { get; set; }
+        public string Isin { get; set; }
+        public int rn { get; set; }
+        public long Fintoolid { get; set; }
+        public string FullNameRus { get; set; }
     }
 
     public class DefaultEventsFields : IFields
     {
         public long? IssuerId { get; set; }
+        public long? Fintoolid { get; set; }
     }
 
     public class DfaTimeTableFields : IFields
@@ -35,7 +43,7 @@ namespace Efir.DataHub.Models.Models.Dfa
 
     public class EmissionDocsFields : IFields
     {
-        public long? Fintoolid { get; set; }
+        public long Fintoolid { get; set; }
         public string Link { get; set; }
     }
 
@@ -45,7 +53,7 @@ namespace Efir.DataHub.Models.Models.Dfa
 
     public class FintoolCodesFields : IFields
     {
-        public string IdCode { get; set; }
+        public long? IdCode { get; set; }
         public long? Fintoolid { get; set; }
         public string Code { get; set; }
         public string Inn { get; set; }
@@ -65,27 +73,37 @@ namespace Efir.DataHub.Models.Models.Dfa
 
     public class FloaterDataFields : IFields
     {
+        public long Fintoolid { get; set; }
+        public DateTime? BeginPeriod { get; set; }
+        public DateTime? EndPeriod { get; set; }
+        public string StartPoint { get; set; }
+        public string ModelType { get; set; }
+        public int? ShiftFixDate { get; set; }
+        public string ShiftFixDatePeriodType { get; set; }
+        public int? ShiftPubDate { get; set; }
+        public string ShiftPubDatePeriodType { get; set; }
+        public IEnumerable<FloaterDataBases> Bases { get; set; }
     }
 
     public class ListOrgRolesFields : IFields
     {
-        public long? Id { get; set; }
+        public long Id { get; set; }
         public string Code { get; set; }
         public string ShortNameRus { get; set; }
         public string FullNameRus { get; set; }
         public string ShortNameEng { get; set; }
-        public long id { get; set; }
     }
 
     public class OrganizersFields : IFields
     {
-        public long? Fintoolid { get; set; }
+        public long Fintoolid { get; set; }
         public int? Fininstid { get; set; }
         public long? IdOrgRole { get; set; }
     }
 
     public class TimetableFields : IFields
     {
+        public long? Fintoolid { get; set; }
     }
 
     public class TypeGroupsFields : IFields
@@ -96,7 +114,7 @@ namespace Efir.DataHub.Models.Models.Dfa
 
     public class TypesFields : IFields
     {
-        public string IdTypeGroup { get; set; }
+        public long? IdTypeGroup { get; set; }
         public long Id { get; set; }
         public string ShortNameRus { get; set; }
         public string FullNameRus { get; set; }

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using Efir.DataHub.Models.Models;
 using Efir.DataHub.Models.Models.Affiliates;
+using Efir.DataHub.Models.Models.Report;
 
 namespace Efir.DataHub.Models.Models.Emitent
 {
@@ -35,6 +36,7 @@ namespace Efir.DataHub.Models.Models.Emitent
         public CompanyGroupsResultTypeAffilates? ResultTypeId { get; set; }
         public string[] MemberInns { get; set; }
         public DateTime? ActualDate { get; set; }
+        public int[] GroupIds { get; set; }
     }
 
     public class CompanyGroupsChainsFieldsBase
@@ -42,6 +44,8 @@ namespace Efir.DataHub.Models.Models.Emitent
         public string member_inn { get; set; }
         public int group_id { get; set; }
         public IEnumerable<CompanyGroupChainLinkBase> chain_links { get; set; }
+        public string group_shortname { get; set; }
+        public DateTime? group_update_date { get; set; }
     }
 
     public class CompanyGroupsMembersFields : IFields
@@ -80,31 +84,37 @@ namespace Efir.DataHub.Models.Models.Emitent
     public class MsfoBankReportFields : IFields
     {
         public string shortname_rus { get; set; }
-        public int? period_begin { get; set; }
-        public int? period_end { get; set; }
+        public DateTime? period_begin { get; set; }
+        public DateTime? period_end { get; set; }
+        public long fininstid { get; set; }
     }
 
     public class MsfoBankReportListFields : IFields
     {
+        public long fininstId { get; set; }
     }
 
     public class MsfoExtendedReportFields : IFields
     {
         public string shortname_rus { get; set; }
-        public int? period_begin { get; set; }
-        public int? period_end { get; set; }
+        public DateTime? period_begin { get; set; }
+        public DateTime? period_end { get; set; }
+        public long fininstid { get; set; }
     }
 
     public class MsfoExtendedReportListFields : IFields
     {
+        public long fininstId { get; set; }
     }
 
     public class MsfoReportFields : IFields
     {
         public string shortname_rus { get; set; }
-        public int? period_begin { get; set; }
-        public int? period_end { get; set; }
+        public DateTime? period_begin { get; set; }
+        public DateTime? period_end { get; set; }
         public string source_link { get; set; }
+        public long fininstId { get; set; }
+        public string period_name { get; set; }
     }
 
     public class MsfoReportListFields : IFields
@@ -119,7 +129,7 @@ namespace Efir.DataHub.Models.Models.Emitent
     public class MultipliersFields : IFields
     {
         public DateTime? dt { get; set; }
-        public long? fininstId { get; set; }
+        public long fininstId { get; set; }
     }
 
     public class MultipliersListFields : IFields
@@ -139,7 +149,7 @@ namespace Efir.DataHub.Models.Models.Emitent
     public class MultipliersTradeStatisticsFields : IFields
     {
         public DateTime? dt { get; set; }
-        public long? fininstId { get; set; }
+        public long fininstId { get; set; }
         public long? fintoolId { get; set; }
     }
 
@@ -156,20 +166,33 @@ namespace Efir.DataHub.Models.Models.Emitent
     {
     }
 
+    public class RsbuReportFields : IFields
+    {
+        public string inn { get; set; }
+        public string source_link { get; set; }
+        public List<ReportRow> Rows { get; set; }
+        public DateTime? period_begin { get; set; }
+        public DateTime? period_end { get; set; }
+        public long fininstId { get; set; }
+        public string period_name { get; set; }
+    }
+
     public class RsbuReportListFields : IFields
     {
         public DateTime period_date { get; set; }
+        public string period_name { get; set; }
+        public int? counterpartyid { get; set; }
+        public long fininstId { get; set; }
     }
 
     public class ScoringCoeffWeightsFields : IFields
     {
     }
 
-    public class ScoringExtFields : IFields
+    public class ScoringExtFields : ScoringResult, IFields
     {
         public string code { get; set; }
-        public IEnumerable<ScoringExtTransformed> Transformed { get; set; }
-        public IEnumerable<ScoringExtForecast> Forecasts { get; set; }
+        public long fininstid { get; set; }
     }
 
     public class ScoringExtFieldsFields : IFields
@@ -187,8 +210,8 @@ namespace Efir.DataHub.Models.Models.Emitent
 
     public class ScoringExtHistoryFields : IFields
     {
-        public decimal? values { get; set; }
-        public long? fininstId { get; set; }
+        public ScoringExtForecastBase values { get; set; }
+        public long fininstId { get; set; }
         public string inn { get; set; }
         public string ogrn { get; set; }
         public string sector { get; set; }
@@ -221,11 +244,13 @@ namespace Efir.DataHub.Models.Models.Emitent
 
     public enum ScoringModel
     {
-        CorporatesIfrs,
+        CorporatesIfrs = 0,
     }
 
-    public enum ScoringResult
+    public class ScoringResult
     {
+        public IEnumerable<ScoringExtTransformed> Transformed { get; set; }
+        public IEnumerable<ScoringExtForecast> Forecasts { get; set; }
     }
 
     public class ScoringScaleFields : IFields
@@ -243,7 +268,8 @@ namespace Efir.DataHub.Models.Models.Emitent
 
     public enum ScoringSource
     {
-        Efir,
+        Efir = 0,
+        Ifrs = 1,
     }
 
     public class ScoringStatsFields : IFields

@@ -24,9 +24,13 @@ namespace Efir.DataHub.Models.Models.Forecast
 
     public class SecuritiesFields : IFields
     {
+        public string fullname { get; set; }
+        public string name { get; set; }
+        public long? fintoolid { get; set; }
     }
 
     public class TargetPricesFields : IFields
     {
+        public long? fintoolid { get; set; }
     }
 }

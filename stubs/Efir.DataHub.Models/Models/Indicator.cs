@@ -13,9 +13,15 @@ namespace Efir.DataHub.Models.Models.Indicator
         public long? fintoolid { get; set; }
     }
 
+    public class CurveRateValue
+    {
+        public decimal Term { get; set; }
+        public decimal CurveRate { get; set; }
+    }
+
     public class CurveRatesExtResponse
     {
-        public IEnumerable<object> CurveRates { get; set; }
+        public IEnumerable<CurveRateValue> CurveRates { get; set; }
         public DateTime Date { get; set; }
         public QualityCriteriaModel QualityCriteria { get; set; }
     }

@@ -15,6 +15,8 @@ namespace Efir.DataHub.Models.Models.Info
         public long? StatParamFuturesId { get; set; }
         public string Type { get; set; }
         public DateTime StatParamsStartDate { get; set; }
+        public string short_name { get; set; }
+        public long bcontract_fintool { get; set; }
     }
 
     public class ClassificationCodesClassificator
@@ -47,7 +49,7 @@ namespace Efir.DataHub.Models.Models.Info
     public class CountryClassificationFields : IFields
     {
         public long? country_id { get; set; }
-        public string id_code { get; set; }
+        public long? id_code { get; set; }
     }
 
     public class CurrenciesWithKkvFields : IFields
@@ -56,30 +58,15 @@ namespace Efir.DataHub.Models.Models.Info
         public DateTime? beg_date { get; set; }
         public string name_rus { get; set; }
         public string full_name_rus { get; set; }
-        public string iso_number { get; set; }
+        public int? iso_number { get; set; }
         public int? counter { get; set; }
         public long id { get; set; }
-        public int? fintoolid { get; set; }
+        public long? fintoolid { get; set; }
         public string name_eng { get; set; }
         public string full_name_eng { get; set; }
         public short? not_okv { get; set; }
         public DateTime? end_date { get; set; }
         public string code { get; set; }
-    }
-
-    public class EmitentCategoryValue
-    {
-        public bool is_main { get; set; }
-        public int id_type_category { get; set; }
-        public int id_category { get; set; }
-    }
-
-    public class EmitentCategoryValueFields : IFields
-    {
-        public long fininstid { get; set; }
-        public string inn { get; set; }
-        public string ogrn { get; set; }
-        public List<EmitentCategoryValue> categories { get; set; }
     }
 
     public class EmitentsCacheFields : IFields
@@ -102,9 +89,10 @@ namespace Efir.DataHub.Models.Models.Info
 
     public class ExchangeTreeFields : IFields
     {
-        public long? id { get; set; }
+        public int id { get; set; }
         public int? sort_order { get; set; }
         public int id_parent { get; set; }
+        public string fullname_rus { get; set; }
     }
 
     public class FieldsFields : IFields
@@ -119,15 +107,6 @@ namespace Efir.DataHub.Models.Models.Info
         public string full_name_eng { get; set; }
     }
 
-    public class FintoolCategoryValueFields : IFields
-    {
-        public string isincode { get; set; }
-        public string nrdcode { get; set; }
-        public string regcode { get; set; }
-        public IEnumerable<object> categories { get; set; }
-        public long fintoolid { get; set; }
-    }
-
     public class FintoolConvertationFields : IFields
     {
         public DateTime? beg_conv_date { get; set; }
@@ -139,8 +118,12 @@ namespace Efir.DataHub.Models.Models.Info
     {
         public string boardid { get; set; }
         public long? fintoolid { get; set; }
+        public decimal? volume_90 { get; set; }
+        public int? numtrades_90 { get; set; }
+        public int? listing_level { get; set; }
         public long? id_iss { get; set; }
         public int id_exchange_tree { get; set; }
+        public bool? if_main { get; set; }
     }
 
     public class FintoolsMetadataV2Fields : IFields
@@ -152,7 +135,7 @@ namespace Efir.DataHub.Models.Models.Info
         public string regcode_nrd { get; set; }
         public string borrowerokpo { get; set; }
         public string issuerokpo { get; set; }
-        public decimal? yield_agg { get; set; }
+        public string yield_agg { get; set; }
         public string facialacc_nrd { get; set; }
         public string issuenumber { get; set; }
     }
@@ -162,9 +145,11 @@ namespace Efir.DataHub.Models.Models.Info
         public string description_rus { get; set; }
         public string field_group { get; set; }
         public string codename { get; set; }
+        public string description_eng { get; set; }
+        public string field_subgroup { get; set; }
     }
 
-    public class GroupedFieldDescription<T>
+    public class GroupedFieldDescription<T> : GroupedFieldDescription
     {
     }
 
@@ -181,8 +166,9 @@ namespace Efir.DataHub.Models.Models.Info
     public class InstrumentsFields : IFields
     {
         public string name { get; set; }
-        public long? id { get; set; }
+        public long id { get; set; }
         public string isin { get; set; }
+        public long? Id_iss { get; set; }
         public string seccode { get; set; }
         public string board { get; set; }
         public string shortname_rus { get; set; }
@@ -192,16 +178,21 @@ namespace Efir.DataHub.Models.Models.Info
         public string trade_site { get; set; }
         public static string Expression { get; } = "Instruments";
         public static string[] List { get; } = typeof(InstrumentsFields).GetProperties(BindingFlags.Public | BindingFlags.Instance).Select(p => p.Name).ToArray();
+        public string cfi_name { get; set; }
+        public string reg_code { get; set; }
+        public string nrd_code { get; set; }
+        public long? fintoolId { get; set; }
+        public int? exch { get; set; }
     }
 
     public class IssueAndMarketInfoField
     {
-        public string summarketval { get; set; }
+        public decimal? summarketval { get; set; }
         public decimal? sumissueval { get; set; }
         public decimal? facevalue { get; set; }
         public decimal? facevalue_nrd { get; set; }
-        public string summarketvol { get; set; }
-        public string summarketvol_nrd { get; set; }
+        public decimal? summarketvol { get; set; }
+        public decimal? summarketvol_nrd { get; set; }
         public decimal? sumissuevol { get; set; }
         public decimal? sumissuevol_nrd { get; set; }
     }
@@ -241,16 +232,13 @@ namespace Efir.DataHub.Models.Models.Info
         public string fintooltype { get; set; }
         public string status { get; set; }
         public DateTime? begdistdate { get; set; }
-        public long? fininstid { get; set; }
-        public long? id_org_role { get; set; }
     }
 
     public class OrganizersFields : IFields
     {
         public long? fininstid { get; set; }
-        public long? FintoolId { get; set; }
         public string note { get; set; }
-        public int? fintoolid { get; set; }
+        public long? fintoolid { get; set; }
         public long? id_org_role { get; set; }
     }
 
@@ -288,5 +276,8 @@ namespace Efir.DataHub.Models.Models.Info
     {
         public int? sort_order { get; set; }
         public string iss_mask { get; set; }
+        public long id { get; set; }
+        public string fullname_rus { get; set; }
+        public int id_parent { get; set; }
     }
 }

@@ -19,7 +19,7 @@ namespace Efir.DataHub.Models.Models.Marking
     public class CodesFields : IFields
     {
         public long? id_group { get; set; }
-        public IEnumerable<object> classificatiors { get; set; }
+        public IEnumerable<CodesClassificators> classificatiors { get; set; }
         public string shortname_rus { get; set; }
         public string fullname_rus { get; set; }
     }

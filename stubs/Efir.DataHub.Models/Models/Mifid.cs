@@ -6,19 +6,25 @@ namespace Efir.DataHub.Models.Models.Mifid
 {
     public class TradeFiltersFields : IFields
     {
+        public string code { get; set; }
+        public long fintoolId { get; set; }
     }
 
     public class TradeStatStartDatesFields : IFields
     {
         public long fintoolId { get; set; }
+        public string code { get; set; }
     }
 
     public class TradeStatsAggregatedFields : IFields
     {
+        public string code { get; set; }
+        public long fintoolId { get; set; }
     }
 
     public class TradeStatsByDaysFields : IFields
     {
         public long fintoolId { get; set; }
+        public string code { get; set; }
     }
 }

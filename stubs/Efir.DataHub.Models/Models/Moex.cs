@@ -26,11 +26,6 @@ namespace Efir.DataHub.Models.Models.Moex
         public IEnumerable<Engine> Engines { get; set; }
     }
 
-    public enum CandleSource
-    {
-        D1,
-    }
-
     public class DerivativesUderlyingAssetFields : IFields
     {
         public string basset_code { get; set; }
@@ -47,6 +42,8 @@ namespace Efir.DataHub.Models.Models.Moex
 
     public class DividendYieldFields : IFields
     {
+        public long fintoolId { get; set; }
+        public int? year { get; set; }
     }
 
     public class Engine
@@ -59,11 +56,14 @@ namespace Efir.DataHub.Models.Models.Moex
 
     public class FuturesFields : IFields
     {
-        public long? id_iss { get; set; }
+        public long id_iss { get; set; }
         public DateTime? expiration_date { get; set; }
-        public string ba_currency { get; set; }
-        public string ba_trade_currency { get; set; }
+        public int? ba_currency { get; set; }
+        public int? ba_trade_currency { get; set; }
         public string secid { get; set; }
+        public int? counter { get; set; }
+        public string short_name { get; set; }
+        public string cfi_name { get; set; }
     }
 
     public class HistoryBaseFields : IFields
@@ -78,6 +78,12 @@ namespace Efir.DataHub.Models.Models.Moex
 
     public class HistoryColumnsFields : IFields
     {
+        public string short_title { get; set; }
+        public string name { get; set; }
+        public string title { get; set; }
+        public string engine { get; set; }
+        public string market { get; set; }
+        public int is_hidden { get; set; }
     }
 
     public class HistoryCurrencyFuturesFields : HistoryBaseFields
@@ -157,7 +163,7 @@ namespace Efir.DataHub.Models.Models.Moex
         public decimal? risk_fall_rate { get; set; }
         public decimal? risk_grow_rate { get; set; }
         public decimal? lower_bound { get; set; }
-        public long? fintoolid { get; set; }
+        public long fintoolid { get; set; }
         public DateTime? dt { get; set; }
         public int range_id { get; set; }
         public DateTime fix_date { get; set; }
@@ -175,6 +181,11 @@ namespace Efir.DataHub.Models.Models.Moex
 
     public class NccStatParamsFuturesFields : IFields
     {
+        public long fintoolId { get; set; }
+        public string SecId { get; set; }
+        public string Isin { get; set; }
+        public bool? RequestIsIsin { get; set; }
+        public DateTime? StatParamsEndDate { get; set; }
     }
 
     public class OptionsFields : IFields
@@ -182,9 +193,13 @@ namespace Efir.DataHub.Models.Models.Moex
         public int? strike_price { get; set; }
         public string secid { get; set; }
         public DateTime? end_option_exp { get; set; }
-        public long? id_options { get; set; }
+        public long id_options { get; set; }
         public string underlying_symbol { get; set; }
+        public string option_type { get; set; }
         public DateTime? start_option_exp { get; set; }
+        public DateTime? end_trade { get; set; }
+        public int? counter { get; set; }
+        public string full_name { get; set; }
     }
 
     public class SecColumnsFields : IFields
@@ -196,7 +211,11 @@ namespace Efir.DataHub.Models.Models.Moex
 
     public class SecuritiesFields : IFields
     {
+        public long? id_iss { get; set; }
         public string boardid { get; set; }
+        public string cfi_name { get; set; }
+        public long? fintoolid { get; set; }
+        public string secid { get; set; }
     }
 
     public class SecurityGroupsResponse
@@ -206,16 +225,19 @@ namespace Efir.DataHub.Models.Models.Moex
     public class StockBoardsFields : IFields
     {
         public long? fintoolId { get; set; }
+        public DateTime? listed_from { get; set; }
     }
 
     public class StocksFields : IFields
     {
         public long? fintoolId { get; set; }
         public string primary_boardid { get; set; }
+        public string grp { get; set; }
+        public string type { get; set; }
     }
 
-    public enum TypeNames
+    public static class TypeNames
     {
-        BaseFuturesList,
+        public const string BaseFuturesList = "BaseFuturesList";
     }
 }

@@ -6,9 +6,11 @@ namespace Efir.DataHub.Models.Models.Nsd
 {
     public class CommonDataFields : IFields
     {
+        public long? fintoolid { get; set; }
     }
 
     public class NsdEmitentsFields : IFields
     {
+        public long? fininstid { get; set; }
     }
 }

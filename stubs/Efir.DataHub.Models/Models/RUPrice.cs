@@ -50,5 +50,6 @@ namespace Efir.DataHub.Models.Models.RUPrice
         public string isin { get; set; }
         public string nrd_code { get; set; }
         public long? fintoolid { get; set; }
+        public int? version { get; set; }
     }
 }

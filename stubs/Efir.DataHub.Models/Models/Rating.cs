@@ -23,15 +23,15 @@ namespace Efir.DataHub.Models.Models.Rating
     public class AggReason
     {
         public long? id_rating { get; set; }
-        public decimal? last { get; set; }
+        public string last { get; set; }
         public DateTime? last_dt { get; set; }
     }
 
     public class AggScale
     {
-        public decimal? value_l { get; set; }
+        public string value_l { get; set; }
         public decimal? value_n { get; set; }
-        public string agg_reasons { get; set; }
+        public List<AggReason> agg_reasons { get; set; }
         public string scale { get; set; }
     }
 
@@ -48,7 +48,7 @@ namespace Efir.DataHub.Models.Models.Rating
 
     public class AggregationScaleMappingFields : IFields
     {
-        public long? id { get; set; }
+        public int id { get; set; }
         public string name { get; set; }
     }
 
@@ -74,7 +74,7 @@ namespace Efir.DataHub.Models.Models.Rating
         public DateTime? dt { get; set; }
         public string company_name { get; set; }
         public long? id_rating { get; set; }
-        public decimal? last { get; set; }
+        public string last { get; set; }
         public DateTime? last_dt { get; set; }
         public string code { get; set; }
         public string code_type { get; set; }
@@ -111,6 +111,15 @@ namespace Efir.DataHub.Models.Models.Rating
         public short? id_rating { get; set; }
         public string company_name { get; set; }
         public string code { get; set; }
+        public DateTime? last_dt { get; set; }
+        public DateTime? dt { get; set; }
+        public string name_ra { get; set; }
+        public DateTime? prev_dt { get; set; }
+        public string last { get; set; }
+        public string change { get; set; }
+        public string forecast { get; set; }
+        public string advanced { get; set; }
+        public string prev { get; set; }
     }
 
     public class CounterpartyID
@@ -121,9 +130,13 @@ namespace Efir.DataHub.Models.Models.Rating
 
     public enum GuarantorFilter
     {
-        GetAll,
-        None,
-        All,
+        None = 0,
+        Solvency = 1,
+        FullCoverage = 2,
+        FaceValueGuarantee = 3,
+        AnyGuarantee = 4,
+        GetAll = None,
+        All = None,
     }
 
     public class ListRatingsFields : IFields
@@ -138,6 +151,13 @@ namespace Efir.DataHub.Models.Models.Rating
         public int for_company { get; set; }
         public int for_instrument { get; set; }
         public long id { get; set; }
+        public string currency_type_name { get; set; }
+        public int? is_credit { get; set; }
+        public int? is_archive { get; set; }
+        public int? is_accred_br { get; set; }
+        public string doc_511p { get; set; }
+        public string doc_421p { get; set; }
+        public string doc_180i { get; set; }
     }
 
     public class RatingAggCompanyFields : IFields
@@ -152,7 +172,7 @@ namespace Efir.DataHub.Models.Models.Rating
 
     public class RatingAggSecurityByRoleFields : IFields
     {
-        public long? FintoolId { get; set; }
+        public long FintoolId { get; set; }
         public long? FininstId { get; set; }
         public int? AggregatedRatingLevel { get; set; }
         public string RatingCode { get; set; }
@@ -172,7 +192,7 @@ namespace Efir.DataHub.Models.Models.Rating
 
     public class RatingCompanyByAgenciesFields : IFields
     {
-        public long? FininstId { get; set; }
+        public long FininstId { get; set; }
         public long? RatingId { get; set; }
         public string RatingValue { get; set; }
         public int? RatingLevel { get; set; }
@@ -182,7 +202,7 @@ namespace Efir.DataHub.Models.Models.Rating
 
     public class RatingSecurityByAgenciesFields : IFields
     {
-        public string FintoolId { get; set; }
+        public long FintoolId { get; set; }
         public int? RatingLevel { get; set; }
         public long? RatingId { get; set; }
         public string RatingValue { get; set; }
@@ -194,6 +214,8 @@ namespace Efir.DataHub.Models.Models.Rating
     {
         public DateTime? dt { get; set; }
         public long? fintoolid { get; set; }
+        public long? fininstid { get; set; }
+        public string code_name { get; set; }
         public string press_release { get; set; }
     }
 
@@ -217,7 +239,8 @@ namespace Efir.DataHub.Models.Models.Rating
     {
         public string description { get; set; }
         public string fullname_rus { get; set; }
-        public string rating_level { get; set; }
+        public int? rating_level { get; set; }
+        public decimal? value { get; set; }
         public int scale_id { get; set; }
     }
 
@@ -229,9 +252,9 @@ namespace Efir.DataHub.Models.Models.Rating
     {
         public string agg_type { get; set; }
         public DateTime? dt { get; set; }
-        public decimal? last { get; set; }
+        public string last { get; set; }
         public DateTime? last_dt { get; set; }
-        public string code { get; set; }
+        public long code { get; set; }
         public long? id_rating { get; set; }
     }
 
@@ -257,6 +280,13 @@ namespace Efir.DataHub.Models.Models.Rating
 
     public class SecurityRatingsHistFields : IFields
     {
+        public string agency { get; set; }
+        public string code_name { get; set; }
+        public string id_value { get; set; }
+        public string forecast { get; set; }
+        public string change { get; set; }
+        public DateTime? date_award { get; set; }
+        public string role_name { get; set; }
     }
 
     public class SuretyRatingsAggFields : IFields

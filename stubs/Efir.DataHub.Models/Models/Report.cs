@@ -8,10 +8,11 @@ namespace Efir.DataHub.Models.Models.Report
     public class CustomMsfoReportFields : IFields
     {
         public string shortname_rus { get; set; }
-        public int? period_begin { get; set; }
-        public int? period_end { get; set; }
+        public DateTime? period_begin { get; set; }
+        public DateTime? period_end { get; set; }
         public string report_id { get; set; }
         public string period_name { get; set; }
+        public long? fininstId { get; set; }
     }
 
     public class CustomReportDeleteResponse
@@ -25,8 +26,10 @@ namespace Efir.DataHub.Models.Models.Report
         public long? fininstId { get; set; }
     }
 
-    public class CustomReportSourceType
+    public enum CustomReportSourceType
     {
+        Efir = 0,
+        Ifrs = 1,
     }
 
     public class CustomReportStatusFields : IFields
@@ -41,6 +44,7 @@ namespace Efir.DataHub.Models.Models.Report
     {
         public string report_id { get; set; }
         public string period_name { get; set; }
+        public long? fininstId { get; set; }
     }
 
     public class CustomRsbuReportRow
@@ -49,5 +53,7 @@ namespace Efir.DataHub.Models.Models.Report
 
     public class ReportRow
     {
+        public string Code { get; set; }
+        public decimal? Value { get; set; }
     }
 }

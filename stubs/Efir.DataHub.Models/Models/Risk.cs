@@ -8,13 +8,14 @@ namespace Efir.DataHub.Models.Models.Risk
 {
     public class AmortisationsResponse
     {
-        public DateTime? Dates { get; set; }
+        public DateTime[] Dates { get; set; }
         public string Error { get; set; }
         public decimal[] Parts { get; set; }
     }
 
     public class BankBaselClassFields : IFields
     {
+        public long fininstid { get; set; }
     }
 
     public class CARule
@@ -34,6 +35,7 @@ namespace Efir.DataHub.Models.Models.Risk
 
     public class CapitalAdequacyFinalizedFields : IFields
     {
+        public long FintoolId { get; set; }
     }
 
     public class CapitalAdequacyResponse
@@ -47,6 +49,7 @@ namespace Efir.DataHub.Models.Models.Risk
 
     public class CorpInvestClassFields : IFields
     {
+        public long fininstid { get; set; }
     }
 
     public class CouponYieldResponse
@@ -70,6 +73,7 @@ namespace Efir.DataHub.Models.Models.Risk
 
     public class FiduciaryBoundariesFields : IFields
     {
+        public long? FintoolId { get; set; }
     }
 
     public class FiduciaryBoundariesResponse
@@ -80,14 +84,14 @@ namespace Efir.DataHub.Models.Models.Risk
     public class FintoolsRiskGroupParams
     {
         public string Error { get; set; }
-        public long? FintoolId { get; set; }
-        public FintoolsRiskGroupParamsFields[] Params { get; set; }
+        public long FintoolId { get; set; }
+        public IEnumerable<FintoolsRiskGroupParamsFields> Params { get; set; }
     }
 
     public class FintoolsRiskGroupParamsFields : IFields
     {
         public string param_name { get; set; }
-        public string param { get; set; }
+        public object param { get; set; }
     }
 
     public class FrozenRiskParam
@@ -96,7 +100,7 @@ namespace Efir.DataHub.Models.Models.Risk
 
     public class HasRiskResponse
     {
-        public bool? HasRisk { get; set; }
+        public bool HasRisk { get; set; }
         public int? HasRiskValue { get; set; }
         public string Error { get; set; }
     }
@@ -111,6 +115,10 @@ namespace Efir.DataHub.Models.Models.Risk
 
     public class LiquidityParamsFields : IFields
     {
+        public decimal? omega { get; set; }
+        public decimal? ro { get; set; }
+        public decimal? gamma { get; set; }
+        public decimal? volmax { get; set; }
     }
 
     public class LiquidityRatingFields : IFields
@@ -133,7 +141,7 @@ namespace Efir.DataHub.Models.Models.Risk
     public class MarketRiskDataFields : IFields
     {
         public decimal? couponyield { get; set; }
-        public string daysafterbreakingrules421 { get; set; }
+        public decimal? daysafterbreakingrules421 { get; set; }
         public bool? ismatched { get; set; }
         public DateTime? expirationdate { get; set; }
         public string fintooltype { get; set; }
@@ -184,6 +192,17 @@ namespace Efir.DataHub.Models.Models.Risk
         public string Currency { get; set; }
     }
 
+    public class OptionValuesFields : IFields
+    {
+        public decimal? sigma { get; set; }
+        public decimal f { get; set; }
+        public decimal? gamma { get; set; }
+        public decimal? vega { get; set; }
+        public decimal? delta { get; set; }
+        public decimal? d1 { get; set; }
+        public decimal? strike { get; set; }
+    }
+
     public class PfiParamsResponse
     {
         public string Error { get; set; }
@@ -201,11 +220,12 @@ namespace Efir.DataHub.Models.Models.Risk
         public int AccruedInterest { get; set; }
         public int? ConversionFactor { get; set; }
         public int? DeliveryAi { get; set; }
+        public int? IsinBaseRate { get; set; }
     }
 
     public class RepoDiscount139Response
     {
-        public int? Discount { get; set; }
+        public decimal? Discount { get; set; }
         public string Error { get; set; }
     }
 
@@ -235,7 +255,7 @@ namespace Efir.DataHub.Models.Models.Risk
     public class RiskGroupResponse
     {
         public string Error { get; set; }
-        public string Group { get; set; }
+        public int Group { get; set; }
     }
 
     public class RiskGroupRuleResponse
@@ -253,6 +273,7 @@ namespace Efir.DataHub.Models.Models.Risk
 
     public class RuleHlaFields : IFields
     {
+        public long fintoolId { get; set; }
     }
 
     public class VarDataResponse
@@ -266,13 +287,17 @@ namespace Efir.DataHub.Models.Models.Risk
 
     public class VarMatrixElement
     {
+        public int FirstType { get; set; }
+        public int SecondType { get; set; }
+        public string First { get; set; }
+        public string Second { get; set; }
         public decimal? Cor { get; set; }
         public decimal? EMAcov { get; set; }
     }
 
     public class VarMatrixResponse
     {
-        public IEnumerable<object> Elements { get; set; }
+        public IEnumerable<VarMatrixElement> Elements { get; set; }
         public string Error { get; set; }
     }
 }

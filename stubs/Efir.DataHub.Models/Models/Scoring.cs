@@ -13,49 +13,66 @@ namespace Efir.DataHub.Models.Models.Scoring
         public string company_ogrn { get; set; }
     }
 
-    public class ConsolidatedIndicatorModel
+    public class Graph
+    {
+    }
+
+    public class MainOwnerFields : IFields
+    {
+        public string company_shortname { get; set; }
+        public long? company_sparkid { get; set; }
+        public string company_inn { get; set; }
+        public string company_ogrn { get; set; }
+        public IEnumerable<Owner> mainowners { get; set; }
+        public IEnumerable<Graph> maingraph { get; set; }
+    }
+
+    public class NonFinancialConsolidatedIndicator
     {
         public string Description { get; set; }
         public string Value { get; set; }
     }
 
-    public class FactorsModel
+    public class NonFinancialData
     {
-        public double? DefendantEquity { get; set; }
-        public double? PlaintiffDefendant { get; set; }
-        public bool? HasContracts { get; set; }
-        public double? ContractsSumLn { get; set; }
-        public double? Age { get; set; }
-        public bool? IsStrategic { get; set; }
-        public bool? IsSystemic { get; set; }
-        public bool? IsMonopoly { get; set; }
+        public string[] Lists { get; set; }
+        public string[] RiskFactors { get; set; }
+        public NonFinancialYearValue[] Defendant { get; set; }
+        public NonFinancialYearValue[] Plaintiff { get; set; }
     }
 
-    public class FailureScoreModel
+    public class NonFinancialFailureScore
     {
         public string FailureScoreDesc { get; set; }
         public string FailureScoreValue { get; set; }
     }
 
-    public class Graph
-    {
-    }
-
-    public class IndexOfDueDiligenceModel
+    public class NonFinancialIndexOfDueDiligence
     {
         public string IndexDesc { get; set; }
         public string Index { get; set; }
     }
 
-    public class IndicesModel
+    public class NonFinancialIndicatorsResponse
     {
-        public ConsolidatedIndicatorModel ConsolidatedIndicator { get; set; }
-        public IndexOfDueDiligenceModel IndexOfDueDiligence { get; set; }
-        public FailureScoreModel FailureScore { get; set; }
-        public PaymentIndexModel PaymentIndex { get; set; }
+        public NonFinancialData NonFinancialData { get; set; }
+        public Dictionary<string, double?> Likelihood { get; set; }
+        public Dictionary<string, double> Prior { get; set; }
+        public Dictionary<string, double?> Posterior { get; set; }
+        public NonFinancialLikelihoodFactors LikelihoodFactors { get; set; }
+        public NonFinancialIndices Indices { get; set; }
+        public NonFinancialNormalizedFactors Factors { get; set; }
     }
 
-    public class LikelihoodFactorsModel
+    public class NonFinancialIndices
+    {
+        public NonFinancialConsolidatedIndicator ConsolidatedIndicator { get; set; }
+        public NonFinancialIndexOfDueDiligence IndexOfDueDiligence { get; set; }
+        public NonFinancialFailureScore FailureScore { get; set; }
+        public NonFinancialPaymentIndex PaymentIndex { get; set; }
+    }
+
+    public class NonFinancialLikelihoodFactors
     {
         public double?[] Strategic { get; set; }
         public double?[] Systemic { get; set; }
@@ -67,43 +84,32 @@ namespace Efir.DataHub.Models.Models.Scoring
         public double?[] PlaintiffEquity { get; set; }
     }
 
-    public class MainOwnerFields : IFields
+    public class NonFinancialNormalizedFactors
     {
-        public string company_shortname { get; set; }
-        public long? company_sparkid { get; set; }
-        public string company_inn { get; set; }
-        public string company_ogrn { get; set; }
-        public IEnumerable<object> mainowners { get; set; }
-        public IEnumerable<object> maingraph { get; set; }
+        public double? DefendantEquity { get; set; }
+        public double? PlaintiffDefendant { get; set; }
+        public bool? HasContracts { get; set; }
+        public double? ContractsSumLn { get; set; }
+        public double? Age { get; set; }
+        public bool? IsStrategic { get; set; }
+        public bool? IsSystemic { get; set; }
+        public bool? IsMonopoly { get; set; }
     }
 
-    public class NonFinancialDataModel
+    public class NonFinancialPaymentIndex
     {
-        public string[] Lists { get; set; }
-        public string[] RiskFactors { get; set; }
-        public YearValueModel[] Defendant { get; set; }
-        public YearValueModel[] Plaintiff { get; set; }
+        public string PaymentIndexDesc { get; set; }
+        public string PaymentIndexValue { get; set; }
     }
 
-    public class NonFinancialIndicatorsResponse
+    public class NonFinancialYearValue
     {
-        public NonFinancialDataModel NonFinancialData { get; set; }
-        public Dictionary<string, double?> Likelihood { get; set; }
-        public Dictionary<string, double> Prior { get; set; }
-        public Dictionary<string, double?> Posterior { get; set; }
-        public LikelihoodFactorsModel LikelihoodFactors { get; set; }
-        public IndicesModel Indices { get; set; }
-        public FactorsModel Factors { get; set; }
+        public string Year { get; set; }
+        public string Value { get; set; }
     }
 
     public class Owner
     {
-    }
-
-    public class PaymentIndexModel
-    {
-        public string PaymentIndexDesc { get; set; }
-        public string PaymentIndexValue { get; set; }
     }
 
     public class RatingContribution
@@ -112,15 +118,10 @@ namespace Efir.DataHub.Models.Models.Scoring
         public long? company_sparkid { get; set; }
         public string company_inn { get; set; }
         public string company_ogrn { get; set; }
+        public IEnumerable<object> subsections { get; set; }
     }
 
     public class Subsection
     {
-    }
-
-    public class YearValueModel
-    {
-        public string Year { get; set; }
-        public string Value { get; set; }
     }
 }

@@ -18,6 +18,7 @@ namespace Efir.DataHub.Models.Models.Sppi
 
     public class ParamValueFields : IFields
     {
+        public long fintoolId { get; set; }
     }
 
     public class TestingCriteriaCheck
@@ -34,5 +35,6 @@ namespace Efir.DataHub.Models.Models.Sppi
 
     public class TestingV2Fields : IFields
     {
+        public long fintoolid { get; set; }
     }
 }

@@ -15,5 +15,6 @@ namespace Efir.DataHub.Models.Models.System
     public class PingResponse
     {
         public DateTime UtcNow { get; set; }
+        public string ModelsVersion { get; set; }
     }
 }

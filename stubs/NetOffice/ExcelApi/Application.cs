@@ -170,10 +170,29 @@ namespace NetOffice.ExcelApi
         /// <summary>Asks for a file name to save to; returns false when the user cancels.</summary>
         public object GetSaveAsFilename(object initialFilename = null, object fileFilter = null, object filterIndex = null, object title = null, object buttonText = null)
         {
-            var parts = (fileFilter as string ?? "All Files (*.*),*.*").Split(',');
-            var filter = string.Join("|", Enumerable.Range(0, parts.Length / 2).Select(i => parts[2 * i].Trim() + "|" + parts[2 * i + 1].Trim()));
-            using (var dlg = new SaveFileDialog { FileName = initialFilename as string ?? "", Filter = filter, FilterIndex = filterIndex is int i ? i : 1, Title = title as string ?? "" })
+            using (var dlg = new SaveFileDialog { FileName = initialFilename as string ?? "", Filter = Filter(fileFilter), FilterIndex = filterIndex is int i ? i : 1, Title = title as string ?? "" })
                 return dlg.ShowDialog() == DialogResult.OK ? (object)dlg.FileName : false;
+        }
+
+        /// <summary>Asks for files to open: a name, or with multiSelect a 1-based array of names; false when the user cancels.</summary>
+        public object GetOpenFilename(object fileFilter = null, object filterIndex = null, object title = null, object buttonText = null, object multiSelect = null)
+        {
+            var many = multiSelect as bool? == true;
+            using (var dlg = new OpenFileDialog { Filter = Filter(fileFilter), FilterIndex = filterIndex is int i ? i : 1, Title = title as string ?? "", Multiselect = many })
+            {
+                if (dlg.ShowDialog() != DialogResult.OK) return false;
+                if (!many) return dlg.FileName;
+                var names = Array.CreateInstance(typeof(object), new[] { dlg.FileNames.Length }, new[] { 1 });
+                for (var n = 0; n < dlg.FileNames.Length; n++) names.SetValue(dlg.FileNames[n], n + 1);
+                return names;
+            }
+        }
+
+        /// <summary>Excel's "Text (*.txt),*.txt" filter in the dialogs' "Text (*.txt)|*.txt" form.</summary>
+        private static string Filter(object fileFilter)
+        {
+            var parts = (fileFilter as string ?? "All Files (*.*),*.*").Split(',');
+            return string.Join("|", Enumerable.Range(0, parts.Length / 2).Select(i => parts[2 * i].Trim() + "|" + parts[2 * i + 1].Trim()));
         }
 
         public event Application_NewWorkbookEventHandler NewWorkbookEvent { add => D.NewWorkbook += value; remove => D.NewWorkbook -= value; }

@@ -26,5 +26,6 @@ namespace NetOffice.ExcelApi.Enums
     public enum XlSortOrientation { xlSortRows = 2, xlSortColumns = 1 }
     public enum XlTableStyleElementType { xlWholeTable = 0, xlHeaderRow = 1, xlTotalRow = 2, xlFirstColumn = 3, xlLastColumn = 4, xlFirstRowStripe = 5, xlSecondRowStripe = 6 }
     public enum XlYesNoGuess { xlGuess = 0, xlYes = 1, xlNo = 2 }
+    public enum XlLineStyle { xlContinuous = 1, xlLineStyleNone = -4142 }
     public enum XlReferenceStyle { xlA1 = 1, xlR1C1 = -4150 }
 }

@@ -38,6 +38,16 @@ namespace NetOffice.ExcelApi
         public object TintAndShade { get => _r.GetF("Interior.TintAndShade", 0.0); set => _r.SetF("Interior.TintAndShade", value); }
     }
 
+    public class Borders : COMObject
+    {
+        private readonly IFormats _r;
+        internal Borders(IFormats r) { _r = r; }
+        public object Color { get => _r.GetF("Borders.Color", 0.0); set => _r.SetF("Borders.Color", ColorOf(value)); }
+        public object ThemeColor { get => _r.GetF("Borders.ThemeColor"); set => _r.SetF("Borders.ThemeColor", value); }
+        public object LineStyle { get => _r.GetF("Borders.LineStyle", XlLineStyle.xlLineStyleNone); set => _r.SetF("Borders.LineStyle", value); }
+        private static object ColorOf(object value) => Font.ColorValue(value);
+    }
+
     /// <summary>A cell's comment (its text is kept on the cell).</summary>
     public class Comment : COMObject
     {

@@ -394,6 +394,7 @@ namespace NetOffice.ExcelApi
         public bool HasFormat => _f.Count > 0;
         public Font Font => new Font(this);
         public Interior Interior => new Interior(this);
+        public Borders Borders => new Borders(this);
         public void Clear() => _f.Clear();
         object IFormats.GetF(string key, object dflt) => _f.TryGetValue(key, out var v) ? v : dflt;
         void IFormats.SetF(string key, object value) => _f[key] = value;

@@ -29,7 +29,7 @@ namespace NetOffice.ExcelApi
         public string NameLocal => Name;
         public string RefersTo { get; set; }
         public string RefersToLocal { get => RefersTo; set => RefersTo = value; }
-        public object Value { get => RefersTo; set => RefersTo = value?.ToString(); }
+        public string Value { get => RefersTo; set => RefersTo = value; }
         public bool Visible { get; set; } = true;
         public object Parent => (object)Sheet?.W ?? Book.W;
 
@@ -49,7 +49,8 @@ namespace NetOffice.ExcelApi
 
         public int Count => List.Count;
 
-        public Name this[object index] => (index is string s
+        /// <summary>A name by its text or 1-based position.</summary>
+        public Name this[object index, object indexLocal = null, object refersTo = null] => (index is string s
             ? List.FirstOrDefault(n => n.Name.Equals(s, StringComparison.OrdinalIgnoreCase) || n.ShortName.Equals(s, StringComparison.OrdinalIgnoreCase))
             : List.ElementAtOrDefault(Convert.ToInt32(index) - 1)) ?? throw new COMException($"Name '{index}' not found.");
 

@@ -307,6 +307,7 @@ namespace NetOffice.ExcelApi
 
         public Font Font => new Font(this);
         public Interior Interior => new Interior(this);
+        public Borders Borders => new Borders(this);
 
         /// <summary>Column widths and row heights follow no text measure here, so AutoFit changes nothing.</summary>
         public object AutoFit() => true;
@@ -347,6 +348,30 @@ namespace NetOffice.ExcelApi
         }
 
         public void UnMerge() => S.Merges.RemoveAll(m => Rects.Any(q => q.Overlaps(m)));
+
+        /// <summary>The block of filled cells around this cell, up to the first empty row and column on each side.</summary>
+        public Range CurrentRegion
+        {
+            get
+            {
+                var q = new Rect(Q.R1, Q.C1, Q.R1, Q.C1);
+                var filled = S.Cells.Where(kv => !kv.Value.IsEmpty).Select(kv => kv.Key).ToList();
+                for (var grown = true; grown;)
+                {
+                    var ring = new Rect(Math.Max(1, q.R1 - 1), Math.Max(1, q.C1 - 1), q.R2 + 1, q.C2 + 1);
+                    var near = filled.Where(k => ring.Contains(k.R, k.C)).ToList();
+                    var next = near.Count == 0 ? q : new Rect(Math.Min(q.R1, near.Min(k => k.R)), Math.Min(q.C1, near.Min(k => k.C)), Math.Max(q.R2, near.Max(k => k.R)), Math.Max(q.C2, near.Max(k => k.C)));
+                    grown = !next.Equals(q);
+                    q = next;
+                }
+                return new Range(S, q);
+            }
+        }
+
+        /// <summary>The in-memory Excel keeps no array formulas.</summary>
+        public object HasArray => false;
+
+        public Range CurrentArray => throw new COMException("The cell is not part of an array formula.");
 
         public ListObject ListObject => S.Tables.FirstOrDefault(t => t.Rect.Contains(Q.R1, Q.C1));
 

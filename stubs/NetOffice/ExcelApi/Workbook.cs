@@ -160,28 +160,31 @@ namespace NetOffice.ExcelApi
     }
 
     /// <summary>The worksheets of a workbook.</summary>
-    public class Sheets : COMObject, IEnumerable
+    public class Sheets : COMObject, IEnumerable<object>
     {
         private readonly BookData _book;
         internal Sheets(BookData book) { _book = book; }
 
         public int Count => _book.Sheets.Count;
 
+
         public object this[object index] => (index is string s
             ? _book.Sheets.FirstOrDefault(x => x.Name.Equals(s, StringComparison.OrdinalIgnoreCase))
             : _book.Sheets.ElementAtOrDefault(Convert.ToInt32(index) - 1))?.W ?? throw new COMException($"Sheet '{index}' not found.");
 
         /// <summary>Adds a worksheet before or after the given one (before the active one by default) and activates it.</summary>
-        public object Add(object before = null, object after = null, object count = null, object type = null)
+        public object Add(object Before = null, object After = null, object Count = null, object Type = null)
         {
-            int at = before is Worksheet b ? _book.Sheets.IndexOf(b.D)
-                   : after is Worksheet a ? _book.Sheets.IndexOf(a.D) + 1
+            int at = Before is Worksheet b ? _book.Sheets.IndexOf(b.D)
+                   : After is Worksheet a ? _book.Sheets.IndexOf(a.D) + 1
                    : Math.Max(0, _book.Sheets.IndexOf(_book.ActiveSheet));
-            var s = _book.AddSheet(at);
-            s.W.Activate();
-            return s.W;
+            Worksheet last = null;
+            for (var i = 0; i < (Count == null ? 1 : System.Convert.ToInt32(Count)); i++) last = _book.AddSheet(at + i).W;
+            last.Activate();
+            return last;
         }
 
-        public IEnumerator GetEnumerator() => _book.Sheets.Select(s => s.W).ToList().GetEnumerator();
+        public IEnumerator<object> GetEnumerator() => _book.Sheets.Select(s => (object)s.W).ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

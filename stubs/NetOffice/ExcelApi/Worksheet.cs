@@ -210,7 +210,7 @@ namespace NetOffice.ExcelApi
         }
     }
 
-    public class CustomProperties : COMObject, IEnumerable
+    public class CustomProperties : COMObject, IEnumerable<CustomProperty>
     {
         private readonly SheetData _s;
         internal CustomProperties(SheetData s) { _s = s; }
@@ -222,7 +222,15 @@ namespace NetOffice.ExcelApi
             _s.Properties.Add(p);
             return p;
         }
-        public IEnumerator GetEnumerator() => _s.Properties.ToList().GetEnumerator();
+        public IEnumerator<CustomProperty> GetEnumerator() => _s.Properties.ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>A chart sheet; the in-memory Excel holds worksheets only, so none exists.</summary>
+    public class Chart : COMObject
+    {
+        private Chart() { }
+        public void Activate() { }
     }
 
     public class CustomProperty : COMObject

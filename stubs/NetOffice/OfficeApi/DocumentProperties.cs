@@ -9,7 +9,7 @@ using NetOffice.OfficeApi.Enums;
 
 namespace NetOffice.OfficeApi
 {
-    public class DocumentProperties : COMObject, IEnumerable
+    public class DocumentProperties : COMObject, IEnumerable<DocumentProperty>
     {
         private readonly List<DocumentProperty> _list = new List<DocumentProperty>();
 
@@ -29,7 +29,8 @@ namespace NetOffice.OfficeApi
 
         internal void Remove(DocumentProperty p) => _list.Remove(p);
 
-        public IEnumerator GetEnumerator() => _list.ToList().GetEnumerator();
+        public IEnumerator<DocumentProperty> GetEnumerator() => _list.ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class DocumentProperty : COMObject

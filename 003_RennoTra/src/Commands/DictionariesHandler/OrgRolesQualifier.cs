@@ -47,7 +47,7 @@ namespace RennoTra.Commands.DictionariesHandler
         {
             // Returns the roles tree in hierarchy order; row order is relied on by the formatting
             // below.
-            var data = await _infoProvider.GetOrgRolesTreeAsync(fUseRolesHierarchy: true, canUseDfa: _hasDfaSubscription.Value);
+            var data = await _infoProvider.GetOrgRolesTreeAsync(withGroupNames: true, getDfaRoles: _hasDfaSubscription.Value);
             
             if (data == null)
             {

@@ -2,6 +2,7 @@ using Common;
 using RennoTra.Forms;
 using RennoTra.Models;
 using RennoTra.Providers;
+using DataHubAdapter;
 using NetOffice.ExcelApi;
 using NetOffice.ExcelApi.Enums;
 using System;

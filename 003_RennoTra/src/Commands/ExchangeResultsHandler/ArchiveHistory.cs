@@ -72,7 +72,7 @@ namespace RennoTra.Commands.ExchangeResultsHandler
                .GetSelected(settings.SelectedFields);
 
             //Если шаг не дневной, то меняем формат вывода колонки времени
-            if (settings.Step.Value != CandleSource.D1)
+            if (settings.Step.Value != HistoryStep.Step_1D)
             {
                 var timeField = fields.FirstOrDefault(v => v.Code.EqualsInvariant("time"));
                 if (timeField != null)

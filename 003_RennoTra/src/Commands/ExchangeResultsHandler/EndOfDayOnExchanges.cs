@@ -69,7 +69,7 @@ namespace RennoTra.Commands.ExchangeResultsHandler
             var tradeSites = settings.TradeSites == null || settings.TradeSites.Codes.HasNothing()
                 ? (int[]) null
                  : SimpleCacheFactory.CreateExchangeTreeCache(exchTree)
-                                    .FindItems(settings.TradeSites.Codes).results.Values
+                                    .FindItems(settings.TradeSites.Codes).entity.Values
                                     .Select(v => int.TryParse(v.GetId(), out var result) ? result : 0)
                                     .Where(v => v > 0)
                                     .ToArray();

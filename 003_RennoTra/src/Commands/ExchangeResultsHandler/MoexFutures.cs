@@ -82,7 +82,7 @@ namespace RennoTra.Commands.ExchangeResultsHandler
             var request = new FuturesCacheRequest {filter = filterValue};
             var fields = _fieldsProvider.GetFields<FuturesFieldsRetyped>()
                                         .GetSelectedTuple(settings.SelectedFields, settings.HeaderType);
-            var result = fields.GetCommonOptions(settings);
+            var result = fields.GetCommonOptions<FuturesFieldsRetyped>(settings);
 
             // The request runs only when the page fetcher is called; rows are ordered by id_iss
             // before paging ends.

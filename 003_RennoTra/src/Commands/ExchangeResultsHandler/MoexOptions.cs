@@ -24,11 +24,13 @@ namespace RennoTra.Commands.ExchangeResultsHandler
     {
         private readonly IMoexApi _moexApi;
         private readonly IUniversalFieldsProvider _fieldsProvider;
+        private readonly IAddInLogger _log;
 
-        public MoexOptions(IMoexApi moexApi, IUniversalFieldsProvider fieldsProvider)
+        public MoexOptions(IMoexApi moexApi, IUniversalFieldsProvider fieldsProvider, IAddInLogger log)
         {
             _moexApi = moexApi;
             _fieldsProvider = fieldsProvider;
+            _log = log;
         }
 
         protected override void SetForm(IGenericFieldsFormNonModal form, [NotNull] MoexOptionsSettings settings, Worksheet worksheet)

@@ -11,6 +11,7 @@ using RennoTra.SystemEx;
 using Efir.DataHub.Models.Models.Moex;
 using RennoTra.Caches;
 using NetOffice.ExcelApi;
+using System;
 
 namespace RennoTra.Commands.ExchangeResultsHandler
 {

@@ -1,7 +1,9 @@
+using DataHubAdapter;
 using RennoTra.Caches;
 using RennoTra.Models;
 using System.Linq;
 using System.Threading.Tasks;
+using System;
 
 namespace RennoTra.Commands.ExchangeResultsHandler
 {

@@ -67,7 +67,7 @@ namespace RennoTra.Commands.HelpHandler
             if (isShortView)
                 fields = fields.Where(v => v.IsDefault);
 
-            ((Worksheet)sheet).UpdateListObject(updateOptions: new ListObjectUpdateOptions<SearchResult>(searchResults)
+            ((Worksheet)sheet).UpdateListObject(binding: null, updateOptions: new ListObjectUpdateOptions<SearchResult>(searchResults)
             {
                 Fields = fields.Select(v => v.Code),
                 Captions = fields.Select(v => v.NameRus),

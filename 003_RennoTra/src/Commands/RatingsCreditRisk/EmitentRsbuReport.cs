@@ -130,7 +130,7 @@ namespace RennoTra.Commands.RatingsCreditRisk
                 // Base class properties are excluded, so the map holds only the generated
                 // row-value properties.
                 var modelProps = modelType.GetProperties()
-                    .NotIn(typeof(RsbuReportFields).GetProperties(), (pm, pb) => pm.Name == pb.Name)
+                    .NotIn(typeof(Efir.DataHub.Models.Models.Emitent.RsbuReportFields).GetProperties(), (pm, pb) => pm.Name == pb.Name)
                     .ToDictionary(p => p.Name);
 
                 var orderedData = data

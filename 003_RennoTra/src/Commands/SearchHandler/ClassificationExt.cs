@@ -13,16 +13,11 @@ using DataHubAdapter;
 using ExcelDna.Integration;
 using Efir.DataHub.Models;
 using Efir.DataHub.Models.Models;
-using Efir.DataHub.Models.Models.Bits;
 using Efir.DataHub.Models.Models.Dictionary;
-using Efir.DataHub.Models.Models.FinToolIssue;
-using Efir.DataHub.Models.Models.Issuer;
 using Efir.DataHub.Models.Models.Report;
 using Efir.DataHub.Models.Requests.V2;
-using Efir.DataHub.Models.Requests.V2.Bits;
 using Efir.DataHub.Models.Requests.V2.Dictionary;
 using Efir.DataHub.Models.Requests.V2.Info;
-using Efir.DataHub.Models.Requests.V2.Issuer;
 using Efir.DataHub.Models.Requests.V2.Report;
 using RennoTra.Caches;
 using RennoTra.Common;
@@ -190,8 +185,8 @@ namespace RennoTra.Commands.SearchHandler
 			// The bool flag marks categories (true) and tells them apart from classificators
 			// (false) when the values are filled in.
 			var classProps = selectedClass
-					.Select(v => (v.Id, v.NameRus, false))
-					.Concat(selectedCategories.Select(v => (v.Id, v.NameRus, true)))
+					.Select(v => (v.Id ?? 0, v.NameRus, false))
+					.Concat(selectedCategories.Select(v => (v.Id ?? 0, v.NameRus, true)))
 					.ToList();
 
 			// Property names are the decorated NameRus values, so two selected columns with the
@@ -250,7 +245,7 @@ namespace RennoTra.Commands.SearchHandler
 					return _dfaProvider.GetCategoriesAsync(ids, catIds);
 				}
 
-				return _infoComProvider.GetCategoriesAsync(ids, catIds, usage);
+				return _infoComProvider.GetCategoriesAsync(ids, catIds, (ClassificationCodesUsage)usage);
 			}
 		}
 

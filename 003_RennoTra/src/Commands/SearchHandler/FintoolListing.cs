@@ -29,7 +29,7 @@ namespace RennoTra.Commands.SearchHandler
         {
             // Headers are always Russian for this command, whatever header type the user chose.
             var fields = _fieldsProvider.GetFields<FintoolListingFieldsEx>()
-                              .GetSelectedTuple(headerType: HeaderTypes.Russian);
+                              .GetSelectedTuple(header: HeaderTypes.Russian);
             // Listings are grouped per instrument. Within each instrument, the main listing comes
             // first, then higher 90-day volume, then more 90-day trades. Venue, board and listing
             // level are ascending tie-breakers that keep the row order stable.

@@ -1,6 +1,5 @@
 using Common;
 using DataHubAdapter;
-using Efir.DataHub.Models.Models.Common;
 using Efir.DataHub.Models.Models.Info;
 using RennoTra.Caches;
 using RennoTra.Commands.TradingResultsHandler;
@@ -77,7 +76,7 @@ namespace RennoTra.Commands.SearchHandler
             {
                 // The whole instrument list comes back in one call; FinishPaging then ends paging
                 // with this data.
-                var response = await _api.GetInstrumentsAsync(request);
+                var response = await _api.InstrumentsAsync(request);
 
                 // On a failed response nothing is passed to FinishPaging.
                 if (response.Unsuccessful(_log, nameof(GetUpdateOptionsAsync)))

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System.Linq;
 using Common;
 using System;
+using Common.TableExtensions;
 
 namespace RennoTra.Commands.TradingResultsHandler
 {

@@ -4,6 +4,7 @@ using RennoTra.Models;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Common.TableExtensions;
 
 namespace RennoTra.Commands.TradingResultsHandler
 {

@@ -43,7 +43,7 @@ namespace RennoTra.Commands.TradingResultsHandler
                 .ThenBy(v => v.rating_level)
                 .ToList();
 
-            GenericColumnDefinition[] selected = GetCommandFields()
+            var selected = GetCommandFields()
                 .GetSelected(settings.SelectedFields);
 
             CommandsExt.SelectedTuple columns = CommandsExt.GetSelectedTuple(selected, settings.SelectedFields, settings.HeaderType);

@@ -58,7 +58,7 @@ namespace RennoTra.Commands.UnloadingsHandler
             if (!settings.HeaderType.HasValue)
                 settings.HeaderType = HeaderTypes.LocalAndMarketShortNames;
             // ResultTypeId.Value throws if no result type was chosen.
-            var data = await _affiliateComProvider.GetAffiliatedCompaniesAsync(settings.Codes, settings.Date, settings.ResultTypeId.Value);
+            var data = await _affiliateComProvider.GetAffiliatedCompaniesAsync(settings.Codes, settings.Date, (Efir.DataHub.Models.Models.Affiliates.CompanyGroupsResultTypeAffilates)settings.ResultTypeId.Value);
             // Newest groups come first. Within a group the head member comes before the others,
             // because descending order on a boolean puts true first. The rest are ordered by name.
             return AccComGroupsRelationalOptions(data

@@ -66,14 +66,14 @@ namespace RennoTra.Commands.UnloadingsHandler
         {
             // Every code must parse as a long, otherwise long.Parse throws before any request is
             // made.
-            var ids = settings.Codes.Select(long.Parse).ToArray();
+            var ids = settings.Codes.Select(v => long.Parse(v.Id)).ToArray();
             // The request still includes codes that were not found in the cache. Their rows come
             // back with empty instrument fields.
-            var (fintoolDict, notFoundedCodes) = _fintoolCache.FindItems(ids);
+            var (fintoolDict, notFoundedCodes) = _fintoolCache.FindItems(settings.Codes);
             var requests = ids.Select(v => new CovenantRequest { fintoolId = v });
             IEnumerable<CovenantsInfoFieldsEx> covenantsInfo = await _bondApi.CovenantsInfoAsync(requests).ValueOrThrow();
-            var idsMap = fintoolDict.GetIdsMap();
-            covenantsInfo.ForEach_(v =>
+            var idsMap = fintoolDict.ToPrimaryIdDictionary();
+            covenantsInfo.ForEach(v =>
             {
                 // GetValueOrDefault gives a default pair for an unknown id, so Item2 is null and
                 // the null-conditional reads leave the fields null.

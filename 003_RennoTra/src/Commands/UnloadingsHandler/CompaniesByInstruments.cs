@@ -67,15 +67,19 @@ namespace RennoTra.Commands.UnloadingsHandler
 
         public override async Task<ListObjectUpdateOptions> GetUpdateOptionsAsync(OrganizersByFintoolIdsSettings settings)
         {
-            // RequestTypeId and ResultTypeId must both be set, because .Value throws on null.
-            var organizers = await _infoComProvider.GetCompaniesByInstrumentAsync(settings.Codes, settings.RequestTypeId.Value, settings.ResultTypeId.Value);
-            // Instruments missing from the cache are ignored. They only lose their instrument
-            // details in the joined output.
-            var (fintoolDict, _) = _fintoolCache.FindItems(settings.Codes);
-            var (selectedFields, _, _) = _fieldsProvider.GetFields<OrganizersByFintoolIdEx>().GetSelectedTuple3(settings.SelectedFields, settings.HeaderType);
-            // Organizer rows are linked to the cached instruments through the FintoolId column,
-            // which is rendered as text.
-            return organizers.GetCommonOptions((IEnumerable<FintoolFieldsReduced>)fintoolDict.Values, (IEnumerable<OrganizersByFintoolIdEx>)organizers, settings, selectedFields, (((string, Func<OrganizersByFintoolIdEx, string>))("FintoolId", v => $"{v.FintoolId}")).ToEnumerable());
+            // Digital-asset organizers come from their own source, with their own fields.
+            if (settings.IsDfa)
+            {
+                var dfaOrganizers = await _dfaProvider.GetCompanyByRoleAsync(settings.Codes, settings.Roles?.Codes);
+                return _fieldsProvider.GetFields<DfaCompanyByFintoolOrganizersFieldsEx>().GetSelectedTuple(settings.SelectedFields, settings.HeaderType)
+                                      .GetCommonOptions(dfaOrganizers, settings);
+            }
+
+            // Instruments missing from the cache are ignored. The provider joins the organizer rows
+            // with the cached instruments, companies and roles, and filters them by cover type and roles.
+            var organizers = await _infoComProvider.GetOrganizersAsync(settings, _fintoolCache.FindItems(settings.Codes), _infoApi.OrganizersByFintoolIdAsync);
+            return _fieldsProvider.GetFields<OrganizersByFintoolIdEx>().GetSelectedTuple(settings.SelectedFields, settings.HeaderType)
+                                  .GetCommonOptions(organizers, settings);
         }
     }
 }

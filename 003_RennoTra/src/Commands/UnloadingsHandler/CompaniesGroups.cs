@@ -58,7 +58,7 @@ namespace RennoTra.Commands.UnloadingsHandler
             // Field codes are the default header when no header style was saved.
             settings.HeaderType ??= HeaderTypes.HeaderWithFieldCodes;
 
-            var companiesGroups = await _affiliateComProvider.GetCompanyGroupsMappedAsync(settings.Codes, settings.Date, settings.ResultTypeId.Value);
+            var companiesGroups = await _affiliateComProvider.GetCompanyGroupsMappedAsync(settings.Codes, settings.Date, (Efir.DataHub.Models.Models.Affiliates.CompanyGroupsResultTypeAffilates)settings.ResultTypeId.Value);
 
 
             // Newest group first, then groups by name, with the head member listed before the

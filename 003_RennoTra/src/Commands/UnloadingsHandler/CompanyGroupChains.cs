@@ -26,7 +26,7 @@ namespace RennoTra.Commands.UnloadingsHandler
         {        
             // ResultTypeId is unwrapped with .Value, so a settings object without a result type
             // throws here before any table is written.
-            var companyGroupChains = await _provider.GetCompanyGroupChainsAsync(settings.Codes, settings.ActualDate  , settings.StopWhen, settings.MinSharePart, settings.UseManagementRelations, settings.ResultTypeId.Value);
+            var companyGroupChains = await _provider.GetCompanyGroupChainsAsync(settings.Codes, settings.ActualDate  , settings.StopWhen, settings.MinSharePart, settings.UseManagementRelations, (Efir.DataHub.Models.Models.Affiliates.CompanyGroupsResultTypeAffilates)settings.ResultTypeId.Value);
             // Formats and captions come from the same selected-field list passed as Fields, so
             // their positions line up column by column.
             var selectedFieldsData = CommandsExt.GetSelectedTuple<BaseColumns>(_fieldsProvider.GetFields<CompanyGroupsChainsEx>(), settings.SelectedFields, settings.HeaderType);

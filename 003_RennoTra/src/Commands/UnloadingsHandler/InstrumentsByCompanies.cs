@@ -58,33 +58,26 @@ namespace RennoTra.Commands.UnloadingsHandler
 
         public override async Task<ListObjectUpdateOptions> GetUpdateOptionsAsync(OrganizersByFininstIdsSettings settings)
         {
-            var emitents = await _infoComProvider.GetOrganizersByFininstIDAsync(
-                settings.Codes.Select(code => code.Id).ToArray(),
-                     settings.RoleId?.Value is null ? null : new[] { settings.RoleId.Value },
-                     settings.StartDate?.Value, settings.EndDate?.Value, settings.Lang?.Value, settings.IssueDate?.Value);
-
-            // The extra digital-asset call is made only when its field is selected, so other runs
-            // skip that request.
-            if (settings.SelectedFields.ContainsInvariant(CompaniesByInstrumentsEx.DfaFintoolByCompany_FieldCode))
+            // Digital-asset instruments come from their own source, with their own fields.
+            if (settings.IsDfa)
             {
-                var org = await _dfaProvider.GetDfaFintoolByCompanyByOrganizerIdAsync(emitents.Select(cache => cache.OrgInstr.Id).ToArray(),
-                                                                                      settings.RoleId?.Value is null ? default(long?) : settings.RoleId.Value);
-                var orgByNum = org.ToArray();
-                // Results are matched to emitents by position, which relies on the provider
-                // returning one entry per requested id in the same order. A shorter result throws
-                // an index error here.
-                for (var i = 0; i < emitents.Count(); i++)
-                {
-                    var em = emitents.ElementAt(i);
-                    var match = orgByNum[i];
-                    em.DfaFintoolByCompanyOrganizersFields = match;
-                }
+                var dfaInstruments = await _dfaProvider.GetFintoolByRoleAsync(settings.Codes, settings.Roles?.Codes);
+                return _fieldsProvider.GetFields<DfaFintoolByCompanyOrganizersFieldsEx>().GetSelectedTuple(settings.SelectedFields, settings.HeaderType)
+                                      .GetCommonOptions(dfaInstruments, settings);
             }
 
-            // Company details for every emitent come in one batch lookup. The indexer below throws
-            // if a category id is absent from the returned map.
-            var infos = await _companiesCache.FindByIdAsync(emitents.Select(ormByInst => ormByInst.OrgCategory.Id).ToArray());
-            var items = emitents.Select(item => item.GetDataRow(infos[item.OrgCategory.Id]));
+            // The provider joins the organizer rows with the cached companies, instruments and
+            // roles, and filters them by cover type and roles.
+            var emitents = await _infoComProvider.GetOrganizersAsync(settings, _companiesCache.FindItems(settings.Codes), _infoApi.OrganizersByFininstIdAsync);
+            var items = emitents.Select(em => (CompaniesByInstrumentsEx)em.CopyTo<OrganizersByFininstIdFieldsEx>(new CompaniesByInstrumentsEx())).ToList();
+
+            // The extra digital-asset call is made only when its field is selected, so other runs
+            // skip that request. Each company gets the names of its digital-asset instruments.
+            if (settings.SelectedFields.ContainsInvariant(CompaniesByInstrumentsEx.DfaFintoolByCompany_FieldCode))
+            {
+                var org = (await _dfaProvider.GetFintoolByRoleAsync(settings.Codes, settings.Roles?.Codes)).ToLookup(v => (long?)v.Fininstid);
+                items.ForEach(em => em.DfaFintoolByCompany = org[em.fininstid].Select(v => v.FintoolShortNameRus).Join("; "));
+            }
 
             return _fieldsProvider.GetFields<CompaniesByInstrumentsEx>().GetSelectedTuple(settings.SelectedFields, 
                                                                                           settings.HeaderType)

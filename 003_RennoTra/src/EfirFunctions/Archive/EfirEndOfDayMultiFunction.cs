@@ -1,4 +1,5 @@
 using Common;
+using Common.TableExtensions;
 using RennoTra.Models;
 using RennoTra.Operations;
 using RennoTra.Providers;
@@ -66,9 +67,9 @@ namespace RennoTra.EfirFunctions.Archive
             if (prepared.HasError)
                 return prepared.Error;
 
-            // Headers count as part of the formula table here. On a bad argument the area left by
+            // On a bad argument the area left by
             // an earlier result is cleared so stale rows do not stay under an error.
-            if (!BaseParamsParser.TryCreateRequest(prepared, out EndOfDayRequest request, formulaTableHasHeader: true))
+            if (!BaseParamsParser.TryCreateRequest(prepared, out EndOfDayRequest request))
             {
                 ClearDataAreaIfRequest(request);
                 return ErrorReport(request);

@@ -38,12 +38,12 @@ namespace RennoTra.EfirFunctions.Emitent
             {
                 if (!_companiesCache.TryFindItem(compCode, out var foundCompany))
                 {
-                    preparedCall.SetError($"Компания с кодом {compCode} не найдена ({foundCompany.Result.GetEnumDescription()})");
+                    preparedCall.SetError($"Компания с кодом {compCode} не найдена ({foundCompany.FindResult.GetEnumDescription()})");
                     return ExcelError.ExcelErrorValue;
                 }
                 // With no report date given, today is used.
                 repDate ??= DateTime.Today.ToUnspecified();
-                var listReports = await _finReportComProvider.GetMsfoReportListAsync(foundCompany.Key);
+                var listReports = await _finReportComProvider.GetMsfoReportListAsync(foundCompany.Code);
                 // Takes the latest report with a period on or before the date; a period on the
                 // date itself counts.
                 var listReport = listReports.Where(v => v.period_date <= repDate)
@@ -51,7 +51,7 @@ namespace RennoTra.EfirFunctions.Emitent
                     .FirstOrDefault();
                 if (listReport is null)
                 {
-                    preparedCall.SetError($"У компании {foundCompany.Value.GetPrimaryName()} нет отчетов ранее {repDate})");
+                    preparedCall.SetError($"У компании {foundCompany.Item.GetPrimaryName()} нет отчетов ранее {repDate})");
                     return ExcelError.ExcelErrorValue;
                 }
                 // The report is requested with the caller's code, while the report list above used

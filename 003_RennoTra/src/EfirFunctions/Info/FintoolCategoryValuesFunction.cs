@@ -93,7 +93,7 @@ internal class FintoolCategoryValuesFunction : BaseArrayFunction
             // column id_17. The loop below relies on this prefix.
             var itemType = TypeFactory.CreateType<object>(foundCategories.Values.Select(v => (string.Format("id_{0}", v.id), typeof(string))));
 
-            var clsValues = await _infoComProvider.GetCategoriesAsync(foundInstr.GetPrimaryIds().ToArray(), foundCategories.Values.Select(v => v.id).ToArray());
+            var clsValues = await _infoComProvider.GetCategoriesAsync(foundInstr.GetPrimaryIds().ToArray(), foundCategories.Values.Select(v => v.id).ToArray(), (Efir.DataHub.Models.Requests.V2.Info.ClassificationCodesUsage)ClassificationType.Instruments);
             // Keyed by (instrument, category group); one key can hold several categories, and
             // these are joined with "; ".
             var instrCat = clsValues.ToLookup(v => (v.ItemId, v.CategoryTypeId));

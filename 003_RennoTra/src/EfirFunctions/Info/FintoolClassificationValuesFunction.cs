@@ -78,7 +78,7 @@ internal class FintoolClassificationValuesFunction : BaseArrayFunction
             // provider, together with the instrument keys.
             var clsValues = await _infoComProvider.GetClassificationDataAsync<SelectFintoolCacheFieldsEx>(foundInstr.Keys.ToArray(), foundCls.Values.Select(v => v.ClassificatorId).ToArray(),
                 prepared.ArgValue<DateTime?>("dateFrom"),
-                prepared.ArgValue<DateTime?>("dateTo"), _finToolCache);
+                prepared.ArgValue<DateTime?>("dateTo"), _finToolCache, ClassificationType.Instruments);
             //instrumentid, classificatorId
             var instrCat = clsValues.ToLookup(v => (v.fintoolid, v.id_code));
             var foundUntyped = foundInstr.Untyped();

@@ -147,17 +147,17 @@ namespace RennoTra.EfirFunctions.Rating
             var codesNotInCache = request.CodesTypes.Where(v => !_codesNotInCache.ContainsInvariant(v.Type));
             var notFoundResult = _companiesCache.FindItems(codesNotInCache).GetFindResultSummary();
 
-            if (notFoundResult.notFoundMessage.Is())
+            if (notFoundResult.SummaryMessage.Is())
             {
-                request.SetGenericError(notFoundResult.notFoundMessage);
+                request.SetGenericError(notFoundResult.SummaryMessage);
             }
 
-            if (notFoundResult.warnings.HasAny())
+            if (notFoundResult.ResultDescr.HasAny())
             {
-                request.Warnings.AddRange(notFoundResult.warnings);
+                request.Warnings.AddRange(notFoundResult.ResultDescr);
             }
 
-            return notFoundResult.result;
+            return notFoundResult.Any;
         }
     }
 }

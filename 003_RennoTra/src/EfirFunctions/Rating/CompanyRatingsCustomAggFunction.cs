@@ -68,7 +68,7 @@ namespace RennoTra.EfirFunctions.Rating
 
             // Parse errors are ignored here so that auto-clean can still run on the partly filled
             // request. The failure is reported only after cleaning.
-            var hasRequest = BaseParamsParser.TryCreateRequest<CompanyRatingsCustomAggRequest>(prepared, out var request, ignoreException: true, ignoreErrorParse: true);
+            var hasRequest = BaseParamsParser.TryCreateRequest<CompanyRatingsCustomAggRequest>(prepared, out var request, ignoreErrors: true);
 
             var allFields = _fieldsProvider.GetFields<RatingAggCompanyResult>();
             var allFieldNames = allFields.Select(c => c.Code).ToArray();
@@ -135,7 +135,7 @@ namespace RennoTra.EfirFunctions.Rating
                         request.DepthInMonths,
                         request.FreezingType,
                         request.AtLeastTwoRA,
-                        culture: "1");
+                        ratingList: "1");
                 }
                 catch (Exception ex)
                 {

@@ -54,7 +54,7 @@ namespace RennoTra.EfirFunctions.Rating
             if (prepared.HasError)
                 return prepared.Error;
 
-            if (!BaseParamsParser.TryCreateRequest<CompanyRatingsRequest>(prepared, out var request, ignoreErrorParse: true))
+            if (!BaseParamsParser.TryCreateRequest<CompanyRatingsRequest>(prepared, out var request, ignoreErrors: true))
             {
                 // Очищаем таблицу при пустом id
                 if (request.Id == 0 && BaseParamsParser.TryParse<bool>(autoClear, out var clear) && clear)

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 
 namespace RennoTra.EfirFunctions.Rating
 {
@@ -92,6 +93,121 @@ namespace RennoTra.EfirFunctions.Rating
                 request.Codes = BaseParamsParser.ParseTypedIds(callInfo.Arguments["codes"].CallValue);
             }
             return request;
+        }
+
+        /// <summary>
+        /// Таблица рейтингов компаний: строка на компанию, начиная с ячейки формулы (имя компании -
+        /// в первом столбце, если выводится), по блоку выбранных полей на каждый рейтинг. Над ней
+        /// заголовки полей, заголовки рейтингов и группы рейтингов.
+        /// </summary>
+        private object GetMultiCompanyRatings(CompanyRatingsTableRequest request)
+        {
+            if (!request.Codes.HasAny())
+            {
+                return GenericError(request.CallInfo, "Не указано ни одной компании");
+            }
+
+            var allRatings = Task.Run(() => _ratingComProvider.GetRatingsAsync(RatingObjType.Companies, false)).Result.ToList();
+            var ratingMap = GetRatingNameToRealRatingMap(request, allRatings);
+            var unknownRatings = ratingMap.Where(kv => kv.Value == null).Select(kv => kv.Key).ToList();
+            if (unknownRatings.Any())
+            {
+                return InvalidArgumentError(request.CallInfo, "Ratings", unknownRatings, new[] { "(См. классификатор рейтингов)" });
+            }
+
+            var ratings = GroupAndSortRatings(request, ratingMap.Values.ToList(), out var levelToGroupsAndCounters);
+            var companyNameCode = request.ShowCompanyName.GetCompanyNameCode(request.Lang);
+            var rows = Task.Run(() => _ratingComProvider.GetCompanyRatingsTableAsync(request.Codes, request.Date,
+                RatingsProvider.FilterForRatings(ratings.Select(r => r.code_name).ToArray()), companyNameCode)).Result.ToList();
+
+            // Для каждой компании - строка: имя (если выводится), затем значения полей по каждому
+            // рейтингу; отсутствующий у компании рейтинг даёт пустой блок.
+            var showName = request.ShowCompanyName != ShowCompanyName.Skip;
+            var colShift = showName ? 1 : 0;
+            var data = request.Codes.Select(code =>
+            {
+                var companyRows = rows.Where(r => r.RequestedCode.EqualsInvariant(code.Id)).ToList();
+                var name = companyRows.Select(r => r.company_name).FirstOrDefault(n => n.Is())
+                           ?? (_companiesCache.TryFindItem(code, out var company) ? company.Item.GetPropertyValue(companyNameCode)?.ToString() : code.Id);
+                var values = ratings.SelectMany(rating =>
+                {
+                    var row = companyRows.FirstOrDefault(r => r.id_rating == rating.id);
+                    var wsRow = row == null
+                        ? NewCompanyRatingsTableFieldsWS((short?)rating.id, name)
+                        : (CompanyRatingsTableFieldsWS)row.CopyTo<CompanyRatingsTableFieldsEx>(new CompanyRatingsTableFieldsWS());
+                    return request.Fields.Select(f => wsRow.GetPropertyValue(f));
+                });
+                return showName ? new object[] { name }.Concat(values) : values;
+            }).ToArray2D(colShift + ratings.Count * request.Fields.Length);
+
+            var dataRange = new ExcelReference(request.Caller.RowFirst, request.Caller.RowFirst + data.GetLength(0) - 1,
+                request.Caller.ColumnFirst, request.Caller.ColumnFirst + data.GetLength(1) - 1, request.Caller.SheetId);
+            var merges = new List<MergeCellsRequest>();
+            if (!request.NotDisplayHeader)
+            {
+                var showFieldNotes = request.ShowNotes is ShowNotesEnum.ShowForFieldsAndRatings or ShowNotesEnum.ShowForFieldsOnly;
+                var showRatingNotes = request.ShowNotes is ShowNotesEnum.ShowForFieldsAndRatings or ShowNotesEnum.ShowForRatingsOnly;
+                var ratingsRow = request.Caller.RowFirst + (request.ShowTitleFields == CaptionShowMode.Hide ? -1 : -2);
+                if (ratingsRow < levelToGroupsAndCounters.Count)
+                {
+                    return GenericError(request.CallInfo, "Нет места для вывода заголовков");
+                }
+
+                merges.AddRange(CreateGroupAndSortHeaderData(request, levelToGroupsAndCounters));
+                // Заголовок рейтинга объединяет ячейки всех его полей.
+                merges.AddRange(ratings.Select((rating, i) =>
+                {
+                    var colFirst = request.Caller.ColumnFirst + colShift + i * request.Fields.Length;
+                    return new MergeCellsRequest(ratingsRow, ratingsRow, colFirst, colFirst + request.Fields.Length - 1, request.Caller.SheetId)
+                    {
+                        HorizontalAlignment = XlHAlign.xlHAlignCenter,
+                        Value = GetRatingTitle(rating),
+                        Comment = showRatingNotes ? $"{rating.code_name}\n{rating.agency_eng}\n{rating.RTerm}\n{rating.scale_type_name}" : null
+                    };
+                }));
+                if (request.ShowTitleFields != CaptionShowMode.Hide)
+                {
+                    var fieldMap = ExcelTableReader.GetNameToCaptionMap<ICompanyRatingsTableFieldsWS>();
+                    string FieldTitle(string f) => request.ShowTitleFields == CaptionShowMode.Code ? f : request.Lang == Language.Russian ? fieldMap[f].Name : CodeToEngName(f);
+                    var fieldNotes = CreateFieldCommentsData(request).ToList();
+                    var titles = ratings.SelectMany(_ => request.Fields.Select(FieldTitle));
+                    var notes = ratings.SelectMany(_ => fieldNotes);
+                    if (showName)
+                    {
+                        titles = PrependItem(titles, FieldTitle(nameof(ICompanyRatingsTableFieldsWS.Name)));
+                        notes = PrependItem(notes, null);
+                    }
+                    merges.AddRange(titles.Zip(notes, (title, note) => (title, note)).Select((t, i) => new MergeCellsRequest(request.Caller.RowFirst - 1, request.Caller.RowFirst - 1,
+                        request.Caller.ColumnFirst + i, request.Caller.ColumnFirst + i, request.Caller.SheetId)
+                    {
+                        HorizontalAlignment = XlHAlign.xlHAlignCenter,
+                        Value = t.title,
+                        Comment = showFieldNotes ? t.note : null
+                    }));
+                }
+            }
+
+            if (request.IntersectsWith(merges.Select(m => m.StartCell).Append(dataRange)))
+            {
+                return IntersectionError(request.CallInfo);
+            }
+
+            // Значения и заголовки пишутся одним макросом; в ячейке формулы - первое значение.
+            new List<IExcelOperation> { Factory.ArrayToRangeOperation(dataRange, data, true), Factory.MergeOperation(merges) }.PerformOperationsAsMacro();
+            return data.Length == 0 ? "" : data[0, 0] ?? "";
+
+            string GetRatingTitle(ListRatingsFieldsEx rating)
+            {
+                var lang = request.Lang == Language.Russian ? "rus" : "eng";
+                var title = request.ShowTitleRatings switch
+                {
+                    ShowTitleRatingsEnum.RatingShortName => rating.GetPropertyValue("shortname_" + lang),
+                    ShowTitleRatingsEnum.RatingFullName => rating.GetPropertyValue("fullname_" + lang),
+                    ShowTitleRatingsEnum.RatingOficialName => rating.GetPropertyValue("official_name"),
+                    _ => null
+                };
+                return title?.ToString() ?? rating.code_name;
+            }
         }
 
         private static List<MergeCellsRequest> CreateGroupAndSortHeaderData(CompanyRatingsTableRequest request, List<List<KeyValuePair<string, int>>> levelToGroupsAndCounters)

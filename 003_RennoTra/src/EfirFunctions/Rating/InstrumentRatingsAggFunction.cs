@@ -138,7 +138,7 @@ namespace RennoTra.EfirFunctions.Rating
                         // The call fails only when none of the ids were found. A partial miss
                         // becomes a warning, and the missing ids still get rows, filled from a
                         // placeholder with just the isin.
-                        return NotFoundInstrumentIdError(prepared, notFoundInstrumentIds);
+                        return NotFoundInstrumentIdError(prepared, notFoundInstrumentIds, "IDs");
                     }
                     request.Warnings.Add(BaseParamsParser.NotFoundInstrumentId(notFoundInstrumentIds));
                 }

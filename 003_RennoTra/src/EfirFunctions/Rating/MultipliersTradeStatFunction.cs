@@ -1,6 +1,5 @@
 using Common;
 using Common.RowExtensions;
-using Efir.DataHub.Models.Extensibility;
 using RennoTra.Models;
 using RennoTra.Providers;
 using RennoTra.SystemEx;

@@ -1,4 +1,5 @@
 using Common;
+using Common.RowExtensions;
 using RennoTra.Common;
 using RennoTra.Models;
 using RennoTra.Providers;
@@ -6,6 +7,7 @@ using ExcelDna.Integration;
 using System;
 using System.Reflection;
 using RennoTra.EfirFunctions;
+using System.Linq;
 
 namespace RennoTra.ElrolorFunctions.BridaZo
 {

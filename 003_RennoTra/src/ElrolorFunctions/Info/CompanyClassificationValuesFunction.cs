@@ -1,4 +1,5 @@
 using Common;
+using Common.RowExtensions;
 using RennoTra.Providers;
 using ExcelDna.Integration;
 using System;

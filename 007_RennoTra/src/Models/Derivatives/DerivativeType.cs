@@ -14,6 +14,7 @@ namespace RennoTra.Models.Derivatives
         RateFuture = 4,
         CommodityFuture = 5,
         MetalsFuture = 6,
+        Swap = 7,
     }
     #endregion
 

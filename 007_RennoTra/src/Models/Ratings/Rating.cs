@@ -15,8 +15,8 @@ namespace RennoTra.Models.Ratings
         Min,
 
         LAST,
-        MinMax,
-        Minimum,
-        ByMinimumRatings,
+        MinMax = Max,
+        Minimum = Min,
+        ByMinimumRatings = Min,
     }
 }

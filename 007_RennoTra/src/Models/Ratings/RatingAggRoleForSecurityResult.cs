@@ -1,3 +1,4 @@
+using System;
 using Efir.DataHub.Models.Models.Rating;
 
 namespace RennoTra.Models.Ratings

@@ -1,44 +1,44 @@
 using Efir.DataHub.Models.Models;
-using System.ComponentModel;
+using Common;
 
 namespace RennoTra.Models.SheetFunctions
 {
     /// <summary>
-    /// Description texts become sheet column headers; renaming one changes the visible header.
+    /// ExcelColumn texts become sheet column headers; renaming one changes the visible header.
     /// </summary>
     public interface ICompanyRatingsTableFieldsWS : IFields
     {
-        [Description("Имя")]
+        [ExcelColumn("Имя")]
         string Name { get; }
 
-        [Description("Посл")]
+        [ExcelColumn("Посл")]
         string Last { get; }
 
         /// <summary>
         /// Nullable, so a rating with no known last date leaves the cell empty.
         /// </summary>
-        [Description("Дата.посл")]
+        [ExcelColumn("Дата.посл")]
         System.DateTime? LastDate { get; }
 
-        [Description("Изменение")]
+        [ExcelColumn("Изменение")]
         string Change { get; }
 
-        [Description("Прогноз")]
+        [ExcelColumn("Прогноз")]
         string Outlook { get; }
 
-        [Description("Уточнение")]
+        [ExcelColumn("Уточнение")]
         string Advanced { get; }
 
-        [Description("Рейтинг.действ")]
+        [ExcelColumn("Рейтинг.действ")]
         string NameRA { get; }
 
-        [Description("ДатаРД")]
+        [ExcelColumn("ДатаРД")]
         System.DateTime? DateRA { get; }
 
-        [Description("Пред")]
+        [ExcelColumn("Пред")]
         string Prev { get; }
 
-        [Description("Дата.пред")]
+        [ExcelColumn("Дата.пред")]
         System.DateTime? PrevDate { get; }
     }
 }

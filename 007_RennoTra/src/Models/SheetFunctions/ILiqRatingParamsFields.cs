@@ -1,6 +1,5 @@
 using System.ComponentModel;
 
-using Efir.DataHub.Models.Attributes;
 using Efir.DataHub.Models.Models;
 
 namespace RennoTra.Models.SheetFunctions

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using RennoTra.Models;
 using System.Diagnostics.CodeAnalysis;
 

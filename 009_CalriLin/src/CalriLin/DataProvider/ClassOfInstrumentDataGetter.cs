@@ -48,9 +48,9 @@ namespace CalriLin.DataProvider
                 return null;
             }
 
-            // Blocks on the async provider; the call is made with false as its last argument.
+            // Blocks on the async provider; frozen dates are off and no edition is given.
             var result = Task.Run(async () => await _provider.GetRiskParamsAsync(new[] { new TypedId(isin) }, date,
-                        _params, false)).Result
+                        _params, false, null)).Result
                     .Item1
                     .Select(p => new RiskGroupParamsFields { param = p.Value?.ToString(), param_name = p.Name, Error = p.Error });
                 return result;

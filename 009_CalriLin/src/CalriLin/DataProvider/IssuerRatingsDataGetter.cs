@@ -62,9 +62,10 @@ namespace CalriLin.DataProvider
 
         private Efir.DataHub.Models.Models.Rating.CompanyRatingsAggFields GetData(long? fininstId, DateTime date)
         {
-            // MinMax aggregation up to the given date; only the first returned row is used.
+            // MinMax aggregation on the given date, with no method, agency or name filter; only the
+            // first returned row is used.
             var response = _ratingApi.GetCompanyRatingsAggV2(new[] { new TypedId(fininstId, "FININSTID") },
-                MinMaxAggregationMethod.MinMax, endDate: date);
+                MinMaxAggregationMethod.MinMax, null, null, null, date);
 
             if (response == null)
             {

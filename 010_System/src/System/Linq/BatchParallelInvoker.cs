@@ -539,7 +539,7 @@ namespace System.Linq
             return -1;
         }
 
-        public static IEnumerable<object> EnumerateArray(object array)
+        public static IEnumerable<object> EnumerateArray(this object array)
         {
             // Enumeration is late-bound, so array must be enumerable at runtime or this throws
             // when iterated.

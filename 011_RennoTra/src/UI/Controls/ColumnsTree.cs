@@ -507,7 +507,7 @@ namespace RennoTra.UI.Controls
 
         private void InitializeComponent()
         {
-            components = new Container();
+            components = new System.ComponentModel.Container();
             tableLayoutPanel1 = new TableLayoutPanel();
             ttbFilter = new TimerTextBox();
             toolTipFields = new ToolTip(components);

@@ -100,7 +100,7 @@ namespace RennoTra.UI.Controls
         private DialogResult Abort(string message)
         {
             ErrorMessage = message;
-            return DialogResult.Abort;
+            return UI.DialogResult.Abort;
         }
     }
 }

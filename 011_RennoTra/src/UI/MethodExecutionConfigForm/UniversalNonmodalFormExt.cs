@@ -115,7 +115,7 @@ namespace RennoTra.UI.MethodExecutionConfigForm
                 case ControlType.FinToolRef:
                     return kb<DataHubAdapter.IFinToolCache>();
                 case ControlType.MoexSecuritiesRef:
-                    return kb<IMoexSecuritiesCache>();
+                    return kb<DataHubAdapter.IMoexSecuritiesCache>();
                 case ControlType.InstrumentKindCodeRef:
                     return kb<DataHubAdapter.IDfaInstrumentsCache>();
                 default:
@@ -127,7 +127,7 @@ namespace RennoTra.UI.MethodExecutionConfigForm
         /// &amp;&amp; binds tighter than ||, so each type test pairs with its own emptiness check.
         /// An IValueAddress is checked again on the value it holds.
         /// </summary>
-        public static bool IsValueEmpty(object value) => value == null || value is string string0 && string0.IsNone()
+        public static bool IsValueEmpty(this object value) => value == null || value is string string0 && string0.IsNone()
                                                           || value is TypedId typedId && typedId.Id.IsNone()
                                                           || value is IValueAddress valueAddress && IsValueEmpty(valueAddress.GetValue());
 
@@ -145,12 +145,12 @@ namespace RennoTra.UI.MethodExecutionConfigForm
         public static TabPage GetParentTab(this Control c) => c == null ? null : c.Parent as TabPage ?? c.Parent.GetParentTab();
 
         /// <summary>
-        /// Builds an ObjectRefEdit bound to cache T that allows a single selection only.
+        /// Builds an ObjectRefEdit bound to cache T.
         /// </summary>
         internal static ObjectRefEdit kb<T>() where T : RennoTra.Caches.ITypedCache
         {
             var control = new ObjectRefEdit();
-            control.ResolveCache<T>(allowMulti: false);
+            control.ResolveCache<T>(false);
             return control;
         }
 }

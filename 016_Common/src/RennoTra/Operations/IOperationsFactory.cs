@@ -34,5 +34,13 @@ namespace RennoTra.Operations
 		/// </summary>
 		IMultiTableOperation MultiTableOperation(ExcelReference reference, IEnumerable<ITableDefinition> data);
 		IRowsToTableOperation RowsToTableOperation(ExcelReference reference, ITableDefinition data);
+		/// <summary>
+		/// Размеры (строки, столбцы) заполненной области вокруг ячейки reference.
+		/// </summary>
+		(int Rows, int Columns) GetAroundCellUsedRange(ExcelReference reference);
+		/// <summary>
+		/// Размеры (строки, столбцы) используемой области листа ячейки reference.
+		/// </summary>
+		(int Rows, int Columns) GetWorksheetUsedRange(ExcelReference reference);
 	}
 }

@@ -6,6 +6,23 @@ using Efir.DataHub.Models.Requests.V2;
 
 namespace Efir.DataHub.Models.Requests.V2.Affiliates
 {
+    public class CompanyGroupChainsRequest : Request
+    {
+        public CompanyGroupsResultTypeAffilates? ResultTypeId { get; set; }
+        public string[] MemberInns { get; set; }
+        public DateTime? ActualDate { get; set; }
+        public StopWhen? StopWhen { get; set; }
+        public int? MinSharePart { get; set; }
+        public bool UseManagementRelations { get; set; }
+    }
+
+    public class CompanyGroupsRequest : PagedRequest
+    {
+        public CompanyGroupsResultTypeAffilates? ResultTypeId { get; set; }
+        public int[] GroupIds { get; set; }
+        public DateTime? ActualDate { get; set; }
+    }
+
     public class CompanyGroupRelationsRequest : PagedRequest
     {
         public CompanyGroupsResultTypeAffilates? ResultTypeId { get; set; }

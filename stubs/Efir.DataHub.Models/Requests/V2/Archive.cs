@@ -18,6 +18,8 @@ namespace Efir.DataHub.Models.Requests.V2.Archive
     {
         public string BaseCurrency { get; set; }
         public string QuotedCurrency { get; set; }
+        public DateTime DateFrom { get; set; }
+        public DateTime DateTo { get; set; }
     }
 
     public class CurrencyRateRequest : Request
@@ -49,6 +51,20 @@ namespace Efir.DataHub.Models.Requests.V2.Archive
         public string[] fields { get; set; }
         public bool official { get; set; }
         public long? issId { get; set; }
+    }
+
+    public class HistoryRequest : Request
+    {
+        public DateTime dateFrom { get; set; }
+        public DateTime dateTo { get; set; }
+        public string step { get; set; }
+        public string sort { get; set; }
+        public long? issId { get; set; }
+        public bool official { get; set; }
+        public string[] fields { get; set; }
+        public string isin { get; set; }
+        public int? rowNum { get; set; }
+        public string tradeSite { get; set; }
     }
 
     public class MoexCurrentSnapshotRequest : PagedRequest

@@ -38,20 +38,23 @@ namespace Efir.DataHub.Models.Requests.V2.Bond
 
     public enum CalculateBondPeriods
     {
-        NotSet,
-        ToMaturityAndOffer,
-        ForMaturityAndExcercices,
-        ForMaturity,
-        Summary,
-        Continuously,
+        ToMaturityAndOffer = 0,
+        Summary = 1,
+        ForMaturity = 2,
+        ForMaturityAndExcercices = 3,
+        Continuously = 4,
+        NotSet = ToMaturityAndOffer,
     }
 
     public enum CalculateBondValueType
     {
-        NetPrice,
-        FullPricePercent,
-        Percent,
-        NetPricePercent,
+        NetPricePercent = 0,
+        FullPricePercent = 1,
+        YieldToMaturity = 2,
+        YieldToOffer = 3,
+        NetPrice = 10,
+        FullPrice = 11,
+        Percent = NetPricePercent,
     }
 
     public class CashFlowCalendarRequest : PagedRequest

@@ -19,9 +19,9 @@ namespace Efir.DataHub.Models.Requests.V2.BridaZo
         public IEnumerable<long> FintoolIds { get; set; }
     }
 
-    public class CalendarV2Request : Request
+    public class CalendarV2Request : PagedRequest
     {
-        public long? FintoolIds { get; set; }
+        public IEnumerable<long> FintoolIds { get; set; }
         public string[] EventTypes { get; set; }
         public DateTime? StartDate { get; set; }
         public DateTime? EndDate { get; set; }
@@ -109,6 +109,11 @@ namespace Efir.DataHub.Models.Requests.V2.BridaZo
 
     public class SelectRiskParamCacheRequest : Request
     {
+        public long[] FintoolIdList { get; set; }
+        public DateTime Date { get; set; }
+        public bool UseCacheOnly { get; set; }
+        public bool UseFrozenDates { get; set; }
+        public string Edition { get; set; }
     }
 
     public class TypeTreeRequest : Request

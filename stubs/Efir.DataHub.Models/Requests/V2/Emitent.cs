@@ -16,17 +16,21 @@ namespace Efir.DataHub.Models.Requests.V2.Emitent
 
     public class CompaniesRequest : Request
     {
+        public string Filter { get; set; }
     }
 
     public class CompanyGroupsByInclusionsRequest : Request
     {
-        public string MemberInns { get; set; }
+        public IEnumerable<string> MemberInns { get; set; }
         public DateTime ActualOnDate { get; set; }
         public bool GetLatestOnly { get; set; }
     }
 
     public class EmitentClassificationRequest : Request
     {
+        public DateTime DateFrom { get; set; }
+        public DateTime? DateTo { get; set; }
+        public string Filter { get; set; }
     }
 
     public class EmitentsExtRequest : Request
@@ -51,14 +55,20 @@ namespace Efir.DataHub.Models.Requests.V2.Emitent
 
     public class KmvEmitentDatesRequest : Request
     {
+        public long[] FininstIds { get; set; }
+        public DateTime? DateFrom { get; set; }
+        public DateTime? DateTo { get; set; }
     }
 
     public class KmvPdRequest : Request
     {
+        public long[] FininstIds { get; set; }
+        public DateTime? Date { get; set; }
     }
 
     public class MsfoReportRequest : Request
     {
+        public DateTime BalanceDate { get; set; }
     }
 
     public class MultipliersRequest : Request
@@ -88,6 +98,7 @@ namespace Efir.DataHub.Models.Requests.V2.Emitent
 
     public class RsbuReportRequest : Request
     {
+        public DateTime BalanceDate { get; set; }
     }
 
     public class ScoringCoeffWeightsRequest : Request

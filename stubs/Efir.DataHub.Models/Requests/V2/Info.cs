@@ -9,10 +9,10 @@ namespace Efir.DataHub.Models.Requests.V2.Info
 {
     public enum ClassificationCodesUsage
     {
-        GraphIssuersCategory,
-        CountryClassification,
-        Countries,
-        Emitents,
+        GraphIssuersCategory = 5,
+        CountryClassification = 6,
+        Countries = 3,
+        Emitents = 2,
     }
 
     public class ClassificationRequest : Request
@@ -69,8 +69,8 @@ namespace Efir.DataHub.Models.Requests.V2.Info
     public class MoneyFlowRequestForecast
     {
         public decimal CouponForecast { get; set; }
-        public DateTime CouponDate { get; set; }
-        public int CouponId { get; set; }
+        public DateTime? CouponDate { get; set; }
+        public int? CouponId { get; set; }
     }
 
     public class OrganizersRequest : PagedRequest

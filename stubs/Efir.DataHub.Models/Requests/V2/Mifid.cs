@@ -18,6 +18,17 @@ namespace Efir.DataHub.Models.Requests.V2.Mifid
         public long[] FintoolIds { get; set; }
     }
 
+    public class TradeStatsAggregatedRequest : Request
+    {
+        public long[] FintoolIds { get; set; }
+        public DateTime TradeDateStart { get; set; }
+        public DateTime? TradeDateEnd { get; set; }
+        public DateTime? ActualOnDate { get; set; }
+        public int? TradeGroupCode { get; set; }
+        public bool? UseFilters { get; set; }
+        public bool? UseRestoredVolumes { get; set; }
+    }
+
     public class TradeStatsByDaysRequest : PagedRequest
     {
         public long[] FintoolIds { get; set; }

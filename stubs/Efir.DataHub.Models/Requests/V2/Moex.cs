@@ -43,5 +43,6 @@ namespace Efir.DataHub.Models.Requests.V2.Moex
 
     public class StocksRequest : PagedRequest
     {
+        public string Filter { get; set; }
     }
 }

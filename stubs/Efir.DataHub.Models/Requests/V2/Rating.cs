@@ -15,7 +15,7 @@ namespace Efir.DataHub.Models.Requests.V2.Rating
 
     public enum AggregationScaleId
     {
-        Banks,
+        Banks = 3,
     }
 
     public class AggregationScaleRatioRequest : Request
@@ -26,7 +26,7 @@ namespace Efir.DataHub.Models.Requests.V2.Rating
 
     public class CompanyRatingByAgenciesRequest : Request
     {
-        public string FreezingType { get; set; }
+        public FreezingType FreezingType { get; set; }
         public long[] FininstIds { get; set; }
         public DateTime? Date { get; set; }
         public string AggType { get; set; }
@@ -34,6 +34,18 @@ namespace Efir.DataHub.Models.Requests.V2.Rating
         public string RatingListName { get; set; }
         public int? ScaleCode { get; set; }
         public bool UseFreezing { get; set; }
+    }
+
+    public class CompanyRatingByAgenciesV2Request : Request
+    {
+        public long[] FininstIds { get; set; }
+        public DateTime? Date { get; set; }
+        public string AggType { get; set; }
+        public IEnumerable<string> RatingCodes { get; set; }
+        public string RatingListName { get; set; }
+        public int? ScaleCode { get; set; }
+        public bool UseFreezing { get; set; }
+        public FreezingType FreezingType { get; set; }
     }
 
     public class CompanyRatingsAggRequest : Request
@@ -81,9 +93,10 @@ namespace Efir.DataHub.Models.Requests.V2.Rating
         public IEnumerable<CompanyId> ids { get; set; }
     }
 
-    public class FreezingType
+    public enum FreezingType
     {
-        public bool? HasValue { get; set; }
+        RussianObjects = 0,
+        AllObjects = 1,
     }
 
     public class ListRatingsRequest : Request
@@ -99,7 +112,7 @@ namespace Efir.DataHub.Models.Requests.V2.Rating
 
     public class RatingAggCompanyRequest : Request
     {
-        public string FreezingType { get; set; }
+        public FreezingType FreezingType { get; set; }
         public string AggType { get; set; }
         public bool AtLeastTwoRA { get; set; }
         public DateTime? Date { get; set; }
@@ -115,9 +128,20 @@ namespace Efir.DataHub.Models.Requests.V2.Rating
         public IEnumerable<long> FininstIds { get; set; }
     }
 
+    public class RatingAggCompanyV2Request : Request
+    {
+        public long[] FininstIds { get; set; }
+        public DateTime? Date { get; set; }
+        public string RatingListName { get; set; }
+        public int? ScaleCode { get; set; }
+        public bool AtLeastTwoRA { get; set; }
+        public bool UseFreezing { get; set; }
+        public FreezingType FreezingType { get; set; }
+    }
+
     public class RatingAggSecurityByRoleRequest : Request
     {
-        public string FreezingType { get; set; }
+        public FreezingType FreezingType { get; set; }
         public string AggType { get; set; }
         public DateTime? Date { get; set; }
         public string UsingType { get; set; }
@@ -136,9 +160,20 @@ namespace Efir.DataHub.Models.Requests.V2.Rating
         public IEnumerable<long> FintoolIds { get; set; }
     }
 
+    public class RatingAggSecurityByRoleV2Request : Request
+    {
+        public long[] FintoolIds { get; set; }
+        public DateTime? Date { get; set; }
+        public string RatingListName { get; set; }
+        public int? ScaleCode { get; set; }
+        public bool AtLeastTwoRA { get; set; }
+        public bool UseFreezing { get; set; }
+        public FreezingType FreezingType { get; set; }
+    }
+
     public class RatingAggSecurityRequest : Request
     {
-        public string FreezingType { get; set; }
+        public FreezingType FreezingType { get; set; }
         public DateTime? Date { get; set; }
         public string AggType { get; set; }
         public int? DepthInMonths { get; set; }
@@ -156,16 +191,30 @@ namespace Efir.DataHub.Models.Requests.V2.Rating
         public IEnumerable<long> FintoolIds { get; set; }
     }
 
+    public class RatingAggSecurityV2Request : Request
+    {
+        public long[] FintoolIds { get; set; }
+        public DateTime? Date { get; set; }
+        public string RatingListName { get; set; }
+        public int? ScaleCode { get; set; }
+        public bool AtLeastTwoRA { get; set; }
+        public bool UseFreezing { get; set; }
+        public FreezingType FreezingType { get; set; }
+        public bool UseExpectedRatings { get; set; }
+    }
+
     public class RatingsHistoryRequest : PagedRequest
     {
         public DateTime dateFrom { get; set; }
         public DateTime dateTo { get; set; }
         public string filter { get; set; }
+        public bool including_gov_org { get; set; }
+        public int sort { get; set; }
     }
 
     public class SecurityRatingByAgenciesRequest : Request
     {
-        public string FreezingType { get; set; }
+        public FreezingType FreezingType { get; set; }
         public long[] FintoolIds { get; set; }
         public DateTime? Date { get; set; }
         public string[] RatingCodes { get; set; }
@@ -174,6 +223,19 @@ namespace Efir.DataHub.Models.Requests.V2.Rating
         public bool? UseExpectedRatings { get; set; }
         public int? ScaleCode { get; set; }
         public bool UseFreezing { get; set; }
+    }
+
+    public class SecurityRatingByAgenciesV2Request : Request
+    {
+        public long[] FintoolIds { get; set; }
+        public DateTime? Date { get; set; }
+        public string AggType { get; set; }
+        public IEnumerable<string> RatingCodes { get; set; }
+        public string RatingListName { get; set; }
+        public bool UseExpectedRatings { get; set; }
+        public int? ScaleCode { get; set; }
+        public bool UseFreezing { get; set; }
+        public FreezingType FreezingType { get; set; }
     }
 
     public class SecurityRatingsAggRequest : Request

@@ -1,5 +1,6 @@
 // Stand-in for the DataHub service's model package (Efir.DataHub.Models), which its maker does not serve:
 // only the types and members that the project uses, written from the project's callers.
+using System;
 using Efir.DataHub.Models.Requests.V2;
 
 namespace Efir.DataHub.Models.Requests.V2.Report
@@ -10,6 +11,9 @@ namespace Efir.DataHub.Models.Requests.V2.Report
 
     public class CustomReportRequest : Request
     {
+        public string ReportId { get; set; }
+        public long? FininstId { get; set; }
+        public DateTime? BalanceDate { get; set; }
     }
 
     public class CustomReportStatusRequest : PagedRequest
@@ -19,5 +23,8 @@ namespace Efir.DataHub.Models.Requests.V2.Report
 
     public class CustomReportUploadRequest : Request
     {
+        public string Xml { get; set; }
+        public int? SectorId { get; set; }
+        public string Okved { get; set; }
     }
 }

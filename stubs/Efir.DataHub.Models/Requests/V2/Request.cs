@@ -1,8 +1,5 @@
 // Stand-in for the DataHub service's model package (Efir.DataHub.Models), which its maker does not serve:
 // only the types and members that the project uses, written from the project's callers.
-using System;
-using Efir.DataHub.Models.Expressions;
-
 namespace Efir.DataHub.Models.Requests.V2
 {
     public interface IPagedRequest
@@ -19,17 +16,13 @@ namespace Efir.DataHub.Models.Requests.V2
 
     public class PagedRequest : Request, IPagedRequest
     {
-        public int? pageSize { get; set; }
         public int? pageNum { get; set; }
+        public int? pageSize { get; set; }
     }
 
     public class Request
     {
         public string requestId { get; set; }
-        public int? pageSize { get; set; }
-        public int? pageNum { get; set; }
-        public Filter DbExpression { get; set; }
-        public DateTime Date { get; set; }
     }
 
     public class Sort

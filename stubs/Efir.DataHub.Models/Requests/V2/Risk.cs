@@ -126,6 +126,12 @@ namespace Efir.DataHub.Models.Requests.V2.Risk
 
     public class MarketRiskDataRequest : Request
     {
+        public string[] ids { get; set; }
+        public DateTime calcDate { get; set; }
+        public bool offerEnable { get; set; }
+        public bool useFrozenDates { get; set; }
+        public string edition { get; set; }
+        public IEnumerable<NameValuePair> cbrInstructions { get; set; }
     }
 
     public class NominalCurrencyRequest : Request
@@ -206,6 +212,9 @@ namespace Efir.DataHub.Models.Requests.V2.Risk
 
     public class RuleHlaRequest : Request
     {
+        public long[] FintoolIds { get; set; }
+        public DateTime? Date { get; set; }
+        public string SourceName { get; set; }
     }
 
     public class VarDataRequest : Request

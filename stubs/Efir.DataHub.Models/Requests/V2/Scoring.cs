@@ -38,6 +38,6 @@ namespace Efir.DataHub.Models.Requests.V2.Scoring
     public class RatingTypeRequest : Request
     {
         public CompanyCode[] ids { get; set; }
-        public int rating_type { get; set; }
+        public string rating_type { get; set; }
     }
 }

@@ -11,6 +11,13 @@ namespace Efir.DataHub.Models.Requests.V2.Sppi
         public string Filter { get; set; }
     }
 
+    public class ParamValueRequest : Request
+    {
+        public long[] FintoolIds { get; set; }
+        public DateTime CalcDate { get; set; }
+        public DateTime? ActualDate { get; set; }
+    }
+
     public class TestingV2Request : Request
     {
         public long[] FintoolIds { get; set; }

@@ -5,11 +5,6 @@ using Efir.DataHub.Models.Requests.V2;
 
 namespace Efir.DataHub.Models.Requests.V2.System
 {
-    public enum GateType
-    {
-        Detect,
-    }
-
     public class StatisticsExcelAddinInfo : StatisticsInfo
     {
         public string Framework { get; set; }

@@ -67,7 +67,7 @@ namespace RennoTra.UI.Controls.RefEdit
 				// Without one, the ticked items are reported with no address.
 				_settings = RefEdit1.Address.Is()
 					? RefEdit1.SelectionValueFiltered.TryParse(out string[] parsedRoles)
-						? _itemsCache.FindItems(parsedRoles.Select(r => new TypedId(r))).found.Values.Select(_itemsSelector).ToArray().GetValueAddress(RefEdit1.Address)
+						? _itemsCache.FindItems(parsedRoles.Select(r => new TypedId(r))).entity.Values.Select(_itemsSelector).ToArray().GetValueAddress(RefEdit1.Address)
 						: new string[] { }.GetValueAddress(RefEdit1.Address)
 					: ComboListBox1.CheckedItems.Cast<T>().Select(_itemsSelector).ToArray().GetValueAddress();
 				return _settings;

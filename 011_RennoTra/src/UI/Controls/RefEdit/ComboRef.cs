@@ -65,6 +65,16 @@ namespace RennoTra.UI.Controls.RefEdit
         }
 
         /// <summary>
+        /// Значение с адресом заданного типа; если оно еще не задано, создается пустое.
+        /// </summary>
+        public ValueAddress<T> GetValue<T>()
+        {
+            if (!(ValueAddress is ValueAddress<T>))
+                Value = new ValueAddress<T>();
+            return (ValueAddress<T>)Value;
+        }
+
+        /// <summary>
         /// Без адреса годится любая выбранная запись; значение из диапазона должно совпасть со значением
         /// или текстом одной из записей (пустое допустимо).
         /// </summary>

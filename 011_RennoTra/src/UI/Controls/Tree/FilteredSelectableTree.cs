@@ -184,7 +184,7 @@ namespace RennoTra.UI.Controls.Tree
         /// <summary>
         /// Unparsable range content gives an empty array, never null.
         /// </summary>
-        private TypedId[] GetCodesFromRange() => Common.BaseParamsParser.TryParse(refEditDotNet1.SelectionValueFiltered, out TypedId[] v)
+        private TypedId[] GetCodesFromRange() => global::Common.BaseParamsParser.TryParse(refEditDotNet1.SelectionValueFiltered, out TypedId[] v)
             ? v
             : Array.Empty<TypedId>();
 

@@ -232,7 +232,7 @@ namespace RennoTra.UI.Controls.Tree {
 		}
 
 		private void InitializeComponent() {
-			components = new Container();
+			components = new System.ComponentModel.Container();
 			label1 = new NoDblclickLabel();
 			toolTip1 = new ToolTip(components);
 			labExpander = new NoDblclickLabel();

@@ -1,0 +1,9 @@
+namespace RennoTra.Models
+{
+    /// <summary>
+    /// Классы инструментов НПФ (читаются из ресурсов).
+    /// </summary>
+    public class ClassesOfInstrumentsNpf : BaseColumns
+    {
+    }
+}

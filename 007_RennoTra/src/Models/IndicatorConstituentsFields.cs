@@ -1,0 +1,9 @@
+namespace RennoTra.Models
+{
+    /// <summary>
+    /// Поля состава индикаторов (читаются из ресурсов).
+    /// </summary>
+    public class IndicatorConstituentsFields : BaseColumns
+    {
+    }
+}
