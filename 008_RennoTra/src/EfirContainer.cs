@@ -228,7 +228,7 @@ namespace RennoTra
             builder.RegisterType<CacheFactory>().SingleInstance();
 
             builder.RegisterType<StateObject>().SingleInstance();
-            builder.RegisterType<BridaZoApi>().As<IBridaZoApi>();
+            builder.RegisterType<DataHubAdapter.GenericAdapters.BridaZoApi>().As<IBridaZoApi>();
             builder.RegisterType<ElrolorMapper>().As<IEfirMapper>();
             builder.RegisterType<ModelFieldsProvider>().As<IModelFieldsProvider>();
             builder.RegisterType<CurrencyResolver>();

@@ -28,6 +28,7 @@ namespace Efir.DataHub.Models.Models.Moex
 
     public class DerivativesUderlyingAssetFields : IFields
     {
+        public long bcontract_fintoolid { get; set; }
         public string basset_code { get; set; }
         public string bcontract_ticker { get; set; }
         public DateTime? fut_min_exp_date { get; set; }

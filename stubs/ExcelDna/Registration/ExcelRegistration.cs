@@ -145,7 +145,7 @@ namespace ExcelDna.Registration
 
         private static IEnumerable<MethodInfo> Exported<T>() where T : Attribute
             => ExcelIntegration.GetExportedAssemblies()
-                .SelectMany(a => a.GetTypes().Where(t => t.IsPublic))
+                .SelectMany(a => a.GetTypes())
                 .SelectMany(t => t.GetMethods(BindingFlags.Public | BindingFlags.Static))
                 .Where(m => m.GetCustomAttribute<T>(false) != null);
 
