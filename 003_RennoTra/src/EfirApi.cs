@@ -826,8 +826,8 @@ namespace RennoTra
 
             // This blocks the COM caller until the async load completes. GetAwaiter().GetResult()
             // rethrows the original exception rather than wrapping it in an AggregateException.
-            return loader.LoadMarketRiskDataAsync(risks, calcDate, offerEnable, useFrozenDates, edition, hasLiquidity, statusBarPrefix,
-                bankNormEdition, positionOpenDate, cancellation).GetAwaiter().GetResult();
+            return Task.Run(() => loader.LoadMarketRiskDataAsync(risks, calcDate, offerEnable, useFrozenDates, edition, hasLiquidity, statusBarPrefix,
+                bankNormEdition, positionOpenDate, cancellation)).GetAwaiter().GetResult();
         }
                 
         /// <summary>

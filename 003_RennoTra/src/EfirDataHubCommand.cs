@@ -34,6 +34,9 @@ namespace RennoTra
             // caller's COM thread from resuming on a captured context.
             async Task<object> AsyncExec() => await(Task<object>) _method.InvokeAsync(_api, _request);
             object result = Task.Run(AsyncExec).Result;
+            // The adapters answer a query result: its value holds the rows.
+            if (result is global::DataHubAdapter.IQueryResult queryResult)
+                result = queryResult.Value;
 
             // A list of IFields becomes the table rows; any other single result becomes one row,
             // or no rows when it is null.

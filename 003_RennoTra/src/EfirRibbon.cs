@@ -451,7 +451,7 @@ namespace RennoTra
         {
             using (var excel = control.GetExcel())
             {
-                return excel.ActiveSheet is Worksheet ws && ws.GetListObjectBindingNames().Any(name => name == "ReferenceParams");
+                return excel.ActiveSheet is Worksheet ws && ws.GetListObjectBindingNames().Any(name => name.Split('.').Last() == "ReferenceParams");
             }
         }
 
@@ -459,7 +459,7 @@ namespace RennoTra
         {
             using (var excel = control.GetExcel())
             {
-                return excel.ActiveSheet is Worksheet ws && ws.GetListObjectBindingNames().Any(name => name == "Companies");
+                return excel.ActiveSheet is Worksheet ws && ws.GetListObjectBindingNames().Any(name => name.Split('.').Last() == "Companies");
             }
         }
 

@@ -692,7 +692,8 @@ namespace RennoTra
             void DeleteMarkedRows(Range targetRange)
             {
                 Range rangeToDelete = null;
-                for (int i = 1; i <= targetRange.LastRowIndex(); i++)
+                // The last marked row is found upward from the range's last cell.
+                for (int i = 1; i <= targetRange.Cells[targetRange.Cells.Count].LastRowIndex(); i++)
                 {
                     var cell = targetRange.Cells[i];
                     if (cell.Value == null)

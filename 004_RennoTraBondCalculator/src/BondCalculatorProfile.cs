@@ -16,6 +16,8 @@ namespace RennoTra.BondCalculator
     {
       // Members not listed are mapped by matching names.
       CreateMap<SelectFintoolCacheFields, FintoolDto>();
+      // The instruments cache hands its records out as SelectFintoolCacheFieldsEx.
+      CreateMap<SelectFintoolCacheFieldsEx, FintoolDto>();
       CreateMap<Efir.DataHub.Models.Models.Bond.TimeTableFields, TimeTableFieldsDto>();
       // Yield fields are scaled from fractions to percent (0.0725 becomes 7.25), while durations,
       // convexities, prices and spreads are copied unscaled.
@@ -42,7 +44,7 @@ namespace RennoTra.BondCalculator
         .ForMember(dst => dst.NetPrCur, opt => opt.MapFrom(src => src.NetPrice))
         .ForMember(dst => dst.NetPrPrc, opt => opt.MapFrom(src => src.NetPricePercent))
         .ForMember(dst => dst.FullPrCur, opt => opt.MapFrom(src => src.FullPrice))
-        .ForMember(dst => dst.FullPrCur, opt => opt.MapFrom(src => src.FullPricePercent))
+        .ForMember(dst => dst.FullPrPrc, opt => opt.MapFrom(src => src.FullPricePercent))
         .ForMember(dst => dst.FaceValCur, opt => opt.MapFrom(src => src.FaceValue))
         .ForMember(dst => dst.FaceValPrc, opt => opt.MapFrom(src => src.FaceValuePercent))
         .ForMember(dst => dst.G_spread, opt => opt.MapFrom(src => src.Gspread))

@@ -253,8 +253,9 @@ namespace BridaZo.FinancialReportsConverter
         {
             using (var fs = new FileStream(secondSheet.FullName, FileMode.Open, FileAccess.Read))
             {
-                // This open, unlike the first page's, passes no ImportOption.
-                var xssfWorkbook = WorkbookFactory.Create(fs);
+                // Unlike the first page's, this and the later pages' opens read the whole workbook; All also undoes
+                // the TextOnly that NPOI keeps for every later open, which would leave a styled .xlsx unreadable.
+                var xssfWorkbook = WorkbookFactory.Create(fs, ImportOption.All);
                 var sheet = xssfWorkbook.GetSheetAt(0);
                 var values = sheet.ReadTable(RsbuCodes.BalanceSecondSheetCodes, IsOnDateHeader);
 
@@ -266,7 +267,7 @@ namespace BridaZo.FinancialReportsConverter
         {
             using (var fs = new FileStream(firstFinancialResultSheet.FullName, FileMode.Open, FileAccess.Read))
             {
-                var xssfWorkbook = WorkbookFactory.Create(fs);
+                var xssfWorkbook = WorkbookFactory.Create(fs, ImportOption.All);
                 var sheet = xssfWorkbook.GetSheetAt(0);
 
                 if (sheet.TryFindStringCell("Отчет о финансовых результатах") == null)
@@ -308,7 +309,7 @@ namespace BridaZo.FinancialReportsConverter
         {
             using (var fs = new FileStream(secondFinancialResultSheet.FullName, FileMode.Open, FileAccess.Read))
             {
-                var xssfWorkbook = WorkbookFactory.Create(fs);
+                var xssfWorkbook = WorkbookFactory.Create(fs, ImportOption.All);
                 var sheet = xssfWorkbook.GetSheetAt(0);
                 var values = sheet.ReadTable(RsbuCodes.FinancialResultSecondSheetCodes,
                                              header => header.StartsWith("За ") && header.EndsWith(" г."));

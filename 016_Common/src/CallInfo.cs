@@ -318,10 +318,12 @@ namespace Common
         /// <param name="value"></param>
         public void SetArgument(string name, object value)
         {
-            // Only CallValue is replaced; ParsedValue and the metadata keep their earlier state.
+            // The parsed value is replaced too, so ArgValue reads the new value after parsing as well;
+            // the metadata keeps its earlier state.
             if (Arguments.ContainsKey(name))
             {
                 Arguments[name].CallValue = value;
+                Arguments[name].ParsedValue = value;
                 return;
             }
             this.AddArgument(name, value);

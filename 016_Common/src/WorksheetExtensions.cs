@@ -218,8 +218,9 @@ namespace Common
         public static bool SetExcelForeground(this Worksheet worksheet)
         {
             // Hwnd is the Excel main window handle; the result is false when Windows refuses the
-            // foreground switch.
-            return SetForegroundWindow(new IntPtr(worksheet.Application.Hwnd));
+            // foreground switch, or when the system has no user32 (Mono outside Windows).
+            try { return SetForegroundWindow(new IntPtr(worksheet.Application.Hwnd)); }
+            catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException) { return false; }
         }
     }
 }

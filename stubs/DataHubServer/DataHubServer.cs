@@ -1,6 +1,7 @@
 // Stand-in for the DataHub web service, written from the add-in's client (002_DataHubAdapter):
 // an HttpListener on 127.0.0.1 that signs in with a JWT and answers every other v2 call from
-// a data folder of JSON records, one file per endpoint.
+// a data folder of JSON records, one file per endpoint; it also serves the files of {dataFolder}/updates
+// for the add-in's updates centre, in place of its update server.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -132,6 +133,11 @@ namespace DataHubStandIn
         private void Handle(HttpListenerContext context)
         {
             var request = context.Request;
+            if (request.HttpMethod == "GET" && request.Url.AbsolutePath.StartsWith("/updates/", StringComparison.OrdinalIgnoreCase))
+            {
+                UpdateFile(context);
+                return;
+            }
             var (status, reply) = (HttpStatusCode.OK, (JToken)null);
             try
             {
@@ -146,12 +152,29 @@ namespace DataHubStandIn
                 (status, reply) = Error(ex is FormatException || ex is InvalidCastException || ex is OverflowException
                     ? HttpStatusCode.BadRequest : HttpStatusCode.InternalServerError, ex.Message);
             }
-            Log?.Invoke($"{request.HttpMethod} {request.Url.AbsolutePath} -> {(int)status}");
+            Reply(context, status, Encoding.UTF8.GetBytes(reply?.ToString(Formatting.None) ?? "null"), "application/json; charset=utf-8");
+        }
+
+        /// <summary>
+        /// The add-in's updates centre (Configs/UpdatesSettings.json points it here) downloads its catalogs, version
+        /// descriptions and archives by URL: GET /updates/... answers the file of that path under the data folder as it is.
+        /// </summary>
+        private void UpdateFile(HttpListenerContext context)
+        {
+            var file = Path.GetFullPath(Path.Combine(DataFolder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
+            if (file.StartsWith(DataFolder + Path.DirectorySeparatorChar) && File.Exists(file))
+                Reply(context, HttpStatusCode.OK, File.ReadAllBytes(file), file.EndsWith(".json") ? "application/json; charset=utf-8" : "application/octet-stream");
+            else
+                Reply(context, HttpStatusCode.NotFound, Encoding.UTF8.GetBytes(Error(HttpStatusCode.NotFound, "No file " + context.Request.Url.AbsolutePath).Item2.ToString()), "application/json; charset=utf-8");
+        }
+
+        private void Reply(HttpListenerContext context, HttpStatusCode status, byte[] bytes, string contentType)
+        {
+            Log?.Invoke($"{context.Request.HttpMethod} {context.Request.Url.AbsolutePath} -> {(int)status}");
             try
             {
-                var bytes = Encoding.UTF8.GetBytes(reply?.ToString(Formatting.None) ?? "null");
                 context.Response.StatusCode = (int)status;
-                context.Response.ContentType = "application/json; charset=utf-8";
+                context.Response.ContentType = contentType;
                 context.Response.ContentLength64 = bytes.Length;
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 context.Response.Close();
@@ -286,9 +309,11 @@ namespace DataHubStandIn
 
         private (HttpStatusCode, JToken) Query(string controller, List<string> rest, JObject request)
         {
-            // Numbers and GUIDs in the path are ids; the other segments name the method.
-            var ids = rest.Where(IsId).ToList();
-            var names = rest.Where(s => !IsId(s)).ToList();
+            // Numbers and GUIDs in the path are ids; the other segments name the method. A number before the
+            // method is its version when records are written under it (Solvency/2/RatingAggCompany).
+            var version = rest.Count > 1 && IsId(rest[0]) && FindRecords(controller, rest.Where((s, i) => i == 0 || !IsId(s)).ToList()).File != null;
+            var ids = rest.Where((s, i) => IsId(s) && !(version && i == 0)).ToList();
+            var names = rest.Where((s, i) => !IsId(s) || version && i == 0).ToList();
             var (file, one) = FindRecords(controller, names);
             if (file == null && names.Count > 1)
             {
@@ -327,14 +352,22 @@ namespace DataHubStandIn
                 .ToList();
             var columns = (Get(request, "fields") ?? Get(expression, "columns")) as JArray;
 
-            if (one)
-                return matched.Count == 0
-                    ? Error(HttpStatusCode.NotFound, $"No record of {controller}/{string.Join("/", names)} matches the request")
-                    : (HttpStatusCode.OK, Project(matched[0], columns));
-
             var pageSize = (int?)Get(request, "pageSize") ?? 0;
+            var pageNum = Math.Max((int?)Get(request, "pageNum") ?? 1, 1);
+            if (one)
+            {
+                if (matched.Count == 0)
+                    return Error(HttpStatusCode.NotFound, $"No record of {controller}/{string.Join("/", names)} matches the request");
+                // A paged request for one record that holds lists of records (such as a calendar's rows) pages those lists.
+                var reply = Project(matched[0], columns);
+                if (pageSize > 0 && reply is JObject wrapper)
+                    foreach (var list in wrapper.Properties().Where(p => p.Value is JArray a && a.Count > 0 && a.All(i => i is JObject)).ToList())
+                        list.Value = new JArray(list.Value.Skip((pageNum - 1) * pageSize).Take(pageSize));
+                return (HttpStatusCode.OK, reply);
+            }
+
             var page = pageSize > 0
-                ? matched.Skip((Math.Max((int?)Get(request, "pageNum") ?? 1, 1) - 1) * pageSize).Take(pageSize)
+                ? matched.Skip((pageNum - 1) * pageSize).Take(pageSize)
                 : matched;
             return (HttpStatusCode.OK, new JArray(page.Select(r =>
             {
@@ -426,6 +459,17 @@ namespace DataHubStandIn
             var row = new JObject();
             foreach (var name in columns.Select(c => (string)c))
                 if (o.Property(name, StringComparison.OrdinalIgnoreCase) is JProperty p && row[p.Name] == null)
+                    row[p.Name] = p.Value.DeepClone();
+            // The fields of a record that holds a list of records (such as dataList) may name the fields of its items;
+            // the record then keeps its own values (such as a group's keys) beside the list.
+            foreach (var p in o.Properties().Where(p => row[p.Name] == null && p.Value is JArray a && a.Count > 0 && a.All(i => i is JObject)))
+            {
+                var items = p.Value.Select(i => Project(i, columns)).ToList();
+                if (items.Any(i => i.HasValues))
+                    row[p.Name] = new JArray(items);
+            }
+            if (o.Properties().Any(p => p.Value is JArray && row[p.Name] != null && !columns.Any(c => p.Name.Equals((string)c, StringComparison.OrdinalIgnoreCase))))
+                foreach (var p in o.Properties().Where(p => row[p.Name] == null && p.Value is JValue))
                     row[p.Name] = p.Value.DeepClone();
             return row;
         }

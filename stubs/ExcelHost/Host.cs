@@ -38,6 +38,16 @@ namespace ExcelHost
         private Host(string addinPath)
         {
             var path = Path.GetFullPath(addinPath);
+            // Windows gives Excel's process a system code page. Under Mono the code-page provider that the add-in
+            // registers (CodePagesEncodingProvider) fails to read it, so the host answers it first.
+            System.Text.Encoding.RegisterProvider(new SystemCodePage());
+            // Excel's setup lists it among the installed programs, where the add-in finds its version when the
+            // process is not EXCEL.EXE.
+            using (var excel = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Excel"))
+            {
+                excel.SetValue("DisplayName", "Microsoft Excel");
+                excel.SetValue("DisplayVersion", "16.0");
+            }
             ExcelDnaUtil.Application = Excel = new Application();
             AddinAssembly = SameFolder(Path.GetDirectoryName(path), AppDomain.CurrentDomain.BaseDirectory)
                 ? Assembly.Load(AssemblyName.GetAssemblyName(path))
@@ -237,6 +247,23 @@ namespace ExcelHost
             }
         }
 
+        /// <summary>
+        /// Right-clicks cells of the active sheet and clicks the context menu's item of that caption: the macro it names
+        /// (OnAction) runs. Without a caption, only the captions of the menu's visible items are returned.
+        /// </summary>
+        public IList<string> ContextMenu(string address, string caption = null)
+        {
+            var menu = Excel.Range(address).RightClick();
+            var items = menu?.Controls.Where(c => c.Visible).ToList() ?? new List<NetOffice.OfficeApi.CommandBarControl>();
+            if (caption != null)
+            {
+                var item = items.FirstOrDefault(c => c.Caption == caption) ?? throw new InvalidOperationException($"The context menu has no '{caption}'.");
+                Invoke(() => { ExcelRegistration.Commands[item.OnAction].Invoke(); return null; });
+                Pump();
+            }
+            return items.Select(c => c.Caption).ToList();
+        }
+
         #endregion
 
         #region COM classes
@@ -254,11 +281,19 @@ namespace ExcelHost
         /// <summary>Calls a method or reads a property by name, as a macro calls a COM object (late bound).</summary>
         public object CallMethod(object target, string method, params object[] args)
         {
+            var all = args;
             var methods = new[] { target.GetType() }.Concat(target.GetType().GetInterfaces()).SelectMany(t => t.GetMethods())
-                .Where(m => (m.Name.Equals(method, StringComparison.OrdinalIgnoreCase) || m.Name.Equals("get_" + method, StringComparison.OrdinalIgnoreCase))
-                            && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
+                .Where(m => m.Name.Equals(method, StringComparison.OrdinalIgnoreCase) || m.Name.Equals("get_" + method, StringComparison.OrdinalIgnoreCase));
             foreach (var m in methods)
             {
+                // A ParamArray takes the remaining arguments, none included.
+                var ps = m.GetParameters();
+                args = ps.Length > 0 && ps[ps.Length - 1].IsDefined(typeof(ParamArrayAttribute)) && all.Length >= ps.Length - 1
+                       && !(all.Length == ps.Length && all[ps.Length - 1] is Array)
+                    ? all.Take(ps.Length - 1).Concat(new object[] { all.Skip(ps.Length - 1).ToArray() }).ToArray()
+                    : all;
+                if (ps.Length < args.Length || !ps.Skip(args.Length).All(p => p.IsOptional))
+                    continue;
                 object[] values;
                 try
                 {
@@ -483,6 +518,14 @@ namespace ExcelHost
                 throw;
             }
         }
+    }
+
+    /// <summary>The system's code page (0) as the process's default encoding.</summary>
+    internal class SystemCodePage : System.Text.EncodingProvider
+    {
+        public override System.Text.Encoding GetEncoding(int codepage) => codepage == 0 ? System.Text.Encoding.Default : null;
+
+        public override System.Text.Encoding GetEncoding(string name) => null;
     }
 
     /// <summary>The ribbon control Office hands to a callback; its context is Excel's active window.</summary>

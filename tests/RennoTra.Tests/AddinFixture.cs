@@ -21,10 +21,16 @@
 //       }
 //   }
 // WriteRecords: records of an endpoint "Controller/Method" (one = true: the endpoint answers one record).
-// GrantPrivilege: a subscription privilege; the add-in reads them when it logs on or refreshes subscriptions.
+// GrantPrivilege: a subscription privilege, e.g. "POST /Info/ExchangeTree" (a command's ribbon button stays disabled
+// without the privileges of its DataHub methods); the add-in then re-reads them as the ribbon's "update subscriptions" does.
+// SubmitForm: the settings form of a type that a command opened: fill sets what the user types or picks (its controls by
+// name: form.Controls.Find(name, true)), then its OK (or the button press picks) is pressed once enabled (as after a background load of codes).
+// A modal form: RunCommand returns once it is shown, and SubmitForm confirms it and waits for the command's call to end.
+// OnFormThread: a form shown from a background thread while the Excel thread waits (Task.Run the command).
 // Call / RunCommand / CallCom / Sheet / OnExcelThread: a worksheet function, a ribbon command, a COM class's
 // method, the active sheet's filled cells (address -> value), anything else on the Excel thread (Host, Excel).
 // Requests: the stand-in's request log ("POST /v2/Archive/CurrencyRate -> 200").
+// Messages: the message boxes shown ("Информация: text"); each is answered with its first button (OK, Yes) at once.
 // A command that takes a cache builds CacheFactory, which first reads Moex/derivatives-uderlying-assets: write those records.
 // Every test that touches the add-in belongs to this collection: the add-in's registration and container are static.
 using System;
@@ -36,6 +42,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Windows.Forms;
 using DataHubStandIn;
 using ExcelHost;
 using Newtonsoft.Json.Linq;
@@ -49,6 +56,8 @@ namespace RennoTra.Tests
 
         private readonly BlockingCollection<Action> _excelQueue = new BlockingCollection<Action>();
         private readonly Thread _excelThread;
+        private (ManualResetEventSlim Shown, HashSet<Form> Open) _running = (new ManualResetEventSlim(), new HashSet<Form>());
+        private Action _modalCall;
 
         public AddinFixture()
         {
@@ -70,6 +79,27 @@ namespace RennoTra.Tests
 
             _excelThread = new Thread(() =>
             {
+                // A modal form runs its own message loop on the Excel thread: from it this timer serves the queue, and lets
+                // the call that opened the form return (RunCommand returns, SubmitForm confirms the form).
+                // The calls are posted to the loop rather than run in the tick, so that the timer ticks on in the forms they open.
+                var modalTimer = new System.Windows.Forms.Timer { Interval = 50 };
+                var loop = new Control();
+                _ = loop.Handle;
+                var answered = new HashSet<Form>();
+                modalTimer.Tick += (s, e) =>
+                {
+                    // A message box (RennoTra.UI.MessageBox, Mono's MessageBoxForm) is answered with its first button (OK, Yes).
+                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().Name == "MessageBoxForm" && answered.Add(f)).ToList())
+                    {
+                        Messages.Enqueue(box.Text + ": " + box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                        ((Button[])box.GetType().GetField("buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box))[0].PerformClick();
+                    }
+                    if (Application.OpenForms.Cast<Form>().Any(f => f.Modal && f.Visible && !_running.Open.Contains(f) && !answered.Contains(f)))
+                        _running.Shown.Set();
+                    while (_excelQueue.TryTake(out var queued))
+                        loop.BeginInvoke(queued);
+                };
+                modalTimer.Start();
                 foreach (var action in _excelQueue.GetConsumingEnumerable())
                     action();
             }) { IsBackground = true, Name = "Excel" };
@@ -84,9 +114,57 @@ namespace RennoTra.Tests
 
         public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
 
+        /// <summary>The message boxes shown, as "caption: text", each answered with its first button (OK, Yes).</summary>
+        public ConcurrentQueue<string> Messages { get; } = new ConcurrentQueue<string>();
+
         public void WriteRecords(string endpoint, bool one, params object[] records) => Server.WriteRecords(endpoint, records, one);
 
-        public void GrantPrivilege(string code) => Server.GrantPrivilege(code);
+        public void GrantPrivilege(params string[] codes)
+        {
+            foreach (var code in codes)
+                Server.GrantPrivilege(code);
+            OnExcelThread(() => Host.AddinAssembly.GetType("RennoTra.Ribbon.MenuFactory", true).GetMethod("GetAllObjects").Invoke(null, new object[] { true }));
+        }
+
+        public TForm SubmitForm<TForm>(Action<TForm> fill = null, Func<TForm, Button> press = null) where TForm : Form
+        {
+            var submitted = OnExcelThread(() =>
+        {
+            TForm form = null;
+            if (!Host.WaitUntil(() => (form = Application.OpenForms.OfType<TForm>().LastOrDefault(f => f.Visible)) != null, Host.Timeout))
+                throw new InvalidOperationException($"No {typeof(TForm).Name} is open.");
+            fill?.Invoke(form);
+            IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(ch => new[] { ch }.Concat(All(ch)));
+            var ok = press?.Invoke(form) ?? form.AcceptButton as Button ?? All(form).OfType<Button>().First(b => b.Text.Trim() == "OK" || b.Text.Trim() == "ОК");
+            if (!Host.WaitUntil(() => ok.Enabled && ok.Visible, Host.Timeout))
+                throw new InvalidOperationException($"The OK button of {typeof(TForm).Name} stays disabled.");
+            ok.PerformClick();
+            Host.Pump();
+            return form;
+        });
+            // The call that opened a modal form ends once the form is confirmed.
+            var modalCall = _modalCall;
+            _modalCall = null;
+            modalCall?.Invoke();
+            return submitted;
+        }
+
+        /// <summary>
+        /// A form that a command shows from a background thread while the Excel thread waits for it (start the command
+        /// with Task.Run(() => RunCommand(…))): waits until it is shown, then runs act on the form's own thread.
+        /// </summary>
+        public void OnFormThread<TForm>(Action<TForm> act) where TForm : Form
+        {
+            TForm form = null;
+            bool Shown()
+            {
+                try { return (form = Application.OpenForms.Cast<Form>().ToList().OfType<TForm>().LastOrDefault(f => f.Visible)) != null; }
+                catch (InvalidOperationException) { return false; }
+            }
+            if (!SpinWait.SpinUntil(Shown, Host.Timeout))
+                throw new InvalidOperationException($"No {typeof(TForm).Name} is open.");
+            form.Invoke(new Action(() => act(form)));
+        }
 
         public object Call(string function, params object[] args) => OnExcelThread(() => Host.Call(function, args));
 
@@ -108,19 +186,34 @@ namespace RennoTra.Tests
                 return call();
             var result = default(T);
             Exception error = null;
-            using (var done = new ManualResetEventSlim())
+            ManualResetEventSlim done = new ManualResetEventSlim(), shown = new ManualResetEventSlim();
+            _excelQueue.Add(() =>
             {
-                _excelQueue.Add(() =>
+                var outer = _running;
+                _running = (shown, new HashSet<Form>(Application.OpenForms.Cast<Form>()));
+                try { result = call(); }
+                catch (Exception e) { error = e; }
+                finally { _running = outer; done.Set(); }
+            });
+            var timeout = Host?.Timeout ?? TimeSpan.FromMinutes(2);
+            void Finish()
+            {
+                if (!done.Wait(timeout))
                 {
-                    try { result = call(); }
-                    catch (Exception e) { error = e; }
-                    finally { done.Set(); }
-                });
-                if (!done.Wait(Host?.Timeout ?? TimeSpan.FromMinutes(2)))
+                    // Leave no form open behind a failed call, so the Excel thread comes back for the next tests.
+                    foreach (var form in Application.OpenForms.Cast<Form>().ToArray())
+                        form.BeginInvoke(new Action(form.Close));
+                    done.Wait(TimeSpan.FromSeconds(10));
                     throw new TimeoutException("The Excel thread is still busy (a modal form?).");
+                }
+                if (error != null)
+                    ExceptionDispatchInfo.Capture(error).Throw();
             }
-            if (error != null)
-                ExceptionDispatchInfo.Capture(error).Throw();
+            // A call that opened a modal form returns with it open; SubmitForm ends it.
+            if (WaitHandle.WaitAny(new[] { done.WaitHandle, shown.WaitHandle }, timeout) == 1 && !done.IsSet)
+                _modalCall = Finish;
+            else
+                Finish();
             return result;
         }
 

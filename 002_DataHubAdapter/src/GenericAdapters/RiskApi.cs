@@ -131,7 +131,7 @@ namespace DataHubAdapter.GenericAdapters
         /// </summary>
         public Task<IQueryResult<IEnumerable<BankBaselClassFieldsEx>>> GetBankBaselClassAsync(IEnumerable<long> fininstIds, System.DateTime dateFrom, System.DateTime dateTo, string filter) =>
             AllPagesFetcher.FetchAsync(fininstIds.PrepareBatch(20, batch => new BankBaselClassRequest { FininstIds = batch, DateFrom = dateFrom, DateTo = dateTo, Filter = filter, pageSize = 100 }),
-                            request => AllPagesFetcher.FetchAllPages(request, page => Client.Post<IEnumerable<BankBaselClassFieldsEx>>(nameof(BankBaselClassFieldsEx).Replace("FieldsEx", ""), DefaultToken, request))).ValueOrFail();
+                            request => AllPagesFetcher.FetchAllPages(request, page => Client.Post<IEnumerable<BankBaselClassFieldsEx>>(nameof(BankBaselClassFieldsEx).Replace("FieldsEx", ""), DefaultToken, page))).ValueOrFail();
 
         /// <summary>
         /// Same batching of 20 as above, with a page size of 300. creditQuality is sent as its
@@ -139,7 +139,7 @@ namespace DataHubAdapter.GenericAdapters
         /// </summary>
         public Task<IQueryResult<IEnumerable<CorpInvestClassFieldsEx>>> CorpInvestClassAsync(IEnumerable<long> fininstIds, System.DateTime date, System.DateTime? actualDate, CreditQuality creditQuality = CreditQuality.withoutFunding, bool isConsider214FZ = true) =>
             AllPagesFetcher.FetchAsync(fininstIds.PrepareBatch(20, batch => new CorpInvestClassRequest { FininstIds = batch, Date = date, ActualDate = actualDate, CreditQuality = (int)creditQuality, IsConsider214FZ = isConsider214FZ, pageSize = 300 }),
-                            request => AllPagesFetcher.FetchAllPages(request, page => Client.Post<IEnumerable<CorpInvestClassFieldsEx>>(nameof(CorpInvestClassFieldsEx).Replace("FieldsEx", ""), DefaultToken, request))).ValueOrFail();
+                            request => AllPagesFetcher.FetchAllPages(request, page => Client.Post<IEnumerable<CorpInvestClassFieldsEx>>(nameof(CorpInvestClassFieldsEx).Replace("FieldsEx", ""), DefaultToken, page))).ValueOrFail();
 
         /// <summary>
         /// Goes straight to the client with no cache and no batching. nameof(RuleHLA) makes the

@@ -14,8 +14,9 @@ namespace RennoTra.Commands
     /// </summary>
     internal static class EfirCommands
     {
-        private const string INSTRUMENTS_DATA_SOURCE = "ReferenceParams";
-        private const string COMPANIES_DATA_SOURCE = "Companies";
+        // The tables' bindings are saved under their commands' full names.
+        private static readonly string INSTRUMENTS_DATA_SOURCE = typeof(SearchHandler.ReferenceParams).FullName;
+        private static readonly string COMPANIES_DATA_SOURCE = typeof(SearchHandler.Companies).FullName;
 
         public static void CopyAsString()
         {

@@ -1751,7 +1751,7 @@ namespace RennoTra.ElrolorApiSupport
                 return null;
 
             var req = new PfiParamsRequestEx {isin = isin, date = calcDate, moexPriceType = moexPriceType};
-            var pfiParams = _riskApi.PfiParamsAsync(req).Result.ValueOrNull(Logger, "GetPfiParams");
+            var pfiParams = Task.Run(() => _riskApi.PfiParamsAsync(req)).Result.ValueOrNull(Logger, "GetPfiParams");
             if(pfiParams != null && !pfiParams.Error.IsNone())
             {
                 Logger.Error($"Ошибка при получении параметров ПФИ '{isin}': {pfiParams.Error}");

@@ -62,9 +62,8 @@ namespace RennoTra.EfirFunctions
                 Description = "Флаг превышения лимита вложений. Если true, то считать, что превышен лимит вложений. Необязательный. По умолчанию false.")]
             object isExceededInvestLimit)
         {
-            // Arguments are passed in a different order from the method signature: creditQuality
-            // comes after isSecuredDebt here. The parser is assumed to bind by this order, so
-            // reordering either list changes which value fills which request property.
+            // Arguments are bound to the method's parameters by position, so they follow the
+            // signature's order.
             var callInfo = PrepareCall(System.Reflection.MethodBase.GetCurrentMethod(), 
                 codes,
                 date,
@@ -78,10 +77,10 @@ namespace RennoTra.EfirFunctions
                 hasRisk647p,
                 non2732uDepos,
                 notDerecognizedSecurities,
+                creditQuality,
                 hasDefault,
                 isBlocked,
                 isSecuredDebt,
-                creditQuality,
                 isExceededInvestLimit);
 
             if (callInfo.HasError)

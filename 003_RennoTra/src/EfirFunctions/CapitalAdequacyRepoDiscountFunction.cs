@@ -62,9 +62,8 @@ namespace RennoTra.EfirFunctions
                 return InvalidInstrumentIdError(callInfo, request.TypedId.ToString(), "Isin");
 
             // Dates before the switch date go through the older classification-rule lookup; later
-            // dates call the repo-discount service directly. The literal is parsed with the
-            // current culture, so it relies on a day-first date format.
-            if (request.Date < DateTime.Parse("18.08.2025"))
+            // dates call the repo-discount service directly.
+            if (request.Date < new DateTime(2025, 8, 18))
             {
                 // Funding, guarantee, open-date and edition are passed as null so the inner
                 // function applies its own defaults; the edition argument is not forwarded at all.

@@ -32,10 +32,9 @@ namespace RennoTra.EfirFunctions
 
             return ReturnCall(prepared, () => 
             {
-                // Captions are always taken in Russian; the parsed lang argument does not change
-                // them here.
+                // Captions are taken in the language of the lang argument.
                 return _resourceFieldsProvider.GetFields<CompanyColumnGroup>().GetColumns()
-                    .Select(x => _mapper.Map<CommonColumns>(x).GetCaption(Models.Language.Russian))
+                    .Select(x => _mapper.Map<CommonColumns>(x).GetCaption(prepared.ArgValue<Models.Language>(nameof(lang))))
                     .ToArray();
             });
 

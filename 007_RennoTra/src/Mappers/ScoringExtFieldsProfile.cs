@@ -28,6 +28,7 @@ namespace RennoTra.Mappers
                     opt.MapFrom(src => balanceProps.ObjArrayToValues(src.Forecasts).To2DArray()))
                 .ForMember(dst => dst.forecastsCoef, opt =>
                     opt.MapFrom(src => coefProps.ObjArrayToValues(src.Forecasts).To2DArray()));
+            CreateMap<ScoringFields, ScoringIFields>();
         }
     }
 

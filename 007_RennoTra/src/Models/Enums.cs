@@ -347,7 +347,7 @@ namespace RennoTra.Models
 
         NoUpdatesFound = NoUpdates,
         NothingToUpdate = NoUpdates,
-        Success = UpdatedSuccesfully,
+        Success = DounloadedSuccesfully,
         DownloadSuccess = DounloadedSuccesfully,
         Error = Failed,
         ProcessStartError = Failed,

@@ -1,5 +1,5 @@
 using System;
-using System.ComponentModel;
+using Common;
 
 namespace RennoTra.Models
 {
@@ -8,46 +8,46 @@ namespace RennoTra.Models
     /// </summary>
     public class FondMarketRatesTable : Efir.DataHub.Models.Models.IFields
     {
-        [Description("Код инструмента")]
+        [ExcelColumn("Код инструмента")]
         public string Code { get; set; }
 
-        [Description("Дата")]
+        [ExcelColumn("Дата")]
         public DateTime? Date { get; set; }
 
-        [Description("Номер диапазона")]
+        [ExcelColumn("Номер диапазона")]
         public int? Range { get; set; }
 
-        [Description("Расчетная цена")]
+        [ExcelColumn("Расчетная цена")]
         public decimal? SettlPrice { get; set; }
 
-        [Description("Ставка риска на понижение")]
+        [ExcelColumn("Ставка риска на понижение")]
         public decimal? RateDown { get; set; }
 
-        [Description("Ставка риска на повышение")]
+        [ExcelColumn("Ставка риска на повышение")]
         public decimal? RateUp { get; set; }
 
-        [Description("Нижняя граница диапазона")]
+        [ExcelColumn("Нижняя граница диапазона")]
         public decimal? SPlowbound { get; set; }
 
-        [Description("Верхняя граница диапазона")]
+        [ExcelColumn("Верхняя граница диапазона")]
         public decimal? SPupbound { get; set; }
 
-        [Description("Принимается в обеспечение")]
+        [ExcelColumn("Принимается в обеспечение")]
         public bool? IsCollateral { get; set; }
 
-        [Description("Запрет коротких продаж")]
+        [ExcelColumn("Запрет коротких продаж")]
         public string BanShortSale { get; set; }
 
-        [Description("Клиринговая организация")]
+        [ExcelColumn("Клиринговая организация")]
         public string NameKO { get; set; }
 
-        [Description("Клиринговая организация, принимающая в обеспечение")]
+        [ExcelColumn("Клиринговая организация, принимающая в обеспечение")]
         public string CollateralNameKO { get; set; }
 
-        [Description("Ставка за перенос денежных средств")]
+        [ExcelColumn("Ставка за перенос денежных средств")]
         public decimal? PnltyRateMon { get; set; }
 
-        [Description("Ставка за перенос ценных бумаг")]
+        [ExcelColumn("Ставка за перенос ценных бумаг")]
         public decimal? PnltyRateSec { get; set; }
     }
 }

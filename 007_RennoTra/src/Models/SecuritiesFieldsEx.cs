@@ -25,8 +25,9 @@ namespace RennoTra.Models
 
         public long GetPrimaryId()
         {
-            // A null fintoolid maps to key 0, and the secondary id reuses it.
-            return fintoolid ?? 0;
+            // The cache's primary id field and the stored table's key: id_iss. A null id_iss maps
+            // to key 0, and the secondary id reuses it.
+            return id_iss ?? 0;
         }
 
         public string GetPrimaryName()

@@ -66,7 +66,7 @@ namespace RennoTra.Models
         /// <summary>
         /// Non-nullable pair is lifted to the nullable form so the same rule applies.
         /// </summary>
-        public static void EnsureValidPeriod(this (DateTime dateFrom, DateTime dateTo) dateFromTo) => EnsureValidPeriod((dateFromTo.dateFrom, dateFromTo.dateTo));
+        public static void EnsureValidPeriod(this (DateTime dateFrom, DateTime dateTo) dateFromTo) => EnsureValidPeriod(((DateTime?)dateFromTo.dateFrom, (DateTime?)dateFromTo.dateTo));
 
 
         /// <summary>

@@ -154,9 +154,10 @@ namespace RennoTra.Caches
         public void Reset()
         {
             // Clearing _saveDate also lifts the 60-minute throttle in StartUpdate, so the next
-            // call reloads at once.
+            // call reloads at once, from the service rather than from data kept before the reset.
             _updated = false;
             _saveDate = null;
+            SavingData = null;
         }
 
         /// <summary>
@@ -236,9 +237,9 @@ namespace RennoTra.Caches
             {
                 Thread.Sleep(100);
             }
-            // This returns only the data still held in memory, never the repository. It returns
-            // empty once SaveData has cleared SavingData.
-            return SavingData?.Value?.Cast<object>() ?? Enumerable.Empty<object>();
+            // The data still held in memory, else what SaveData has stored in the repository
+            // before clearing SavingData.
+            return SavingData?.Value?.Cast<object>() ?? _repository.GetData().Cast<object>();
         }
 
         public IEnumerable<object[]> GetKeyValues()

@@ -356,7 +356,7 @@ namespace RennoTra.Caches
             {
                 var askCode = correctedCode ?? inCode;
                 return GetPrimaryKeys(askCode, usePartialPrimaryKeys)
-                            .Select(v => (inCode, (askCode, _cache.GetValueOrDefault(v.Id), v.Ids?.Select(i => _cache.GetValueOrDefault(i, GetByPrimaryId(i))))));
+                            .Select(v => (inCode, (v.Code, _cache.GetValueOrDefault(v.Id), v.Ids?.Select(i => _cache.GetValueOrDefault(i, GetByPrimaryId(i))))));
             }
         }
 

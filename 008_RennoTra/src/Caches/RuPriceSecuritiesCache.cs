@@ -23,9 +23,9 @@ namespace RennoTra.Caches
         private static readonly CacheIdField[] _idFields = new[]
         {
             new CacheIdField("fintoolid", true, false, null),
-            new CacheIdField("isincode", false, false, new IsinValidator(), "isin"),
+            new CacheIdField("isincode", false, false, new IsinValidator(), queryName: "isin"),
             new CacheIdField("regcode", false, false, null),
-            new CacheIdField("nrdcode", false, false, null, "nrd_code"),
+            new CacheIdField("nrdcode", false, false, null, queryName: "nrd_code"),
             new CacheIdField("id_iss", true, false, new IdValidator()),
         };
 

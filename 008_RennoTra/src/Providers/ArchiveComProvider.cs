@@ -215,7 +215,7 @@ namespace RennoTra.Providers
             DateTime date, string priceType = DEFAULT_PRICETYPE, bool isCloseRegister = false,
             bool isPercent = false, bool ignoreAccruedInt = false, int depth = DEFAULT_DEPTH)
         {
-            var (found, _) = _fintoolCache.FindItems(codes);
+            var found = _fintoolCache.FindItems(codes).Item1.Untyped();
             var values = await codes.Distinct().FetchAsync(async code =>
             {
                 found.TryGetValue(code, out var fintool);

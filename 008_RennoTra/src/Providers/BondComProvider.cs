@@ -146,7 +146,8 @@ namespace RennoTra.Providers
 
             SettingsValidator.EnsureValidPeriod((beginDate, endDate));
 
-            var holidays = (await _workingDaysProvider.GetHolidays(beginDate, endDate)).ToList();
+            // As the calendar's points: the ends of the holidays (GetPeriod).
+            var holidays = (await _workingDaysProvider.GetHolidays(beginDate, endDate)).Select(d => d.Date.AddDays(1).AddSeconds(-1)).ToList();
             var calendar = GetPeriod(beginDate, endDate);
 
             // The first date must be queried even when it is a holiday, because days with no curve

@@ -112,11 +112,12 @@ namespace RennoTra.Providers
                 throw new ArgumentException("Некорректные периоды: " + string.Join(", ", unknownPeriods), nameof(periods));
 
             var dateTo = (date ?? DateTime.Today).Date;
-            var (found, _) = _finToolCache.FindItems(instrumentsCodes);
+            // The instrument of each code, null when the cache does not know it.
+            var fintools = _finToolCache.FillTypes(instrumentsCodes).Select(v => v.Entity).ToArray();
             var rows = new List<MarketActivityRow>();
-            foreach (var code in instrumentsCodes)
+            foreach (var (code, fintool) in instrumentsCodes.Zip(fintools, (c, f) => (c, f)))
             {
-                if (!found.TryGetValue(code, out var fintool))
+                if (fintool == null)
                 {
                     rows.Add(new MarketActivityRow { Code = code.Id, Periods = Enumerable.Empty<MarketActivityRowPeriod>() });
                     continue;

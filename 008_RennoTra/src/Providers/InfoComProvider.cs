@@ -1470,6 +1470,8 @@ namespace RennoTra.Providers
 				.ValueOrThrow();
 
 			var byFintoolId = fintools.ToDistinctDictionary(v => v.fintoolid, v => v);
+			// The venue's name from the exchange tree; without the tree the listings keep it empty.
+			var exchanges = (await _infoApi.ExchangeTreeAsync()).Value?.ToDistinctDictionary(v => v.id, v => v.fullname_rus);
 			return listings
 				.ForEach(v =>
 				{
@@ -1478,6 +1480,7 @@ namespace RennoTra.Providers
 						v.isin = fintool.isincode;
 						v.nickName = fintool.nickname;
 					}
+					v.exchangeName = exchanges?.GetValueOrDefault(v.id_exchange_tree);
 				})
 				.UpdateRequestedCodes(_fintoolCache, codes, found);
 		}

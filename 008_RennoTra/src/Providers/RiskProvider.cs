@@ -31,7 +31,7 @@ namespace RennoTra.Providers
         /// </summary>
         private static readonly IEnumerable<String> _acceptableFields = typeof(VarDataResponseExt)
             .GetPropertyNames()
-            .Where(p => p != "Error");
+            .Where(p => p != "ERROR");
 
         private readonly IAddInLogger _log;
         private readonly IRiskApi _riskApi;

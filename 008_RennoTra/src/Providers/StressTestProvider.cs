@@ -104,7 +104,7 @@ public class StressTestProvider : IStressTestProvider
         var yields = (await _efirYieldsProvider.GetYieldsAsync(distinctIds, date)).ToDictionary(
             v => v.GetTypedId(), new TypedIdComparer());
         var fintoolTypes = (await _riskGroupParamsProvider.GetRiskParamsAsync(distinctIds, date,
-            new[] { "FinToolType" }, true, marketRiskEdition: edition)).Item1.ToDictionary(v => v.Id,
+            new[] { "FinToolType" }, true, marketRiskEdition: edition)).Item1.ToDictionary(v => v.GetTypedId(),
             new TypedIdComparer());
 
         var currencies = (await _nominalCurrencyProvider.GetNominalCurrenciesAsync(distinctIds, date, edition));

@@ -21,5 +21,15 @@ namespace RennoTra.Forms
             var owner = MessageBox.GetOwner();
             return (owner == null ? ShowDialog() : ShowDialog(owner)) == DialogResult.OK;
         }
+
+        /// <summary>
+        /// Проверка формы (AddinSystem.TestForm): загружает настройки в форму и возвращает то, что форма сохранила бы
+        /// по OK; в тестовом режиме форма не показывается.
+        /// </summary>
+        public object GetSettings(object settings, bool testMode)
+        {
+            TestMode = testMode;
+            return ((dynamic)this).SetAndGetSettings((dynamic)settings);
+        }
     }
 }

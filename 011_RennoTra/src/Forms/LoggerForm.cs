@@ -48,8 +48,12 @@ namespace RennoTra.Forms
             _list.Items.AddRange(LogConsole.AllRecords.Select(ToItem).ToArray());
             if (LogConsole.Instance != null)
             {
-                LogConsole.Instance.OnMessage += AddRecord;
-                LogConsole.Instance.OnTrimMessage += TrimRecord;
+                // New records are added once the form is shown, so that they reach its list on its own thread.
+                Load += (s, e) =>
+                {
+                    LogConsole.Instance.OnMessage += AddRecord;
+                    LogConsole.Instance.OnTrimMessage += TrimRecord;
+                };
                 FormClosed += (s, e) =>
                 {
                     LogConsole.Instance.OnMessage -= AddRecord;
@@ -64,9 +68,10 @@ namespace RennoTra.Forms
 
         public void ShowForm(int excelHwnd) => ShowOverExcel(excelHwnd);
 
-        private void AddRecord(ConsoleRecord record) => _list.InvokeExt(list => list.Items.Add(ToItem(record)).EnsureVisible());
+        // Records come from any thread; the list takes them on its own without making the writer wait.
+        private void AddRecord(ConsoleRecord record) => _list.BeginInvoke((Action)(() => _list.Items.Add(ToItem(record)).EnsureVisible()));
 
-        private void TrimRecord() => _list.InvokeExt(list => { if (list.Items.Count > 0) list.Items.RemoveAt(0); });
+        private void TrimRecord() => _list.BeginInvoke((Action)(() => { if (_list.Items.Count > 0) _list.Items.RemoveAt(0); }));
 
         private static ListViewItem ToItem(ConsoleRecord record)
             => new ListViewItem(new[] { record.Time.ToString("dd.MM.yyyy HH:mm:ss"), record.LevelName, record.Message });

@@ -239,7 +239,14 @@ public class ObjectRefEdit : UserControl, IWorksheet, ISettingsControl<IObjectsA
     public bool HasItems => _codes.HasAny();
 
     public object GetValue() => CodesValueAddress;
-    public void SetValue(object value) => CodesValueAddress = value as ValueAddress<TypedId[]>;
+    public void SetValue(object value)
+    {
+        // A settings tab of UniversalNonmodalForm hands over the whole settings object.
+        if (value is IObjectsAddressSettings settings)
+            Settings = settings;
+        else
+            CodesValueAddress = value as ValueAddress<TypedId[]>;
+    }
 
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

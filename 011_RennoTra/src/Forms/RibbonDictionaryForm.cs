@@ -114,7 +114,7 @@ namespace RennoTra.Forms
         public void InitForm(RibbonMenu settings, object worksheet)
         {
             _worksheet = (Worksheet)worksheet;
-            Show(new NativeWindowWrapper(((_Worksheet)(_Worksheet)_worksheet).Application.Hwnd));
+            ShowOverExcel(((_Worksheet)(_Worksheet)_worksheet).Application.Hwnd);
             timerTextBox1.Focus();
             RefreshViewInBackground(needsSet: true);
         }

@@ -262,7 +262,12 @@ namespace RennoTra.Forms
                 // Settings implementing several listed interfaces get one tab for each of them.
                 if (t.IsAssignableFrom(_commandSettings.GetType()))
                 {
-                    AddSettingsTab(t, func());
+                    var ctl = func();
+                    // Codes that a ControlTab property already edits get no second editor: bound to the same
+                    // settings, it would overwrite them with its own list when the form is confirmed.
+                    if (ctl is ObjectRefEdit && _valueControls.Any(v => v.propertyInfo != null && v.valueControl is ObjectRefEdit))
+                        continue;
+                    AddSettingsTab(t, ctl);
                 }
             }
         }
@@ -296,6 +301,9 @@ namespace RennoTra.Forms
                 Text = caption,
                 Tag = type
             };
+            // The control is on the form before it gets the settings: an ObjectRefEdit resolves its cache through the form.
+            tabPage.Controls.Add(ctl);
+            tabControl1.Controls.Add(tabPage);
             if (typeof(IValueControl).IsAssignableFrom(ctl.GetType()))
             {
                 var valueControl = (IValueControl)ctl;
@@ -305,8 +313,6 @@ namespace RennoTra.Forms
                 _valueControls.Add((valueControl: valueControl, validator: default(Type), labelControl: (Control)tabPage, propertyInfo: default(PropertyInfo), required: default(RequiredAttribute)));
             }
             ctl.ApplyDefaults(type.Name);
-            tabPage.Controls.Add(ctl);
-            tabControl1.Controls.Add(tabPage);
         }
         private void AddGeneralTab()
         {

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using RennoTra.Models;
+using RennoTra.UI;
+using RennoTra.UI.MethodExecutionConfigForm;
 
 namespace RennoTra.Forms
 {
@@ -22,9 +24,12 @@ namespace RennoTra.Forms
         public new void InitForm(ICommandSettings settings, object worksheet)
         {
             _settings = (T)settings;
-            FieldsType = FieldsType ?? (settings as IFieldsSettings)?.CommandTypes.DependentCommand?.BaseType?.GetGenericArguments().FirstOrDefault();
+            FieldsType = FieldsType ?? FieldsOf((settings as IFieldsSettings)?.CommandTypes.DependentCommand?.BaseType);
             base.InitForm(settings, worksheet);
         }
+
+        /// <summary>The fields type of a fields command: the argument of its first generic base (BaseFieldsCommand&lt;X&gt;).</summary>
+        private static Type FieldsOf(Type type) => type == null || type.IsGenericType ? type?.GetGenericArguments().FirstOrDefault() : FieldsOf(type.BaseType);
 
         bool INonModalForm<T>.CheckSettings(T settings) => settings != null;
 
@@ -56,6 +61,18 @@ namespace RennoTra.Forms
     public class RatingActionsSettingsForm : UniversalSettingsForm<RatingActionsSettings>, IRatingActionsSettingsForm
     {
         public RatingActionsSettingsForm(IEfirContainer requirements) : base(requirements) { }
+
+        /// <summary>
+        /// "Действия для" (a plain enum, which the general tab shows but does not edit): actions for all objects,
+        /// unless the settings give it.
+        /// </summary>
+        public new void InitForm(ICommandSettings settings, object worksheet)
+        {
+            var ratingActions = (RatingActionsSettings)settings;
+            if (ratingActions.RatingObjType == RatingObjType.Unset)
+                ratingActions.RatingObjType = RatingObjType.All;
+            base.InitForm(settings, worksheet);
+        }
     }
 
     public class MultiHistorySettingsFormEx : UniversalSettingsForm<MultiHistorySettings>, IMultiHistorySettingsFormEx
@@ -75,6 +92,25 @@ namespace RennoTra.Forms
         public Action ShowFieldsDictionary { get => FieldsCommand; set => FieldsCommand = value; }
 
         public MSFOReportType ReportType => ((INonModalForm<MSFOReportSettings>)this).GetSettings()?.ReportType ?? default;
+
+        /// <summary>
+        /// "Тип отчета" is a plain enum, which the general tab shows but does not edit: a list of the types takes its
+        /// place, and the chosen type goes straight into the settings (the fields dictionary opens by it).
+        /// </summary>
+        public new void InitForm(ICommandSettings settings, object worksheet)
+        {
+            base.InitForm(settings, worksheet);
+            var msfo = (MSFOReportSettings)settings;
+            var label = Controls.Find(nameof(MSFOReportSettings.ReportType), true).Single();
+            var table = (System.Windows.Forms.TableLayoutPanel)label.Parent;
+            var cell = table.GetPositionFromControl(label);
+            var combo = new System.Windows.Forms.ComboBox { DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList }.ApplyDefaults(label.Name);
+            combo.FillCombo<MSFOReportType>((type, _) => type);
+            combo.SelectedItem = msfo.ReportType;
+            combo.SelectedIndexChanged += (s, a) => msfo.ReportType = (MSFOReportType)combo.SelectedItem;
+            table.Controls.Remove(label);
+            table.Controls.Add(combo, cell.Column, cell.Row);
+        }
     }
 
     public class MsfoReportsListSettingsForm : UniversalSettingsForm<MsfoReportsListSettings>, IMsfoReportsListSettingsForm
@@ -90,5 +126,25 @@ namespace RennoTra.Forms
     public class MarketActivitySettingsForm : UniversalSettingsForm<MarketActivitySettings>, IMarketActivitySettingsForm
     {
         public MarketActivitySettingsForm(IEfirContainer requirements) : base(requirements) { }
+
+        /// <summary>
+        /// Отчет строится по всем площадкам и периодам конфигурации отчета, которые не заданы в настройках; период
+        /// отсчитывается от даты отчета на каждой площадке своим числом календарных дней.
+        /// </summary>
+        public new void InitForm(ICommandSettings settings, object worksheet)
+        {
+            var marketActivity = (MarketActivitySettings)settings;
+            var config = EfirContainer.Resolve<Providers.IResourceFieldsProvider>().GetObject<MarketActivityReportConfig>();
+            marketActivity.SelectedSites ??= config.TradingSites.Select(v => v.Id).ToArray();
+            marketActivity.SelectedPeriods ??= config.Periods.Select(v => v.Id).ToArray();
+            if (marketActivity.CalendarDays == null)
+            {
+                marketActivity.CalendarDays = new int[config.TradingSites.Length, config.Periods.Length];
+                for (var site = 0; site < config.TradingSites.Length; site++)
+                    for (var period = 0; period < config.Periods.Length; period++)
+                        marketActivity.CalendarDays[site, period] = config.Periods[period].Days;
+            }
+            base.InitForm(settings, worksheet);
+        }
     }
 }

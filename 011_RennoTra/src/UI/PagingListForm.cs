@@ -39,7 +39,8 @@ namespace RennoTra.UI
         public void ShowForm(int excelHwnd)
         {
             ParentHwnd = excelHwnd;
-            Show(new NativeWindowWrapper(excelHwnd));
+            // Excel's window as the owner, none without one (as BaseForm.ShowOverExcel).
+            Show(MessageBox.GetOwner(excelHwnd));
 
             ResizeAll();
         }

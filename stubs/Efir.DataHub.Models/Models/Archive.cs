@@ -11,6 +11,14 @@ namespace Efir.DataHub.Models.Models.Archive
         public int? duration_n { get; set; }
         public int? convexity { get; set; }
         public decimal? yield_last { get; set; }
+        public decimal? yield_agg { get; set; }
+        public decimal? yield_ask { get; set; }
+        public decimal? yield_bid { get; set; }
+        public decimal? yield_high { get; set; }
+        public decimal? yield_low { get; set; }
+        public decimal? yield_mid { get; set; }
+        public decimal? yield_open { get; set; }
+        public decimal? yield_wa { get; set; }
     }
 
     public class CurrencyRateHistoryFields : IFields

@@ -104,6 +104,7 @@ namespace Efir.DataHub.Models.Models.Bond
     public class CashFlowCalendarFields : IFields
     {
         public long FintoolId { get; set; }
+        public DateTime? EventDate { get; set; }
     }
 
     public class ClassificationEnum
@@ -143,8 +144,8 @@ namespace Efir.DataHub.Models.Models.Bond
     public class DateOptionsResponse
     {
         public string Error { get; set; }
-        public int? AccruedInterest { get; set; }
-        public int? CurrentFacevalue { get; set; }
+        public decimal? AccruedInterest { get; set; }
+        public decimal? CurrentFacevalue { get; set; }
         public int? ListingLevel { get; set; }
     }
 
@@ -220,6 +221,7 @@ namespace Efir.DataHub.Models.Models.Bond
         public DateTime? beg_order { get; set; }
         public DateTime? end_offer_date { get; set; }
         public DateTime? offer_date { get; set; }
+        public DateTime? rate_date { get; set; }
     }
 
     public class ProgramsFields : IFields

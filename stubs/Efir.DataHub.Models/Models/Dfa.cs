@@ -49,6 +49,8 @@ namespace Efir.DataHub.Models.Models.Dfa
 
     public class EmitentsFields : IFields
     {
+        public long? Fininstid { get; set; }
+        public string ShortNameRus { get; set; }
     }
 
     public class FintoolCodesFields : IFields

@@ -29,6 +29,11 @@ namespace Efir.DataHub.Models.Models.Dictionary
     {
         public string shortname_rus { get; set; }
         public long? country_id { get; set; }
+        public long? code_rus { get; set; }
+        public string code_eng { get; set; }
+        public string code2_eng { get; set; }
+        public long? gov_fininst_id { get; set; }
+        public string currency_code { get; set; }
     }
 
     public class EmitentCategoryFields : IFields

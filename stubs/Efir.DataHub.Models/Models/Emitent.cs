@@ -15,6 +15,10 @@ namespace Efir.DataHub.Models.Models.Emitent
 
     public class CompaniesFields : IFields
     {
+        // EmitentCompanies writes every member as a column; no caller names one, so these are the company keys the other models use.
+        public long? fininstid { get; set; }
+        public string inn { get; set; }
+        public string shortname_rus { get; set; }
     }
 
     public class CompanyGroupChainLinkBase
@@ -92,6 +96,8 @@ namespace Efir.DataHub.Models.Models.Emitent
     public class MsfoBankReportListFields : IFields
     {
         public long fininstId { get; set; }
+        public DateTime period_date { get; set; }
+        public string period_name { get; set; }
     }
 
     public class MsfoExtendedReportFields : IFields
@@ -105,6 +111,8 @@ namespace Efir.DataHub.Models.Models.Emitent
     public class MsfoExtendedReportListFields : IFields
     {
         public long fininstId { get; set; }
+        public DateTime period_date { get; set; }
+        public string period_name { get; set; }
     }
 
     public class MsfoReportFields : IFields
@@ -197,6 +205,8 @@ namespace Efir.DataHub.Models.Models.Emitent
 
     public class ScoringExtFieldsFields : IFields
     {
+        public string name { get; set; }
+        public string description { get; set; }
     }
 
     public class ScoringExtForecast

@@ -33,6 +33,7 @@ namespace Efir.DataHub.Models.Models.Indicator
         public string indicatortype { get; set; }
         public string indicatorkind { get; set; }
         public long? fintoolid { get; set; }
+        public long? id_iss { get; set; }
         public string enickname { get; set; }
         public string faceftname { get; set; }
         public string country { get; set; }

@@ -42,8 +42,11 @@ namespace Efir.DataHub.Models.Models.Info
 
     public class ClassificationFields : IFields
     {
-        public string fullname_rus { get; set; }
         public string fintooltype { get; set; }
+        public string securitytype { get; set; }
+        public string securitykind { get; set; }
+        public string fullname_rus { get; set; }
+        public int? count { get; set; }
     }
 
     public class CountryClassificationFields : IFields
@@ -67,11 +70,26 @@ namespace Efir.DataHub.Models.Models.Info
         public short? not_okv { get; set; }
         public DateTime? end_date { get; set; }
         public string code { get; set; }
+        public long? countryid { get; set; }
     }
 
     public class EmitentsCacheFields : IFields
     {
         public string country { get; set; }
+        public string fullname_rus { get; set; }
+        public string code { get; set; }
+        public string okpo { get; set; }
+        public string ogrn { get; set; }
+        public string inn { get; set; }
+        public long? fininstid { get; set; }
+        public string sector { get; set; }
+        public short? country_oksm { get; set; }
+        public string country_name_rus { get; set; }
+        public string country_name_eng { get; set; }
+        public string region_name { get; set; }
+        public string lei_code { get; set; }
+        public string swift { get; set; }
+        public string company_type_short_name { get; set; }
     }
 
     public class EnumValuesFields : IFields
@@ -183,6 +201,7 @@ namespace Efir.DataHub.Models.Models.Info
         public string nrd_code { get; set; }
         public long? fintoolId { get; set; }
         public int? exch { get; set; }
+        public string visible { get; set; }
     }
 
     public class IssueAndMarketInfoField
@@ -270,6 +289,9 @@ namespace Efir.DataHub.Models.Models.Info
     {
         public long? fintoolid { get; set; }
         public bool is_main { get; set; }
+        public DateTime? period_date { get; set; }
+        public DateTime? registry_cutoff_date { get; set; }
+        public DateTime? last_purchasing_date { get; set; }
     }
 
     public class TypeTreeFields : IFields

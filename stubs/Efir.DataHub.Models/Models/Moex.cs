@@ -62,6 +62,7 @@ namespace Efir.DataHub.Models.Models.Moex
         public int? ba_currency { get; set; }
         public int? ba_trade_currency { get; set; }
         public string secid { get; set; }
+        public string secid_full { get; set; }
         public int? counter { get; set; }
         public string short_name { get; set; }
         public string cfi_name { get; set; }
@@ -195,6 +196,7 @@ namespace Efir.DataHub.Models.Models.Moex
         public string secid { get; set; }
         public DateTime? end_option_exp { get; set; }
         public long id_options { get; set; }
+        public string secid_full { get; set; }
         public string underlying_symbol { get; set; }
         public string option_type { get; set; }
         public DateTime? start_option_exp { get; set; }
@@ -217,6 +219,9 @@ namespace Efir.DataHub.Models.Models.Moex
         public string cfi_name { get; set; }
         public long? fintoolid { get; set; }
         public string secid { get; set; }
+        public string isin { get; set; }
+        public string reg_code { get; set; }
+        public string short_name { get; set; }
     }
 
     public class SecurityGroupsResponse

@@ -49,6 +49,7 @@ namespace Efir.DataHub.Models.Models.RUPrice
         public string shortname_rus { get; set; }
         public string isin { get; set; }
         public string nrd_code { get; set; }
+        public string regcode { get; set; }
         public long? fintoolid { get; set; }
         public int? version { get; set; }
     }

@@ -44,6 +44,9 @@ namespace Efir.DataHub.Models.Models.Rating
     public class AggregationListFields : IFields
     {
         public long? id_rating { get; set; }
+        public long? id_scale { get; set; }
+        public string code_name { get; set; }
+        public string aggregation_type { get; set; }
     }
 
     public class AggregationScaleMappingFields : IFields
@@ -54,6 +57,9 @@ namespace Efir.DataHub.Models.Models.Rating
 
     public class AggregationScaleRatioFields : IFields
     {
+        public int? ru_level { get; set; }
+        public int? big3_level { get; set; }
+        public int final_level { get; set; }
     }
 
     public class CompanyAggIdType
@@ -78,6 +84,14 @@ namespace Efir.DataHub.Models.Models.Rating
         public DateTime? last_dt { get; set; }
         public string code { get; set; }
         public string code_type { get; set; }
+        public string agg_l5 { get; set; }
+        public decimal? agg_n5 { get; set; }
+        public string agg_l10 { get; set; }
+        public decimal? agg_n10 { get; set; }
+        public string agg_l12 { get; set; }
+        public decimal? agg_n12 { get; set; }
+        public string agg_l26 { get; set; }
+        public decimal? agg_n26 { get; set; }
     }
 
     public class CompanyRatingsAggV2Response
@@ -92,6 +106,9 @@ namespace Efir.DataHub.Models.Models.Rating
         public DateTime? date_award { get; set; }
         public string code_name { get; set; }
         public int hid { get; set; }
+        public string value { get; set; }
+        public string forecast { get; set; }
+        public string change { get; set; }
     }
 
     public class CompanyRatingsHistFields : IFields

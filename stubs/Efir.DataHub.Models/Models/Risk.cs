@@ -16,6 +16,7 @@ namespace Efir.DataHub.Models.Models.Risk
     public class BankBaselClassFields : IFields
     {
         public long fininstid { get; set; }
+        public int? counter { get; set; }
     }
 
     public class CARule
@@ -50,6 +51,7 @@ namespace Efir.DataHub.Models.Models.Risk
     public class CorpInvestClassFields : IFields
     {
         public long fininstid { get; set; }
+        public int? counter { get; set; }
     }
 
     public class CouponYieldResponse

@@ -63,6 +63,9 @@ namespace ExcelDna.Registration
                 args[i] = ExcelRegistration.Convert(i < arguments.Length ? arguments[i] : ExcelMissing.Value, parameters[i].Type);
             var saved = XlCall.Caller;
             XlCall.Caller = caller as ExcelReference ?? (caller is NetOffice.ExcelApi.Range r ? Host.Reference(r) : null);
+            // Excel calls a function from its calculation, where no form's synchronization context is current.
+            var context = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             try
             {
                 return (_compiled ?? (_compiled = FunctionLambda.Compile())).DynamicInvoke(args);
@@ -74,6 +77,7 @@ namespace ExcelDna.Registration
             finally
             {
                 XlCall.Caller = saved;
+                System.Threading.SynchronizationContext.SetSynchronizationContext(context);
             }
         }
     }

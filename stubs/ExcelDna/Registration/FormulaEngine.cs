@@ -1,6 +1,6 @@
 // Part of the Excel-DNA stand-in: calculates the formulas of the in-memory Excel that call
-// registered worksheet functions, e.g. =EFIR.FUNC("X", A1, 2, TRUE, OTHER(B2:C3)). Excel's own
-// functions and operators are not rebuilt: a formula of another form gives #NAME?.
+// registered worksheet functions, e.g. =EFIR.FUNC("X", A1, 2, TRUE, OTHER(B2:C3)), and Excel's SUM.
+// Excel's other functions and operators are not rebuilt: a formula of another form gives #NAME?.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,6 +27,10 @@ namespace ExcelDna.Registration
         private static object Eval(string text, Range cell)
         {
             var m = Call.Match(text);
+            // Excel's SUM, which the totals of the add-in's templates use (recalculated by their macros).
+            if (m.Success && m.Groups[1].Value.Equals("SUM", StringComparison.OrdinalIgnoreCase))
+                return Split(m.Groups[2].Value).Select(arg => Argument(arg.Trim(), cell, false))
+                    .SelectMany(v => v is object[,] a ? a.Cast<object>() : new[] { v }).OfType<double>().Sum();
             if (!m.Success || !ExcelRegistration.Functions.TryGetValue(m.Groups[1].Value, out var f)) return ExcelError.ExcelErrorName;
             var args = Split(m.Groups[2].Value).Select((arg, i) =>
             {

@@ -32,6 +32,7 @@ namespace NetOffice.ExcelApi
         public object StatusBar = false;
         public XlCalculation Calculation = XlCalculation.xlCalculationAutomatic;
         public readonly CommandBars Bars = new CommandBars();
+        public readonly List<(string Macro, object[] Args)> Macros = new List<(string Macro, object[] Args)>();
         public Window Window;
         public Application_NewWorkbookEventHandler NewWorkbook;
         public Application_WorkbookOpenEventHandler WorkbookOpen;
@@ -164,8 +165,20 @@ namespace NetOffice.ExcelApi
             foreach (var s in D.Books.SelectMany(b => b.Sheets)) s.Calculate();
         }
 
-        /// <summary>Runs a macro. The in-memory Excel holds no VBA, so there is none to run.</summary>
-        public object Run(object macro, params object[] args) => throw new COMException($"Cannot run the macro '{macro}'. The macro may not be available in this workbook.");
+        /// <summary>
+        /// Runs a macro. The in-memory Excel has no VBA engine: a Sub of that name in a module of the active workbook
+        /// is only recorded in Macros with its arguments; any other name fails as in Excel.
+        /// </summary>
+        public object Run(object macro, params object[] args)
+        {
+            if (ActiveWorkbook?.VBProject.VBComponents.Any(c => c.CodeModule.Find("Sub " + macro + "(", 0, 0, 0, 0)) != true)
+                throw new COMException($"Cannot run the macro '{macro}'. The macro may not be available in this workbook.");
+            D.Macros.Add((macro.ToString(), args));
+            return null;
+        }
+
+        /// <summary>The macros run (Run), with their arguments.</summary>
+        public IList<(string Macro, object[] Args)> Macros => D.Macros;
 
         /// <summary>Asks for a file name to save to; returns false when the user cancels.</summary>
         public object GetSaveAsFilename(object initialFilename = null, object fileFilter = null, object filterIndex = null, object title = null, object buttonText = null)

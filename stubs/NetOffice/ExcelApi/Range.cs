@@ -44,7 +44,11 @@ namespace NetOffice.ExcelApi
 
         internal Range(SheetData s, Rect q, RangeKind kind = RangeKind.Cells) : this(s, new[] { q }, kind) { }
 
-        internal Range(SheetData s, Rect[] rects, RangeKind kind = RangeKind.Cells) { S = s; Rects = rects; Kind = kind; }
+        internal Range(SheetData s, Rect[] rects, RangeKind kind = RangeKind.Cells)
+        {
+            S = s; Rects = rects; Kind = kind;
+            s?.Ranges.Add(new WeakReference<Range>(this));
+        }
 
         public Range(COMObject comProxy) : this(null, comProxy) { }
 
@@ -80,8 +84,12 @@ namespace NetOffice.ExcelApi
         {
             get
             {
+                // An address ("91:92", "A1") names cells relative to this range, as Rows("91:92") in Excel.
+                if (rowIndex is string address && !address.All(char.IsDigit) && (columnIndex == null || columnIndex == Type.Missing)) return Range(address);
                 var i = Convert.ToInt32(rowIndex);
-                if (columnIndex != null && columnIndex != Type.Missing) return At(Q.R1 + i - 1, Q.C1 + Convert.ToInt32(columnIndex) - 1);
+                // The column goes by its number or, as in Excel, its letters ("A").
+                if (columnIndex != null && columnIndex != Type.Missing)
+                    return At(Q.R1 + i - 1, Q.C1 + (columnIndex is string letters && !letters.All(char.IsDigit) ? A1.ColIndex(letters) : Convert.ToInt32(columnIndex)) - 1);
                 switch (Kind)
                 {
                     case RangeKind.Rows: return new Range(S, new Rect(Q.R1 + i - 1, Q.C1, Q.R1 + i - 1, Q.C2));
@@ -213,6 +221,9 @@ namespace NetOffice.ExcelApi
                 return;
             }
             cell.Formula = null;
+            // A formula that is a number is the number, as when it is typed.
+            if (formula && v is string t && double.TryParse(t, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var number))
+                v = number;
             cell.Value = Normalize(v);
         }
 
@@ -528,6 +539,19 @@ namespace NetOffice.ExcelApi
             return true;
         }
 
+        /// <summary>
+        /// The host's part (no NetOffice member): the user right-clicks these cells. A click outside the selection selects
+        /// them; BeforeRightClick is raised, and the context menu Excel then shows is returned ("List Range Popup" in a
+        /// table, else "Cell"), null when a handler cancels it.
+        /// </summary>
+        public OfficeApi.CommandBar RightClick()
+        {
+            if (!(App.Selection is Range sel && sel.S == S && sel.IntersectWith(this) != null)) Select();
+            var cancel = false;
+            if (App.EnableEvents) App.SheetBeforeRightClick?.Invoke(S.W, this, ref cancel);
+            return cancel ? null : App.Bars[ListObject == null ? "Cell" : "List Range Popup"];
+        }
+
         /// <summary>Whether the object has a property or method of that name.</summary>
         public bool EntityIsAvailable(string name) => GetType().GetMember(name).Length > 0;
     }
@@ -537,7 +561,10 @@ namespace NetOffice.ExcelApi
         private readonly List<Range> _areas;
         internal Areas(List<Range> areas) { _areas = areas; }
         public int Count => _areas.Count;
+        [System.Runtime.CompilerServices.IndexerName("Area")]
         public Range this[int index] => _areas[index - 1];
+        /// <summary>The area of the number (from 1), as a late-bound call names the indexer.</summary>
+        public Range Item(int index) => this[index];
         public IEnumerator<Range> GetEnumerator() => _areas.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

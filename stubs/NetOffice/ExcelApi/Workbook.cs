@@ -111,7 +111,8 @@ namespace NetOffice.ExcelApi
             var open = _app.Books.FirstOrDefault(x => x.Name.Equals(System.IO.Path.GetFileName(filename), StringComparison.OrdinalIgnoreCase));
             if (open != null) { _app.Activate(open); return open.W; }
             NPOI.SS.UserModel.IWorkbook source;
-            using (var stream = File.OpenRead(filename)) source = NPOI.SS.UserModel.WorkbookFactory.Create(stream);
+            // All: the whole workbook, whatever import option an earlier NPOI reader in the process left set.
+            using (var stream = File.OpenRead(filename)) source = NPOI.SS.UserModel.WorkbookFactory.Create(stream, NPOI.SS.UserModel.ImportOption.All);
             var b = NewBook(System.IO.Path.GetFileName(filename));
             b.Path = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(filename));
             for (var i = 0; i < source.NumberOfSheets; i++)

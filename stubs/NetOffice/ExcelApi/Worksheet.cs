@@ -40,6 +40,9 @@ namespace NetOffice.ExcelApi
         public readonly Dictionary<int, int> OutlineLevels = new Dictionary<int, int>();
         public AutoFilter Filter;
 
+        /// <summary>The ranges handed out on this sheet: as in Excel, they move with their cells when rows or columns are inserted or deleted.</summary>
+        public readonly List<WeakReference<Range>> Ranges = new List<WeakReference<Range>>();
+
         public Cell Cell(int r, int c)
         {
             if (!Cells.TryGetValue((r, c), out var cell)) Cells[(r, c)] = cell = new Cell();
@@ -66,6 +69,15 @@ namespace NetOffice.ExcelApi
                 var (r, c) = rows ? (kv.Key.R + by, kv.Key.C) : (kv.Key.R, kv.Key.C + by);
                 if ((rows ? kv.Key.R : kv.Key.C) >= at - Math.Min(by, 0)) Cells[(r, c)] = kv.Value;
             }
+            Ranges.RemoveAll(w => !w.TryGetTarget(out _));
+            foreach (var w in Ranges)
+                if (w.TryGetTarget(out var range))
+                    for (var i = 0; i < range.Rects.Length; i++)
+                    {
+                        var q = range.Rects[i];
+                        if ((rows ? q.C1 : q.R1) >= from && (rows ? q.C2 : q.R2) <= to && (rows ? q.R1 : q.C1) >= at - Math.Min(by, 0))
+                            range.Rects[i] = rows ? new Rect(q.R1 + by, q.C1, q.R2 + by, q.C2) : new Rect(q.R1, q.C1 + by, q.R2, q.C2 + by);
+                    }
             foreach (var t in Tables.ToList())
             {
                 var q = t.Rect;

@@ -16,7 +16,7 @@ using System;
 
 namespace RennoTra.Commands.SearchHandler
 {
-    class TradingInstruments : BaseUniversalFormCommand<TradingInstrumentsSettings, TradingInstrumentsFieldsCmd>, IPagingCommand
+    class TradingInstruments : BaseUniversalFormCommand<TradingInstrumentsSettings, TradingInstrumentsFields>, IPagingCommand
     {
         private readonly IAddInLogger _log;
         private readonly IInfoApi _api;

@@ -77,6 +77,8 @@ namespace RennoTra.Commands.UpdatesCenter
             catch (Exception ex)
             {
                 _logger.Error($"Ошибка при подготовке обновления: {ex.Message}");
+                // An updater that failed to start is not scheduled.
+                UpdaterProcess = null;
                 return UpdateResult.ProcessStartError;
             }
         }

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Autofac;
 using Common;
+using Common.RowExtensions;
 using DataHubAdapter;
 using RennoTra.Common;
 using RennoTra.Models;
@@ -130,7 +131,7 @@ namespace RennoTra.EfirFunctions.Rating
                         (v as CompanyRatingsAggFields).code = v.RequestedCode;
                         (v as CompanyRatingsAggFields).code_type = v.RequestedType;
                     });
-                    return result;
+                    return result.GetValuesArray(listFields);
                 });
         }
 

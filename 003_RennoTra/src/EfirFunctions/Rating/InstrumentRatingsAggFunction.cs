@@ -258,7 +258,7 @@ namespace RennoTra.EfirFunctions.Rating
                          select new CompaniesTableRow
                          {
                              // If no rating matches the chosen company, Company is null here, and
-                             // CreateHeaderRow dereferences it.
+                             // the row gets an empty name.
                              Company = ratings.FirstOrDefault(),
                              Ratings = ratings.SelectMany(r => r.agg_scales)
                          })
@@ -295,7 +295,7 @@ namespace RennoTra.EfirFunctions.Rating
 
             internal static List<string> CreateHeaderRow(CompaniesTableRow row)
             {
-                return new List<string>() { row.Company.company_name };
+                return new List<string>() { row.Company?.company_name };
             }
 
             IEnumerable<object> CreateRatings(CompaniesTableRow row)

@@ -24,7 +24,8 @@ namespace RennoTra.UI.MethodExecutionConfigForm
         public static T ApplyDefaults<T>(this T control, string name = null) where T: Control
         {
             control.Dock = DockStyle.Fill;
-            control.Name = name;
+            // Mono keeps a null Name, and its TableLayoutPanel looks a control up by name while adding it.
+            control.Name = name ?? string.Empty;
             ((Control)control).Margin = new Padding();
 
             if (control is ISplittedControl splitControl)

@@ -9,7 +9,9 @@ namespace Efir.DataHub.Models.Requests.V2.Info
 {
     public enum ClassificationCodesUsage
     {
-        GraphIssuersCategory = 5,
+        // Company categories (CompanyCategoryValues) are read through the issuers' branch of
+        // InfoComProvider.GetCategoriesAsync, which takes Emitents: the same usage.
+        GraphIssuersCategory = Emitents,
         CountryClassification = 6,
         Countries = 3,
         Emitents = 2,

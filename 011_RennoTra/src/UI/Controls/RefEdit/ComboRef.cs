@@ -91,9 +91,17 @@ namespace RennoTra.UI.Controls.RefEdit
             var selected = GetEditorValue();
             _comboBox.Items.Clear();
             if (AddNull)
-                _comboBox.Items.Add(new GenericComboRefItem { Text = NullText });
+                _comboBox.Items.Add(new NullItem { Text = NullText });
             _comboBox.Items.AddRange(items);
             SetEditorValue(selected);
+        }
+
+        /// <summary>
+        /// The empty first record shows NullText, an empty text included (Mono's combo box cannot show a null text).
+        /// </summary>
+        private class NullItem : GenericComboRefItem
+        {
+            public override string ToString() => Text ?? string.Empty;
         }
 
         private IComboRefItem FindItem(string text) => _comboBox.Items.Cast<IComboRefItem>()
