@@ -187,7 +187,8 @@ namespace NetOffice.ExcelApi
                 return dlg.ShowDialog() == DialogResult.OK ? (object)dlg.FileName : false;
         }
 
-        /// <summary>Asks for files to open: a name, or with multiSelect a 1-based array of names; false when the user cancels.</summary>
+        /// <summary>Asks for files to open: a name, or with multiSelect an array of names; false when the user cancels.
+        /// Excel's array is 1-based, but Mono aborts when LINQ casts such an object[*], so this one starts at 0.</summary>
         public object GetOpenFilename(object fileFilter = null, object filterIndex = null, object title = null, object buttonText = null, object multiSelect = null)
         {
             var many = multiSelect as bool? == true;
@@ -195,9 +196,7 @@ namespace NetOffice.ExcelApi
             {
                 if (dlg.ShowDialog() != DialogResult.OK) return false;
                 if (!many) return dlg.FileName;
-                var names = Array.CreateInstance(typeof(object), new[] { dlg.FileNames.Length }, new[] { 1 });
-                for (var n = 0; n < dlg.FileNames.Length; n++) names.SetValue(dlg.FileNames[n], n + 1);
-                return names;
+                return dlg.FileNames.Cast<object>().ToArray();
             }
         }
 

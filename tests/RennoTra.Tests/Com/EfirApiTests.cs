@@ -261,6 +261,46 @@ namespace RennoTra.Tests.Com
             Assert.Equal((true, "ID,EventType,EventDate"), ((bool)chosen, args[1]));
         }
 
+        [Fact]
+        public void LoadCftFilesWritesTheChosenFilesPortfolio()
+        {
+            Seed(_addin);
+            _addin.WriteRecords("Dictionary/Currencies", false);
+            var file = System.IO.Path.Combine(_addin.Server.DataFolder, "cft.xlsx");
+            var source = new NPOI.XSSF.UserModel.XSSFWorkbook();
+            var page = source.CreateSheet("Портфель");
+            page.CreateRow(1).CreateCell(1).SetCellValue("10.01.2024");
+            foreach (var (row, code, quantity) in new[] { (3, Isin1, 5.0), (4, "XX0000000001", 7.0) })
+            {
+                page.CreateRow(row).CreateCell(0).SetCellValue(code);
+                page.GetRow(row).CreateCell(1).SetCellValue(quantity);
+            }
+            using (var fs = System.IO.File.Create(file))
+                source.Write(fs);
+            // Mono's file dialog opens in the folder it used last, or else on the desktop, which a fresh machine may not have.
+            System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
+            Book(new[] { "Портфель" }, ("Портфель", "A4", "old"), ("Портфель", "A6", "stale"));
+            var book = _addin.OnExcelThread(() => _addin.Host.Excel.ActiveWorkbook.Name);
+
+            // The file dialog is modal: the call returns once it is shown, and the import goes on once a file is chosen.
+            _addin.CallCom(Api, "LoadCftFiles", "Портфель", 4, "ПФИ", 5, "B2", "dd.MM.yyyy", "dd.MM.yyyy", "B3", false, false);
+            _addin.OnExcelThread(() =>
+            {
+                var dialog = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Last(f => f.Visible && f.Text == "Загрузка подасчётного портфеля в RennoTra");
+                Controls(dialog).OfType<System.Windows.Forms.ComboBox>().Single(c => c.GetType() == typeof(System.Windows.Forms.ComboBox) && c.DropDownStyle == System.Windows.Forms.ComboBoxStyle.DropDown).Text = file;
+                Controls(dialog).OfType<System.Windows.Forms.Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+            });
+            string Sheet(string name, string range) => _addin.OnExcelThread(() => string.Join("; ", ((Worksheet)_addin.Host.Excel.Workbooks[book].Worksheets[name]).Range(range)
+                .Cast<Range>().Where(c => c.Value != null).Select(c => c.AddressLocal(false, false) + "=" + Text(c.Value))));
+            // Watched from this thread: a call queued while the dialog's loop ends would wait for a loop that no longer runs.
+            System.Threading.SpinWait.SpinUntil(() => _addin.Host.Excel.Workbooks[book].Worksheets.Count > 1, 10000);
+            System.Threading.Thread.Sleep(1000);
+
+            // The known code replaces the template's rows; the unknown one is listed on the errors sheet.
+            Assert.Equal($"A4={Isin1}; B4=5", Sheet("Портфель", "A4:B6"));
+            Assert.Equal("A2=cft.xlsx; B2=Портфель; C2=XX0000000001; D2=Инструмент не найден", Sheet("Ошибки загрузки ЦФТ", "A2:D2"));
+        }
+
         private static IEnumerable<System.Windows.Forms.Control> Controls(System.Windows.Forms.Control c) =>
             c.Controls.Cast<System.Windows.Forms.Control>().SelectMany(ch => new[] { ch }.Concat(Controls(ch)));
 

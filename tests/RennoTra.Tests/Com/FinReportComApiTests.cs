@@ -69,5 +69,74 @@ namespace RennoTra.Tests.Com
                 Directory.Delete(dir);
             }
         }
+
+        [Fact]
+        public void ConvertCustomMsfoReportGivesOneXmlPerQuarterColumn()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "msfo-" + System.Guid.NewGuid().ToString("N") + ".xlsx");
+            var labels = new[] { "Cash and equivalents", "Short-term investments", "Inventories", "Receivables", "Total current assets", "Fixed assets", "Total assets",
+                "Accounts payable", "Short-term loans", "Total short-term liabilities", "Long-term loans", "Total liabilities", "Shareholders' equity", "Revenue",
+                "Interest expenses", "Management expenses", "Operating expenses", "Tax expenses", "Net income" };
+            Workbook(file, new[] { new object[] { "Информация о компании" }, new object[] { "ИНН", "7707083893" }, new object[] { "ОГРН", "1027700132195" },
+                new object[] { "Report data", "4Q23", "1Q24" }, new object[] { "Multiplier", 1000, 1000000 }, new object[] { "Currency", "RUB", "USD" } }
+                .Concat(labels.Select((label, i) => new object[] { label, i + 1, 10 * (i + 1) })).ToArray());
+            try
+            {
+                var result = _addin.CallCom(Api, "ConvertCustomMsfoReport", file);
+
+                Assert.Equal("7707083893|1027700132195|4|2023/7707083893|1027700132195|1|2024", Rows(result, "Inn", "Ogrn", "PeriodQuarter", "PeriodYear"));
+                var table = (RennoTra.Common.ITableResult)result;
+                Assert.Equal("<REVENUE>14</REVENUE>|<MONEY_UNIT>1000</MONEY_UNIT>|<REVENUE>140</REVENUE>|<MONEY_UNIT>1000000</MONEY_UNIT>", string.Join("|",
+                    new[] { 0, 1 }.SelectMany(i => new[] { "REVENUE", "MONEY_UNIT" }.Select(tag =>
+                        System.Text.RegularExpressions.Regex.Match((string)table.Rows.Item(i).Item("Xml"), $"<{tag}>[^<]*</{tag}>").Value))));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void ConvertCustomRsbuReportJoinsTheFourPagesOfTheFolder()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rsbu-" + System.Guid.NewGuid().ToString("N"))).FullName;
+            object[][] Page(string title, string column, string code, int value, bool company) => new[] { new object[] { title },
+                new object[] { "на 31 декабря 2023 г." }, new object[] { "Дата (число, месяц, год)", "31", "12", "2023" }, new object[] { "ИНН", Inn1 },
+                new object[] { "Организация", "Компания1" }, new object[] { "Единица измерения:", "в тыс. рублей" },
+                new object[] { "Наименование показателя", "Код", column + " 2023 г.", column + " 2022 г." }, new object[] { "Показатель " + code, code, value, value / 2 } }
+                .Where((row, i) => company || i == 0 || i > 5).ToArray();
+            Workbook(Path.Combine(dir, "1.xlsx"), Page("Бухгалтерский баланс", "На 31 декабря", "1110", 100, true));
+            Workbook(Path.Combine(dir, "2.xlsx"), Page("Форма 0710001 с.2", "На 31 декабря", "1310", 200, false));
+            Workbook(Path.Combine(dir, "3.xlsx"), Page("Отчет о финансовых результатах", "За", "2110", 300, true));
+            Workbook(Path.Combine(dir, "4.xlsx"), Page("Форма 0710002 с.2", "За", "2510", 400, false));
+            try
+            {
+                var table = (RennoTra.Common.ITableResult)_addin.CallCom(Api, "ConvertCustomRsbuReport", dir);
+
+                Assert.Equal(Inn1, Rows(table, "Inn"));
+                Assert.Equal("1110=100 1110=50 1310=200 1310=100 2110=300 2110=150 2510=400 2510=200", string.Join(" ", System.Text.RegularExpressions.Regex
+                    .Matches((string)table.Rows.Item(0).Item("Xml"), "Code=\"(\\d+)\"[^>]*>([^<]*)<").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1] + "=" + m.Groups[2])));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>An .xlsx of one sheet with the rows given: strings as text cells, other values as numbers.</summary>
+        private static void Workbook(string file, object[][] rows)
+        {
+            var wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+            var sheet = wb.CreateSheet("Report");
+            for (var r = 0; r < rows.Length; r++)
+            {
+                var row = sheet.CreateRow(r);
+                for (var c = 0; c < rows[r].Length; c++)
+                    if (rows[r][c] is string text) row.CreateCell(c).SetCellValue(text);
+                    else row.CreateCell(c).SetCellValue(System.Convert.ToDouble(rows[r][c]));
+            }
+            using (var fs = File.Create(file))
+                wb.Write(fs);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 using static RennoTra.Tests.Com.ComData;
 using static RennoTra.Tests.Com.ControllerData;
@@ -58,6 +59,21 @@ namespace RennoTra.Tests.Com
             Assert.Contains("некорректное количество: " + Isin1, Error(_addin.CallCom(Api, "GetNccMarketRisk", Date, new object[,] { { Isin1, 0.0 } })));
             Assert.Contains("только коды длиной 2 символа", Error(_addin.CallCom(Api, "GetFuturesList", Date, Date.AddMonths(3), List("SiH"))));
             Assert.Contains("dateTo должен быть больше или равен", Error(_addin.CallCom(Api, "DerivativeBaseAssets", Date, Date.AddDays(-1))));
+        }
+
+        [Fact]
+        public void DerivativeBaseAssetsAndPfiCodesFollowTheUnderlyingAssets()
+        {
+            // The records of ExchangeCommandsTests: the list is saved locally once read, so both tests see the same one in either order.
+            _addin.WriteRecords("Moex/derivatives-uderlying-assets", false,
+                new { bcontract_fintoolid = 11, basset_code = "Si", bcontract_ticker = "USD/RUB", fut_min_exp_date = "2024-03-15T00:00:00" },
+                new { bcontract_fintoolid = 12, basset_code = "BR", bcontract_ticker = "BRENT" });
+            _addin.CallCom("RennoTra.AddinSystem", "ClearCache", "Memory");
+
+            // An asset without dates is always kept; Si has only its first expiry, so no futures range covers the dates.
+            Assert.Equal("12|BR", Rows(_addin.CallCom(Api, "DerivativeBaseAssets", Date, Date), "bcontract_fintoolid", "basset_code"));
+            // The validator keeps the assets it read first; GM and SB are among the codes it always knows.
+            Assert.Equal(new object[] { 1, 2, 6, 9 }, new[] { "GMH5", "GMH5GMM5", "GM250000BA5", "SB250CM5" }.Select(code => _addin.CallCom(Api, "ValidatePfiCode", code)));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -151,6 +152,52 @@ namespace RennoTra.Tests.Help
             var request = JObject.Parse(_addin.Server.SupportPosts.Skip(sent).Single());
             Assert.Equal("Функция не считает", (string)request.Properties().First(p => p.Name.Equals("Body", StringComparison.OrdinalIgnoreCase)).Value);
             Assert.Contains("logs.zip", request.ToString());
+        }
+
+        [Fact]
+        public void HelpOpensTheDocumentationOfTheSettings()
+        {
+            var settings = (RennoTra.Models.AppSettings)RennoTra.EfirContainer.AppSettings;
+            var address = settings.DocumentationBaseUrl;
+            // Under Mono the address is run as a program (see Opened), so it must name a file, not end in '/'.
+            settings.DocumentationBaseUrl = address + "index.html";
+            try
+            {
+                Assert.Equal("https://docs.example/addin/index.html", Opened(settings.DocumentationBaseUrl, () => _addin.RunCommand("Help")));
+            }
+            finally
+            {
+                settings.DocumentationBaseUrl = address;
+            }
+        }
+
+        /// <summary>
+        /// Runs a job that opens an address with Process.Start and gives the address opened. Mono 6.8 first runs the address
+        /// itself as a program (looked up on PATH); when that fails it finds xdg-open but never runs it (its shell execute
+        /// keeps the first failure: "Cannot find the specified file"). So a script at the address's place in a folder of
+        /// the test, put first on PATH, is the opener, and records the path it was started by.
+        /// </summary>
+        internal static string Opened(string address, Action run)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "opener-" + Guid.NewGuid().ToString("N"));
+            var script = Path.Combine(folder, address);
+            var log = Path.Combine(folder, "opened.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(script));
+            File.WriteAllText(script, $"#!/bin/sh\necho \"$0\" > '{log}'\n");
+            Process.Start(new ProcessStartInfo("chmod", $"+x \"{script}\"") { UseShellExecute = false }).WaitForExit();
+            var path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+            try
+            {
+                run();
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => File.Exists(log) && File.ReadAllText(log).EndsWith("\n"), 10000));
+                return File.ReadAllText(log).Trim().Substring(folder.Length + 1);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Directory.Delete(folder, true);
+            }
         }
 
         private static Button Apply(Form form) => (Button)form.Controls.Find("btnOK", true)[0];

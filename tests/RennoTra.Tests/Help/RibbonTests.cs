@@ -113,6 +113,23 @@ namespace RennoTra.Tests.Help
         }
 
         [Fact]
+        public void TransitToBridazoOpensThePageOfTheSelectedInstrumentWithTheToken()
+        {
+            _addin.WriteRecords("BridaZo/SelectFintoolCache", false, new { fintoolid = 9401, isincode = "RU000A0TRN01", fintooltype = "Облигация", nickname = "Transit" });
+            var token = Uri.EscapeDataString(RennoTra.EfirAddin.Session.GetValidTokenAsync().Result);
+            _addin.NewSheet();
+
+            // The code is upper-cased before it is looked up; an unknown code opens the portal's start page.
+            foreach (var (code, page) in new[] { ("ru000a0trn01", "bonds/9401"), ("UNKNOWN1", "") })
+            {
+                var range = _addin.Column("B2", code);
+                _addin.OnExcelThread(() => range.Select());
+                var address = $"https://portal.example/{page}?token={token}";
+                Assert.Equal(address, HelpCommandsTests.Opened(address, () => _addin.RunCommand("TransitToBridazo")));
+            }
+        }
+
+        [Fact]
         public void TableButtonsAreDisabledOnASheetWithoutATable()
         {
             _addin.NewSheet();
