@@ -100,8 +100,15 @@ namespace RennoTra.Tests
                         loop.BeginInvoke(queued);
                 };
                 modalTimer.Start();
-                foreach (var action in _excelQueue.GetConsumingEnumerable())
-                    action();
+                // Between calls the thread handles its window messages as Excel's does, among them a call that a modal
+                // form's loop took from the queue just before it ended.
+                while (!_excelQueue.IsCompleted)
+                {
+                    if (_excelQueue.TryTake(out var action, 50))
+                        action();
+                    else
+                        Application.DoEvents();
+                }
             }) { IsBackground = true, Name = "Excel" };
             _excelThread.SetApartmentState(ApartmentState.STA);
             _excelThread.Start();
