@@ -70,6 +70,7 @@ namespace NetOffice.ExcelApi
                 if ((rows ? kv.Key.R : kv.Key.C) >= at - Math.Min(by, 0)) Cells[(r, c)] = kv.Value;
             }
             Ranges.RemoveAll(w => !w.TryGetTarget(out _));
+            Ranges.RemoveAll(w => !w.TryGetTarget(out _));
             foreach (var w in Ranges)
                 if (w.TryGetTarget(out var range))
                     for (var i = 0; i < range.Rects.Length; i++)

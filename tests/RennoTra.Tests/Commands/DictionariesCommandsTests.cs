@@ -439,11 +439,6 @@ namespace RennoTra.Tests.Commands
             return sheet;
         }
 
-        /// <summary>The filled cells of a row, left to right, as Excel shows them.</summary>
-        private static string Row(Dictionary<string, object> sheet, int row) => string.Join("|", sheet
-            .Select(c => (Match: Regex.Match(c.Key, @"^([A-Z]+)(\d+)$"), c.Value))
-            .Where(c => c.Match.Groups[2].Value == row.ToString())
-            .OrderBy(c => c.Match.Groups[1].Value.Length).ThenBy(c => c.Match.Groups[1].Value)
-            .Select(c => Host.Format(c.Value)));
+        private static string Row(Dictionary<string, object> sheet, int row) => Commands.Row(sheet, row);
     }
 }

@@ -397,7 +397,7 @@ namespace RennoTra.Tests.Commands
 
         private bool Idle() => !(bool)_addin.Host.AddinAssembly.GetType("RennoTra.EfirCommandMenu", true).GetProperty("HasRunningCommands").GetValue(null);
 
-        private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(ch => new[] { ch }.Concat(All(ch)));
+        private static IEnumerable<Control> All(Control c) => Commands.All(c);
 
         /// <summary>The filled cells of a row (of its first columns), left to right, as Excel shows them.</summary>
         private static string Row(Dictionary<string, object> sheet, int row, int columns = 30) => string.Join("|", sheet
