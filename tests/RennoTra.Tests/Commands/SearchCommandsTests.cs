@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using ExcelHost;
 using RefEditControl;
 using RennoTra.Forms;
 using Xunit;
@@ -399,11 +397,6 @@ namespace RennoTra.Tests.Commands
 
         private static IEnumerable<Control> All(Control c) => Commands.All(c);
 
-        /// <summary>The filled cells of a row (of its first columns), left to right, as Excel shows them.</summary>
-        private static string Row(Dictionary<string, object> sheet, int row, int columns = 30) => string.Join("|", sheet
-            .Select(c => (Match: Regex.Match(c.Key, @"^([A-Z]+)(\d+)$"), c.Value))
-            .Where(c => c.Match.Groups[2].Value == row.ToString() && c.Match.Groups[1].Value.Length == 1 && c.Match.Groups[1].Value[0] - 'A' < columns)
-            .OrderBy(c => c.Match.Groups[1].Value)
-            .Select(c => Host.Format(c.Value)));
+        private static string Row(Dictionary<string, object> sheet, int row, int columns = 26) => Commands.Row(sheet, row, columns);
     }
 }
