@@ -34,9 +34,9 @@ namespace RennoTra.Tests.Commands
         public void Dispose() => _addin.CallCom("RennoTra.AddinSystem", "ClearCache", "Memory");
 
         [Theory]
-        [InlineData("ClassesOfInstrumentsNpf", "A2", "Класс инструмента НПФ", "Нет данных...")]
-        [InlineData("ClassesOfInstrumentsSk", "A2", "Класс инструмента СК", "Нет данных...")]
-        [InlineData("RuBankClassifier", "A2", "Код|Описание типа ценных бумаг", "Нет данных...")]
+        [InlineData("ClassesOfInstrumentsNpf", "A20", "Класс инструмента НПФ", "Государственные ценные бумаги Российской Федерации")]
+        [InlineData("ClassesOfInstrumentsSk", "A18", "Класс инструмента СК", "Государственные ценные бумаги Российской Федерации")]
+        [InlineData("RuBankClassifier", "B18", "Код|Описание типа ценных бумаг", "1|Долговые ценные бумаги Российской Федерации")]
         [InlineData("EmissionDocsFieldsDictionary", "C12", "Код поля|Русское наименование|Английское имя", "nickname|Краткое наименование|Short name")]
         [InlineData("IndicatorConstituentsFieldsDictionary", "B8", "Код поля|Русское имя", "index_fintoolid|Идентификатор индекса")]
         [InlineData("IndicatorListFieldsDictionary", "B11", "Код поля|Русское имя", "fintoolid|Идентификатор индекса")]

@@ -78,14 +78,14 @@ namespace RennoTra.Tests.Commands
             Assert.Equal("2|ES____|1|Акции|0", Row(sheet, 3));
         }
 
-        /// <summary>The types come from the add-in's resource, which ships empty.</summary>
+        /// <summary>The types come from the add-in's resource.</summary>
         [Fact]
         public void ProfParticipantTypesWritesTheResourceTable()
         {
             var sheet = Run<Form>("ProfParticipantTypes", form: false);
 
             Assert.Equal("ID|Наименование", Row(sheet, 1));
-            Assert.Equal("Нет данных...", Row(sheet, 2));
+            Assert.Equal("1|Брокерская деятельность", Row(sheet, 2));
         }
 
         [Fact]
@@ -125,8 +125,10 @@ namespace RennoTra.Tests.Commands
                 new { companyid = 1, fininstid = 11, sampletime = "2024-02-10", typecompanyid = 1, license = "Л-1б" },
                 new { companyid = 2, fininstid = 12, sampletime = "2024-01-10", typecompanyid = 2, license = "Л-2" });
 
-            var sheet = Run<UniversalNonmodalForm>("ProfParticipants");
+            var types = new List<string>();
+            var sheet = Run<UniversalNonmodalForm>("ProfParticipants", f => types.AddRange(All(f).OfType<ComboBox>().SelectMany(c => c.Items.Cast<object>()).Select(i => i.ToString())));
 
+            Assert.Contains("Дилерская деятельность", types);
             Assert.Equal("companyid|fininstid|sampletime|typecompanyid|license", Row(sheet, 1));
             Assert.Equal("1|11|2024-02-10|1|Л-1б", Row(sheet, 2));
             Assert.Equal("2|12|2024-01-10|2|Л-2", Row(sheet, 3));

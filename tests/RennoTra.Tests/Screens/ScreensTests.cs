@@ -30,13 +30,13 @@ namespace RennoTra.Tests.Screens
 
             Assert.Equal((true, false), Warn("rbNewSheet"));
             Assert.Equal(("Типы профучастников", 2), _addin.OnExcelThread(() => (_addin.Host.ActiveSheet.Name, _addin.Host.Excel.ActiveWorkbook.Worksheets.Count)));
-            Assert.Equal("A1=ID; B1=Наименование; A2=Нет данных...", Cells());
+            Assert.StartsWith("A1=ID; B1=Наименование; A2=1; B2=Брокерская деятельность;", Cells());
             Assert.Equal("Мои данные", _addin.OnExcelThread(() => mine.Range("A1").Value));
 
             NewBookWithValues();
             Assert.Equal((true, false), Warn("rbReplace"));
             Assert.Equal(1, _addin.OnExcelThread(() => _addin.Host.Excel.ActiveWorkbook.Worksheets.Count));
-            Assert.Equal("A1=ID; B1=Наименование; A2=Нет данных...", Cells());
+            Assert.StartsWith("A1=ID; B1=Наименование; A2=1; B2=Брокерская деятельность;", Cells());
         }
 
         private NetOffice.ExcelApi.Worksheet NewBookWithValues() => _addin.OnExcelThread(() =>
