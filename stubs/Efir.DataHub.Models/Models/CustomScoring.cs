@@ -13,10 +13,13 @@ namespace Efir.DataHub.Models.Models.CustomScoring
 
     public class CustomScoringCalculateResponse
     {
+        public string calculationId { get; set; }
     }
 
     public class CustomScoringExtFields : IFields
     {
+        public string calculationId { get; set; }
+        public long? fininstid { get; set; }
     }
 
     public class CustomScoringFields : IFields
@@ -29,5 +32,7 @@ namespace Efir.DataHub.Models.Models.CustomScoring
     public class GradeProbability
     {
         public long fininstId { get; set; }
+        public string grade { get; set; }
+        public decimal? probability { get; set; }
     }
 }

@@ -62,6 +62,15 @@ namespace Efir.DataHub.Models.Models.Emitent
 
     public class EmitentClassificationFields : IFields
     {
+        // The issuer fields of the add-in's classification rows (EmitentClassFields); the period is the request's DateFrom/DateTo.
+        public long? fininstid { get; set; }
+        public string inn { get; set; }
+        public string okpo { get; set; }
+        public long? sparkid { get; set; }
+        public long? id_code { get; set; }
+        public string code { get; set; }
+        public DateTime? from_date { get; set; }
+        public DateTime? up_to_date { get; set; }
     }
 
     public class EmitentShortInfoFields : IFields
@@ -69,20 +78,76 @@ namespace Efir.DataHub.Models.Models.Emitent
         public long fininstId { get; set; }
     }
 
-    public class EmitentsExtFields : IFields
+    public class EmitentsExtFields : EmitentsFields
     {
     }
 
     public class EmitentsFields : IFields
     {
+        // The company columns of the add-in's resource (CompanyColumnGroup), typed as its company rows (EmitentsFieldsReduced).
+        public string shortname_rus { get; set; }
+        public string shortname_eng { get; set; }
+        public string fullname_rus { get; set; }
+        public string company_type_short_name { get; set; }
+        public string shortname_rus_nrd { get; set; }
+        public string shortname_eng_nrd { get; set; }
+        public string fullname_rus_nrd { get; set; }
+        public string fullname_eng_nrd { get; set; }
+        public long? fininstid { get; set; }
+        public string inn { get; set; }
+        public string ogrn { get; set; }
+        public string kpp { get; set; }
+        public string okpo { get; set; }
+        public string tin { get; set; }
+        public string lei_code { get; set; }
+        public string bik { get; set; }
+        public string swift { get; set; }
+        public long? sparkid { get; set; }
+        public string okved { get; set; }
+        public string okopf { get; set; }
+        public string okogu { get; set; }
+        public string okato { get; set; }
+        public string oktmo { get; set; }
+        public string state_reg_num { get; set; }
+        public DateTime? state_reg_date { get; set; }
+        public string state_reg_name { get; set; }
+        public DateTime? egrul_date { get; set; }
+        public string egrul_organ_name { get; set; }
+        public string reg_num_br { get; set; }
+        public string country { get; set; }
+        public short? country_oksm { get; set; }
+        public string country_name_rus { get; set; }
+        public string country_name_eng { get; set; }
+        public string region_name { get; set; }
+        public string legal_address { get; set; }
+        public string post_address { get; set; }
+        public string phone { get; set; }
+        public string fax { get; set; }
+        public string e_mail { get; set; }
+        public string www { get; set; }
+        public string sector { get; set; }
+        public decimal? capital { get; set; }
+        public string capital_unit { get; set; }
+        public short? is_finorg { get; set; }
+        public short? is_gov_or_cb { get; set; }
+        public short? is_subjectrf { get; set; }
+        public short? is_monopoly { get; set; }
+        public short? is_strategic { get; set; }
+        public short? have_rating { get; set; }
+        public short? have_risk { get; set; }
+        public DateTime? update_date { get; set; }
     }
 
     public class KmvEmitentDatesFields : IFields
     {
+        public long? fininstid { get; set; }
+        public DateTime? date { get; set; }
     }
 
     public class KmvPdFields : IFields
     {
+        public long? fininstid { get; set; }
+        public DateTime? date { get; set; }
     }
 
     public class MsfoBankReportFields : IFields
@@ -163,15 +228,17 @@ namespace Efir.DataHub.Models.Models.Emitent
 
     public class PDMultipliersFields : IFields
     {
+        public int? horizon { get; set; }
     }
 
     public class PitCoefficientResponse
     {
-        public int? pit_coefficient { get; set; }
+        public decimal? pit_coefficient { get; set; }
     }
 
     public class ProfileFields : IFields
     {
+        public long? fininstid { get; set; }
     }
 
     public class RsbuReportFields : IFields
@@ -195,6 +262,8 @@ namespace Efir.DataHub.Models.Models.Emitent
 
     public class ScoringCoeffWeightsFields : IFields
     {
+        public string coefNameEng { get; set; }
+        public string source { get; set; }
     }
 
     public class ScoringExtFields : ScoringResult, IFields
@@ -233,10 +302,14 @@ namespace Efir.DataHub.Models.Models.Emitent
 
     public class ScoringExtStatsFields : IFields
     {
+        public int? horizon { get; set; }
+        public string sector { get; set; }
+        public string source { get; set; }
     }
 
     public class ScoringExtTransformed
     {
+        public int? horizon { get; set; }
     }
 
     public class ScoringFields : IFields
@@ -265,10 +338,13 @@ namespace Efir.DataHub.Models.Models.Emitent
 
     public class ScoringScaleFields : IFields
     {
+        public string scaleType { get; set; }
     }
 
     public class ScoringSectorWeightsFields : IFields
     {
+        public string sector { get; set; }
+        public string source { get; set; }
     }
 
     public class ScoringSlopesResponse
@@ -284,10 +360,14 @@ namespace Efir.DataHub.Models.Models.Emitent
 
     public class ScoringStatsFields : IFields
     {
+        public string sector { get; set; }
+        public string source { get; set; }
     }
 
     public class ScoringTransformant
     {
+        public string coefNameEng { get; set; }
+        public string source { get; set; }
     }
 
     public class ScoringTransformantsResponse

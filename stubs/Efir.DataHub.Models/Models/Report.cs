@@ -17,6 +17,8 @@ namespace Efir.DataHub.Models.Models.Report
 
     public class CustomReportDeleteResponse
     {
+        public string report_id { get; set; }
+        public int? status { get; set; }
     }
 
     public class CustomReportListFields : IFields
@@ -34,10 +36,17 @@ namespace Efir.DataHub.Models.Models.Report
 
     public class CustomReportStatusFields : IFields
     {
+        public string calculationId { get; set; }
+        public int? status { get; set; }
+        public DateTime? update_date { get; set; }
     }
 
     public class CustomReportUploadResponse
     {
+        public string report_id { get; set; }
+        public long? fininstId { get; set; }
+        public DateTime? period_date { get; set; }
+        public int? status { get; set; }
     }
 
     public class CustomRsbuReportFields : IFields

@@ -214,15 +214,15 @@ namespace Efir.DataHub.Models.Models.Risk
         public string RatePeriod { get; set; }
         public string CurrencyCode { get; set; }
         public double LotSize { get; set; }
-        public int Price { get; set; }
-        public int Point { get; set; }
-        public int CurrencyRate { get; set; }
+        public decimal Price { get; set; }
+        public decimal Point { get; set; }
+        public decimal CurrencyRate { get; set; }
         public int InstrumentType { get; set; }
-        public int MarketPrice { get; set; }
-        public int AccruedInterest { get; set; }
-        public int? ConversionFactor { get; set; }
-        public int? DeliveryAi { get; set; }
-        public int? IsinBaseRate { get; set; }
+        public decimal MarketPrice { get; set; }
+        public decimal AccruedInterest { get; set; }
+        public decimal? ConversionFactor { get; set; }
+        public decimal? DeliveryAi { get; set; }
+        public decimal? IsinBaseRate { get; set; }
     }
 
     public class RepoDiscount139Response

@@ -33,8 +33,8 @@ namespace RennoTra.Tests.Com
             _addin.WriteRecords("custom-reports/rsbu-report", true, new { report_id = Report, fininstId = 7901, period_name = "2023" });
             _addin.WriteRecords("custom-reports/msfo-report-list", false, new { report_id = Report, fininstId = 7901, period_date = "2023-12-31T00:00:00" });
             _addin.WriteRecords("custom-reports/rsbu-report-list", false, new { report_id = Report, fininstId = 7901, period_date = "2023-12-31T00:00:00" });
-            _addin.WriteRecords("custom-reports/rsbu", true, new { id = Report, success = true });
-            _addin.WriteRecords("custom-reports/msfo", true, new { id = Report, success = true });
+            _addin.WriteRecords("custom-reports/rsbu", true, new { report_id = Report, fininstId = 7901, status = 1 });
+            _addin.WriteRecords("custom-reports/msfo", true, new { report_id = Report, fininstId = 7901, status = 1 });
             var cmp = List(Inn1);
             var balanceDate = List(new System.DateTime(2023, 12, 31));
 
@@ -54,7 +54,7 @@ namespace RennoTra.Tests.Com
             while (_addin.Requests.TryDequeue(out _)) { }
             foreach (var (method, args) in new (string, object[])[] { ("UploadCustomRsbuReport", new object[] { "<xml/>", 1, "64.19" }),
                 ("UploadCustomMsfoReport", new object[] { "<xml/>" }), ("DeleteCustomRsbuReport", new object[] { Report }), ("DeleteCustomMsfoReport", new object[] { Report }) })
-                Assert.Equal(1, Count(_addin.CallCom(Api, method, args)));
+                Assert.Equal(Report + "|1", Rows(_addin.CallCom(Api, method, args), "report_id", "status"));
             Assert.Equal(new[] { "PUT /v2/custom-reports/rsbu -> 200", "PUT /v2/custom-reports/msfo -> 200", $"DELETE /v2/custom-reports/rsbu/{Report} -> 200",
                 $"DELETE /v2/custom-reports/msfo/{Report} -> 200" }, _addin.Requests.Where(r => r.Contains("custom-reports")));
 

@@ -30,7 +30,7 @@ namespace RennoTra.Tests.Com
                 new { id_iss = 602, secid = "SiM4", short_name = "Si-6.24", expiration_date = "2024-06-20T00:00:00" });
             _addin.WriteRecords("Moex/Options", false, new { id_options = 501, secid = "Si90000BC4", underlying_symbol = "SiH4", option_type = "C", strike_price = 90000,
                 start_option_exp = "2023-12-01T00:00:00", end_option_exp = "2024-03-21T00:00:00" });
-            _addin.WriteRecords("Risk/PfiParams", true, new { FintoolId = -1, IsinBase = "USD", Price = 90 });
+            _addin.WriteRecords("Risk/PfiParams", true, new { FintoolId = -1, IsinBase = "USD", Price = 91.5 });
             _addin.WriteRecords("Info/BaseFuturesList", false, new { SecId = "SiH4", Type = "BaseFuturesList", StatParamFuturesId = 77, bcontract_fintool = 9001, short_name = "Si-3.24" });
             _addin.WriteRecords("Moex/Stocks", false, new { fintoolId = 7701, secid = "COM1", primary_boardid = "TQCB", grp = "bonds", type = "corporate_bond" });
             _addin.WriteRecords("Moex/StockBoards", false, new { fintoolId = 7701, secid = "COM1", boardid = "TQCB", is_primary = true });
@@ -45,7 +45,7 @@ namespace RennoTra.Tests.Com
             Assert.Equal($"{Isin1}|7701|TQCB|COM1", Rows(_addin.CallCom(Api, "GetCurrentSnapshot", "stock", "bonds", sec), "RequestedCode", "fintoolId", "boardid", "seccode"));
             Assert.Equal("SiH4|Si-3.24", Rows(_addin.CallCom(Api, "GetFuturesList", Date, Date.AddMonths(3)), "secid", "short_name"));
             Assert.Equal("Si90000BC4|SiH4|90000", Rows(_addin.CallCom(Api, "GetOptionsList", Date, Date), "secid", "underlying_symbol", "strike_price"));
-            Assert.Equal("SiH4|-1|USD|90", Rows(_addin.CallCom(Api, "GetPfiParams", List("SiH4"), Date), "RequestedCode", "FintoolId", "IsinBase", "Price"));
+            Assert.Equal("SiH4|-1|USD|91.5", Rows(_addin.CallCom(Api, "GetPfiParams", List("SiH4"), Date), "RequestedCode", "FintoolId", "IsinBase", "Price"));
             Assert.Equal("501|0.3|90000", Rows(_addin.CallCom(Api, "GetOptionValues", List("Si90000BC4"), Date), "IdIss", "sigma", "strike"));
             Assert.Equal("Si90000BC4|501|C|2024-03-21", Rows(_addin.CallCom(Api, "GetOptionParams", List("Si90000BC4"), Date), "RequestedCode", "id_options", "option_type", "end_option_exp"));
             Assert.Equal($"{Isin1}|7701|TQCB|stock|bonds|stock_bonds", Rows(_addin.CallCom(Api, "GetStocks", sec), "RequestedCode", "fintoolId", "primary_boardid", "EngineName", "MarketName", "BoardsGroup"));
