@@ -11,7 +11,9 @@ namespace RennoTra.Forms
     /// </summary>
     public class CalendarForm : BaseModalForm, ICalendarForm
     {
-        private readonly MonthCalendar _calendar = new MonthCalendar { MaxSelectionCount = 1, Dock = DockStyle.Fill };
+        // A month of its own size above the buttons: Mono widens a docked calendar over them without drawing its days, and its
+        // days show only in a font whose line fits its day cells (8 pt does).
+        private readonly MonthCalendar _calendar = new MonthCalendar { MaxSelectionCount = 1, Location = new Point(145, 40), Font = new Font("Microsoft Sans Serif", 8F, FontStyle.Regular, GraphicsUnit.Point, 204) };
 
         public CalendarForm()
         {

@@ -250,8 +250,12 @@ namespace RennoTra.Tests.Com
             Assert.Contains(_addin.Messages, m => m.Contains("Неизвестный тип значения \"Nope\""));
 
             var date = (Func<object>)Modal("ShowCalendar", new DateTime(2024, 2, 1), new DateTime(2024, 2, 20));
-            _addin.SubmitForm<RennoTra.Forms.CalendarForm>();
+            (bool Covers, int DayPixels) calendar = default;
+            _addin.SubmitForm<RennoTra.Forms.CalendarForm>(f => calendar = Calendar(f));
             Assert.Equal(new DateTime(2024, 2, 20), date());
+            // The month leaves the buttons free and draws its days.
+            Assert.False(calendar.Covers);
+            Assert.True(calendar.DayPixels > 0);
 
             object[] args = { "Bond", "ID,NickName", "CPN", false };
             object chosen = null;
@@ -259,6 +263,22 @@ namespace RennoTra.Tests.Com
             _addin.SubmitForm<System.Windows.Forms.Form>();
             // Of the chosen fields the form keeps those of the bonds' calendar.
             Assert.Equal((true, "ID,EventType,EventDate"), ((bool)chosen, args[1]));
+        }
+
+        /// <summary>
+        /// Whether the form's calendar covers its buttons, and the dark pixels it paints between its day names and its
+        /// "today" line (the day numbers).
+        /// </summary>
+        private static (bool Covers, int DayPixels) Calendar(System.Windows.Forms.Form form)
+        {
+            var calendar = form.Controls.OfType<System.Windows.Forms.MonthCalendar>().Single();
+            using var month = new System.Drawing.Bitmap(calendar.Width, calendar.Height);
+            using (var graphics = System.Drawing.Graphics.FromImage(month))
+                typeof(System.Windows.Forms.Control).GetMethod("OnPaint", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(calendar, new object[] { new System.Windows.Forms.PaintEventArgs(graphics, calendar.ClientRectangle) });
+            var days = Enumerable.Range(0, month.Width).SelectMany(x => Enumerable.Range(month.Height / 3, month.Height * 3 / 4 - month.Height / 3).Select(y => month.GetPixel(x, y)))
+                .Count(p => p.R < 80 && p.G < 80 && p.B < 80);
+            return (form.Controls.OfType<RennoTra.UI.Controls.OkCancelHelp>().Single().Bounds.IntersectsWith(calendar.Bounds), days);
         }
 
         [Fact]
