@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using RennoTra.Models;
 
 namespace RennoTra.Forms
@@ -5,6 +6,7 @@ namespace RennoTra.Forms
     /// <summary>
     /// Коды ценных бумаг Московской биржи по ссылке на диапазон.
     /// </summary>
+    [Description("Ценные бумаги")]
     public interface IMoexSecuritiesAddress : IObjectsAddressSettings
     {
     }

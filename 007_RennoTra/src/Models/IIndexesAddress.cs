@@ -1,8 +1,11 @@
+using System.ComponentModel;
+
 namespace RennoTra.Models
 {
     /// <summary>
     /// Коды индексов по ссылке на диапазон.
     /// </summary>
+    [Description("Индексы")]
     public interface IIndexesAddress : IObjectsAddressSettings
     {
     }

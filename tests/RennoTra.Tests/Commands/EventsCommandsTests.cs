@@ -182,8 +182,10 @@ namespace RennoTra.Tests.Commands
                 },
             });
 
+            string[] tabs = null;
             var sheet = Run<CalendarsSettingsForm>(command, f =>
             {
+                tabs = Commands.All(f).OfType<TabPage>().Select(t => t.Text).ToArray();
                 Commands.Codes(_addin, f, "RU000AUC0008", "RU000AUC0016");
                 Commands.Period(f, new DateTime(2024, 3, 1), new DateTime(2024, 3, 5));
                 Commands.Fields(_addin, f);
@@ -191,6 +193,8 @@ namespace RennoTra.Tests.Commands
 
             Assert.Equal(new[] { "RequestedCode|RequestedType|RequestedCodeError|Идентификатор|FinToolID|EventType|EventDate|Pay1Bond",
                 "RU000AUC0008|ISINCODE|9301|CPN|2024-03-04|30.5", "RU000AUC0016|ISINCODE|9302|MTY|2024-03-05|1000" }, new[] { 1, 2, 3 }.Select(r => Row(sheet, r)));
+            // The tabs are named by what they hold.
+            Assert.Equal(new[] { "Параметры", "Инструменты", "Поля", "Вывод" }, tabs);
         }
 
         /// <summary>The settings form stays open with its message: no instrument, a reversed period.</summary>
