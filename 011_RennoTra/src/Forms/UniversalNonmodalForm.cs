@@ -153,6 +153,10 @@ namespace RennoTra.Forms
                 }
                 var valIsRequerd = required != null;
                 var newValue = valueControl.GetControlValue();
+                // A plain setting takes its editor's value; an editor that a form took off for its own (the report type of
+                // MsfoReportSettingsForm) was not the one chosen from.
+                if (propertyInfo?.PropertyType.IsPlainValue() == true && ((Control)valueControl).Parent != null)
+                    propertyInfo.SetValue((object)_commandSettings, newValue);
                 var valIsEmpty = newValue.IsValueEmpty();
                 if (valIsRequerd && valIsEmpty)
                 {
@@ -426,9 +430,10 @@ namespace RennoTra.Forms
         private void SetValueControl(IValueControl valueControl, PropertyInfo pi)
         {
             // A null IValueAddress property gets a fresh instance, so the control always edits an
-            // object. Other null values are passed on as null.
+            // object. Other null values are passed on as null. A plain bool or enum goes to the control as a ValueAddress
+            // of its value.
             var value = pi.GetValue((object)_commandSettings) ?? (typeof(IValueAddress).IsAssignableFrom(pi.PropertyType) ? Activator.CreateInstance(pi.PropertyType) : null);
-            valueControl.SetValue(value);
+            valueControl.SetValue(pi.PropertyType.IsPlainValue() ? Activator.CreateInstance(typeof(ValueAddress<>).MakeGenericType(pi.PropertyType), value) : value);
             var validator = pi.GetCustomAttribute<ControlValidatorAttribute>()?.Validator;
             var required = pi.GetCustomAttribute<RequiredAttribute>();
             _valueControls.Add((valueControl, validator, labelControl: default, propertyInfo: pi, required));

@@ -63,8 +63,7 @@ namespace RennoTra.Forms
         public RatingActionsSettingsForm(IEfirContainer requirements) : base(requirements) { }
 
         /// <summary>
-        /// "Действия для" (a plain enum, which the general tab shows but does not edit): actions for all objects,
-        /// unless the settings give it.
+        /// "Действия для": actions for all objects, unless the settings give it.
         /// </summary>
         public new void InitForm(ICommandSettings settings, object worksheet)
         {
@@ -94,8 +93,8 @@ namespace RennoTra.Forms
         public MSFOReportType ReportType => ((INonModalForm<MSFOReportSettings>)this).GetSettings()?.ReportType ?? default;
 
         /// <summary>
-        /// "Тип отчета" is a plain enum, which the general tab shows but does not edit: a list of the types takes its
-        /// place, and the chosen type goes straight into the settings (the fields dictionary opens by it).
+        /// "Тип отчета": a list of the types takes the place of the general tab's editor, and the chosen type goes
+        /// straight into the settings (the fields dictionary opens by it).
         /// </summary>
         public new void InitForm(ICommandSettings settings, object worksheet)
         {

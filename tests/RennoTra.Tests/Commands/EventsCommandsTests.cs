@@ -82,8 +82,11 @@ namespace RennoTra.Tests.Commands
             Assert.Equal("RU000AUC0016|RU000AUC0008|RU000AUC0016|ISINCODE|2024-03-05|9301|9302", Row(sheet, 3));
         }
 
-        [Fact]
-        public void HolidayCalendarListsTheHolidaysOfTheYear()
+        /// <summary>"Только праздничные дни" (a plain bool of the settings), ticked on the form, leaves the dates only.</summary>
+        [Theory]
+        [InlineData(false, "event_date|fullname_rus", "2024-01-01|Новый год", "2024-03-08|Международный женский день")]
+        [InlineData(true, "event_date", "2024-01-01", "2024-03-08")]
+        public void HolidayCalendarListsTheHolidaysOfTheYear(bool onlyBannerDays, params string[] rows)
         {
             _addin.WriteRecords("Dictionary/Countries", false, new { country_id = 262, shortname_rus = "Россия" }, new { country_id = 643, shortname_rus = "Россия" });
             _addin.WriteRecords("Info/Holidays", false,
@@ -93,10 +96,11 @@ namespace RennoTra.Tests.Commands
             var sheet = Run<HolidaySettingsForm>("HolidayCalendar", f =>
             {
                 Commands.All(f.Controls.Find("YearAddress", true)[0]).OfType<TextBox>().First().Text = "2024";
+                Commands.All(f.Controls.Find("OnlyBannerDays", true)[0]).OfType<CheckBox>().Single().Checked = onlyBannerDays;
                 Commands.Fields(_addin, f);
             }, "A3");
 
-            Assert.Equal(new[] { "event_date|fullname_rus", "2024-01-01|Новый год", "2024-03-08|Международный женский день" }, new[] { 1, 2, 3 }.Select(r => Row(sheet, r)));
+            Assert.Equal(rows, new[] { 1, 2, 3 }.Select(r => Row(sheet, r)));
         }
 
         [Fact]
@@ -132,8 +136,11 @@ namespace RennoTra.Tests.Commands
             Assert.Equal(new[] { "Запрошенный код|Тип запрошенного кода|Ошибка при запросе кода|Fintoolid", "DFA-1|REGCODE|9401", "DFA-2|REGCODE|9402" }, new[] { 1, 2, 3 }.Select(r => Row(sheet, r)));
         }
 
-        [Fact]
-        public void RatingActionsListsTheActionsOfThePeriod()
+        /// <summary>Actions for all objects unless "Действия для" (a plain enum of the settings) is chosen on the form.</summary>
+        [Theory]
+        [InlineData(null, "2024-03-05|9901|AA(RU)", "2024-03-04|9301|AAA(RU)")]
+        [InlineData("Инструменты", "2024-03-04|9301|AAA(RU)")]
+        public void RatingActionsListsTheActionsOfThePeriod(string actionsFor, params string[] rows)
         {
             _addin.WriteRecords("Info/ListOrgRoles", false, new { id = 1, code = "EMI", shortname_rus = "Эмитент" });
             _addin.WriteRecords("Rating/RatingsHistory", false,
@@ -143,11 +150,14 @@ namespace RennoTra.Tests.Commands
             var sheet = Run<RatingActionsSettingsForm>("RatingActions", f =>
             {
                 Commands.Period(f, new DateTime(2024, 3, 1), new DateTime(2024, 3, 5));
+                var combo = Commands.All(f.Controls.Find("RatingObjType", true)[0]).OfType<ComboBox>().Single();
+                if (actionsFor != null)
+                    combo.SelectedItem = combo.Items.Cast<object>().First(i => i.ToString() == actionsFor);
                 Commands.Fields(_addin, f);
-            }, "A4");
+            }, "A" + (rows.Length + 2));
 
-            // All actions (instruments' and companies'), the newest first, under a row of the fields' groups.
-            Assert.Equal(new[] { "Дата рейтингового действия|Идентификатор инструмента|Идентификатор компании|Код рейтинга", "2024-03-05|9901|AA(RU)", "2024-03-04|9301|AAA(RU)" },
+            // The actions (by default instruments' and companies'), the newest first, under a row of the fields' groups.
+            Assert.Equal(new[] { "Дата рейтингового действия|Идентификатор инструмента|Идентификатор компании|Код рейтинга" }.Concat(rows).Concat(new[] { "" }).Take(3),
                 new[] { 2, 3, 4 }.Select(r => Row(sheet, r)));
         }
 

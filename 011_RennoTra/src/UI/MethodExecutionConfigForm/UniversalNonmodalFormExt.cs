@@ -51,17 +51,17 @@ namespace RennoTra.UI.MethodExecutionConfigForm
             && pi.Name != "FilterItems";
 
         /// <summary>
-        /// Picks an editor from the value type inside an IValueAddress. Nullable types are
-        /// unwrapped first, so bool? also gets a CheckRef. Any other type falls back to a label
-        /// showing the type name.
+        /// Picks an editor from the value type inside an IValueAddress, or from a plain bool or enum (edited as a value
+        /// with an address). Nullable types are unwrapped first, so bool? also gets a CheckRef. Any other type falls back
+        /// to a label showing the type name.
         /// </summary>
         public static Control ControlByType(this Type type)
         {
-            if (typeof(IValueAddress).IsAssignableFrom(type))
+            if (typeof(IValueAddress).IsAssignableFrom(type) || type.IsPlainValue())
             {
                 // Expects a generic type. First() throws InvalidOperationException when there are
                 // no generic arguments.
-                Type innerType = type.GetGenericArguments().First();
+                Type innerType = type.IsPlainValue() ? type : type.GetGenericArguments().First();
                 innerType = Nullable.GetUnderlyingType(innerType) ?? innerType;
                 if (innerType == typeof(bool))
                 {
@@ -87,6 +87,11 @@ namespace RennoTra.UI.MethodExecutionConfigForm
             }
             return new Label { Text = type.ToString(), AutoSize = true };
         }
+
+        /// <summary>
+        /// A setting of a plain bool or enum: its editor gets it as a ValueAddress of its type, and OK writes the value back.
+        /// </summary>
+        public static bool IsPlainValue(this Type type) => type == typeof(bool) || type.IsEnum;
 
         public static Control ControlByControlType(this ControlType type)
         {
