@@ -411,13 +411,15 @@ namespace DataHubStandIn
 
         /// <summary>
         /// Request fields that a record also has must match it: equal to a scalar, or among the
-        /// values of an array. Paging, projection and filter fields, nulls and empty lists don't count.
+        /// values of an array. Paging, projection and filter fields, nulls, empty lists and an id of 0
+        /// (the client's "no id" of a long) don't count.
         /// </summary>
         private static bool MatchesFields(JObject record, JObject request)
         {
             foreach (var field in request.Properties())
             {
-                if (ReservedFields.Contains(field.Name, StringComparer.OrdinalIgnoreCase) || field.Value.Type == JTokenType.Null)
+                if (ReservedFields.Contains(field.Name, StringComparer.OrdinalIgnoreCase) || field.Value.Type == JTokenType.Null
+                    || field.Name.EndsWith("id", StringComparison.OrdinalIgnoreCase) && field.Value.Type == JTokenType.Integer && (long)field.Value == 0)
                     continue;
                 var value = Get(record, field.Name);
                 if (value == null)

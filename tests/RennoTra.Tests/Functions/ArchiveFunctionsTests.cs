@@ -73,7 +73,8 @@ namespace RennoTra.Tests.Functions
             Assert.Equal(new object[] { "LAST", new DateTime(2024, 1, 11), new DateTime(2024, 1, 10) }, new[] { sheet["B1"], sheet["A2"], sheet["A3"] });
             Assert.Equal(new[] { 99.0, 98.7 }, new[] { Number(sheet["B2"]), Number(sheet["B3"]) });
 
-            _addin.WriteRecords("Archive/History", false, new { isin = Arc2, time = "2024-01-10", last = 270.5 });
+            // By ISIN alone: the add-in sends issId 0, its "no id", beside the ISIN.
+            _addin.WriteRecords("Archive/History", false, new { issId = 7102, isin = Arc2, time = "2024-01-10", last = 270.5 });
             Assert.Equal(270.5, Number(_addin.Call("EfirHistory", null, January, new object[] { "LAST" }, "TIME=A", false, Arc2)));
         }
 
