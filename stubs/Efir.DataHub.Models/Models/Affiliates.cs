@@ -34,6 +34,7 @@ namespace Efir.DataHub.Models.Models.Affiliates
 
     public class ReportsFields : IFields
     {
+        public long? fininstId { get; set; }
     }
 
     public enum StopWhen
@@ -47,5 +48,6 @@ namespace Efir.DataHub.Models.Models.Affiliates
 
     public class TypesFields : IFields
     {
+        public long? affiliates_type_id { get; set; }
     }
 }

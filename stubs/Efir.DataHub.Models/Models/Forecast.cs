@@ -11,6 +11,8 @@ namespace Efir.DataHub.Models.Models.Forecast
 
     public class EmitentsFields : IFields
     {
+        public long? fininstid { get; set; }
+        public string shortname_rus { get; set; }
     }
 
     public class MarketMakersFields : IFields
@@ -20,6 +22,7 @@ namespace Efir.DataHub.Models.Models.Forecast
 
     public class PriceConsensusFields : IFields
     {
+        public long? fintoolid { get; set; }
     }
 
     public class SecuritiesFields : IFields

@@ -51,5 +51,9 @@ namespace Efir.DataHub.Models.Models.Indicator
 
     public class RiskFreeFields : IFields
     {
+        public DateTime Date { get; set; }
+        public string CurveCode { get; set; }
+        public decimal Term { get; set; }
+        public decimal CurveRate { get; set; }
     }
 }

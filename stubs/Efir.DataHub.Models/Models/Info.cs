@@ -194,8 +194,8 @@ namespace Efir.DataHub.Models.Models.Info
         public string tool_name { get; set; }
         public bool is_main { get; set; }
         public string trade_site { get; set; }
-        public static string Expression { get; } = "Instruments";
-        public static string[] List { get; } = typeof(InstrumentsFields).GetProperties(BindingFlags.Public | BindingFlags.Instance).Select(p => p.Name).ToArray();
+        public static readonly string Expression = "Instruments";
+        public static readonly string[] List = typeof(InstrumentsFields).GetProperties(BindingFlags.Public | BindingFlags.Instance).Select(p => p.Name).ToArray();
         public string cfi_name { get; set; }
         public string reg_code { get; set; }
         public string nrd_code { get; set; }

@@ -26,6 +26,10 @@ namespace Efir.DataHub.Models.Models.Marking
 
     public class RulesFields : IFields
     {
+        public long? id_group { get; set; }
+        public string id_code { get; set; }
+        public string shortname_rus { get; set; }
+        public string fullname_rus { get; set; }
     }
 
     public class ValuesFields : IFields

@@ -76,6 +76,7 @@ namespace Efir.DataHub.Models.Models.Moex
         public string market { get; set; }
         public DateTime tradedate { get; set; }
         public int tradingsession { get; set; }
+        public decimal? close { get; set; }
     }
 
     public class HistoryColumnsFields : IFields
@@ -148,14 +149,26 @@ namespace Efir.DataHub.Models.Models.Moex
 
     public class NccIndicativeRiskCurrencyFields : IFields
     {
+        public long fintoolid { get; set; }
+        public DateTime? dt { get; set; }
+        public decimal? risk_fall_rate { get; set; }
+        public decimal? risk_grow_rate { get; set; }
     }
 
     public class NccIndicativeRiskFondFields : IFields
     {
+        public long fintoolid { get; set; }
+        public DateTime? dt { get; set; }
+        public decimal? risk_fall_rate { get; set; }
+        public decimal? risk_grow_rate { get; set; }
     }
 
     public class NccMarketRiskCurrencyFields : IFields
     {
+        public long fintoolid { get; set; }
+        public DateTime? dt { get; set; }
+        public decimal? risk_fall_rate { get; set; }
+        public decimal? risk_grow_rate { get; set; }
     }
 
     public class NccMarketRiskFields : IFields
@@ -179,6 +192,10 @@ namespace Efir.DataHub.Models.Models.Moex
 
     public class NccPercentRiskFields : IFields
     {
+        public long fintoolid { get; set; }
+        public DateTime? dt { get; set; }
+        public decimal? risk_fall_rate { get; set; }
+        public decimal? risk_grow_rate { get; set; }
     }
 
     public class NccStatParamsFuturesFields : IFields

@@ -6,14 +6,19 @@ namespace Efir.DataHub.Models.Models.Sppi
 {
     public class CovenantV2Fields : IFields
     {
+        public int id { get; set; }
+        public string name { get; set; }
+        public int type { get; set; }
     }
 
     public class CriterionV2Fields : IFields
     {
+        public int id { get; set; }
     }
 
     public class ParamV2Fields : IFields
     {
+        public int id { get; set; }
     }
 
     public class ParamValueFields : IFields

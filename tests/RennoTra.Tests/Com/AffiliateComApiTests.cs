@@ -18,8 +18,8 @@ namespace RennoTra.Tests.Com
             Companies(_addin);
             _addin.WriteRecords("Affiliate/List", false, new { id = 7901, affiliates_id = 2, affiliates_type_id = 1 },
                 new { id = 7901, affiliates_id = 1, affiliates_type_id = 3 }, new { id = 7902, affiliates_id = 9, affiliates_type_id = 9 });
-            _addin.WriteRecords("Affiliate/Reports", false, new { id = 7901 }, new { id = 7901 }, new { id = 7902 });
-            _addin.WriteRecords("Affiliate/Types", false, new { id = 1 }, new { id = 2 }, new { id = 3 });
+            _addin.WriteRecords("Affiliate/Reports", false, new { fininstId = 7901 }, new { fininstId = 7901 }, new { fininstId = 7902 });
+            _addin.WriteRecords("Affiliate/Types", false, new { affiliates_type_id = 1 }, new { affiliates_type_id = 2 }, new { affiliates_type_id = 3 });
             _addin.WriteRecords("Affiliate/CompanyGroupChains", false,
                 new { member_inn = Inn1, group_id = 0, group_shortname = "Нет" },
                 new { member_inn = Inn1, group_id = 5, group_shortname = "Г5", chain_links = new[] {
@@ -34,8 +34,8 @@ namespace RennoTra.Tests.Com
                 new { parent = new { inn = Inn2, fininstId = 7902 }, child = new { inn = Inn1, fininstId = 7901 } });
 
             Assert.Equal("1|3/2|1", Rows(_addin.CallCom(Api, "List", "7901"), "affiliates_id", "affiliates_type_id"));
-            Assert.Equal(2, Count(_addin.CallCom(Api, "Reports", "7901")));
-            Assert.Equal(3, Count(_addin.CallCom(Api, "Types")));
+            Assert.Equal("7901/7901", Rows(_addin.CallCom(Api, "Reports", "7901"), "fininstId"));
+            Assert.Equal("1/2/3", Rows(_addin.CallCom(Api, "Types"), "affiliates_type_id"));
             // Links in their order; a zero fininstid is blank; the group 0 row is left out.
             Assert.Equal($"{Inn1}|5|Г5|1|7902|7901|{Inn1}/{Inn1}|5|Г5|2|7902||{Inn1}",
                 Rows(_addin.CallCom(Api, "GetCompanyGroupChains", List(Inn1)),

@@ -26,7 +26,8 @@ namespace RennoTra.Tests.Com
                 new { index_fintoolid = 9001, fintoolid = 7701, weight = 5.5, fintoolIds = new[] { 9001, 7701 } },
                 new { index_fintoolid = 9001, fintoolid = 7702, weight = 7.5, fintoolIds = new[] { 9001, 7702 } },
                 new { index_fintoolid = 9002, fintoolid = 7701, weight = 1.0, fintoolIds = new[] { 9002, 7701 } });
-            _addin.WriteRecords("Indicator/RiskFree", false, new { id = 1 }, new { id = 2 });
+            _addin.WriteRecords("Indicator/RiskFree", false, new { Date, CurveCode = "MOEX.RUB.ZCYC", Term = 1, CurveRate = 8.5 },
+                new { Date, CurveCode = "MOEX.RUB.ZCYC", Term = 2, CurveRate = 9.25 }, new { Date, CurveCode = "UST.USD.DYCR", Term = 1, CurveRate = 4.5 });
             _addin.CallCom("RennoTra.AddinSystem", "ClearCache", "IndexesCache");
 
             Assert.Equal("9001|ИНД1/9002|ИНД2", Rows(_addin.CallCom(Api, "GetIndexes"), "fintoolid", "nickname"));
@@ -38,7 +39,7 @@ namespace RennoTra.Tests.Com
                 Rows(_addin.CallCom(Api, "GetIndexConstituents", List("RU000AIDX011"), Date, Date), "RequestedCode", "nickname_index", "fintoolid", "shortname_fintool", "weight"));
             Assert.Equal(0, Count(_addin.CallCom(Api, "GetIndexConstituents", List("RU000AIDX029"), Date, Date)));
             Assert.Equal("9002|7701", Rows(_addin.CallCom(Api, "GetIndexConstituents", List("RU000AIDX029"), Date, Date, false), "index_fintoolid", "fintoolid"));
-            Assert.Equal(2, Count(_addin.CallCom(Api, "GetRiskFree", Date, "MOEX.RUB.ZCYC")));
+            Assert.Equal("MOEX.RUB.ZCYC|1|8.5/MOEX.RUB.ZCYC|2|9.25", Rows(_addin.CallCom(Api, "GetRiskFree", Date, "MOEX.RUB.ZCYC"), "CurveCode", "Term", "CurveRate"));
             Assert.EndsWith("Аргумент numDecimals должен принимать значение от 0 до 6", Error(_addin.CallCom(Api, "GetRiskFree", Date, "MOEX.RUB.ZCYC", 7)));
         }
     }

@@ -22,13 +22,13 @@ namespace RennoTra.Tests.Com
             _addin.WriteRecords("SppiV2/CriteriaList", false, new { id = 1 }, new { id = 2 });
             _addin.WriteRecords("SppiV2/ParamsValue", false, new { fintoolId = 7702 });
             _addin.WriteRecords("SppiV2/ParamList", false, new { id = 1 }, new { id = 2 }, new { id = 3 });
-            _addin.WriteRecords("SppiV2/CovenantList", false, new { id = 1 });
+            _addin.WriteRecords("SppiV2/CovenantList", false, new { id = 1, name = "Ковенант1", type = 2 });
 
             Assert.Equal($"{Isin1}|7701", Rows(_addin.CallCom(Api, "GetTestingResult", List(Isin1), Date), "RequestedCode", "fintoolid"));
-            Assert.Equal(2, Count(_addin.CallCom(Api, "GetCriteriaList")));
+            Assert.Equal("1/2", Rows(_addin.CallCom(Api, "GetCriteriaList"), "id"));
             Assert.Equal($"{Isin2}|7702", Rows(_addin.CallCom(Api, "GetParamsValue", List(Isin2), Date, Date), "RequestedCode", "fintoolId"));
-            Assert.Equal(3, Count(_addin.CallCom(Api, "GetParamsList")));
-            Assert.Equal(1, Count(_addin.CallCom(Api, "GetCovenantList")));
+            Assert.Equal("1/2/3", Rows(_addin.CallCom(Api, "GetParamsList"), "id"));
+            Assert.Equal("1|Ковенант1|2", Rows(_addin.CallCom(Api, "GetCovenantList"), "id", "name", "type"));
             Assert.EndsWith("actualDate должна быть больше или равна calcDate", Error(_addin.CallCom(Api, "GetParamsValue", List(Isin2), Date, Date.AddDays(-1))));
         }
     }

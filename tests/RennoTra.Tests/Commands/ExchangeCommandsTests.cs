@@ -249,14 +249,15 @@ namespace RennoTra.Tests.Commands
         {
             _addin.WriteRecords("Moex/HistoryColumns", false,
                 new { name = "TRADEDATE", title = "Дата торгов", short_title = "Дата", engine = "stock", market = "bonds", is_hidden = 0 },
-                new { name = "SECID", title = "Код", short_title = "Код", engine = "stock", market = "bonds", is_hidden = 0 });
+                new { name = "SECID", title = "Код", short_title = "Код", engine = "stock", market = "bonds", is_hidden = 0 },
+                new { name = "CLOSE", title = "Цена закрытия", short_title = "Закрытие", engine = "stock", market = "bonds", is_hidden = 0 });
             _addin.WriteRecords("Indicator/List", false);
             _addin.WriteRecords("Info/Holidays", false);
             _addin.WriteRecords("Moex/Futures", false);
             // The instruments' exchange codes (classification 82) in the period.
             _addin.WriteRecords("Info/FintoolClassification", false, new { fintoolid = 7911, id_code = 82, code = "HIS1", from_date = "2020-01-01T00:00:00" },
                 new { fintoolid = 7912, id_code = 82, code = "HIS2", from_date = "2020-01-01T00:00:00" });
-            object Day(string code, string date, int session) => new { secid = code, engine = "stock", market = "bonds", tradedate = date, tradingsession = session };
+            object Day(string code, string date, int session) => new { secid = code, engine = "stock", market = "bonds", tradedate = date, tradingsession = session, close = session * 100.5 };
             _addin.WriteRecords("Moex/History", false, Day("HIS1", "2024-03-04T00:00:00", 3), Day("HIS2", "2024-03-04T00:00:00", 3),
                 Day("HIS1", "2024-03-05T00:00:00", 1), Day("HIS1", "2024-03-05T00:00:00", 3));
 
@@ -269,7 +270,7 @@ namespace RennoTra.Tests.Commands
             }, "B4");
 
             // The day's totals (session 3), as the settings ask by default.
-            Assert.Equal(new[] { "Дата|Код", "2024-03-04|HIS1", "2024-03-04|HIS2", "2024-03-05|HIS1" }, new[] { 1, 2, 3, 4 }.Select(r => Row(sheet, r, 2)));
+            Assert.Equal(new[] { "Дата|Код|Закрытие", "2024-03-04|HIS1|301.5", "2024-03-04|HIS2|301.5", "2024-03-05|HIS1|301.5" }, new[] { 1, 2, 3, 4 }.Select(r => Row(sheet, r, 3)));
             Assert.False(sheet.ContainsKey("A5"));
         }
 

@@ -122,6 +122,8 @@ namespace RennoTra.Tests.Commands
 
             Assert.Equal("Код|Наименование", rows[0]);
             Assert.Equal(fields, rows.Where(fields.Contains));
+            // Values that a model declares for the add-in's own use (InstrumentsFields.Expression, .List) are no fields.
+            Assert.DoesNotContain(rows, r => r.StartsWith("Expression|") || r.StartsWith("List|"));
         }
 
         /// <summary>OK with no field chosen warns and keeps the form open; cancelled, the command adds no sheet.</summary>
