@@ -319,6 +319,8 @@ namespace RennoTra
                 if (impotedBook == null)
                     return ImportResult.NoData;
 
+                // Opening the file makes it active; the main workbook is activated again, as in Import.
+                appBook.Activate();
                 try
                 {
                     // Process the selected sheet from the imported workbook
@@ -569,7 +571,7 @@ namespace RennoTra
         private static void ClearFundingRates(this Worksheet consolidated)
         {
             Range fundingRange = consolidated.Range(CurrenciesRangeName);
-            int lastColumn = fundingRange.LastColIndex();
+            int lastColumn = fundingRange.LastColumn();
             var startCell = consolidated.Cells[fundingRange.Row + 2, fundingRange.Column + 1];
             var endCell = consolidated.Cells[fundingRange.Row + 2, lastColumn];
             consolidated.Range(startCell, endCell).Value = 0;

@@ -129,10 +129,10 @@ namespace RennoTra.EfirFunctions
                 var getData = _provider.GetCapitalAdequacy(
                     isin, reqCalculationDate, bUseFrozenDates, editions, openPositionDateArg);
 
-                // No capital-adequacy data for the date shows #N/A rather than #VALUE!.
-                if (getData == null)
+                // A failure comes back as a response with its error text set.
+                if (getData == null || !String.IsNullOrEmpty(getData.Error))
                 {
-                    return ExcelError.ExcelErrorNA;
+                    return GenericError(prepared, getData?.Error);
                 }
 
                 var getCurrency = _nominalCurrencyProvider;

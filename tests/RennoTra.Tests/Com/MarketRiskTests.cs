@@ -138,18 +138,18 @@ namespace RennoTra.Tests.Com
                     return ws;
                 }).ToArray();
                 all[0].Range("B1").Value = 1000.0;
-                all[0].Range("B3:D3").Value = new object[] { "RUB", "USD", "EUR" };
-                all[0].Range("B5:D5").Value = new object[] { 7.0, 7.0, 7.0 };
+                all[0].Range("B3:H3").Value = new object[] { "RUB", "USD", "EUR", "GLD", "SLV", "PLT", "PLD" };
+                all[0].Range("B5:H5").Value = new object[] { 7.0, 7.0, 7.0, 7.0, 7.0, 7.0, 7.0 };
                 all[2].Range("A1").Value = Date;
-                foreach (var (name, address) in new[] { ("Множитель", "ConsolidatedReport!$B$1"), ("Валюты", "ConsolidatedReport!$B$3:$D$3"),
+                foreach (var (name, address) in new[] { ("Множитель", "ConsolidatedReport!$B$1"), ("Валюты", "ConsolidatedReport!$B$3:$H$3"),
                              ("Капитал_банка", "ConsolidatedReport!$B$7"), ("ImportFrom634", "PortfolioSheet!$Z$1:$Z$100"), ("дата_рр", "Group!$A$1") })
                     book.Names.Add(name, "=" + address);
                 return all;
             });
             _addin.CallCom(Api, "ImportForm634", file);
             string Cells(Worksheet ws, string address) => _addin.OnExcelThread(() => string.Join(" ", ws.Range(address).Cast<Range>().Select(c => Text(c.Value))));
-            // The funding row cleared, then the positions in the currencies' columns; the capital; the metals none.
-            Assert.Equal("0 1000 -500 123456", Cells(sheets[0], "B5:D5") + " " + Cells(sheets[0], "B7"));
+            // The funding row cleared from its second column to its last, then the positions in the currencies' columns; the capital; the metals none.
+            Assert.Equal("7 1000 -500 0 0 0 0 123456", Cells(sheets[0], "B5:H5") + " " + Cells(sheets[0], "B7"));
             Assert.Equal("SLV 0 SLV 0 PLT 0 PLT 0 PLD 0 PLD 0", Cells(sheets[1], "A5:B10"));
             Assert.Contains(_addin.Messages, m => m.EndsWith("Импорт ф.634 завершён"));
 
@@ -171,6 +171,58 @@ namespace RennoTra.Tests.Com
             Assert.Equal("1000 -500 123456", Cells(multi, "C13:E13"));
             // The metal rows of the first import are replaced.
             Assert.Equal("SLV SLV PLT PLT PLD PLD||Банк2", Cells(sheets[1], "A5:A10") + "|" + Cells(sheets[1], "A11") + "|" + Cells(sheets[1], "Y5"));
+        }
+
+        [Fact]
+        public void MultiImportForm634FillsThePortfoliosFormulasForTheMetalsOfTheFileItOpens()
+        {
+            _addin.WriteRecords("Moex/derivatives-uderlying-assets", false);
+            _addin.WriteRecords("Dictionary/Currencies", false, new { id = 1, code = "USD", name_rus = "Доллар США", iso_number = 840, activity = 1 });
+            _addin.CallCom("RennoTra.AddinSystem", "ClearCache", "CurrenciesCache");
+            // The bank's form as a file, not open in Excel: silver's long position (thousands) in column 13, the capital in 3.
+            var file = System.IO.Path.Combine(_addin.Server.DataFolder, "form634metals.xlsx");
+            var form = new NPOI.XSSF.UserModel.XSSFWorkbook();
+            var page = form.CreateSheet("634");
+            var header = page.CreateRow(0);
+            for (var c = 0; c < 14; c++)
+                header.CreateCell(c).SetCellValue((c + 1).ToString());
+            foreach (var (row, name, column, value) in new[] { (1, "Серебро", 12, 2.0), (2, "Капитал", 2, 5000.0) })
+            {
+                var r = page.CreateRow(row);
+                r.CreateCell(0).SetCellValue(row.ToString());
+                r.CreateCell(1).SetCellValue(name);
+                r.CreateCell(column).SetCellValue(value);
+            }
+            using (var fs = System.IO.File.Create(file))
+                form.Write(fs);
+            // The template: the report of several banks, the portfolio with its quantity formula in row 4, the group's date.
+            var sheets = _addin.OnExcelThread(() =>
+            {
+                var book = _addin.Host.Excel.Workbooks.Add();
+                var all = new[] { "ConsolidatedReportMulti", "PortfolioSheet", "Group" }.Select((code, i) =>
+                {
+                    var ws = i == 0 ? (Worksheet)book.Worksheets[1] : (Worksheet)book.Worksheets.Add(After: book.Worksheets[i]);
+                    ws.Name = code;
+                    var data = ws.UnderlyingObject;
+                    data.GetType().GetField("CodeName").SetValue(data, code);
+                    return ws;
+                }).ToArray();
+                all[0].Range("A1").Value = 1000.0;
+                all[0].Range("B10:C10").Value = new object[] { "USD", "SLV" };
+                all[1].Range("A1").Value = "Код";
+                all[1].Range("C4").Formula = "=B4*2";
+                all[2].Range("A1").Value = Date;
+                foreach (var (name, address) in new[] { ("Multiplier", "ConsolidatedReportMulti!$A$1"), ("CapitalOVP", "ConsolidatedReportMulti!$A$11:$E$13"),
+                             ("BankName", "PortfolioSheet!$Y$1:$Y$100"), ("ImportFrom634", "PortfolioSheet!$Z$1:$Z$100"), ("Quantity", "PortfolioSheet!$C:$C"), ("дата_рр", "Group!$A$1") })
+                    book.Names.Add(name, "=" + address);
+                return all;
+            });
+
+            Assert.Equal(0, _addin.CallCom(Api, "MultiImportForm634", file, 2, "Банк2"));
+            string Cells(Worksheet ws, string address) => _addin.OnExcelThread(() => string.Join(" ", ws.Range(address).Cast<Range>().Select(c => Text(c.Formula))));
+            // The capital and silver's total (thousands) in the second bank's row; silver's long and short rows in the portfolio, their quantity formulas filled down.
+            Assert.Equal("5000 2", Cells(sheets[0], "E13") + " " + Cells(sheets[0], "C13"));
+            Assert.Equal("SLV 2 =B5*2 SLV 0 =B6*2", Cells(sheets[1], "A5:C6"));
         }
 
         [Fact]

@@ -94,5 +94,13 @@ namespace RennoTra.Tests.Functions
             // Abs is all guaranteed and nominated in dollars, so the rouble funding rate does not count.
             Assert.Equal(1.0, (double)_addin.Call("CapitalAdequacyRiskRatio", Abs, Day, 0.5), 10);
         }
+
+        [Fact]
+        public void CapitalAdequacyRiskRatioGivesValueErrorForAServiceError()
+        {
+            _addin.WriteRecords("Risk/NominalCurrency", true, new { isin = Share, currency = "RUB" });
+
+            Assert.Equal(ExcelError.ExcelErrorValue, _addin.Call("CapitalAdequacyRiskRatio", Share, Day, 0.5));
+        }
     }
 }

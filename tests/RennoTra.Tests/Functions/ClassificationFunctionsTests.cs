@@ -67,8 +67,8 @@ namespace RennoTra.Tests.Functions
             // An unknown instrument or company.
             new object[] { "FintoolCategoryValues", "XX0000000000", "5", "не найдены: XX0000000000" },
             new object[] { "FintoolClassificationValues", "XX0000000000", "301", "не найдены: XX0000000000" },
-            new object[] { "CompanyCategoryValues", "6499", "6", "не найдены: 6499" },
-            new object[] { "CompanyClassificationValues", "6499", "201", "не найдены: 6499" },
+            new object[] { "CompanyCategoryValues", "6499", "6", "организации не найдены: 6499" },
+            new object[] { "CompanyClassificationValues", "6499", "201", "организации не найдены: 6499" },
         };
 
         [Theory]

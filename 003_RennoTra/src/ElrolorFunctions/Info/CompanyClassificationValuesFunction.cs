@@ -70,7 +70,7 @@ namespace RennoTra.ElrolorFunctions.Info
                     if (findNot.HasAny())
                     {
                         // Any unknown company code fails the whole call.
-                        return NotFoundInstrumentIdError(prepared, findNot.Keys.GetIds(), "Company TypedIds");
+                        return NotFoundCompanyIdError(prepared, findNot.Keys.GetIds(), "Company TypedIds");
                     }
 
                     // Получаем список классификаторов
