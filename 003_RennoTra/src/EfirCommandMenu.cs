@@ -774,6 +774,10 @@ namespace RennoTra
                         result.Binding.Worksheet.Application.StatusBar = $"Данные команды \"{result.Binding.CommandName}\" выкладываются " +
                             $"на лист \"{result.Binding.Worksheet.Name}\"";
                         UpdateWorksheet(result);
+                        // Commands with their own page fetchers register no pager, so the loads'
+                        // window goes here once no load is left (the others hide it in AddPaging).
+                        if (PagersConsole.PagersCount == 0 && PagersConsole.PagersForm != null)
+                            PagersConsole.PagersForm.Visible = false;
                         return;
                     }
 

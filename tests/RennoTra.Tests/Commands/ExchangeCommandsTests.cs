@@ -146,6 +146,8 @@ namespace RennoTra.Tests.Commands
             Assert.Equal("id_iss|boardid|cfi_name|fintoolid|secid|isin|reg_code|short_name", Row(sheet, 1));
             Assert.Equal("801|TQOB|ОФЗ|501|SU26207RMFS9", Row(sheet, 2));
             Assert.Equal("802|TQOB|ОФЗ|502|SU26212RMFS9", Row(sheet, 3));
+            // The window of the running loads goes once the last has ended.
+            Assert.False(_addin.OnExcelThread(() => Application.OpenForms.OfType<RennoTra.UI.PagingListForm>().Any(f => f.Visible)));
         }
 
         [Fact]
