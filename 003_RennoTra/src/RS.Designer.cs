@@ -150,7 +150,7 @@ namespace RennoTra {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Должен быть указан тенор только в столбце «Currency»..
+        ///   Ищет локализованную строку, похожую на Размерность (currencyDimension) указана неверно: она не может быть равна нулю..
         /// </summary>
         internal static string CurrencyDimensionInvalid_Error {
             get {

@@ -96,7 +96,7 @@ namespace RennoTra.Tests.Com
 
             // A zero dimension is refused with its message, before anything is read.
             _addin.CallCom(Api, "ResolvePfiPositions", pfi, "A5", portfolio, "A7", Date, 0.0, "D", "E", null, "", "E");
-            Assert.Contains(_addin.Messages, m => m.EndsWith("Должен быть указан тенор только в столбце «Currency»."));
+            Assert.Contains(_addin.Messages, m => m.EndsWith("Размерность (currencyDimension) указана неверно: она не может быть равна нулю."));
         }
 
         [Fact]
