@@ -93,7 +93,7 @@ namespace ExcelHost
 
         public Worksheet ActiveSheet => (Worksheet)Excel.ActiveSheet;
 
-        /// <summary>Steps wait until the forms they opened are closed, as a user would close them.</summary>
+        /// <summary>Steps wait until the forms they opened are closed (or hidden), as a user would close them.</summary>
         public bool WaitForForms { get; set; }
 
         /// <summary>How long a step waits for queued macros and asynchronous functions.</summary>
@@ -358,7 +358,7 @@ namespace ExcelHost
 
         /// <summary>
         /// Excel's message loop for one step: runs the queued macros until nothing is queued or
-        /// calculating (and, with WaitForForms, until the open forms are closed).
+        /// calculating (and, with WaitForForms, until no form shows).
         /// </summary>
         public void Pump() => Wait(TimeSpan.Zero);
 
@@ -372,7 +372,7 @@ namespace ExcelHost
                 if (HasDisplay)
                     Forms.Application.DoEvents();
                 var idle = ExcelAsyncUtil.PumpUntilIdle(TimeSpan.FromMilliseconds(50), TimeSpan.FromMilliseconds(100));
-                var formsOpen = WaitForForms && HasDisplay && Forms.Application.OpenForms.Count > 0;
+                var formsOpen = WaitForForms && HasDisplay && Forms.Application.OpenForms.Cast<Forms.Form>().Any(f => f.Visible);
                 if (formsOpen)
                     limit = DateTime.UtcNow + Timeout;
                 else if (idle && DateTime.UtcNow >= end)

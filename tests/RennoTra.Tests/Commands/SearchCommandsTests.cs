@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using RefEditControl;
 using RennoTra.Forms;
@@ -228,6 +230,40 @@ namespace RennoTra.Tests.Commands
             Assert.Equal("name|id|isin|Id_iss|seccode|board|shortname_rus|lotsize|tool_name|is_main", Row(sheet, 1));
             Assert.Equal($"910041|{Isin1}|SRCHA|TQBR|Первая|нет", Row(sheet, 2));
             Assert.False(sheet.ContainsKey("B3"));
+        }
+
+        /// <summary>Run from the host's command line, a paged search ends its step once its forms are closed or hidden.</summary>
+        [Theory]
+        [InlineData("Companies")]
+        [InlineData("DfaInstruments")]
+        [InlineData("ReferenceParams")]
+        public void APagedSearchEndsItsStepInTheHost(string command)
+        {
+            WriteClassificationCodes();
+            WriteCheckRecords();
+            _addin.OnExcelThread(() => _addin.Host.Excel.Workbooks.Add());
+            var step = Task.Run(() => _addin.OnExcelThread(() =>
+            {
+                _addin.Host.WaitForForms = true;
+                try { ExcelHost.Program.Run(_addin.Host, new[] { "--command", command }); }
+                finally { _addin.Host.WaitForForms = false; }
+            }));
+            // The user presses OK once the fields are listed, while the host waits in its step.
+            var pressed = false;
+            SpinWait.SpinUntil(() =>
+            {
+                _addin.OnFormThread<GenericFieldsFormNonModal>(f =>
+                {
+                    var ok = All(f).OfType<Button>().First(b => b.Text.Trim() == "OK");
+                    if (pressed = ok.Enabled && All(f.Controls.Find("listSelected", true)[0]).OfType<ListBox>().Any(l => l.Items.Count > 0)
+                                  && All(f).OfType<RennoTra.UI.Controls.FilterControl>().All(c => c.Columns != null))
+                        ok.PerformClick();
+                });
+                return pressed;
+            }, TimeSpan.FromSeconds(20));
+
+            step.Wait();
+            Assert.True(_addin.WaitUntil(() => Idle() && _addin.Host.ActiveSheet.ListObjects.Count > 0));
         }
 
         /// <summary>The listings of each instrument, its main board first, then by trading volume; an unknown code gets the row of its error.</summary>
