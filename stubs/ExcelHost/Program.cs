@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using ExcelDna.Registration;
+using NetOffice.ExcelApi;
 
 namespace ExcelHost
 {
@@ -17,7 +18,8 @@ Steps (as many as wanted, in order):
   =Name(arg1, arg2, ...)          calls a worksheet function from the active cell and prints its value or array;
                                   arguments: ""text"", numbers, TRUE/FALSE, dates (2024-01-31), {a,b}, A1 or A1:B2
   --command <id|class|label>      clicks a ribbon button (by control id, command class or label)
-  --com <ProgId> <Method> [args]  creates a COM class of the add-in (ProgId or full name) and calls the method
+  --com <ProgId> <Method> [args]  creates a COM class of the add-in (ProgId or full name) and calls the method;
+                                  A1:B2 and {{a,b},{c,d}} go as a macro's Range(""A1:B2"").Value, a 1-based 2-D array
   --set <cell> <value>            types a value (or =formula) into a cell of the active sheet
   --sheet                         prints the active sheet's filled cells
   --wait [seconds]                keeps Excel's message loop running (default 5 s)
@@ -109,7 +111,7 @@ Steps (as many as wanted, in order):
                         string progId = Next(), method = Next();
                         var args = new List<object>();
                         while (HasArgument())
-                            args.Add(host.Parse(steps[++i]));
+                            args.Add(MacroValue(host.Parse(steps[++i])));
                         Print($"{progId}.{method}", Host.Format(host.CallCom(progId, method, args.ToArray())));
                         break;
                     case "--set":
@@ -130,6 +132,20 @@ Steps (as many as wanted, in order):
                         throw new ArgumentException($"Unknown step: {step}\n{Usage}");
                 }
             }
+        }
+
+        /// <summary>An argument as a macro hands it over: a range's values (Range(...).Value), {{a, b}, {c, d}} as a 1-based two-dimensional array.</summary>
+        private static object MacroValue(object value)
+        {
+            if (value is Range range)
+                return range.Value;
+            if (!(value is object[] rows) || rows.Length == 0 || !rows.All(r => r is object[]))
+                return value;
+            var array = (object[,])Array.CreateInstance(typeof(object), new[] { rows.Length, rows.Max(r => ((object[])r).Length) }, new[] { 1, 1 });
+            for (var r = 0; r < rows.Length; r++)
+                for (var c = 0; c < ((object[])rows[r]).Length; c++)
+                    array[r + 1, c + 1] = ((object[])rows[r])[c];
+            return array;
         }
 
         /// <summary>The steps of a script file: a line starting with "=" is one formula, other lines split at spaces outside quotes.</summary>

@@ -60,6 +60,9 @@ namespace RennoTra.Tests.Com
             Assert.Equal($"{Bond}|7703|100|8.5", Rows(_addin.CallCom(Api, "GetBondCalcAdv", Bond, Date, 100.0), "RequestedCode", "FintoolId", "price_pct", "yield"));
             Assert.Equal("7703|100|8.5", Rows(_addin.CallCom(Api, "GetBondCalcMulti", bond, Date, 100.0, 0, 0, List(8.0), List(Date.AddMonths(6))), "FintoolId", "price_pct", "yield"));
             Assert.Equal("7703|100|8.5", Rows(_addin.CallCom(Api, "GetBondCalcMultiAdv", bond, Date, 100.0, 0, 0, List(8.0), List(Date.AddMonths(6))), "FintoolId", "price_pct", "yield"));
+            // From the host's command line {{...}} goes as a macro's two-dimensional array.
+            Assert.Equal("7703|100|8.5", _addin.Steps(new[] { "--com", Api, "GetBondCalcMulti", "{{\"" + Bond + "\",\"isincode\"},{\"" + Isin1 + "\",\"isincode\"}}", "2024-01-10", "100", "0", "0", "{8}", "{2024-07-10}" },
+                "FintoolId", "price_pct", "yield"));
             // The bond first, then its analogs.
             Assert.Equal($"{Isin1}|7701|TRUE|8.5/{Isin1}|7703|FALSE|", Rows(_addin.CallCom(Api, "SearchAnalogs", sec, Date), "RequestedCode", "Fintoolid", "IsOriginal", "AnalogsYieldWa"));
             Assert.Equal("7701|1000", Rows(_addin.CallCom(Api, "GetBondParams", sec, Date), "FintoolId", "sum_mktval"));

@@ -46,6 +46,18 @@ namespace RennoTra.Tests.Com
         public static object Create(this AddinFixture addin, string fullName) =>
             addin.OnExcelThread(() => Activator.CreateInstance(addin.Host.AddinAssembly.GetType(fullName, true)));
 
+        /// <summary>Runs steps of the host's command line (--com ...); the values it printed under these columns, rows joined by "/".</summary>
+        public static string Steps(this AddinFixture addin, string[] steps, params string[] fields)
+        {
+            var printed = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(printed);
+            try { addin.OnExcelThread(() => Program.Run(addin.Host, steps)); }
+            finally { Console.SetOut(console); }
+            var rows = printed.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(l => l.Split('\t')).ToList();
+            return string.Join("/", rows.Skip(1).Select(row => string.Join("|", fields.Select(f => row[Array.IndexOf(rows[0], f)]))));
+        }
+
         public static string Text(object value) => Host.Format(value).Replace(Environment.NewLine, "\n");
 
         /// <summary>The add-in's log of today so far.</summary>

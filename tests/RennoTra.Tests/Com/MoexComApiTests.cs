@@ -52,6 +52,9 @@ namespace RennoTra.Tests.Com
             Assert.Equal($"{Isin1}|7701|bonds|corporate_bond", Rows(_addin.CallCom(Api, "GetStockBoards", sec), "RequestedCode", "fintoolId", "BoardsGroup", "InstrumentType"));
             // 50 lies in the band 1-100; without a quantity the latest row of the two-year range.
             Assert.Equal($"{Isin1}|0.1|2024-01-09", Rows(_addin.CallCom(Api, "GetNccMarketRisk", Date, new object[,] { { Isin1, 50.0 } }), "RequestedCode", "risk_fall_rate", "dt"));
+            // From the host's command line a range goes as a macro's Range(...).Value.
+            _addin.OnExcelThread(() => _addin.Host.Excel.Range("A1:B1").Value = new object[,] { { Isin1, 50.0 } });
+            Assert.Equal($"{Isin1}|0.1|2024-01-09", _addin.Steps(new[] { "--com", Api, "GetNccMarketRisk", "2024-01-10", "A1:B1" }, "RequestedCode", "risk_fall_rate", "dt"));
             Assert.Equal($"{Isin1}|0.2|2024-01-10", Rows(_addin.CallCom(Api, "GetFondMarketRates", sec, Date), "RequestedCode", "risk_fall_rate", "dt"));
             Assert.Equal("SiH4|Не найден в категории \"Глобальные инструменты\"", Rows(_addin.CallCom(Api, "GetNccStatParamsFutures", List("SiH4"), Date, Date), "RequestedCode", "RequestedCodeError"));
             Assert.Equal(-1, _addin.CallCom(Api, "ValidatePfiCode", "XX"));
