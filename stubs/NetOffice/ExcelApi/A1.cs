@@ -83,6 +83,21 @@ namespace NetOffice.ExcelApi
             return (ca ? "$" : "") + ColName(c) + (ra ? "$" : "") + r;
         }));
 
+        private static readonly Regex SheetA1Ref = new Regex(@"(?<![\p{L}_\d.$])((?:'(?:[^']|'')+'|[\p{L}_][\p{L}\d_.]*)!)?(\$?)([A-Z]{1,3})(\$?)(\d+)(?![\p{L}\d_(!])");
+
+        /// <summary>
+        /// The references of a formula on sheet <paramref name="on"/> to cells of sheet <paramref name="sheet"/> that moved by <paramref name="by"/>
+        /// rows (or columns) from <paramref name="at"/> on, within the lines from..to of the other axis, moved with them; to a deleted cell, #REF!.
+        /// </summary>
+        public static string Move(string formula, string on, string sheet, bool rows, int at, int by, int from, int to) => OutsideStrings(formula, s => SheetA1Ref.Replace(s, m =>
+        {
+            int r = int.Parse(m.Groups[5].Value), c = ColIndex(m.Groups[3].Value), line = rows ? r : c, other = rows ? c : r;
+            var target = m.Groups[1].Success ? m.Groups[1].Value.TrimEnd('!').Trim('\'').Replace("''", "'") : on;
+            if (c > MaxCols || line < at || other < from || other > to || !target.Equals(sheet, StringComparison.OrdinalIgnoreCase)) return m.Value;
+            if (line < at - by) return m.Groups[1].Value + "#REF!";
+            return m.Groups[1].Value + m.Groups[2].Value + ColName(rows ? c : c + by) + m.Groups[4].Value + (rows ? r + by : r);
+        }));
+
         private static string OutsideStrings(string formula, Func<string, string> change)
         {
             var parts = formula.Split('"');

@@ -93,7 +93,7 @@ namespace NetOffice.ExcelApi
             ? _app.Books.FirstOrDefault(b => b.Name.Equals(s, StringComparison.OrdinalIgnoreCase))
             : _app.Books.ElementAtOrDefault(Convert.ToInt32(index) - 1))?.W ?? throw new COMException($"Workbook '{index}' not found.");
 
-        /// <summary>Creates a new workbook with one empty sheet and makes it active.</summary>
+        /// <summary>Creates a new workbook with one empty sheet and makes it active, its cell A1 selected.</summary>
         public Workbook Add(object template = null)
         {
             var b = NewBook("Book" + ++_app.BookCounter);
@@ -101,6 +101,7 @@ namespace NetOffice.ExcelApi
             b.ActiveSheet = b.Sheets[0];
             if (_app.EnableEvents) _app.NewWorkbook?.Invoke(b.W);
             _app.Activate(b);
+            _app.Selection = new Range(b.ActiveSheet, new Rect(1, 1, 1, 1));
             return b.W;
         }
 

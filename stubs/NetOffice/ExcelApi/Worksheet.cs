@@ -59,7 +59,10 @@ namespace NetOffice.ExcelApi
                 kv.Value.Value = eval(new Range(this, new Rect(kv.Key.R, kv.Key.C, kv.Key.R, kv.Key.C)));
         }
 
-        /// <summary>Moves the cells at and after row (or column) <paramref name="at"/> by <paramref name="by"/>, within the lines from..to of the other axis; deleted ones go.</summary>
+        /// <summary>
+        /// Moves the cells at and after row (or column) <paramref name="at"/> by <paramref name="by"/>, within the lines from..to of the other axis; deleted ones go.
+        /// The book's formulas follow the moved cells (a reference to a deleted one becomes #REF!).
+        /// </summary>
         public void Shift(bool rows, int at, int by, int from, int to)
         {
             var moved = Cells.Where(kv => (rows ? kv.Key.R : kv.Key.C) >= at && (rows ? kv.Key.C : kv.Key.R) >= from && (rows ? kv.Key.C : kv.Key.R) <= to).ToList();
@@ -69,6 +72,8 @@ namespace NetOffice.ExcelApi
                 var (r, c) = rows ? (kv.Key.R + by, kv.Key.C) : (kv.Key.R, kv.Key.C + by);
                 if ((rows ? kv.Key.R : kv.Key.C) >= at - Math.Min(by, 0)) Cells[(r, c)] = kv.Value;
             }
+            foreach (var (sheet, cell) in Book.Sheets.SelectMany(s => s.Cells.Values.Where(c => c.Formula != null), (s, c) => (s, c)).ToList())
+                cell.Formula = A1.Move(cell.Formula, sheet.Name, Name, rows, at, by, from, to);
             Ranges.RemoveAll(w => !w.TryGetTarget(out _));
             Ranges.RemoveAll(w => !w.TryGetTarget(out _));
             foreach (var w in Ranges)

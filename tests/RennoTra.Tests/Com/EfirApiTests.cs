@@ -99,6 +99,30 @@ namespace RennoTra.Tests.Com
             Assert.Contains(_addin.Messages, m => m.EndsWith("Должен быть указан тенор только в столбце «Currency»."));
         }
 
+        /// <summary>Deleting a PFI keeps the links of the other PFIs and their positions on the cells they moved to, so the cleanup keeps those positions.</summary>
+        [Fact]
+        public void DeletePfiKeepsTheLinksOfTheOtherPfis()
+        {
+            Seed(_addin);
+            _addin.WriteRecords("Indicator/List", false);
+            _addin.WriteRecords("Moex/Options", false);
+            _addin.WriteRecords("Risk/PfiParams", true,
+                new { isin = "RIH4", IsinBase = "RTSI", CurrencyCode = "RUB", ExpirationDate = "2024-03-15", LotSize = 1, Price = 100, Point = 2, CurrencyRate = 1, InstrumentType = 0 },
+                new { isin = "RIM4", IsinBase = "RTSI", CurrencyCode = "RUB", ExpirationDate = "2024-06-14", LotSize = 1, Price = 100, Point = 2, CurrencyRate = 1, InstrumentType = 0 });
+            const string portfolio = "Позиции ПФИ", pfi = "ПФИ";
+            Book(new[] { portfolio, pfi }, (portfolio, "A1", "Код"), (pfi, "A1", "Код"),
+                (pfi, "A5", "RIH4"), (pfi, "B5", 5.0), (pfi, "C5", 100000.0), (pfi, "A6", "RIM4"), (pfi, "B6", 3.0), (pfi, "C6", 100000.0));
+            _addin.CallCom(Api, "ResolvePfiPositions", pfi, "A5", portfolio, "A7", Date, 1000.0, "D", "E", null, "Из ПФИ {0}", "E");
+            _addin.OnExcelThread(() => { ((Worksheet)_addin.Host.Excel.ActiveWorkbook.Worksheets[pfi]).Activate(); _addin.Host.Excel.Range($"'{pfi}'!A5").Select(); });
+
+            _addin.CallCom(Api, "DeletePfi", "A", "D", "E");
+            _addin.CallCom(Api, "CleanupPortfolio", portfolio, "B", "E", 7);
+
+            // RIM4 has moved up to row 5 and its positions to rows 7 and 8.
+            Assert.Equal($"D5=~='{portfolio}'!$A$7; E5=~='{portfolio}'!$A$8", Cells(pfi, "D5:E6"));
+            Assert.Equal($"A7=RTSI; A8=RUB; E7=~='{pfi}'!$A$5; E8=~='{pfi}'!$A$5", Cells(portfolio, "A7:A9") + "; " + Cells(portfolio, "E7:E9"));
+        }
+
         [Fact]
         public void OprBlocksCommoditiesAndBulkWarnings()
         {
