@@ -19,7 +19,8 @@ Steps (as many as wanted, in order):
                                   arguments: ""text"", numbers, TRUE/FALSE, dates (2024-01-31), {a,b}, A1 or A1:B2
   --command <id|class|label>      clicks a ribbon button (by control id, command class or label)
   --com <ProgId> <Method> [args]  creates a COM class of the add-in (ProgId or full name) and calls the method;
-                                  A1:B2 and {{a,b},{c,d}} go as a macro's Range(""A1:B2"").Value, a 1-based 2-D array
+                                  A1:B2 and {{a,b},{c,d}} go as a macro's Range(""A1:B2"").Value, a 1-based 2-D array;
+                                  Range(A1:B2) goes as the Range itself
   --set <cell> <value>            types a value (or =formula) into a cell of the active sheet
   --sheet                         prints the active sheet's filled cells
   --wait [seconds]                keeps Excel's message loop running (default 5 s)
@@ -111,7 +112,10 @@ Steps (as many as wanted, in order):
                         string progId = Next(), method = Next();
                         var args = new List<object>();
                         while (HasArgument())
-                            args.Add(MacroValue(host.Parse(steps[++i])));
+                        {
+                            var arg = steps[++i];
+                            args.Add(arg.StartsWith("Range(") && arg.EndsWith(")") ? host.Parse(arg.Substring(6, arg.Length - 7)) : MacroValue(host.Parse(arg)));
+                        }
                         Print($"{progId}.{method}", Host.Format(host.CallCom(progId, method, args.ToArray())));
                         break;
                     case "--set":
