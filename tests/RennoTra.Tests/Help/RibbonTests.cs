@@ -154,6 +154,7 @@ namespace RennoTra.Tests.Help
         {
             var first = _addin.Server.Address.TrimEnd('/');
             var config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rennotra-462.xml");
+            var saved = File.ReadAllText(config);
             using (var second = DataHubServer.Start(0, Path.Combine(Path.GetTempPath(), "DataHub-" + Guid.NewGuid().ToString("N"))))
             {
                 try
@@ -170,6 +171,8 @@ namespace RennoTra.Tests.Help
                 finally
                 {
                     Connect(first);
+                    // The next run's stand-in listens on another port.
+                    File.WriteAllText(config, saved);
                 }
                 Directory.Delete(second.DataFolder, true);
             }
