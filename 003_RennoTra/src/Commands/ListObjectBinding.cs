@@ -158,7 +158,7 @@ namespace RennoTra.Commands
 					if ( target is IObjectsAddressSettings objectSettings &&
 						 objectSettings.CodesAddress.Is() )
 					{
-						objectSettings.Codes = GetAddressArray<TypedId>( address: objectSettings.CodesAddress );
+						objectSettings.Codes = GetAddressArray<TypedId>( address: objectSettings.CodesAddress ) ?? objectSettings.Codes;
 					}
 				}
 				if ( typeof( IValueAddress ).IsAssignableFrom( type ) )

@@ -31,7 +31,7 @@ namespace RennoTra.Caches
             // whose case differs from the input is still matched.
             var correctedFilters = idFields
                 .Where(v => v.Uppercase)
-                .Select(v => (prop: v, ids: codes.GetAcceptableCodeTypes(v).ToArray()))
+                .Select(v => (prop: v, ids: codes.Where(c => v.IsAcceptableUppercase(c)).ToArray()))
                 .Where(v => v.ids.Any())
                 .SelectMany(v => v.ids.Select(c => $"upper({v.prop.Name})='{EscapeLiteral(c.Id.ToUpper())}'"));
 

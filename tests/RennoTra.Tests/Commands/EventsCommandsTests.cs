@@ -82,6 +82,29 @@ namespace RennoTra.Tests.Commands
             Assert.Equal("RU000AUC0016|RU000AUC0008|RU000AUC0016|ISINCODE|2024-03-05|9301|9302", Row(sheet, 3));
         }
 
+        /// <summary>Instruments by their exchange codes, new to the add-in, in a range selected on the sheet itself
+        /// (the reference box shows it without the sheet's name).</summary>
+        [Fact]
+        public void FintoolConvertationListsTheConversionsOfExchangeCodesInARangeOfTheSheet()
+        {
+            _addin.WriteRecords("BridaZo/SelectFintoolCache", false,
+                new { fintoolid = 9311, moex_code = "AUCX1", fintooltype = "Корпоративная облигация", nickname = "Аукцион X1" },
+                new { fintoolid = 9312, moex_code = "AUCX2", fintooltype = "Корпоративная облигация", nickname = "Аукцион X2" });
+            _addin.WriteRecords("Info/FintoolConvertation", false,
+                new { fintoolid = 9311, id_fintool_alter = 9312, beg_conv_date = "2024-03-04T00:00:00" },
+                new { fintoolid = 9312, id_fintool_alter = 9311, beg_conv_date = "2024-03-05T00:00:00" });
+
+            var sheet = Run<SelectObjectsForm>("FintoolConvertation", f =>
+            {
+                _addin.Host.SetCell("A1", "AUCX1");
+                _addin.Host.SetCell("A2", "AUCX2");
+                Commands.All(f.Controls.Find("refAddress", true)[0]).OfType<TextBox>().Last().Text = "$A$1:$A$2";
+            }, "B3");
+
+            Assert.Equal("AUCX1|AUCX2|AUCX1|MOEX_CODE|2024-03-04|9312|9311", Row(sheet, 2));
+            Assert.Equal("AUCX2|AUCX1|AUCX2|MOEX_CODE|2024-03-05|9311|9312", Row(sheet, 3));
+        }
+
         /// <summary>"Только праздничные дни" (a plain bool of the settings), ticked on the form, leaves the dates only.</summary>
         [Theory]
         [InlineData(false, "event_date|fullname_rus", "2024-01-01|Новый год", "2024-03-08|Международный женский день")]
