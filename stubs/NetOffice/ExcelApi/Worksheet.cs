@@ -75,7 +75,6 @@ namespace NetOffice.ExcelApi
             foreach (var (sheet, cell) in Book.Sheets.SelectMany(s => s.Cells.Values.Where(c => c.Formula != null), (s, c) => (s, c)).ToList())
                 cell.Formula = A1.Move(cell.Formula, sheet.Name, Name, rows, at, by, from, to);
             Ranges.RemoveAll(w => !w.TryGetTarget(out _));
-            Ranges.RemoveAll(w => !w.TryGetTarget(out _));
             foreach (var w in Ranges)
                 if (w.TryGetTarget(out var range))
                     for (var i = 0; i < range.Rects.Length; i++)

@@ -129,14 +129,7 @@ namespace RennoTra.Tests.Com
             var sheets = _addin.OnExcelThread(() =>
             {
                 var book = _addin.Host.Excel.Workbooks.Add();
-                var all = new[] { "ConsolidatedReport", "PortfolioSheet", "Group" }.Select((code, i) =>
-                {
-                    var ws = i == 0 ? (Worksheet)book.Worksheets[1] : (Worksheet)book.Worksheets.Add(After: book.Worksheets[i]);
-                    ws.Name = code;
-                    var data = ws.UnderlyingObject;
-                    data.GetType().GetField("CodeName").SetValue(data, code);
-                    return ws;
-                }).ToArray();
+                var all = SheetsByCodeName(book, "ConsolidatedReport", "PortfolioSheet", "Group");
                 all[0].Range("B1").Value = 1000.0;
                 all[0].Range("B3:H3").Value = new object[] { "RUB", "USD", "EUR", "GLD", "SLV", "PLT", "PLD" };
                 all[0].Range("B5:H5").Value = new object[] { 7.0, 7.0, 7.0, 7.0, 7.0, 7.0, 7.0 };
@@ -199,14 +192,7 @@ namespace RennoTra.Tests.Com
             var sheets = _addin.OnExcelThread(() =>
             {
                 var book = _addin.Host.Excel.Workbooks.Add();
-                var all = new[] { "ConsolidatedReportMulti", "PortfolioSheet", "Group" }.Select((code, i) =>
-                {
-                    var ws = i == 0 ? (Worksheet)book.Worksheets[1] : (Worksheet)book.Worksheets.Add(After: book.Worksheets[i]);
-                    ws.Name = code;
-                    var data = ws.UnderlyingObject;
-                    data.GetType().GetField("CodeName").SetValue(data, code);
-                    return ws;
-                }).ToArray();
+                var all = SheetsByCodeName(book, "ConsolidatedReportMulti", "PortfolioSheet", "Group");
                 all[0].Range("A1").Value = 1000.0;
                 all[0].Range("B10:C10").Value = new object[] { "USD", "SLV" };
                 all[1].Range("A1").Value = "Код";
@@ -251,5 +237,15 @@ namespace RennoTra.Tests.Com
             _addin.OnExcelThread(() => ((Worksheet)sheet).Range("AO2").Value = "ISIN");
             Assert.Equal("Не найдена таблица для импорта, соответствующая образцу", ((ITableResult)_addin.CallCom(Api, "ImportCBReport", sheet)).Errors.Item(0));
         }
+
+        /// <summary>The template's sheets of a new book, named as their code names (the first is the book's own sheet).</summary>
+        private static Worksheet[] SheetsByCodeName(Workbook book, params string[] codes) => codes.Select((code, i) =>
+        {
+            var ws = i == 0 ? (Worksheet)book.Worksheets[1] : (Worksheet)book.Worksheets.Add(After: book.Worksheets[i]);
+            ws.Name = code;
+            var data = ws.UnderlyingObject;
+            data.GetType().GetField("CodeName").SetValue(data, code);
+            return ws;
+        }).ToArray();
     }
 }
