@@ -171,7 +171,8 @@ namespace RennoTra.Tests.Help
                 finally
                 {
                     Connect(first);
-                    // The next run's stand-in listens on another port.
+                    // The next run's stand-in listens on another port: the file goes back once the add-in has saved this one.
+                    System.Threading.SpinWait.SpinUntil(() => File.ReadAllText(config).Contains(first), 5000);
                     File.WriteAllText(config, saved);
                 }
                 Directory.Delete(second.DataFolder, true);
