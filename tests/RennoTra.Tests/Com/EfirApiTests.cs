@@ -337,7 +337,12 @@ namespace RennoTra.Tests.Com
             string Sheet(string name, string range) => _addin.OnExcelThread(() => string.Join("; ", ((Worksheet)_addin.Host.Excel.Workbooks[book].Worksheets[name]).Range(range)
                 .Cast<Range>().Where(c => c.Value != null).Select(c => c.AddressLocal(false, false) + "=" + Text(c.Value))));
             // Watched from this thread: a call queued while the dialog's loop ends would wait for a loop that no longer runs.
-            System.Threading.SpinWait.SpinUntil(() => _addin.Host.Excel.Workbooks[book].Worksheets.Count > 1, 10000);
+            // The Excel thread may change the books' list meanwhile: that read is retried.
+            System.Threading.SpinWait.SpinUntil(() =>
+            {
+                try { return _addin.Host.Excel.Workbooks[book].Worksheets.Count > 1; }
+                catch (InvalidOperationException) { return false; }
+            }, 10000);
             System.Threading.Thread.Sleep(1000);
 
             // The known code replaces the template's rows; the unknown one is listed on the errors sheet.
