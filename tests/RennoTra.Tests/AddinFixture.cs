@@ -76,6 +76,8 @@ namespace RennoTra.Tests
             File.WriteAllText(settingsFile, settings.ToString());
             if (Directory.Exists(Path.Combine(bin, "Storage")))
                 Directory.Delete(Path.Combine(bin, "Storage"), true);
+            // As shipped: an earlier run's saved connection settings name that run's stand-in.
+            File.Copy(Path.Combine(bin, "Shipped", "rennotra-462.xml"), Path.Combine(bin, "rennotra-462.xml"), true);
 
             _excelThread = new Thread(() =>
             {

@@ -154,7 +154,6 @@ namespace RennoTra.Tests.Help
         {
             var first = _addin.Server.Address.TrimEnd('/');
             var config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rennotra-462.xml");
-            var saved = File.ReadAllText(config);
             using (var second = DataHubServer.Start(0, Path.Combine(Path.GetTempPath(), "DataHub-" + Guid.NewGuid().ToString("N"))))
             {
                 try
@@ -171,9 +170,6 @@ namespace RennoTra.Tests.Help
                 finally
                 {
                     Connect(first);
-                    // The next run's stand-in listens on another port: the file goes back once the add-in has saved this one.
-                    System.Threading.SpinWait.SpinUntil(() => File.ReadAllText(config).Contains(first), 5000);
-                    File.WriteAllText(config, saved);
                 }
                 Directory.Delete(second.DataFolder, true);
             }
