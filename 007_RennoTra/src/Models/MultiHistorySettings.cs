@@ -9,7 +9,7 @@ namespace RennoTra.Models
 	/// Settings for multi-instrument price history. Instruments come from the inherited address
 	/// settings, and the date range comes from two value/address pairs.
 	/// </summary>
-	public class MultiHistorySettings: GenericAddressSettings, IInstrumentsAddress, IOutput, IDateFromToRef
+	public class MultiHistorySettings: GenericAddressSettings, IInstrumentsAddress, IOutput, IDateFromToRef, IFullHeader
 	{
 		[Description("Шаг (по умолчанию 1DO)")]
 		public string Step { get; set; } = "1DO";

@@ -197,7 +197,9 @@ namespace RennoTra.Tests.Commands
             _addin.WriteRecords("BridaZo/SelectFintoolCache", false,
                 new { fintoolid = 7911, isincode = "RU000AHIS017", fintooltype = "Корпоративная облигация", nickname = "История 1" },
                 new { fintoolid = 7912, isincode = "RU000AHIS025", fintooltype = "Корпоративная облигация", nickname = "История 2" });
-            _addin.WriteRecords("Info/Fields", false);
+            // The add-in reads the fields list once: the field-list tests' field is in it as well.
+            _addin.WriteRecords("Info/Fields", false, new { id = 1, name = "ARCFIELD", full_name_rus = "Поле архива", visible = 1, activity = 1, id_fields_group = 5, fields_group_name = "Цены" },
+                new { id = 3, name = "LAST", full_name_rus = "Последняя цена", visible = 1, activity = 1, id_fields_group = 5, fields_group_name = "Цены" });
             _addin.WriteRecords("Archive/MultiHistory", false,
                 new { Id = "RU000AHIS017", IdIss = 7901, SecCode = "HIS1", History = new[] { new { time = "2024-03-04T00:00:00", last = 99.5, fintoolId = 7911 }, new { time = "2024-03-05T00:00:00", last = 100.5, fintoolId = 7911 } } },
                 new { Id = "RU000AHIS025", IdIss = 7902, SecCode = "HIS2", History = new[] { new { time = "2024-03-05T00:00:00", last = 101.5, fintoolId = 7912 } } });
@@ -206,14 +208,15 @@ namespace RennoTra.Tests.Commands
             {
                 Commands.Codes(_addin, f, "RU000AHIS017", "RU000AHIS025");
                 Period(f, new DateTime(2024, 3, 4), new DateTime(2024, 3, 5));
-            }, "Q3");
+                Commands.Fields(_addin, f);
+            }, "C4");
 
-            // One column per instrument and field (16 fields each), one row per time of any instrument; the service sends
-            // the fields asked for (ID, TIME, FINTOOLID), an instrument without that time leaves its cells empty.
-            Assert.Equal(new object[] { "RU000AHIS017", "RU000AHIS025", "RU000AHIS017__TIME", "RU000AHIS025__FINTOOLID" }, new[] { "B1", "R1", "E2", "AG2" }.Select(c => sheet[c]));
-            Assert.Equal(new object[] { 7911.0, 0.0, 7911.0, 7912.0 }, new[] { "Q3", "AG3", "Q4", "AG4" }.Select(c => sheet[c]));
-            Assert.False(sheet.ContainsKey("U3"));
-            Assert.True(sheet.ContainsKey("U4"));
+            // The form's fields as they open (the last price): a column per instrument, a row per time of any instrument;
+            // an instrument without that time leaves its cell empty.
+            Assert.Equal("TIME|RU000AHIS017|RU000AHIS025", Row(sheet, 1));
+            Assert.Equal("Последняя цена|Последняя цена", Row(sheet, 2));
+            Assert.Equal("2024-03-04|99.5", Row(sheet, 3));
+            Assert.Equal("2024-03-05|100.5|101.5", Row(sheet, 4));
         }
 
         [Fact]

@@ -41,7 +41,7 @@ namespace RennoTra.Commands.ExchangeResultsHandler
 
         /// <summary>
         /// Defaults cover yesterday through today at the "1DO" step, in the side-by-side layout
-        /// grouped by instrument, with time ascending.
+        /// grouped by instrument, with time ascending, and the last price as the field.
         /// </summary>
         protected override MultiHistorySettings GetDefaultSettings(Worksheet worksheet)
         {
@@ -51,6 +51,7 @@ namespace RennoTra.Commands.ExchangeResultsHandler
                 GroupingType = GroupingType.VerticalParallel,
                 IsParallel = true,
                 SortTime = "A",
+                SelectedFields = new[] { "LAST" },
                 DateFromValueAddress = new ValueAddress<DateTime?>
                 {
                     Value = DateTime.Today.ToUnspecified().AddDays(-1)
