@@ -600,14 +600,13 @@ namespace Common
         /// </summary>
         internal static IEnumerable<TypedId?> ParseTypedIdArray(object[,] array)
         {
-            int fromRow = array.GetLowerBound(0);
-            int toRow = array.GetUpperBound(0);
-            int toCol = array.GetUpperBound(1);
+            // Bounds counted from 0, so a macro's 1-based array is read as the 0-based one.
+            int toRow = array.GetUpperBound(0) - array.GetLowerBound(0);
+            int toCol = array.GetUpperBound(1) - array.GetLowerBound(1);
 
-            // onlyIds is true for a single row with more than two columns, or when the upper
-            // column bound equals the lower row bound, such as a one-column range; then no name
-            // column is read.
-            bool onlyIds = toRow - fromRow == 0 && toCol > 1 || toCol - fromRow == 0;
+            // onlyIds is true for a single row with more than two columns, or for a one-column
+            // range; then no name column is read.
+            bool onlyIds = toRow == 0 && toCol > 1 || toCol == 0;
             
             // Wider-than-tall blocks with at least three columns are read across, with ids in the
             // first row and names in the second; otherwise ids come from the first column and

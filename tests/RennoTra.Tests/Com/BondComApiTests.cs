@@ -63,6 +63,8 @@ namespace RennoTra.Tests.Com
             // From the host's command line {{...}} goes as a macro's two-dimensional array.
             Assert.Equal("7703|100|8.5", _addin.Steps(new[] { "--com", Api, "GetBondCalcMulti", "{{\"" + Bond + "\",\"isincode\"},{\"" + Isin1 + "\",\"isincode\"}}", "2024-01-10", "100", "0", "0", "{8}", "{2024-07-10}" },
                 "FintoolId", "price_pct", "yield"));
+            Assert.Equal("7703|100|8.5", _addin.Steps(new[] { "--com", Api, "GetBondCalcMulti", "{{\"" + Bond + "\",\"isincode\"}}", "2024-01-10", "100", "0", "0", "{8}", "{2024-07-10}" },
+                "FintoolId", "price_pct", "yield"));
             // The bond first, then its analogs.
             Assert.Equal($"{Isin1}|7701|TRUE|8.5/{Isin1}|7703|FALSE|", Rows(_addin.CallCom(Api, "SearchAnalogs", sec, Date), "RequestedCode", "Fintoolid", "IsOriginal", "AnalogsYieldWa"));
             Assert.Equal("7701|1000", Rows(_addin.CallCom(Api, "GetBondParams", sec, Date), "FintoolId", "sum_mktval"));
