@@ -182,6 +182,7 @@ namespace RennoTra.Tests.Commands
             // The actions (by default instruments' and companies'), the newest first, under a row of the fields' groups.
             Assert.Equal(new[] { "Дата рейтингового действия|Идентификатор инструмента|Идентификатор компании|Код рейтинга" }.Concat(rows).Concat(new[] { "" }).Take(3),
                 new[] { 2, 3, 4 }.Select(r => Row(sheet, r)));
+            Assert.Equal("Рейтинговое действие|Объект рейтинга|Рейтинговое действие", Row(sheet, 1));
         }
 
         [Fact]

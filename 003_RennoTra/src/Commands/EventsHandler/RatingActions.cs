@@ -233,9 +233,8 @@ namespace RennoTra.Commands.EventsHandler
                 }
 
                 s = data[0, i] as string;
-                // loc is moved only one column, so it becomes a single cell at the column of the
-                // new group name.
-                loc = loc.Offset(0, 1);
+                // loc becomes the single cell at the column of the new group name.
+                loc = rng.Resize(1, 1).Offset(0, i);
             }
 
             // The last group has no following name to close it, so it is merged after the loop.
