@@ -45,7 +45,7 @@ namespace RennoTra.Commands.SearchHandler
         }
 
         /// <summary>
-        /// By default, instruments in any of the listed statuses are excluded (NotEqual). An empty
+        /// By default, instruments in any of the listed statuses are excluded (NotInList). An empty
         /// result can come from this filter, not only from missing data.
         /// </summary>
         protected override ReferenceParamsSettings GetDefaultSettings(Worksheet worksheet) =>
@@ -56,7 +56,7 @@ namespace RennoTra.Commands.SearchHandler
                     new FilterItem
                     {
                         // The values must match the status texts in the data exactly.
-                        FieldName = "status", Condition = FilterConditions.NotEqual,
+                        FieldName = "status", Condition = FilterConditions.NotInList,
                         Values = new[]
                         {
                             "В обращении",
