@@ -216,9 +216,9 @@ namespace RennoTra.Commands
             string validatedName = listObjectName;
 
             int counter = 1;
-            // A taken name gets a number appended, starting at 1: "XTable", then "XTable1",
-            // "XTable2" and so on until the name is free.
-            while (sheet.ListObjects.Any(item => item.Name == validatedName))
+            // A name taken anywhere in the workbook gets a number appended, starting at 1:
+            // "XTable", then "XTable1", "XTable2" and so on until the name is free.
+            while (sheet.GetWorkbook().Worksheets.OfType<Worksheet>().SelectMany(ws => ws.ListObjects).Any(item => item.Name == validatedName))
             {
                 validatedName = string.Format("{0}{1}", listObjectName, counter);
                 counter++;
