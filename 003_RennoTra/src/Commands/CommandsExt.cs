@@ -9,8 +9,9 @@ namespace RennoTra.Commands
 {
     internal static class CommandsExt
     {
-        private const string INSTRUMENTS_DATA_SOURCE = "ReferenceParams";
-        private const string COMPANIES_DATA_SOURCE = "Companies";
+        // The tables' bindings are saved under their commands' full names.
+        private static readonly string INSTRUMENTS_DATA_SOURCE = typeof(SearchHandler.ReferenceParams).FullName;
+        private static readonly string COMPANIES_DATA_SOURCE = typeof(SearchHandler.Companies).FullName;
         
         public static ListObjectUpdateOptions GetCommonOptions<TFields, TData>(this IEnumerable<TFields> allFields,
             IEnumerable<TData> data, IFullHeader settings)
@@ -146,11 +147,8 @@ namespace RennoTra.Commands
         /// </summary>
         public static TypedId[] GetSelectedInstruments(this Worksheet ws)
         {
-            // Returns null when the sheet has no instruments table. Otherwise it switches to the
-            // next empty sheet before reading the selection, so the active sheet changes.
+            // Returns null when the sheet has no instruments table.
             if (ws.GetListObjectBinding(INSTRUMENTS_DATA_SOURCE) == null) return null;
-            ws = ws.GetNextEmptySheet();
-            ws.Activate();
             var selected = EfirCommands.GetSelectedInstruments(ws.Application);
 
             return selected?.ToTypedIds();
@@ -164,8 +162,6 @@ namespace RennoTra.Commands
         {
             // Same as above, for a companies table.
             if (ws.GetListObjectBinding(COMPANIES_DATA_SOURCE) == null) return null;
-            ws = ws.GetNextEmptySheet();
-            ws.Activate();
             var selected = EfirCommands.GetSelectedCompanies(ws.Application);
 
             return selected?.ToTypedIds();

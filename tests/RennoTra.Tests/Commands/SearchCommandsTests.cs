@@ -205,7 +205,7 @@ namespace RennoTra.Tests.Commands
             Assert.Equal("RU000SRCD002|SRCHDFA2|ЦФА поиска 2|910052", Row(sheet, 3));
         }
 
-        /// <summary>By default the instruments in circulation, placed or planned are left out.</summary>
+        /// <summary>By default the instruments in circulation, placed, planned or in default are left out.</summary>
         [Fact]
         public void ReferenceParamsLeavesOutTheInstrumentsInCirculation()
         {
@@ -217,6 +217,40 @@ namespace RennoTra.Tests.Commands
             Assert.Equal("ID инструмента|Код ISIN|Краткое наименование|Ставка купона|Статус", Row(sheet, 1));
             Assert.Equal($"910022|{Isin2}|Облигация 2|Погашен", Row(sheet, 2));
             Assert.False(sheet.ContainsKey("A3"));
+        }
+
+        /// <summary>A second search from the first sheet goes to a new sheet of the book as a table of its own.</summary>
+        [Fact]
+        public void ReferenceParamsTwiceMakesASecondTable()
+        {
+            WriteClassificationCodes();
+            WriteCheckRecords();
+            Run<GenericFieldsFormNonModal>("ReferenceParams");
+            _addin.OnExcelThread(() => ((NetOffice.ExcelApi.Worksheet)_addin.Host.Excel.ActiveWorkbook.Worksheets[1]).Activate());
+
+            var sheet = Run<GenericFieldsFormNonModal>("ReferenceParams", newBook: false);
+
+            Assert.Equal($"910022|{Isin2}|Облигация 2|Погашен", Row(sheet, 2));
+        }
+
+        /// <summary>Bond defaults opened from an instruments table (onto a new sheet) come with the codes of its selected rows.</summary>
+        [Fact]
+        public void BondDefaultsTakesTheSelectedInstruments()
+        {
+            _addin.GrantPrivilege("POST /Bond/DefaultsTable");
+            WriteClassificationCodes();
+            WriteCheckRecords();
+            Run<GenericFieldsFormNonModal>("ReferenceParams");
+            _addin.OnExcelThread(() => _addin.Host.ActiveSheet.Range("A2").Select());
+
+            _addin.RunCommand("BondDefaults");
+            _addin.SubmitForm<TableWarning>(press: f => (Button)f.Controls.Find("btnContinue", true)[0]);
+            var form = _addin.OnExcelThread(() => Application.OpenForms.OfType<DefaultsSettingsForm>().Last());
+            string[] codes = null;
+            _addin.WaitUntil(() => (codes = form.GetSettings().Codes.Select(c => c.Id).ToArray()).Length > 0, 10);
+            _addin.OnExcelThread(form.Close);
+
+            Assert.Equal(new[] { "910022" }, codes);
         }
 
         /// <summary>By default only the visible instruments.</summary>
@@ -368,7 +402,8 @@ namespace RennoTra.Tests.Commands
                 new { fininstid = 910012, inn = "7700910023", ogrn = "1027700910012", shortname_rus = "Второй" });
             _addin.WriteRecords("BridaZo/SelectFintoolCache", false,
                 new { fintoolid = 910021, isincode = Isin1, nickname = "Облигация 1", status = "В обращении" },
-                new { fintoolid = 910022, isincode = Isin2, nickname = "Облигация 2", status = "Погашен" });
+                new { fintoolid = 910022, isincode = Isin2, nickname = "Облигация 2", status = "Погашен" },
+                new { fintoolid = 910023, nickname = "Облигация 3", status = "Дефолт" });
             _addin.WriteRecords("Moex/Securities", false,
                 new { id_iss = 910041, secid = "SRCHA", isin = Isin1, fintoolid = 910021, boardid = "TQBR", short_name = "Первая" },
                 new { id_iss = 910042, secid = "SRCHB", isin = Isin2, fintoolid = 910022, boardid = "TQBR", short_name = "Вторая" });
