@@ -13,6 +13,7 @@ using System.Net.Sockets;
 using System.Security.Claims;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.IdentityModel.Tokens;
 using Newtonsoft.Json;
@@ -28,6 +29,8 @@ namespace DataHubStandIn
     public sealed class DataHubServer : IDisposable
     {
         private const string Issuer = "DataHubServer";
+        // A field named with "from" or "to" as a word (from_date, up_to_date, FromDate, UpToDate) bounds a period of the record's own.
+        private static readonly Regex PeriodBound = new Regex("(?i:(^|_)(from|to)(_|$))|(From|To)([A-Z]|$)");
         private static readonly string[] ReservedFields = { "requestId", "pageNum", "pageSize", "fields", "filter", "sort", "dbExpression" };
         // The key is the same for every instance, so a token issued before a restart stays readable.
         private static readonly SymmetricSecurityKey SigningKey = new SymmetricSecurityKey(
@@ -348,7 +351,7 @@ namespace DataHubStandIn
             }
 
             var matched = ((JArray)Parse(File.ReadAllText(file)))
-                .Where(r => !(r is JObject o) || MatchesFields(o, request) && MatchesIds(o, ids) && conditions.All(c => c(o)))
+                .Where(r => !(r is JObject o) || MatchesFields(o, request) && InPeriod(o, request) && MatchesIds(o, ids) && conditions.All(c => c(o)))
                 .ToList();
             var columns = (Get(request, "fields") ?? Get(expression, "columns")) as JArray;
 
@@ -433,6 +436,29 @@ namespace DataHubStandIn
                     return false;
             }
             return true;
+        }
+
+        /// <summary>
+        /// A request's period (dateFrom/dateTo, any case; an end left null sets no bound) keeps the records whose own date, their
+        /// first date-valued field that is no bound of a period of their own (from_date, UpToDate), lies within it; a record
+        /// without one stays. A record that holds lists of records (such as an instrument's history) keeps their items within
+        /// it, and is left out when none is.
+        /// </summary>
+        private static bool InPeriod(JObject record, JObject request)
+        {
+            var (from, to) = (FilterExpression.ToValue(Get(request, "dateFrom")), FilterExpression.ToValue(Get(request, "dateTo")));
+            if (from == null && to == null)
+                return true;
+            foreach (var list in record.Properties().Select(p => p.Value).OfType<JArray>().Where(a => a.Count > 0 && a.All(i => i is JObject)).ToList())
+            {
+                foreach (var item in list.Where(i => !InPeriod((JObject)i, request)).ToList())
+                    item.Remove();
+                if (list.Count == 0)
+                    return false;
+            }
+            var own = record.Properties().Where(p => p.Value is JValue && !PeriodBound.IsMatch(p.Name)).Select(p => FilterExpression.ToValue(p.Value))
+                .FirstOrDefault(v => FilterExpression.AsDate(v, out _));
+            return own == null || !(FilterExpression.Compare(own, from) < 0 || FilterExpression.Compare(own, to) > 0);
         }
 
         /// <summary>A path id matches the record's "id" field, or, when it has none, any field ending in "id".</summary>

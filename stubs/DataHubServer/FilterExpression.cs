@@ -258,7 +258,7 @@ namespace DataHubStandIn
             return string.CompareOrdinal(Str(a), Str(b));
         }
 
-        private static bool AsDate(object value, out DateTime date)
+        internal static bool AsDate(object value, out DateTime date)
         {
             if (value is DateTime d)
             {

@@ -156,7 +156,8 @@ namespace RennoTra.Tests.Commands
             Instruments();
             _addin.WriteRecords("Info/Fields", false);
             _addin.WriteRecords("Archive/History", false,
-                new { time = "2024-03-04T00:00:00", id_iss = 7901, last = 99.5, vol_acc = 3 }, new { time = "2024-03-05T00:00:00", id_iss = 7901, last = 100.5, vol_acc = 7 });
+                new { time = "2024-03-04T00:00:00", id_iss = 7901, last = 99.5, vol_acc = 3 }, new { time = "2024-03-05T00:00:00", id_iss = 7901, last = 100.5, vol_acc = 7 },
+                new { time = "2024-03-06T00:00:00", id_iss = 7901, last = 101.5, vol_acc = 9 });
 
             var sheet = Run<UniversalNonmodalForm>("ArchiveHistory", f =>
             {
@@ -166,7 +167,7 @@ namespace RennoTra.Tests.Commands
             }, "B3");
 
             Assert.Equal("Запрошенный код|Тип запрошенного кода|Ошибка при запросе кода|time|id_iss|bid|ask|last|avge_prce|vol_acc", Row(sheet, 1));
-            // The newest first, as the settings sort by default.
+            // The newest first, as the settings sort by default; the service keeps the days of the period.
             Assert.Equal("RU000AHIS017|ISINCODE|2024-03-05|7901|100.5|7", Row(sheet, 2));
             Assert.Equal("RU000AHIS017|ISINCODE|2024-03-04|7901|99.5|3", Row(sheet, 3));
         }
