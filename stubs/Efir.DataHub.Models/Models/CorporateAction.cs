@@ -1,5 +1,6 @@
 // Stand-in for the DataHub service's model package (Efir.DataHub.Models), which its maker does not serve:
 // only the types and members that the project uses, written from the project's callers.
+using System;
 using System.Collections.Generic;
 using Efir.DataHub.Models.Models;
 
@@ -38,6 +39,9 @@ namespace Efir.DataHub.Models.Models.CorporateAction
     public class ActionsFields : IFields
     {
         public string act_code { get; set; }
+        public DateTime? Act_date { get; set; }
+        public DateTime? Update_date { get; set; }
+        public DateTime? Event_EffDate { get; set; }
     }
 
     public class KindGroupsFields : IFields

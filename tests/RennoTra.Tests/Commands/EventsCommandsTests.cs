@@ -197,8 +197,8 @@ namespace RennoTra.Tests.Commands
                 Commands.Period(f, new DateTime(2024, 3, 1), new DateTime(2024, 3, 5));
             }, "A3");
 
-            // The kinds' names come from the kinds' dictionary.
-            Assert.Equal(new[] { "Код КД|Дата КД|Тип КД", "DVCA|Выплата дивидендов", "DVCA|Выплата дивидендов" }, new[] { 1, 2, 3 }.Select(r => Row(sheet, r)));
+            // The newest first by the date field (Дата КД by default); the kinds' names come from the kinds' dictionary.
+            Assert.Equal(new[] { "Код КД|Дата КД|Тип КД", "DVCA|2024-03-05|Выплата дивидендов", "DVCA|2024-03-04|Выплата дивидендов" }, new[] { 1, 2, 3 }.Select(r => Row(sheet, r)));
         }
 
         [Theory]
