@@ -147,8 +147,10 @@ namespace RennoTra.Commands
             }
 
             // ReplaceSheet takes precedence over any output choice in the settings, so field
-            // reference commands always get a fresh sheet.
-            if (binding.TableAction == TableAction.ReplaceSheet)
+            // reference commands always get a fresh sheet; settings without an output choice take
+            // the new sheet chosen in the filled-sheet warning.
+            if (binding.TableAction == TableAction.ReplaceSheet
+                || binding.TableAction == TableAction.AddNewSheet && settings is not IOutput)
             {
                 newSheet = GetNewSheet();
                 bind = newSheet.BindingFor(this);

@@ -172,6 +172,7 @@ namespace RennoTra.Forms
         // для отложенной загрузки
         public void InitForm(GenericColumnSettings settings, object worksheet)
         {
+            this.outputRefEdit1.EditMode = EditMode;
             // The worksheet is given to every sheet-bound control before any settings are
             // assigned.
             CommonFunc.SetWorksheet(new IWorksheet[] { columnsControl1, ccClassification, ccCategories, tradeSiteTriStateTreeView, outputRefEdit1 }, worksheet);

@@ -64,7 +64,7 @@ namespace RennoTra.UI.Controls
             {
                 if (_settings != null)
                 {
-                    _settings.NewSheet = _rbNewSheet.Checked;
+                    _settings.NewSheet = _rbNewSheet.Checked && !_editMode;
                     _settings.FirstCellAddress = _rbNewSheet.Checked ? null : _refEdit.Address;
                 }
                 return _settings;
