@@ -1,3 +1,4 @@
+using RennoTra.Caches;
 using RennoTra.Models;
 using RennoTra.Providers;
 using RennoTra.UI;
@@ -26,7 +27,7 @@ namespace RennoTra.Forms
         private object _worksheet;
         /// <summary>
         /// Validation walks this list in insertion order and stops at the first failure: date range
-        /// editor, then general settings, then ControlTab properties, then factory tabs. For
+        /// editor, then general settings, then ControlTab and codes properties, then factory tabs. For
         /// property controls labelControl stays null. For settings tabs it holds the TabPage, which
         /// is the part that gets highlighted.
         /// </summary>
@@ -249,7 +250,7 @@ namespace RennoTra.Forms
             return false;
         }
         /// <summary>
-        /// Tab order is the general tab, then one tab per ControlTab property, then one factory tab
+        /// Tab order is the general tab, then one tab per ControlTab property and per codes property, then one factory tab
         /// for each listed interface the settings implement, in factory order.
         /// </summary>
         private void CreateTabs()
@@ -261,6 +262,10 @@ namespace RennoTra.Forms
             ((object)_commandSettings).GetType().GetProperties()
                 .Select(p => (p, attr: p.GetCustomAttribute<ControlTabAttribute>()?.ControlType)).Where(v => v.attr != null)
                 .ForEach(prop => AddControlTab(prop.p, prop.attr.Value.ControlByControlType()));
+            // Codes of a settings object of their own (RatingActions' instruments, companies and ratings) get the code editor
+            // of its type on a tab; codes of no such type are ratings.
+            ((object)_commandSettings).GetType().GetProperties().Where(p => typeof(IObjectsAddressSettings).IsAssignableFrom(p.PropertyType))
+                .ForEach(p => AddControlTab(p, CreateTabsFactory().FirstOrDefault(v => v.type.IsAssignableFrom(p.PropertyType)).func?.Invoke() ?? RatingsRefEdit()));
             foreach ((var t, var func) in CreateTabsFactory())
             {
                 // Settings implementing several listed interfaces get one tab for each of them.
@@ -320,8 +325,10 @@ namespace RennoTra.Forms
         }
         private void AddGeneralTab()
         {
-            var generalSettings = _commandSettings.GetType().GetProperties().Where(UniversalNonmodalFormExt.IsGeneralSetting).ToArray();
             var isDateFromTo = _commandSettings is IDateFromToRef;
+            // The period is edited by the date range editor alone, though its settings describe it.
+            var generalSettings = _commandSettings.GetType().GetProperties().Where(UniversalNonmodalFormExt.IsGeneralSetting)
+                .Where(pi => !isDateFromTo || typeof(IDateFromToRef).GetProperty(pi.Name) == null).ToArray();
             // Row 0 is reserved for the date range editor. With three settings and a date range,
             // rowCount is 4 and the table gets 5 rows; the extra one is the AutoSize filler added
             // last.
@@ -430,7 +437,7 @@ namespace RennoTra.Forms
         private void SetValueControl(IValueControl valueControl, PropertyInfo pi)
         {
             // A null IValueAddress property gets a fresh instance, so the control always edits an
-            // object. Other null values are passed on as null. A plain bool or enum goes to the control as a ValueAddress
+            // object. Other null values are passed on as null. A plain bool, enum or string goes to the control as a ValueAddress
             // of its value.
             var value = pi.GetValue((object)_commandSettings) ?? (typeof(IValueAddress).IsAssignableFrom(pi.PropertyType) ? Activator.CreateInstance(pi.PropertyType) : null);
             valueControl.SetValue(pi.PropertyType.IsPlainValue() ? Activator.CreateInstance(typeof(ValueAddress<>).MakeGenericType(pi.PropertyType), value) : value);
@@ -459,6 +466,14 @@ namespace RennoTra.Forms
                 SetValueControl(valueControl, pi);
             }
             return res;
+        }
+        /// <summary>
+        /// Rating codes, looked up in the list of ratings as CompanyAggregatedRatingsForm does.
+        /// </summary>
+        private ObjectRefEdit RatingsRefEdit()
+        {
+            var ratings = new Lazy<VeryLightCache<RatingCacheItem>>(() => EfirContainer.Resolve<IRatingsProvider>().CreateRatingsCache());
+            return new ObjectRefEdit { ObjectLoader = codes => ratings.Value.ToFindResult(codes), CustomListsHidden = true };
         }
         private (Type type, Func<Control> func)[] CreateTabsFactory()
         {

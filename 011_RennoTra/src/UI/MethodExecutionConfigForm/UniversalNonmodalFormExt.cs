@@ -42,18 +42,19 @@ namespace RennoTra.UI.MethodExecutionConfigForm
         }
 
         /// <summary>
-        /// A property is a general setting when it has a Description, has no ControlTab attribute
-        /// and is not FilterItems.
+        /// A property is a general setting when it has a Description, has no ControlTab attribute,
+        /// holds no codes (they get a tab) and is not FilterItems.
         /// </summary>
         public static bool IsGeneralSetting(PropertyInfo pi)
             => pi.GetCustomAttribute<System.ComponentModel.DescriptionAttribute>() != null
             && pi.GetCustomAttribute<ControlTabAttribute>() == null
+            && !typeof(IObjectsAddressSettings).IsAssignableFrom(pi.PropertyType)
             && pi.Name != "FilterItems";
 
         /// <summary>
-        /// Picks an editor from the value type inside an IValueAddress, or from a plain bool or enum (edited as a value
-        /// with an address). Nullable types are unwrapped first, so bool? also gets a CheckRef. Any other type falls back
-        /// to a label showing the type name.
+        /// Picks an editor from the value type inside an IValueAddress, or from a plain bool, enum or string (edited as a
+        /// value with an address). Nullable types are unwrapped first, so bool? also gets a CheckRef. A list of strings is
+        /// typed comma-separated. Any other type falls back to a label showing the type name.
         /// </summary>
         public static Control ControlByType(this Type type)
         {
@@ -70,6 +71,10 @@ namespace RennoTra.UI.MethodExecutionConfigForm
                 if (innerType == typeof(int) || innerType == typeof(long) || innerType == typeof(TypedId) || innerType == typeof(string))
                 {
                     return new TextRef();
+                }
+                if (innerType == typeof(string[]))
+                {
+                    return new TextListRef();
                 }
                 if (innerType == typeof(DateTime))
                 {
@@ -89,9 +94,9 @@ namespace RennoTra.UI.MethodExecutionConfigForm
         }
 
         /// <summary>
-        /// A setting of a plain bool or enum: its editor gets it as a ValueAddress of its type, and OK writes the value back.
+        /// A setting of a plain bool, enum or string: its editor gets it as a ValueAddress of its type, and OK writes the value back.
         /// </summary>
-        public static bool IsPlainValue(this Type type) => type == typeof(bool) || type.IsEnum;
+        public static bool IsPlainValue(this Type type) => type == typeof(bool) || type.IsEnum || type == typeof(string);
 
         public static Control ControlByControlType(this ControlType type)
         {
@@ -160,4 +165,14 @@ namespace RennoTra.UI.MethodExecutionConfigForm
             return control;
         }
 }
+
+    /// <summary>
+    /// A list of strings typed comma-separated, as the settings' descriptions say.
+    /// </summary>
+    internal class TextListRef : TextRef
+    {
+        protected override object GetEditorValue() => base.GetEditorValue().TryParseToStringArray(out var list) ? list : null;
+
+        protected override void SetEditorValue(object value) => base.SetEditorValue(value is string[] list ? list.Join(", ") : value);
+    }
 }
