@@ -198,9 +198,7 @@ namespace RennoTra.Tests.Commands
             _addin.WriteRecords("BridaZo/SelectFintoolCache", false,
                 new { fintoolid = 7911, isincode = "RU000AHIS017", fintooltype = "Корпоративная облигация", nickname = "История 1" },
                 new { fintoolid = 7912, isincode = "RU000AHIS025", fintooltype = "Корпоративная облигация", nickname = "История 2" });
-            // The add-in reads the fields list once: the field-list tests' field is in it as well.
-            _addin.WriteRecords("Info/Fields", false, new { id = 1, name = "ARCFIELD", full_name_rus = "Поле архива", visible = 1, activity = 1, id_fields_group = 5, fields_group_name = "Цены" },
-                new { id = 3, name = "LAST", full_name_rus = "Последняя цена", visible = 1, activity = 1, id_fields_group = 5, fields_group_name = "Цены" });
+            Commands.MarketDataFields(_addin);
             _addin.WriteRecords("Archive/MultiHistory", false,
                 new { Id = "RU000AHIS017", IdIss = 7901, SecCode = "HIS1", History = new[] { new { time = "2024-03-04T00:00:00", last = 99.5, fintoolId = 7911 }, new { time = "2024-03-05T00:00:00", last = 100.5, fintoolId = 7911 } } },
                 new { Id = "RU000AHIS025", IdIss = 7902, SecCode = "HIS2", History = new[] { new { time = "2024-03-05T00:00:00", last = 101.5, fintoolId = 7912 } } });
@@ -387,6 +385,14 @@ namespace RennoTra.Tests.Commands
         }
 
         /// <summary>Waits, as the user does, until the form's fields list shows the fields it loads in the background.</summary>
+        /// <summary>The market data fields with the last price, read afresh: the add-in keeps the list it read in memory.</summary>
+        public static void MarketDataFields(AddinFixture addin)
+        {
+            addin.WriteRecords("Info/Fields", false, new { id = 1, name = "ARCFIELD", full_name_rus = "Поле архива", visible = 1, activity = 1, id_fields_group = 5, fields_group_name = "Цены" },
+                new { id = 3, name = "LAST", full_name_rus = "Последняя цена", visible = 1, activity = 1, id_fields_group = 5, fields_group_name = "Цены" });
+            addin.CallCom("RennoTra.AddinSystem", "ClearCache", "Memory");
+        }
+
         public static void Fields(AddinFixture addin, Control form)
             => Assert.True(addin.Host.WaitUntil(() => All(form.Controls.Find("listSelected", true)[0]).OfType<ListBox>().First().Items.Count > 0, TimeSpan.FromSeconds(30)));
 

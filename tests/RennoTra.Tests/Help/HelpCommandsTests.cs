@@ -21,6 +21,7 @@ namespace RennoTra.Tests.Help
         public void SubscriptionsListsThePrivilegesOfTheUser()
         {
             _addin.Server.GrantPrivilege("POST /Help/Granted", "Справка выдана", "Справочная роль");
+            _addin.GrantPrivilege();
 
             var sheet = Commands.Commands.Run<Form>(_addin, "Subscriptions", null, "C2", form: false);
 

@@ -71,7 +71,7 @@ namespace RennoTra.Tests.Screens
         [Fact]
         public void MultiHistoryAsksForTheStepAndTimeOrderTyped()
         {
-            _addin.WriteRecords("Info/Fields", false);
+            Commands.Commands.MarketDataFields(_addin);
             // The service has the history of that step and order only.
             _addin.WriteRecords("Archive/MultiHistory", false,
                 new { step = "1H", sort = "D", Id = "RU000AUC0008", IdIss = 9301, History = new[] { new { time = "2024-03-04T10:00:00", fintoolId = 9301 } } });
@@ -82,9 +82,10 @@ namespace RennoTra.Tests.Screens
                 Commands.Commands.Period(f, new DateTime(2024, 3, 4), new DateTime(2024, 3, 4));
                 Type(f, "Step", "1H");
                 Type(f, "SortTime", "D");
-            }, "E3");
+                Commands.Commands.Fields(_addin, f);
+            }, "A3");
 
-            Assert.Equal(new object[] { "RU000AUC0008__TIME", new DateTime(2024, 3, 4, 10, 0, 0) }, new[] { "E2", "E3" }.Select(c => sheet[c]));
+            Assert.Equal(new object[] { "RU000AUC0008", new DateTime(2024, 3, 4, 10, 0, 0) }, new[] { "B1", "A3" }.Select(c => sheet[c]));
         }
 
         /// <summary>Types text into the box of a setting's editor on the general tab.</summary>
