@@ -264,7 +264,8 @@ namespace RennoTra.Forms
                 .ForEach(prop => AddControlTab(prop.p, prop.attr.Value.ControlByControlType()));
             // Codes of a settings object of their own (RatingActions' instruments, companies and ratings) get the code editor
             // of its type on a tab; codes of no such type are ratings.
-            ((object)_commandSettings).GetType().GetProperties().Where(p => typeof(IObjectsAddressSettings).IsAssignableFrom(p.PropertyType))
+            ((object)_commandSettings).GetType().GetProperties()
+                .Where(p => typeof(IObjectsAddressSettings).IsAssignableFrom(p.PropertyType) && p.GetCustomAttribute<DescriptionAttribute>() != null)
                 .ForEach(p => AddControlTab(p, CreateTabsFactory().FirstOrDefault(v => v.type.IsAssignableFrom(p.PropertyType)).func?.Invoke() ?? RatingsRefEdit()));
             foreach ((var t, var func) in CreateTabsFactory())
             {
@@ -437,7 +438,7 @@ namespace RennoTra.Forms
         private void SetValueControl(IValueControl valueControl, PropertyInfo pi)
         {
             // A null IValueAddress property gets a fresh instance, so the control always edits an
-            // object. Other null values are passed on as null. A plain bool, enum or string goes to the control as a ValueAddress
+            // object. Other null values are passed on as null. A plain value (bool, enum, string, number, date) goes to the control as a ValueAddress
             // of its value.
             var value = pi.GetValue((object)_commandSettings) ?? (typeof(IValueAddress).IsAssignableFrom(pi.PropertyType) ? Activator.CreateInstance(pi.PropertyType) : null);
             valueControl.SetValue(pi.PropertyType.IsPlainValue() ? Activator.CreateInstance(typeof(ValueAddress<>).MakeGenericType(pi.PropertyType), value) : value);

@@ -261,8 +261,11 @@ namespace RennoTra.Tests.Commands
             _addin.WriteRecords("Info/ExchangeTree", false, new { id = 2, id_parent = 0, sort_order = 1, fullname_rus = "Фондовый рынок" });
             _addin.WriteRecords("Info/TypeTree", false, new { id = 1, id_parent = 0, sort_order = 1, fullname_rus = "Акции", iss_mask = "ES____" });
 
-            var sheet = Run<UniversalNonmodalForm>("TradingInstruments");
+            string tabs = null;
+            var sheet = Run<UniversalNonmodalForm>("TradingInstruments", f => tabs = string.Join("|", All(f).OfType<TabPage>().Select(t => t.Text)));
 
+            // The obsolete codes properties, which no editor describes, get no tab.
+            Assert.Equal("Параметры|Площадки|Типы инструментов|Поля|Фильтр|Вывод", tabs);
             Assert.Equal("name|id|isin|Id_iss|seccode|board|shortname_rus|lotsize|tool_name|is_main", Row(sheet, 1));
             Assert.Equal($"910041|{Isin1}|SRCHA|TQBR|Первая|нет", Row(sheet, 2));
             Assert.False(sheet.ContainsKey("B3"));

@@ -189,9 +189,15 @@ namespace RennoTra.Tests.Commands
             _addin.WriteRecords("Affiliate/CompanyGroupChains", false,
                 new { group_id = 1, group_shortname = "Группа А", member_inn = "7700000016", memberInns = "7700000016", group_update_date = "2024-01-10T00:00:00",
                       chain_links = new[] { new { parent_inn = "7700000016", parent_fininstid = 101, parent_ishead = true, child_inn = "7700000030", child_fininstid = 103, chainlink_num = 1 } } },
-                new { group_id = 2, group_shortname = "Группа Б", member_inn = "7700000023", memberInns = "7700000023", group_update_date = "2024-01-11T00:00:00" });
+                new { group_id = 2, group_shortname = "Группа Б", member_inn = "7700000023", memberInns = "7700000023", group_update_date = "2024-01-11T00:00:00" },
+                new { group_id = 3, group_shortname = "Группа В", member_inn = "7700000023", memberInns = "7700000023", minSharePart = 20 });
 
-            var sheet = Run<CompanyGroupChainsSettingsForm>("CompanyGroupChains", f => Commands.Codes(_addin, f, "7700000016", "7700000023"), "H3");
+            // The minimal share typed (by default 20) goes to the request.
+            var sheet = Run<CompanyGroupChainsSettingsForm>("CompanyGroupChains", f =>
+            {
+                Commands.Codes(_addin, f, "7700000016", "7700000023");
+                Commands.All(f.Controls.Find("MinSharePart", true)[0]).OfType<TextBox>().First().Text = "50";
+            }, "H3");
 
             Assert.Equal("Группа А|Группа Б", Column(sheet, "Название группы"));
             Assert.Equal("7700000016|", Column(sheet, "parent_inn"));

@@ -52,8 +52,8 @@ namespace RennoTra.UI.MethodExecutionConfigForm
             && pi.Name != "FilterItems";
 
         /// <summary>
-        /// Picks an editor from the value type inside an IValueAddress, or from a plain bool, enum or string (edited as a
-        /// value with an address). Nullable types are unwrapped first, so bool? also gets a CheckRef. A list of strings is
+        /// Picks an editor from the value type inside an IValueAddress, or from a plain value (edited as a value with an
+        /// address). Nullable types are unwrapped first, so bool? also gets a CheckRef. A list of strings is
         /// typed comma-separated. Any other type falls back to a label showing the type name.
         /// </summary>
         public static Control ControlByType(this Type type)
@@ -94,9 +94,11 @@ namespace RennoTra.UI.MethodExecutionConfigForm
         }
 
         /// <summary>
-        /// A setting of a plain bool, enum or string: its editor gets it as a ValueAddress of its type, and OK writes the value back.
+        /// A setting of a plain bool, enum, string, number or date (nullable or not): its editor gets it as a ValueAddress of its
+        /// type, and OK writes the value back.
         /// </summary>
-        public static bool IsPlainValue(this Type type) => type == typeof(bool) || type.IsEnum || type == typeof(string);
+        public static bool IsPlainValue(this Type type) => (Nullable.GetUnderlyingType(type) ?? type) is var t
+            && (t == typeof(bool) || t.IsEnum || t == typeof(string) || t == typeof(int) || t == typeof(long) || t == typeof(DateTime));
 
         public static Control ControlByControlType(this ControlType type)
         {
