@@ -499,7 +499,7 @@ namespace RennoTra.Forms
                 (typeof(IBoardsTreeSettings), () => new FilteredTree()),
                 (typeof(IFilterSettings), () => new FilterControl()),
                 (typeof(IRatingSettings), () => new RatingsControl()),
-                (typeof(IOutput), () => new OutputRefEdit()),
+                (typeof(IOutput), () => new OutputRefEdit { EditMode = EditMode }),
             };
         }
 

@@ -57,6 +57,28 @@ namespace RennoTra.Tests.Commands
             Assert.Equal(written, Place());
         }
 
+        /// <summary>The same for a table whose form is built from its settings (UniversalNonmodalForm).</summary>
+        [Fact]
+        public void DataPropertiesOfASettingsBuiltFormWriteTheTableWhereItStands()
+        {
+            _addin.GrantPrivilege("POST /Dfa/type-groups", "POST /Dfa/types");
+            _addin.WriteRecords("Dfa/type-groups", false, new { Id = 1, ShortNameRus = "Денежные" });
+            _addin.WriteRecords("Dfa/types", false, new { Id = 10, IdTypeGroup = 1, ShortNameRus = "Требование", FullNameRus = "Денежное требование" });
+            _addin.OnExcelThread(() => _addin.Host.Excel.Workbooks.Add());
+            (string, int) Place() => _addin.OnExcelThread(() => (_addin.Host.ActiveSheet.Name, _addin.Host.Excel.ActiveWorkbook.Worksheets.Count));
+
+            _addin.RunCommand("DfaCategories");
+            _addin.SubmitForm<UniversalNonmodalForm>();
+            Assert.True(_addin.WaitUntil(() => Idle() && _addin.Host.ActiveSheet.ListObjects.Count > 0));
+            var written = Place();
+            _addin.RunCommand("DataProperties");
+            _addin.SubmitForm<UniversalNonmodalForm>();
+            Assert.True(_addin.WaitUntil(Idle));
+
+            Assert.Equal(("Справочник категорий ЦФА", 2), written);
+            Assert.Equal(written, Place());
+        }
+
         private bool Idle() => !(bool)_addin.Host.AddinAssembly.GetType("RennoTra.EfirCommandMenu", true).GetProperty("HasRunningCommands").GetValue(null);
     }
 }
