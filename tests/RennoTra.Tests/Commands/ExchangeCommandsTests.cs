@@ -258,6 +258,9 @@ namespace RennoTra.Tests.Commands
             _addin.WriteRecords("Indicator/List", false);
             _addin.WriteRecords("Info/Holidays", false);
             _addin.WriteRecords("Moex/Futures", false);
+            _addin.WriteRecords("BridaZo/SelectFintoolCache", false,
+                new { fintoolid = 7911, isincode = "RU000AHIS017", fintooltype = "Корпоративная облигация", nickname = "История 1" },
+                new { fintoolid = 7912, isincode = "RU000AHIS025", fintooltype = "Корпоративная облигация", nickname = "История 2" });
             // The instruments' exchange codes (classification 82) in the period.
             _addin.WriteRecords("Info/FintoolClassification", false, new { fintoolid = 7911, id_code = 82, code = "HIS1", from_date = "2020-01-01T00:00:00" },
                 new { fintoolid = 7912, id_code = 82, code = "HIS2", from_date = "2020-01-01T00:00:00" });
