@@ -218,7 +218,8 @@ namespace RennoTra.Commands
             int counter = 1;
             // A name taken anywhere in the workbook gets a number appended, starting at 1:
             // "XTable", then "XTable1", "XTable2" and so on until the name is free.
-            while (sheet.GetWorkbook().Worksheets.OfType<Worksheet>().SelectMany(ws => ws.ListObjects).Any(item => item.Name == validatedName))
+            var taken = sheet.GetWorkbook().Worksheets.OfType<Worksheet>().SelectMany(ws => ws.ListObjects).Select(item => item.Name).ToList();
+            while (taken.Contains(validatedName))
             {
                 validatedName = string.Format("{0}{1}", listObjectName, counter);
                 counter++;
