@@ -42,19 +42,8 @@ namespace RennoTra.Tests.Commands
         {
             _addin.WriteRecords("Info/ClassificationCodes", true, new { usage = 1, Groups = new object[0] }, new { usage = 2, Groups = new object[0] });
             _addin.WriteRecords("BridaZo/CompanyCache", false, new { fininstid = 920031, inn = "7700920031", shortname_rus = "Своя" });
-            _addin.OnExcelThread(() => _addin.Host.Excel.Workbooks.Add());
-            (string, int) Place() => _addin.OnExcelThread(() => (_addin.Host.ActiveSheet.Name, _addin.Host.Excel.ActiveWorkbook.Worksheets.Count));
 
-            _addin.RunCommand("Companies");
-            _addin.SubmitForm<GenericFieldsFormNonModal>(f => Commands.Fields(_addin, f));
-            Assert.True(_addin.WaitUntil(() => Idle() && _addin.Host.ActiveSheet.ListObjects.Count > 0));
-            var written = Place();
-            _addin.RunCommand("DataProperties");
-            _addin.SubmitForm<GenericFieldsFormNonModal>();
-            Assert.True(_addin.WaitUntil(Idle));
-
-            Assert.Equal(("Эмитенты и организации", 2), written);
-            Assert.Equal(written, Place());
+            WrittenAndRewrittenWhereItStands<GenericFieldsFormNonModal>("Companies", "Эмитенты и организации", f => Commands.Fields(_addin, f));
         }
 
         /// <summary>The same for a table whose form is built from its settings (UniversalNonmodalForm).</summary>
@@ -64,18 +53,25 @@ namespace RennoTra.Tests.Commands
             _addin.GrantPrivilege("POST /Dfa/type-groups", "POST /Dfa/types");
             _addin.WriteRecords("Dfa/type-groups", false, new { Id = 1, ShortNameRus = "Денежные" });
             _addin.WriteRecords("Dfa/types", false, new { Id = 10, IdTypeGroup = 1, ShortNameRus = "Требование", FullNameRus = "Денежное требование" });
+
+            WrittenAndRewrittenWhereItStands<UniversalNonmodalForm>("DfaCategories", "Справочник категорий ЦФА");
+        }
+
+        /// <summary>Runs the command in a new book (its table on a new second sheet), then its data properties; the table stays there.</summary>
+        private void WrittenAndRewrittenWhereItStands<TForm>(string command, string sheet, System.Action<TForm> fill = null) where TForm : Form
+        {
             _addin.OnExcelThread(() => _addin.Host.Excel.Workbooks.Add());
             (string, int) Place() => _addin.OnExcelThread(() => (_addin.Host.ActiveSheet.Name, _addin.Host.Excel.ActiveWorkbook.Worksheets.Count));
 
-            _addin.RunCommand("DfaCategories");
-            _addin.SubmitForm<UniversalNonmodalForm>();
+            _addin.RunCommand(command);
+            _addin.SubmitForm(fill);
             Assert.True(_addin.WaitUntil(() => Idle() && _addin.Host.ActiveSheet.ListObjects.Count > 0));
             var written = Place();
             _addin.RunCommand("DataProperties");
-            _addin.SubmitForm<UniversalNonmodalForm>();
+            _addin.SubmitForm<TForm>();
             Assert.True(_addin.WaitUntil(Idle));
 
-            Assert.Equal(("Справочник категорий ЦФА", 2), written);
+            Assert.Equal((sheet, 2), written);
             Assert.Equal(written, Place());
         }
 
