@@ -130,7 +130,7 @@ namespace DataHubAdapter
                             "yyyy-MM-dd",
                             "dd.MM.yyyy",
                             "dd.MM.yyyy H:mm:ss",
-                            "MM/dd/yyyy hh:mm:ss"
+                            "MM/dd/yyyy HH:mm:ss"
                         }
                     }
                 }
@@ -230,7 +230,7 @@ namespace DataHubAdapter
         public Task<IQueryResult<T>> Get<T>(string apiUri, CancellationToken token)
             where T : class
         {
-            // The body is an empty string, so GET calls for the same URI share one dedup key. Only
+            // The body is an empty string, which SendRequestAsync never shares between calls. Only
             // the headers are awaited here and the body is read later.
             return QueryDataHub(apiUri, () => SendRequestAsync<T>(apiUri, string.Empty, token,
                 (uri, content, ct) => _stateObject.HttpClient.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead, ct)));
@@ -313,8 +313,12 @@ namespace DataHubAdapter
             // Keyed by reference for class bodies unless they override Equals, so only the same
             // object or equal strings merge. The first caller's token and getter are used for
             // every waiter.
-            var lazyTask = _requests.GetOrAdd((apiUri, request), key => new Lazy<Task<HttpResponseMessage>>(() =>
-                GetResponseAsync(key.Item1, key.Item2, token, getter)));
+            // An empty string body (GET) gets its own task, since a headers-only response body can be
+            // read by one caller only.
+            var lazyTask = Equals(request, string.Empty)
+                ? new Lazy<Task<HttpResponseMessage>>(() => GetResponseAsync(apiUri, request, token, getter))
+                : _requests.GetOrAdd((apiUri, request), key => new Lazy<Task<HttpResponseMessage>>(() =>
+                    GetResponseAsync(key.Item1, key.Item2, token, getter)));
 
             try
             {
