@@ -82,12 +82,12 @@ namespace DataHubAdapter.GenericAdapters
 		}
 
 		/// <summary>
-		/// The cache key ignores the filter, so the first successful result is returned for every
-		/// later filter until the entry is evicted.
+		/// The cache key includes the filter, so each filter's successful result is cached
+		/// separately until the entry is evicted.
 		/// </summary>
 		public async Task<IQueryResult<System.Collections.Generic.IEnumerable<LiterListFields>>> LiterListAsync(string filter = null)
 		{
-			string key = "DictionaryApi.LiterListAsync";
+			string key = filter == null ? "DictionaryApi.LiterListAsync" : "DictionaryApi.LiterListAsync:" + filter;
 			var result = _cache.GetItem(key) as IQueryResult<System.Collections.Generic.IEnumerable<LiterListFields>>;
 			if (result != null)
 			{
