@@ -295,9 +295,8 @@ namespace DataHubAdapter.GenericAdapters
         public async Task<IQueryResult<IEnumerable<TimeTableFields>>> CalendarAsync(CalendarRequest request)
         {
             IQueryResult<TimeTableResponse> response = await Client.Post<TimeTableResponse>("Calendar", DefaultToken, request);
-            // A failure that is not a DataHubException reaches the result as null, because the as
-            // cast yields null for any other exception type.
-            return response.Success ? new QueryResult<IEnumerable<TimeTableFields>>(response.Value.TimeTableFields) : new QueryResult<IEnumerable<TimeTableFields>>((response.Exception as DataHubException));
+            // On failure the source error is passed on, whatever its exception type.
+            return response.Success ? new QueryResult<IEnumerable<TimeTableFields>>(response.Value.TimeTableFields) : QueryResult.FromException<IEnumerable<TimeTableFields>>(response);
         }
 
         #endregion Calendar
