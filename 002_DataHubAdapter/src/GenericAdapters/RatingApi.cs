@@ -566,6 +566,7 @@ namespace DataHubAdapter.GenericAdapters
                 AggType = aggType.ToString().ToUpper(),
                 RatingCodes = ratingCodes,
                 RatingListName = ratingListName,
+                UseExpectedRatings = useExpectedRatings,
                 ScaleCode = scaleCode,
                 UseFreezing = freezingType != null,
                 FreezingType = freezingType ?? 0

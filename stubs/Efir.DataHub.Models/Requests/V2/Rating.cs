@@ -32,6 +32,7 @@ namespace Efir.DataHub.Models.Requests.V2.Rating
         public string AggType { get; set; }
         public IEnumerable<string> RatingCodes { get; set; }
         public string RatingListName { get; set; }
+        public bool UseExpectedRatings { get; set; }
         public int? ScaleCode { get; set; }
         public bool UseFreezing { get; set; }
     }
