@@ -25,8 +25,8 @@ namespace DataHubAdapter
         { }
 
         /// <summary>
-        /// Unlike the other methods in this class, GetStatsAggregatedAsync posts each batch once
-        /// without the page collector, so every batch yields only what a single request returns.
+        /// Like the other methods in this class, GetStatsAggregatedAsync uses the page collector,
+        /// so every batch yields the rows of all its pages.
         /// </summary>
         internal override string Controller => "Mifid";
 
@@ -76,7 +76,9 @@ namespace DataHubAdapter
                 TradeGroupCode = tradeGroupCode,
                 UseFilters = useFilters,
                 UseRestoredVolumes = useRestoredVolumes
-            }).FetchAsync(request => Client.Post<IEnumerable<TradeStatsAggregatedFieldsEx>>("TradeStatsAggregated", DefaultToken, request))
+            }).FetchAsync(request =>
+                AllPagesFetcher.FetchAllPages<TradeStatsAggregatedRequest, TradeStatsAggregatedFieldsEx>(request, page =>
+                    Client.Post<IEnumerable<TradeStatsAggregatedFieldsEx>>("TradeStatsAggregated", DefaultToken, page)))
                 .ValueOrFail();
         
 

@@ -18,7 +18,7 @@ namespace Efir.DataHub.Models.Requests.V2.Mifid
         public long[] FintoolIds { get; set; }
     }
 
-    public class TradeStatsAggregatedRequest : Request
+    public class TradeStatsAggregatedRequest : PagedRequest
     {
         public long[] FintoolIds { get; set; }
         public DateTime TradeDateStart { get; set; }
