@@ -48,9 +48,9 @@ namespace DataHubAdapter
             {
                 yield return new Period(dateFrom, dateTo);
                 dateFrom = next(dateFrom);
-                // Steps the end from the previous end rather than from the new start; month-based
-                // steps can then drift by a tick or a day against the start.
-                dateTo = next(dateTo);
+                // Steps the end from the new start, so month-based steps stay aligned with the
+                // start.
+                dateTo = next(dateFrom).AddTicks(-1);
             }
 
             // The remainder shorter than one step ends at DateTo itself, not at the end of that
