@@ -27,7 +27,6 @@ namespace RennoTra
         private readonly Dictionary<string, ParamValue> _parameters;
         private readonly MethodInfo _method;
         private readonly IAddInLogger _logger;
-        private object _callback;
 
         /// <summary>
         /// Wraps one reflected method so COM callers can set its arguments by name one at a time
@@ -56,7 +55,6 @@ namespace RennoTra
                 LogAndThrow(new InvalidOperationException("Не указаны следующие обязательные аргументы: " + missing.Join(", ")));
             }
 
-            _callback = callback;
             var cancellation = new CancellationTokenSource();
             // A method with an optional "cancellation" parameter that was not set gets the same
             // token source that TasksConsole tracks, so Cancel(id) reaches the running method.
@@ -70,7 +68,7 @@ namespace RennoTra
             // The returned string is the task's CommandId Guid, which Cancel later parses to find
             // the task record.
             return TasksConsole.RegisterTask(
-                    Task.Run(() => CallerTask(cancellation), cancellation.Token),
+                    Task.Run(() => CallerTask(cancellation, callback), cancellation.Token),
                     TaskType.Com,
                     _method.DeclaringType.Name + "." + _method.Name,
                     cancellation,
@@ -141,9 +139,9 @@ namespace RennoTra
         /// Runs on a thread-pool thread; errors are captured into the result so the callback always
         /// receives either a result or error text.
         /// </summary>
-        private void CallerTask(CancellationTokenSource cancellation)
+        private void CallerTask(CancellationTokenSource cancellation, object callback)
         {
-            var queueParams = new QueueParams { Callback = _callback };
+            var queueParams = new QueueParams { Callback = callback };
             try
             {
                 var instance = Activator.CreateInstance(_method.DeclaringType);
@@ -151,7 +149,7 @@ namespace RennoTra
                 {
                     // With a callback present, errors are left to propagate so they reach
                     // OnComplete as error text; without one, the instance handles them itself.
-                    comHelper.CatchErrors = _callback == null;
+                    comHelper.CatchErrors = callback == null;
                 }
                 // Argument order follows the dictionary built from GetParameters; unset values use
                 // the declared default where one exists, otherwise null.
@@ -168,7 +166,7 @@ namespace RennoTra
                 _logger.Error("При выполнении метода " + _method.DeclaringType.Name + "." + _method.Name + " произошла ошибка: " + queueParams.Error);
             }
 
-            if (_callback != null && !cancellation.IsCancellationRequested)
+            if (callback != null && !cancellation.IsCancellationRequested)
             {
                 // The callback is queued as a macro so OnComplete runs on Excel's main thread,
                 // where VBA objects can be called.
