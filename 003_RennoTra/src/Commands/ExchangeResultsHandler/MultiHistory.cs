@@ -164,8 +164,8 @@ namespace RennoTra.Commands.ExchangeResultsHandler
 
 
                 // Instruments with no history get an empty row for every known time, so every
-                // instrument takes the same number of rows. The vertical merge below relies on
-                // this.
+                // instrument takes the same number of rows. The vertical merge below counts these
+                // rows too.
                 foreach (var t in timesHashSet)
                 {
                     foreach (var _ in resp.Where(r => r.History.HasNothing()))
@@ -181,7 +181,7 @@ namespace RennoTra.Commands.ExchangeResultsHandler
 
                 var publicFields = settings.GroupingType == GroupingType.VerticalParallel ? new[] { FIELD_ID, FIELD_TIME } : new[] { FIELD_TIME, FIELD_ID };
                 var fields = publicFields.Union(selectedProps.Select(p => p.Value.Name));
-                var captions = publicFields.Union(selectedProps.Select(prop => GetCaption(prop.Value))).ToArray();
+                var captions = publicFields.Concat(selectedProps.Select(prop => GetCaption(prop.Value))).ToArray();
 
                 var format = GetTitleFormat(settings.Step);
 
@@ -197,9 +197,7 @@ namespace RennoTra.Commands.ExchangeResultsHandler
                     if (!settings.MergeCells) return;
                     if (settings.GroupingType == GroupingType.VerticalParallel)
                     {
-                        var mergeSize = timesHashSet.Count;
-
-                        var merges = resp.Select(r => new MergeCellsRequest { Value = (object)r.Id, MergeSize = mergeSize });
+                        var merges = resp.Select(r => new MergeCellsRequest { Value = (object)r.Id, MergeSize = data.Count(d => d.Id == r.RequestedCode) });
 
                         MergeCells(merges);
                     }
@@ -207,11 +205,7 @@ namespace RennoTra.Commands.ExchangeResultsHandler
                     {
                         if (timesHashSet.Count == 0) return;
 
-                        // Rows per time slot. For example, 30 rows over 10 times gives merges of 3
-                        // rows.
-                        var mergeSize = data.Count / timesHashSet.Count;
-
-                        var merges = times.GroupBy(time => time, (time, r) => new MergeCellsRequest { Value = (object)time, MergeSize = mergeSize });
+                        var merges = times.GroupBy(time => time, (time, r) => new MergeCellsRequest { Value = (object)time, MergeSize = data.Count(d => d.Time == time) });
 
                         // Merge groups must follow the same time order as the rows, or the merged
                         // spans will not line up with them.
@@ -224,14 +218,14 @@ namespace RennoTra.Commands.ExchangeResultsHandler
 
             void MergeCells(IEnumerable<MergeCellsRequest> merges)
             {
-                // Row 1 holds the headers, so merging starts at row 2 in column A.
-                var position = 2;
+                // The anchor row holds the headers, so merging starts one row below it in the anchor column.
+                var position = firstCellAddress.BeginRowNumber + 1;
                 merges.ForEach(v =>
                 {
                     // A single-row group is left unmerged.
                     if (v.MergeSize > 1)
                     {
-                        var range = $"A{position}:A{position + v.MergeSize - 1}";
+                        var range = $"{firstCellAddress.BeginColName}{position}:{firstCellAddress.BeginColName}{position + v.MergeSize - 1}";
                         worksheet.Range(range).Merge();
                     }
 
@@ -243,7 +237,8 @@ namespace RennoTra.Commands.ExchangeResultsHandler
             {
                 // In the horizontal layout the second OrderBy is stable, so rows that share a time
                 // keep their instrument order.
-                var ordered = dataToSort.OrderBy(r => instrumentsOrder.GetValueOrDefault(r.Id));
+                var requestedOrder = resp.Select((r, i) => (r.RequestedCode, i)).ToDistinctDictionary(key => key.RequestedCode, value => value.i);
+                var ordered = dataToSort.OrderBy(r => requestedOrder.GetValueOrDefault(r.Id));
                 if (settings.GroupingType == GroupingType.HorizontalParallel)
                 {
                     return settings.SortTime == "A" ? ordered.OrderBy(v => v.Time) : ordered.OrderByDescending(v => v.Time);
@@ -279,14 +274,14 @@ namespace RennoTra.Commands.ExchangeResultsHandler
                         }
                 }
 
-                // One row per distinct time, in hash set order; only the time is set at this
-                // stage.
-                var data = timesHashSet.Select(t =>
+                // One row per distinct time, in the selected time order; only the time is set at
+                // this stage.
+                var data = SortByTime(timesHashSet.Select(t =>
                 {
                     var item = (BaseParallelModel)Activator.CreateInstance(modelType);
                     item.Time = t;
                     return item;
-                }).ToList();
+                })).ToList();
 
 
                 foreach (var row in data)
@@ -352,13 +347,14 @@ namespace RennoTra.Commands.ExchangeResultsHandler
                             return;
 
                         var loopFrom = 1;
+                        var anchorColumn = worksheet.Range(firstCellAddress.Range).Column - 1;
 
-                        // Starting after the TIME column, header row 1 is merged in blocks of
+                        // Starting after the TIME column, the top header row is merged in blocks of
                         // mergeSize. For example, 2 fields and 3 instruments in the vertical
                         // layout give 3 blocks of 2 columns.
                         while (loopFrom < captions.Length)
                         {
-                            var range = GetColumnName(loopFrom) + "1:" + GetColumnName(loopFrom + mergeSize - 1) + "1";
+                            var range = GetColumnName(anchorColumn + loopFrom) + firstCellAddress.BeginRowNumber + ":" + GetColumnName(anchorColumn + loopFrom + mergeSize - 1) + firstCellAddress.BeginRowNumber;
 
                             worksheet.Range(range).Merge();
                             worksheet.Range(range).HorizontalAlignment = XlHAlign.xlHAlignCenter;
