@@ -237,7 +237,7 @@ namespace RennoTra.Commands.HelpHandler
                                    // file may be held open by the logger; the copy is removed
                                    // afterwards.
                                    var fileName = @file.FullName + ".copy";
-                                   File.Copy(@file.FullName, fileName);
+                                   File.Copy(@file.FullName, fileName, true);
                                    zip.CreateEntryFromFile(fileName, @file.Name);
                                    File.Delete(fileName);
                                });
