@@ -213,7 +213,7 @@ namespace RennoTra.Commands
 
             if (!definition.ShowHeaders)
             {
-                headerRange.Delete();
+                headerRange?.Delete();
             }
         }
 
