@@ -95,12 +95,12 @@ namespace RennoTra.Commands.SearchHandler
 					if (settings.CategoriesValueAddress?.Value?.HasAny() == true)
 					{
 						// Header cells are 1-based: with 5 selected fields and 3 categories,
-						// columns 6 to 8 are coloured. This relies on SelectedFields being
-						// non-null here, unlike the null fallback used when choosing codes.
+						// columns 6 to 8 are coloured. The field count comes from codes, which
+						// already applies the default fallback when no fields are selected.
 						listObject
 							.HeaderRowRange
-							.Range(listObject.HeaderRowRange.Cells[1, settings.SelectedFields.Length + 1],
-								listObject.HeaderRowRange.Cells[1, settings.SelectedFields.Length + catsColumns])
+							.Range(listObject.HeaderRowRange.Cells[1, codes.Length + 1],
+								listObject.HeaderRowRange.Cells[1, codes.Length + catsColumns])
 							.Interior.Color = ClassificationColors.CategoriesColor;
 					}
 
@@ -113,8 +113,8 @@ namespace RennoTra.Commands.SearchHandler
 							// categories and 2 classificators, columns 9 to 10 are coloured.
 							listObject
 								.HeaderRowRange
-								.Range(listObject.HeaderRowRange.Cells[1, settings.SelectedFields.Length + catsColumns + 1],
-									listObject.HeaderRowRange.Cells[1, settings.SelectedFields.Length +
+								.Range(listObject.HeaderRowRange.Cells[1, codes.Length + catsColumns + 1],
+									listObject.HeaderRowRange.Cells[1, codes.Length +
 									                                   catsColumns + classSettigs.ClassificatorsValueAddress.Value.Length])
 								.Interior.Color = ClassificationColors.ClassificatorsColor;
 						}
