@@ -60,7 +60,7 @@ namespace RennoTra.Commands.SearchHandler
                     {
                         var z = CreateTree(row.id, level + 1).ToList();
                         if (z.Any())
-                            z.ForEach(leaf => leaf.level = level + 1);
+                            z = z.Select(leaf => leaf.level == 0 ? (level + 1, leaf.leaf) : leaf).ToList();
                         return new (int level, Efir.DataHub.Models.Models.Info.ExchangeTreeFields leaf)[] {(0, row)}.Concat(z);
                     }).ToList();
             
@@ -76,18 +76,20 @@ namespace RennoTra.Commands.SearchHandler
             var fields = _fieldsProvider.GetFields<ExchangeTreeField>().GetSelectedTuple(settings.SelectedFields, settings.HeaderType);
 
             var options = fields.GetCommonOptions<Efir.DataHub.Models.Models.Info.ExchangeTreeFields>(data, settings);
-            // The tree list is indexed by sheet row position, so the table rows must be in the
-            // same order as the tree. SuppressException keeps a styling failure from aborting the
+            var levels = tree.ToDictionary(t => t.leaf, t => t.level);
+            var dataRows = data.ToList();
+            // The table rows follow the flat data order, so each row's depth is looked up from
+            // the tree by its data record. SuppressException keeps a styling failure from aborting the
             // update.
             options.Formatting = range => SystemExtensions.SuppressException(() => range.Rows.ForEach((row, index) =>
                 {
                     // Level 0 rows are left unindented; deeper rows get an IndentLevel equal to
                     // their depth.
-                    if (tree[index].level > 0)
+                    if (index < dataRows.Count && levels.TryGetValue(dataRows[index], out var depth) && depth > 0)
                         indentCols.ForEach(col =>
                             row.Columns[col.index].ApplyStyle(new RangeStyle
                             {
-                                IndentLevel = tree[index].level
+                                IndentLevel = depth
                             }));
                 }));
             return options;
