@@ -931,7 +931,7 @@ namespace RennoTra.ElrolorApiSupport
 
                         // Non-numeric positions count as 0 in this check, so a group made only of
                         // blanks and zeros gets a result of 0 without recalculation.
-                        if (allPositionValues.Sum(pos => pos ?? 0).IsZero())
+                        if (allPositionValues.All(pos => (pos ?? 0).IsZero()))
                         {
                             resultCell.Value2 = 0.0;
                             continue;
@@ -1050,15 +1050,14 @@ namespace RennoTra.ElrolorApiSupport
                             areaAddresses.Add(baseInstrRangeRefs.EntireRow);
 
                         address = ws.Range($"{currencyLinkColumn}{row}")?.Formula as string;
-                        // When the currency link is missing, the row is skipped before its own row
-                        // is queued, so a derivative with only a base link keeps its row while its
-                        // base-asset row is deleted.
-                        if (address.IsNone() || address[0] != '=') //Не задан адрес
-                            continue;
-
-                        Range currencyRangeRefs = ws.Range(address.Substring(1));
-                        if (currencyRangeRefs != null)
-                            areaAddresses.Add(currencyRangeRefs.EntireRow);
+                        // When the currency link is missing, only the base-asset row and the
+                        // derivative's own row are queued.
+                        if (!address.IsNone() && address[0] == '=') //Задан адрес
+                        {
+                            Range currencyRangeRefs = ws.Range(address.Substring(1));
+                            if (currencyRangeRefs != null)
+                                areaAddresses.Add(currencyRangeRefs.EntireRow);
+                        }
 
                         areaAddresses.Add(baseAssetLinkRange.EntireRow);
                     }
@@ -1198,10 +1197,10 @@ namespace RennoTra.ElrolorApiSupport
 
                 IEnumerable<object> GetPortfolioCurrencies()
                 {
-                    if (portfolioFirstRow > portfolioUsedRange.Rows.Count)
+                    if (portfolioFirstRow > portfolioUsedRange.LastRow())
                         return Enumerable.Empty<object>();
 
-                    using (var nominalCurrencyCellRange = portfolioSheet.Range($"{nominalCurrencyColumn}{portfolioFirstRow}:{nominalCurrencyColumn}{portfolioUsedRange.Rows.Count}"))
+                    using (var nominalCurrencyCellRange = portfolioSheet.Range($"{nominalCurrencyColumn}{portfolioFirstRow}:{nominalCurrencyColumn}{portfolioUsedRange.LastRow()}"))
                     {
                         return GetValues(nominalCurrencyCellRange);
                     }
