@@ -781,10 +781,9 @@ namespace RennoTra
                         return;
                     }
 
-                    // Only a task that ran to completion is picked. Faulted or cancelled tasks
-                    // stay in _tasks, so HasRunningCommands and HasWaitingTasks keep reporting
-                    // work for them.
-                    var record = _tasks.FirstOrDefault(v => v.Task.Status == TaskStatus.RanToCompletion);
+                    // Any completed task is picked, including faulted or cancelled ones, so
+                    // their records are removed from _tasks as well.
+                    var record = _tasks.FirstOrDefault(v => v.Task.IsCompleted);
                     if (record is null)
                         return;
 
