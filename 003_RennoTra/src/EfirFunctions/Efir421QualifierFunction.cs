@@ -60,7 +60,7 @@ namespace RennoTra.EfirFunctions
                 isin, date, useFrozenDates, country, vlaEdition, irPdLevel, useFrozenMax30dLoss, max30dLossSourceName, forceIfrsLvl1);
          
             if (prepared.HasError)
-                ErrorReport(prepared);
+                return ErrorReport(prepared);
 
             // An unknown identifier only adds a warning, because RegCodes may not be in the
             // instrument cache.
