@@ -111,7 +111,7 @@ namespace RennoTra.EfirFunctions
                     // because the worksheet function must return a value.
                     var amortisationsResult =
                         Task.Run(() =>
-                                _amortisationsProvider.GetAmortisationsAsync(isin, reqDate, request.Edition, false))
+                                _amortisationsProvider.GetAmortisationsAsync(isin, reqDate, request.Edition, false, request.OfferEnable))
                             .Result;
 
                     if (amortisationsResult == null || !amortisationsResult.Error.IsNone())

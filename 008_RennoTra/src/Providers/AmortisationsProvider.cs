@@ -53,7 +53,7 @@ namespace RennoTra.Providers
             _fintoolCache = fintoolCache;
         }
 
-        public async Task<AmortisationsResult> GetAmortisationsAsync(string isin, System.DateTime calculationDate, string edition, bool isActual = true)
+        public async Task<AmortisationsResult> GetAmortisationsAsync(string isin, System.DateTime calculationDate, string edition, bool isActual = true, bool offerEnable = false)
         {
             // Unknown instruments and instruments without amortisations get an empty result
             // without calling the service.
@@ -66,7 +66,7 @@ namespace RennoTra.Providers
                     isin = isin,
                     currentOnly = false,
                     date = calculationDate,
-                    offerEnable = false,
+                    offerEnable = offerEnable,
                     edition = edition,
                     IsActual = isActual,
                 })

@@ -13,6 +13,6 @@ namespace RennoTra.Providers
     /// <summary>
     /// The result type is nested in AmortisationsProvider. Only isActual has a default, true.
     /// </summary>
-    Task<AmortisationsProvider.AmortisationsResult> GetAmortisationsAsync(string isin, DateTime calculationDate, string edition, bool isActual = true);
+    Task<AmortisationsProvider.AmortisationsResult> GetAmortisationsAsync(string isin, DateTime calculationDate, string edition, bool isActual = true, bool offerEnable = false);
   }
 }
