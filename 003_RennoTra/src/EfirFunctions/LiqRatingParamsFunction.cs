@@ -191,7 +191,7 @@ namespace RennoTra.EfirFunctions
                     if (request.AutoCleanColumns > 0)
                     {
                         request.ClearUsedRange(Factory,
-                            Math.Max(request.Fields.Length, request.AutoCleanColumns), rows.Count());
+                            Math.Max(fields.Count(), request.AutoCleanColumns), request.Ids.Length);
                     }
                     return builder.RowsToTableOperation(request.Caller, Factory);
                 });
