@@ -118,7 +118,7 @@ namespace RennoTra.EfirFunctions
 
                     var bondRequest = _bondApi.CalculateBondExAsync<CalculateBondExFields>(new CalculateBondExRequestExt()
                     {
-                        id = liqRatingData.isincode,
+                        id = liqRatingData.isincode.IsNone() ? liqRatingData.regcode : liqRatingData.isincode,
                         date = date,
                         value = Convert.ToDecimal(_request.GetPositionRub(index) * VALUE / _request.GetPositionCnt(index) / fv),
                         valueType = CalculateBondValueType.Percent,
