@@ -44,7 +44,7 @@ namespace BridaZo.Common.Liquidity
 
             // The formula changes for dates after _deltaCalcDateLimit. Ln requires activ_m3 to be
             // positive; a null duration makes dlt null.
-            double? dlt = activ is null ? null
+            double? dlt = activ is null || activ <= 0 ? null
                 : (liqParams.Date.Date <= _deltaCalcDateLimit
                     ? (4.8m * Ln(liqRatingData.activ_m3) + duration) / 100m
                     : (0.4m * Ln(liqRatingData.activ_m3) + 0.96m + duration) / 100m
