@@ -115,7 +115,7 @@ namespace RennoTra
         public EfirRibbon()
         {
             Instance = this;
-            _invalidateTimer.Elapsed += (s, e) => InvalidateControl(RibbonButtons.UpdatesCenter);
+            _invalidateTimer.Elapsed += (s, e) => ExcelAsyncUtil.QueueAsMacro(() => InvalidateControl(RibbonButtons.UpdatesCenter));
         }
 
         public string GetDynamicContent(IRibbonControl control)
