@@ -51,13 +51,6 @@ namespace RennoTra
             if (updateOptions == null)
                 return;
             
-            // Custom commands take over right after options are chosen, before the error and
-            // paging checks below.
-            if (_command is ICustomUpdateCommand customUpdate)
-            {
-                customUpdate.CustomUpdate(binding, updateOptions.Options);
-                return;
-            }
             
             // Null options signal a failure: the message goes to the sheet and the log, unwrapping
             // a CommandException to its inner cause.
