@@ -91,7 +91,7 @@ namespace RennoTra.ElrolorApiSupport
             {
                 // Only the first column of the formula range decides whether a row is empty (size
                 // 1), and rows are examined up to lastRow.
-                emptyRows = GetEmptyRowsRange(formulasRange, formulasLastRow, 1, lastRow);
+                emptyRows = GetEmptyRowsRange(formulasRange.Offset(formulasLastRow - formulasRange.Row), formulasLastRow, 1, lastRow);
                 if (emptyRows == null)
                 {
                     break;  // подходящий пустой диапазон не найден
@@ -346,7 +346,6 @@ namespace RennoTra.ElrolorApiSupport
                 // with content or at maxRow.
                 while (start <= maxRow)
                 {
-                    index++;
                     using (Range r = line.Offset(index))
                     {
                         start++;
@@ -359,6 +358,7 @@ namespace RennoTra.ElrolorApiSupport
                             break;
                         }
                     }
+                    index++;
                 }
 
                 // start ends on the first non-empty row or one past maxRow, so the block ends on
