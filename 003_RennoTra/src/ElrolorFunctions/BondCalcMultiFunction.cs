@@ -137,8 +137,8 @@ namespace RennoTra.ElrolorFunctions
                         // In each cell, semicolons are turned into commas so a list inside one
                         // cell can be read as an array. A cell that gives no rates is dropped from
                         // the list.
-                        request.TryParse(v.Replace(';', ','), out decimal?[] val);
-                        if (val.Length == 0)
+                        var parsed = request.TryParse(v.Replace(';', ','), out decimal?[] val);
+                        if (!parsed || val == null || val.Length == 0)
                         {
                             return null;
                         }
