@@ -290,7 +290,7 @@ namespace RennoTra
                     listColumn.Column - 1, listColumn.Column).ToRange(consolidated);
                 listColumn.AutoFill(destination, XlAutoFillType.xlFillDefault);
                 listColumnNew.Cells[1, 1].Value = currencyCode;
-                return destination.Cells[1, 1].Column;
+                return listColumnNew.Column;
             }
 
             if (consolidated == null)
@@ -421,9 +421,9 @@ namespace RennoTra
             string GetCurrencyCode(Import634Row ds, Import634Row nextRow)
             {
                 var dsDot = $"{ds.Number}.1";
-                var nextDot = nextRow.Number;
+                var nextDot = nextRow?.Number;
                 var dsDash = $"{ds.Number},1";
-                var nextDash = nextRow.Number;
+                var nextDash = nextRow?.Number;
                 var code = _currenciesCache.GetCodeByName(ds.CurrencyName);
                 if (code.IsNone() && (dsDot == nextDot || dsDash == nextDash) &&
                     !ds.NoCurrency)
@@ -506,7 +506,7 @@ namespace RennoTra
                     // and the user then confirms the value.
                     var capital = next?.IsConstitutesRow == true
                         ? FindCapital(next, rowIndex + 1, table.Range, 4)
-                        : FindCapital(next, rowIndex, table.Range, 4);
+                        : FindCapital(row, rowIndex, table.Range, 4);
                     if (capital == 0)
                         capital = row.OwnFundsFromNumber();
                     capitalRange.Value = ConfirmCapital(capital);
