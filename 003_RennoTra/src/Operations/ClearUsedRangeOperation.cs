@@ -45,10 +45,10 @@ namespace RennoTra.Operations
                 ? Math.Min(usedRowsCount, _dataRowsCount)
                 : Math.Max(usedRowsCount, _dataRowsCount);
 
-            // The range starts one row below the caller, which keeps its formula. It is used only
-            // for the argument overlap check.
+            // The range covers the same area that is cleared, starting at the caller. It is used
+            // only for the argument overlap check.
             var range = new ExcelReference(
-                Reference.RowFirst + 1, Reference.RowFirst + usedRows - 1,
+                Reference.RowFirst, Reference.RowFirst + usedRows - 1,
                 Reference.ColumnFirst, Reference.ColumnFirst + usedCols - 1,
                 Reference.SheetId);
 
