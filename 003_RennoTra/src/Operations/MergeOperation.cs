@@ -28,7 +28,7 @@ namespace RennoTra.Operations
                 {
                     merge.Merge(Excel);
                     // Passing a null comment clears any existing note on that cell.
-                    new CellCommentOperation(Excel, Logger, new ExcelReference(merge.RowFirst, merge.ColumnFirst), merge.Comment)
+                    new CellCommentOperation(Excel, Logger, new ExcelReference(merge.RowFirst, merge.RowFirst, merge.ColumnFirst, merge.ColumnFirst, merge.StartCell.SheetId), merge.Comment)
                         .PerformOperation();
                 }
             );
