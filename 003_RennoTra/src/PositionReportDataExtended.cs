@@ -187,7 +187,8 @@ namespace RennoTra
             { "BR",   "BRO" },
             { "GD",   "GLD" },
             { "PT",   "PLT" },
-            { "SV",   "PLD" }
+            { "SV",   "SLV" },
+            { "PD",   "PLD" }
         };
 }
 }
