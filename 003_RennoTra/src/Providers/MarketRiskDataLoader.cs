@@ -416,7 +416,7 @@ namespace RennoTra.Providers
                 var requestFields = tryGetFromCache.found.Values
                     .NoNulls(f => f)
                     .Select(f => f.fintoolid.ToString())
-                    .ToTypedIds()
+                    .ToTypedIds("fintoolid")
                     .Concat(tryGetFromCache.notFound.Keys)
                     .Select(fintoolIds => new ResidualFaceValueRequest().WithFintoolId(fintoolIds)).ToList();
 
