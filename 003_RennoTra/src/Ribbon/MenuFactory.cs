@@ -282,8 +282,8 @@ namespace RennoTra.Ribbon
 
             return new RibbonMenu(RibbonMenu.ObjectTypeEnum.FunctionArgument)
             {
-                Name = ((ExcelArgumentAttribute)efirArgument)?.Name ?? excelArgument.Name,
-                Supertip = ((ExcelArgumentAttribute)efirArgument)?.Description ?? excelArgument.Description,
+                Name = ((ExcelArgumentAttribute)efirArgument)?.Name ?? excelArgument?.Name ?? p.Name,
+                Supertip = ((ExcelArgumentAttribute)efirArgument)?.Description ?? excelArgument?.Description,
                 Required = !hasDefault,
                 DefaultVal = defaultVal?.ToString(),
                 Type = acceptableModel != null
