@@ -26,6 +26,7 @@ namespace RennoTra.Common
         {
             _itemsByName.TryAdd(column.Name, column);
             _index.Add(column.Name);
+            _columns.Add(column);
         }
 
         /// <summary>
@@ -48,7 +49,7 @@ namespace RennoTra.Common
         #region Interface ITableResultColumnCollection members
 
         [Description(Descriptions.ENUMERABLE_COUNT)]
-        public int Count => _itemsByName.Count;
+        public int Count => _index.Count;
 
         [Description("Возвращает описание колонки по индексу или названию")]
         public ITableResultColumn Item([Description("Индекс или название колонки")] object key)
@@ -63,8 +64,7 @@ namespace RennoTra.Common
                     // Any non-string key is converted to an int and used as a zero-based position.
                     // An out-of-range value throws.
                     var indexKey = Convert.ToInt32(key);
-                    var name = _index[indexKey];
-                    return _itemsByName[name];
+                    return _columns[indexKey];
             }
         }
 
@@ -87,9 +87,14 @@ namespace RennoTra.Common
             new Dictionary<string, ITableResultColumn>(StringComparer.InvariantCultureIgnoreCase);
 
         /// <summary>
-        /// Names in insertion order, giving positional access through Item.
+        /// Names in insertion order.
         /// </summary>
         private readonly List<string> _index = new List<string>();
+
+        /// <summary>
+        /// Columns in insertion order, giving positional access through Item.
+        /// </summary>
+        private readonly List<ITableResultColumn> _columns = new List<ITableResultColumn>();
 
         #endregion
     }
