@@ -170,7 +170,7 @@ namespace RennoTra.LocalStorage
         {
             // The list is materialized once so the first item and the loop see the same items.
             var dataList = data.ToList();
-            if (data.HasNothing())
+            if (dataList.HasNothing())
             {
                 return true;
             }
