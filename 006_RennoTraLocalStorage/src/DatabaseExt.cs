@@ -223,6 +223,7 @@ namespace RennoTra.LocalStorage
             if (propType == typeof(bool) || propType == typeof(bool?)) return Convert.ToBoolean(value);
             if (propType == typeof(int) || propType == typeof(int?)) return Convert.ToInt32(value);
             if (propType == typeof(short) || propType == typeof(short?)) return Convert.ToInt16(value);
+            if (propType == typeof(float) || propType == typeof(float?)) return Convert.ToSingle(value);
             // Dates are stored as TEXT; an unparsable string becomes null, which throws on a
             // non-nullable DateTime property.
             if (propType == typeof(DateTime) || propType == typeof(DateTime?)) return DateTime.TryParse((string)value, out var v) ? (object)v : null;
