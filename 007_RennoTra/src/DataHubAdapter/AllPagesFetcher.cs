@@ -70,7 +70,7 @@ namespace DataHubAdapter
                 useSpecificStop = true;
             }
 
-            var firstPage = await fetch(FirstPage(request)).ConfigureAwait(false);
+            var firstPage = await fetch(request = FirstPage(request)).ConfigureAwait(false);
             if (firstPage == null)
             {
                 return new QueryResult<IEnumerable<T>>
@@ -112,7 +112,7 @@ namespace DataHubAdapter
             where TRequest : Request, IPagedRequest, new()
             where TResponse : class
         {
-            var firstPage = await fetch(FirstPage(request)).ConfigureAwait(false);
+            var firstPage = await fetch(request = FirstPage(request)).ConfigureAwait(false);
 
             if (firstPage == null)
             {
@@ -296,7 +296,7 @@ namespace DataHubAdapter
                         .ConfigureAwait(false);
                 }
             }
-            catch (OperationCanceledException)
+            catch (OperationCanceledException) when (!(cancellationToken?.IsCancellationRequested ?? false))
             {
             }
 
