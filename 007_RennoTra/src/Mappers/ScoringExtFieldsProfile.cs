@@ -36,13 +36,13 @@ namespace RennoTra.Mappers
     {
         /// <summary>
         /// Column count comes from the first row only, so rows must all be at least that long; an
-        /// empty outer array makes First throw.
+        /// empty outer array gives an empty table.
         /// </summary>
         public static object[,] To2DArray(this object[][] values)
         {
             int rows = values.GetUpperBound(0) + 1;
             // Example: three rows of four values give a [3,4] table.
-            int cols = values.First().GetUpperBound(0) + 1;
+            int cols = values.Length == 0 ? 0 : values.First().GetUpperBound(0) + 1;
             object[,] twoDArray = new object[rows, cols];
             for (int i = 0; i < rows; i++)
                 for (int j = 0; j < cols; j++)
