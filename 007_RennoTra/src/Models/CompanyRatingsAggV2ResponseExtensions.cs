@@ -17,7 +17,7 @@ namespace RennoTra.Models
             {
                 // Rating details come from the first reason across all scales, or stay null if
                 // there is none.
-                AggReason agrReason = company.agg_scales.SelectMany(scale => scale.agg_reasons).FirstOrDefault();
+                AggReason agrReason = company.agg_scales.Where(scale => scale.agg_reasons != null).SelectMany(scale => scale.agg_reasons).FirstOrDefault();
                 CompanyRatingsAggFields aggFields = new()
                 {
                     agg_type = string.IsNullOrEmpty(ratings.agg_type) ? "MAX" : ratings.agg_type,
