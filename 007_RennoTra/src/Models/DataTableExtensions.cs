@@ -24,7 +24,8 @@ namespace RennoTra.Models
             {
                 // Without a field list, the runtime type of the first item decides the columns, so
                 // subclass properties are included. An empty list falls back to T.
-                fields = items.Any() ? items.First().GetType().GetPropertyNames() : typeof(T).GetPropertyNames();
+                type = items.Any() ? items.First().GetType() : typeof(T);
+                fields = type.GetPropertyNames();
             }
 
             var properties = GetProperties(fields, type);
