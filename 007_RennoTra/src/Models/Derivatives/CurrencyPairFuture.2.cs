@@ -22,7 +22,7 @@ namespace RennoTra.Models.Derivatives
             // Example: quantity 3, lot 1000 and currencyDimension 1000 give first = 3. At price
             // 90, second = 270, booked as -270.
             var first = quantity * _pfiParams.LotSize / currencyDimension;
-            var second = first * System.Convert.ToDouble(_pfiParams.Price);
+            var second = first * price;
 
             return new PositionsPair
             {
