@@ -138,7 +138,7 @@ namespace RennoTra.Models
                 }
 
                 currentNode.Parent = parentItem;
-                parentItem.Children.Add(currentNode);
+                if (!parentItem.Children.Contains(currentNode)) parentItem.Children.Add(currentNode);
 
                 return parentItem;
             }
