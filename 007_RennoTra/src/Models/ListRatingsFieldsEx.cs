@@ -40,10 +40,10 @@ namespace RennoTra.Models
         public string Doc180I => is_accred_br == null ? null : doc_180i;
 
         /// <summary>
-        /// Null accreditation gives false, 1 gives true, and any other value gives null.
+        /// Null accreditation gives null, 1 gives true, and any other value gives false.
         /// </summary>
         [Description("Флаг наличия аккредитации Банком России у рейтингового агенства")]
-        public bool? IsAccredBR => is_accred_br == null ? false : is_accred_br == 1 ? (bool?)true : null;
+        public bool? IsAccredBR => is_accred_br == null ? (bool?)null : is_accred_br == 1;
 
         [Description("Название рейтинговой шкалы")]
         public string ScaleShortName_Rus { get; set; }
