@@ -22,12 +22,12 @@ namespace RennoTra.Models
         }
 
         /// <summary>
-        /// Needs the delegate constructor, because the delegate is read on every call to follow the
-        /// current language setting.
+        /// Reads the delegate, when one was given, on every call to follow the current language
+        /// setting; without it the English name is shown.
         /// </summary>
         public override string ToString()
         {
-            return _showRusNames() ? FullNameRus : FullNameEng;
+            return _showRusNames != null && _showRusNames() ? FullNameRus : FullNameEng;
         }
     }
 }
