@@ -30,7 +30,7 @@ namespace RennoTra.Models.Ratings
         /// RatingCode gives null.
         /// </summary>
         [Description("Код кредитного рейтингового агентства")]
-        public String CRAcode => RatingCode?.Substring(0, RatingCode.IndexOf("-")).Replace("&", "");
+        public String CRAcode => RatingCode?.Split('-')[0].Replace("&", "");
 
         /// <summary>
         /// A withdrawn rating ("Снят") shows as NR; any other value passes through unchanged.
