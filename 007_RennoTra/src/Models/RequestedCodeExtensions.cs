@@ -224,7 +224,7 @@ namespace RennoTra.Models
                                     return default(T);
                                 return NewRequestedItem(manualCode, data);
                             }
-                        ).FirstOrDefault();
+                        ).FirstOrDefault(v => v != null);
 
                     return dataKeysMap.GetValueOrDefault(code);
                 }
