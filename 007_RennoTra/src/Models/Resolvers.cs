@@ -90,6 +90,8 @@ namespace RennoTra.Models
             /// </summary>
             public override object ReadJson(JsonReader r, Type t, object v, JsonSerializer s)
             {
+                if (r.TokenType == JsonToken.Null)
+                    return null;
                 JObject jo = JObject.Load(r);
                 JToken condTok = jo.GetValue("Condition", StringComparison.OrdinalIgnoreCase);
 
