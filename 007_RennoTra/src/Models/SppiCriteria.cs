@@ -33,12 +33,12 @@ namespace RennoTra.Models
 			return testingFields.SelectMany(field => (field?.criteriaCheck ?? new []{new TestingCriteriaCheck{id = FAKE_ID}}).Select(c =>
 							new SppiCriteria()
 							{
-								fintoolId = field.fintoolId,
+								fintoolId = field?.fintoolId ?? 0,
 								id = c.id < 0 ? 0 : c.id, // у SPPI нет идентификаторов
 								result = c.result,
-								RequestedCode = field.RequestedCode,
-								RequestedType = field.RequestedType,
-								RequestedCodeError = field.RequestedCodeError,
+								RequestedCode = field?.RequestedCode,
+								RequestedType = field?.RequestedType,
+								RequestedCodeError = field?.RequestedCodeError,
 								IsEmpty = c.id < 0
 							}));
 		}
