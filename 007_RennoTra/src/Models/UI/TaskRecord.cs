@@ -100,14 +100,14 @@ namespace RennoTra.Models.UI
         public void Terminate()
         {
             // Only sets a flag. Cancel is called on the next timer tick, and only while the task
-            // is Running.
+            // has not completed.
             _terminate = true;
         }
 
         private void OnTimer(object sender, EventArgs e)
         {
-            // Any status other than Running, including a task not yet started, ends tracking.
-            if (Task.Status == TaskStatus.Running)
+            // Only a completed task (finished, faulted or cancelled) ends tracking.
+            if (!Task.IsCompleted)
             {
                 if (_terminate)
                 {
