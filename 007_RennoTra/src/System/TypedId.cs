@@ -141,8 +141,8 @@ public struct TypedId
 
     public override bool Equals(object obj)
     {
-        // The cast throws for a non-null object that is not a TypedId.
-        return _typedIdComparer.Equals(this, (TypedId)obj);
+        // Null or an object that is not a TypedId is never equal.
+        return obj is TypedId other && _typedIdComparer.Equals(this, other);
     }
 
     public override int GetHashCode()
