@@ -43,8 +43,8 @@ namespace RennoTra.Caches {
 		/// Codes already cached are returned at once; uncached ones are fetched once, and other
 		/// callers asking for the same codes wait on that fetch instead of requesting them again.
 		/// </summary>
-		protected Task<IEnumerable<(string code, TKey data, TData value)>> FindItemsAsync(IEnumerable<string> codes) {
-			if (codes.HasNothing()) return Task.FromResult(Enumerable.Empty<(string code, TKey data, TData value)>());
+		protected async Task<IEnumerable<(string code, TKey data, TData value)>> FindItemsAsync(IEnumerable<string> codes) {
+			if (codes.HasNothing()) return Enumerable.Empty<(string code, TKey data, TData value)>();
 			Task queryTask;
 			Task waitCachedTask;
 			string[] codesList;
@@ -56,26 +56,26 @@ namespace RennoTra.Caches {
 				var fromCache = codes.Select(GetFromCache).ToList();
 				existsCached = fromCache.NoNulls(v => v.value).ToArray();
 				codesList = fromCache.Where(v => v.value == null).Select(v => v.code).ToArray();
-				// Codes already registered in _codesTasks are not fetched again by this call; it
+				// Codes with a still running task in _codesTasks are not fetched again by this call; it
 				// only waits for them.
-				var queued = codesList.Intersect(_codesTasks.Keys, StringComparer.InvariantCultureIgnoreCase).ToArray();
+				var queued = codesList.Where(v => _codesTasks.TryGetValue(v, out var t) && !t.IsCompleted).ToArray();
 				var notQueued = codesList.Except(queued, StringComparer.InvariantCultureIgnoreCase).ToList();
 				queryTask = GetNotQueuedAsync(notQueued);
-				notQueued.ForEach(v => _codesTasks.TryAdd(v, queryTask));
+				notQueued.ForEach(v => _codesTasks[v] = queryTask);
 
 				waitCachedTask = WaitNotCachedAsync(codesList);
 			}
-			// Blocks the calling thread until this call's fetch and any earlier fetches of the
+			// Waits until this call's fetch and any earlier fetches of the
 			// same codes have finished.
-			Task.WaitAll(waitCachedTask, queryTask);
+			await Task.WhenAll(waitCachedTask, queryTask);
 			// Codes the fetch did not return stay absent from the result rather than appearing
 			// with a null value.
 			notCached = codesList.Select(GetFromCache).NoNulls(v => v.value);
 
-			return Task.FromResult(existsCached
+			return existsCached
 				.Concat(notCached)
 				.Select(v => (v.code, key: v.data, value: v.value))
-				.ToArray() as IEnumerable<(string code, TKey data, TData value)>);
+				.ToArray();
 		}
 
 		protected (string code, TKey data, TData value) GetFromCache(string code) {
@@ -102,9 +102,9 @@ namespace RennoTra.Caches {
 		private async Task WaitNotCachedAsync(IEnumerable<string> codes) {
 			if (codes.HasNothing()) return;
 			while (codes.Any(code => {
-				// Every waited code must already have a registered task; a missing one is taken as
-				// an error.
-				if (!_codesTasks.TryGetValue(code, out var task)) throw new Exception("Неожиданный код в очереди ожидания: " + code);
+				// A code whose task is no longer registered (the map was cleared) is not waited
+				// for any more.
+				if (!_codesTasks.TryGetValue(code, out var task)) return false;
 				return !task.IsCompleted;
 			})) await Task.Delay(TimeSpan.FromMilliseconds(WaitDelay));
 		}
