@@ -424,7 +424,7 @@ namespace RennoTra.Caches
             // any run of uppercase letters that is not a listed code, so a code of the right shape
             // whose asset is missing from the list still matches. The Is* methods try the "not"
             // form only after the matching form has failed.
-            return !isMatch ? $"(?!{codes}$)[A-Z]+" : $"({codes})";
+            return !isMatch ? $"(?!(?:{codes})$)[A-Z]+" : $"({codes})";
         }
 
         /// <summary>
