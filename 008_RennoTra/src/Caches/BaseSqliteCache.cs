@@ -87,9 +87,15 @@ namespace RennoTra.Caches
         public void Clear()
         {
             _cache.Clear();
-            _notFound.Clear();
+            lock (_notFound)
+            {
+                _notFound.Clear();
+            }
             _primaryIds.Clear();
-            _askedFromDh.Clear();
+            lock (_askedFromDh)
+            {
+                _askedFromDh.Clear();
+            }
             _codesTasks.Clear();
         }
 
@@ -199,7 +205,7 @@ namespace RennoTra.Caches
 
             // Codes already recorded as not found are not looked up again, so repeated misses stay
             // in memory.
-            var notCachedInMemory = foundCacheItems.Where(v => v.Item == null && !_notFound.Contains(v.Code))
+            var notCachedInMemory = foundCacheItems.Where(v => v.Item == null && !IsKnownNotFound(v.Code))
                                                   .Distinct(v => v.Code)
                                                   .ToArray();
             // Fast path: every code is resolved in memory or already known to be missing, so
@@ -234,14 +240,16 @@ namespace RennoTra.Caches
             var notFound = founded.Where(v => v.Item2.Item2 == null)
                                   .Select(v => v.Item1)
                                   .ToList();
+            TypedId[] notFoundSnapshot;
             lock (_notFound)
             {
                 notFound.ForEach(v => _notFound.Add(v));
+                notFoundSnapshot = _notFound.ToArray();
             }
 
             // Uses the caller's raw codes, so codes dropped by CleanCodes are still validated and
             // reported.
-            var notFoundValidated = GetNotFound(codes, found, _notFound);
+            var notFoundValidated = GetNotFound(codes, found, notFoundSnapshot);
             return (found, notFoundValidated);
         }
 
@@ -302,7 +310,7 @@ namespace RennoTra.Caches
 
             // The data hub is skipped only when everything resolved and either storage is local or
             // every code was already asked once.
-            if (result.All(v => v.Item2.Item2 != null) && (CacheState == CacheState.LocalStorage || result.All(v => _askedFromDh.Contains(v.Item1))))
+            if (result.All(v => v.Item2.Item2 != null) && (CacheState == CacheState.LocalStorage || result.All(v => WasAskedFromDh(v.Item1))))
             {
                 return result;
             }
@@ -365,7 +373,7 @@ namespace RennoTra.Caches
             return codes.SelectMany(c =>
             {
                 // выгодней подгрузить весь список из хранилища сразу
-                if (_cacheState != CacheState.LocalStorage && !_askedFromDh.Contains(c))
+                if (_cacheState != CacheState.LocalStorage && !WasAskedFromDh(c))
                 {
                     return new (TypedId Code, TypedId TestItem, T Item, IEnumerable<T> Items)[] { (c, default(TypedId), default(T)!, Enumerable.Empty<T>()) };
                 }
@@ -388,7 +396,7 @@ namespace RennoTra.Caches
             // Without local storage, a code not yet asked from the data hub gets a zero key. This
             // sends it to storage and the data hub instead of memory.
             if (_cacheState != CacheState.LocalStorage
-                && !_askedFromDh.Contains(id)
+                && !WasAskedFromDh(id)
                 && !usePartialPrimaryKeys)
             {
                 return new (TypedId Code, long Id, HashSet<long> Ids)[] { (id, 0, new HashSet<long>()) };
@@ -470,10 +478,13 @@ namespace RennoTra.Caches
                     }
 
                     var id = new TypedId(codeString!, codeType!);
-                    AddId(id);
-                    // Also registers the form returned by GetTrimmed, when there is one, under the
-                    // same primary id.
-                    AddId(id.GetTrimmed());
+                    lock (_primaryIds)
+                    {
+                        AddId(id);
+                        // Also registers the form returned by GetTrimmed, when there is one, under the
+                        // same primary id.
+                        AddId(id.GetTrimmed());
+                    }
                     break;
             }
 
@@ -496,7 +507,7 @@ namespace RennoTra.Caches
                     // Without a sorter, or in local storage, a duplicate is appended unranked.
                     if (_cacheState == CacheState.LocalStorage || SortIssues == null)
                     {
-                        item.ids.Add(primaryId);
+                        _primaryIds[id.Value] = (item.id, new HashSet<long>(item.ids) { primaryId });
                         return;
                     }
 
@@ -516,14 +527,13 @@ namespace RennoTra.Caches
                     // alternate instead.
                     if (firstId == 0)
                     {
-                        item.ids.Add(primaryId);
+                        _primaryIds[id.Value] = (item.id, new HashSet<long>(item.ids) { primaryId });
                         return;
                     }
 
                     // The entry is replaced rather than edited in place, because the tuple value
                     // cannot be changed inside the dictionary.
-                    _ = _primaryIds.TryRemove(id.Value, out _);
-                    _primaryIds.TryAdd(id.Value, (firstId, sorted.Skip(1).Select(v => v.GetPrimaryId()).ToHashSet()));
+                    _primaryIds[id.Value] = (firstId, sorted.Skip(1).Select(v => v.GetPrimaryId()).ToHashSet());
                 }
                 else
                 {
@@ -667,6 +677,22 @@ namespace RennoTra.Caches
 
             _ = _codesTasks.TryRemove(code, out _);
             return false;
+        }
+
+        private bool IsKnownNotFound(TypedId code)
+        {
+            lock (_notFound)
+            {
+                return _notFound.Contains(code);
+            }
+        }
+
+        private bool WasAskedFromDh(TypedId code)
+        {
+            lock (_askedFromDh)
+            {
+                return _askedFromDh.Contains(code);
+            }
         }
     }
 }
