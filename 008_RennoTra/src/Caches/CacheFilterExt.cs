@@ -106,9 +106,8 @@ namespace RennoTra.Caches
                 }
 
                 var isNumeric = code.IsNumeric();
-                // Numeric fields take only numeric codes; uppercase text fields also take only
-                // numeric codes here, while other text fields take any code.
-                if (idField.IsNumeric && isNumeric || !idField.IsNumeric && (idField.Uppercase && isNumeric || !idField.Uppercase))
+                // Numeric fields take only numeric codes, while text fields take any code.
+                if (idField.IsNumeric && isNumeric || !idField.IsNumeric)
                     yield return code;
             }
         }
@@ -210,9 +209,9 @@ namespace RennoTra.Caches
                     filter = GetOrFilter(props, batch);
 
                     // A batch is accepted once it fits after a previous attempt that was too long,
-                    // or when the first attempt already covers all remaining codes.
+                    // or when it already covers all remaining codes.
                     if (filter.Length <= maxLength &&
-                        (prevLength > maxLength || prevLength == 0 && skip + take >= codes.Count()))
+                        (prevLength > maxLength || skip + take >= codes.Count()))
                     {
                         take = batch.Count();
                         break;
