@@ -52,10 +52,10 @@ namespace RennoTra.Caches
         {
             var response = await CacheUpdater.SelectSecuritiesAsync((MoexSecuritiesCacheRequest)request);
 
-            // On success the values are cast to SecuritiesFieldsEx. On failure the hub's exception
+            // On success the values are mapped to SecuritiesFieldsEx. On failure the hub's exception
             // is wrapped and returned instead of being thrown.
             return response.Success
-                ? response.Value.Cast<SecuritiesFieldsEx>().FromResult(response)
+                ? response.Value.MapTo<SecuritiesFieldsEx>(_mapper).FromResult(response)
                 : response.Exception.FromException<IEnumerable<SecuritiesFieldsEx>>();
         }
 
