@@ -87,7 +87,7 @@ namespace RennoTra.Caches
 
             IDictionary<TypedId, FindResult> badResults = result
                 .Where(v => v.result != FindResult.None)
-                .ToDictionary(v => v.id, v => v.result, _comparer);
+                .ToDistinctDictionary(v => v.id, v => v.result, _comparer);
 
             return (items, badResults);
         }
