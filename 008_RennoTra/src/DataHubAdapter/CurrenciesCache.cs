@@ -83,8 +83,8 @@ namespace DataHubAdapter
 				(this.TryFindItems(codes, out var findResult) ? findResult.Item1.Values : Enumerable.Empty<CurrenciesFieldsEx>())
 				:
 				GetAll();
-			// When addKKV is false, only entries with not_okv set are kept.
-			return allCurrencies.Where(v => v.OnDate(date) && (addKKV || v.not_okv));
+			// When addKKV is false, entries with not_okv set are excluded.
+			return allCurrencies.Where(v => v.OnDate(date) && (addKKV || !v.not_okv));
 		}
 
 		#endregion

@@ -34,9 +34,9 @@ namespace RennoTra.Tests.Com
             }, 10));
 
             Assert.Equal("643|Россия|RUB/398|Казахстан|KZT", Rows(_addin.CallCom(Api, "GetCountries", List("RUS", "KZ")), "country_id", "shortname_rus", "currency_code"));
-            // A currency that ended before the date is left out; without KKV only the currencies outside the OKV stay.
+            // A currency that ended before the date is left out; without KKV the currencies outside the OKV are left out.
             Assert.Equal("USD/XAU", Rows(_addin.CallCom(Api, "GetCurrencies", List("USD", "XAU", "DEM"), Date), "code"));
-            Assert.Equal("XAU", Rows(_addin.CallCom(Api, "GetCurrencies", List("USD", "XAU", "DEM"), Date, false), "code"));
+            Assert.Equal("USD", Rows(_addin.CallCom(Api, "GetCurrencies", List("USD", "XAU", "DEM"), Date, false), "code"));
             Assert.Contains("Аргумент \"date\"", Error(_addin.CallCom(Api, "GetCurrencies", List("USD"), "завтра")));
         }
     }
