@@ -86,7 +86,7 @@ namespace RennoTra
             }
             catch (Exception ex)
             {
-                Resolve<IAddInLogger>()?.Error(ex.FullMessage());
+                _addInLogger?.Error(ex.FullMessage());
                 return null;
             }
 
@@ -278,7 +278,7 @@ namespace RennoTra
             // This source is added last, so its keys override the stream or file added above.
             var config = builder
                 .SetBasePath(path)
-                .AddJsonFile("Configs/appsettings.json")
+                .AddJsonFile("Configs/appsettings.json", optional: true)
                 .Build();
 
             return new LogManager(config);
