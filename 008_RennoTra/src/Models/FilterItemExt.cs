@@ -36,9 +36,10 @@ namespace RennoTra.Models {
 			// the query unchanged rather than failing.
 			if (!model.TryGetValue(filterItem.FieldName, out prop)) return source;
 			var filterItemValue = filterItem.Values?.FirstOrDefault();
-			// For InList and NotInList the value is parsed as an array of the property type, so
+			// For InList and NotInList all the values are parsed as an array of the property type, so
 			// typedParsed reports whether the list parsed.
-			var typedParsed = global::Common.BaseParamsParser.TryParse(prop.PropertyType.GetParseType(filterItem.Condition), filterItemValue, out var typedVar);
+			var parseType = prop.PropertyType.GetParseType(filterItem.Condition);
+			var typedParsed = global::Common.BaseParamsParser.TryParse(parseType, parseType != prop.PropertyType ? (object)filterItem.Values : filterItemValue, out var typedVar);
 			var numberParsed = global::Common.BaseParamsParser.TryParse(filterItemValue, out double doubleVar);
 			var dateParsed = global::Common.BaseParamsParser.TryParse(filterItemValue, out System.DateTime dateVar);
 			switch (filterItem.Condition) {
@@ -59,9 +60,9 @@ namespace RennoTra.Models {
 				case FilterConditions.InList:
 					// An unparsable list disables the condition, and records whose value is null
 					// are dropped by CompareList.
-					return source.Where(v => (typedParsed && CompareList(prop.GetValue(v), filterItem.Values, (one, two) => two.Contains(one))) || !typedParsed);
+					return source.Where(v => (typedParsed && CompareList(prop.GetValue(v), typedVar, (one, two) => two.Contains(one))) || !typedParsed);
 				case FilterConditions.NotInList:
-					return source.Where(v => (typedParsed && CompareList(prop.GetValue(v), filterItem.Values, (one, two) => !two.Contains(one))) || !typedParsed);
+					return source.Where(v => (typedParsed && CompareList(prop.GetValue(v), typedVar, (one, two) => !two.Contains(one))) || !typedParsed);
 				case FilterConditions.IsNull:
 					return source.Where(v => prop.GetValue(v) == null);
 				case FilterConditions.IsNotNull:
@@ -100,8 +101,8 @@ namespace RennoTra.Models {
 		private static bool CheckEqual(object value, bool numberParsed, bool dateParsed, object typedVar, double numVar, System.DateTime dateVar) {
 			// Date wins over number here, the reverse of the ordering comparisons, and the cast
 			// requires the property to hold a DateTime.
-			if (dateParsed) return (System.DateTime)value == dateVar;
-			if (numberParsed) return Convert.ToDouble(value) == numVar;
+			if (dateParsed && value is System.DateTime) return (System.DateTime)value == dateVar;
+			if (numberParsed && !(value is string)) return Convert.ToDouble(value) == numVar;
 			// Falls back to a case-insensitive text match of the formatted property value.
 			return CStr(value).EqualsInvariant(typedVar.ToString());
 		}
@@ -156,7 +157,10 @@ namespace RennoTra.Models {
 				return $"{item.FieldName} is null";
 			if (item.Condition == FilterConditions.IsNotNull)
 				return $"{item.FieldName} is not null";
-			var value = type.ToSqlValue(item.Values.FirstOrDefault(), forSqlite);
+			var rawValue = item.Values.FirstOrDefault();
+			if (item.Condition >= FilterConditions.Equal && type.IsNumericType() && !BaseParamsParser.TryParse(type, rawValue, out _))
+				return null;
+			var value = type.ToSqlValue(rawValue, forSqlite);
 
 			// Conditions ordered before Equal are treated as the text like-conditions; GetContains
 			// throws for any other of them.
@@ -166,7 +170,7 @@ namespace RennoTra.Models {
 		private static string ToSqlValue(this Type t, object value, bool forSqlite) {
 			if (t.IsDate() || t == typeof(DateTime[]) || t == typeof(DateTime?[])) return ParseDate(BaseParamsParser.Parse<System.DateTime>(value), forSqlite);
 			// Decimal values are written with a dot separator, so 1,5 becomes 1.5.
-			if (t == typeof(decimal) || t == typeof(decimal?)) return value?.ToString().Replace(",", ".");
+			if (t == typeof(decimal) || t == typeof(decimal?) || t == typeof(decimal[]) || t == typeof(decimal?[])) return value?.ToString().Replace(",", ".");
 			// Quotes are doubled so the value stays inside the SQL string literal.
 			if (t.IsStringType()) return "'" + value?.ToString().ToUpperInvariant().Replace("'", "''") + "'";
 			return value?.ToString();
@@ -208,6 +212,13 @@ namespace RennoTra.Models {
 		}
 
 		private static bool IsStringType(this Type t) => t == typeof(string) || t == typeof(string[]);
+
+		private static bool IsNumericType(this Type t) {
+			t = Nullable.GetUnderlyingType(t) ?? t;
+			if (t.IsEnum) return false;
+			var code = Type.GetTypeCode(t);
+			return code >= TypeCode.SByte && code <= TypeCode.Decimal;
+		}
 
 		public static string CreateFilter<TModel>(this FilterExpr expr, bool forSqlite = false) => expr.CreateFilter(typeof(TModel), forSqlite);
 
