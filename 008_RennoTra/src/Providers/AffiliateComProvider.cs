@@ -104,7 +104,10 @@ namespace RennoTra.Providers
                     parent_ishead = true
                 };
 
-                return NullifyZeroFininstIds(rowResult);
+                NullifyZeroFininstIds(rowResult);
+                rowResult.parent_ishead = true;
+
+                return rowResult;
             }
 
             // Each chain link becomes one row. The group and member fields are copied from the
@@ -279,7 +282,7 @@ namespace RennoTra.Providers
                             {
                                 // This rewrite runs only when RequestedCode is not set. The member
                                 // INN then becomes the requested code.
-                                if (!v.RequestedCode.Is() && innsWithDataNotInDB.Contains(v.RequestedCode))
+                                if (!v.RequestedCode.Is() && innsWithDataNotInDB.Contains(v.member_inn))
                                 {
                                     v.RequestedCode = v.member_inn;
                                     v.RequestedType = TypedIdExt.TYPE_INN;
