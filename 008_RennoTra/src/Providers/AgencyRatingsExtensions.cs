@@ -39,7 +39,7 @@ namespace RennoTra.Providers
         {
             // Создаем список уникальных рейтинговых агенств, используемых в таблице
             var agencies = agencyRatingsResult
-                .Select(r => (RatingAgencyId: r.RatingAgencyId, AgencyCode: Agency.FromId((int?)r.RatingAgencyId).Code))
+                .Select(r => (RatingAgencyId: r.RatingAgencyId, AgencyCode: Agency.FromId((int?)r.RatingAgencyId).Code ?? r.RatingAgencyId.ToString()))
                 .Distinct()
                 .Where(v => v.RatingAgencyId != null)
                 .OrderBy(v => v.AgencyCode)
