@@ -252,7 +252,9 @@ namespace RennoTra.Providers
                 }));
             });
 
-            var result = (await Task.WhenAll(resultTasks)).SelectMany(r => r).ForEach(r =>
+            // Non-bond inputs are not sent, so an empty row is added for each of them.
+            var result = (await Task.WhenAll(resultTasks)).SelectMany(r => r)
+                .Concat(notBonds.Select(id => id.NewBlancRequestedItem<CalculateBondFieldsEx>(null, true))).ForEach(r =>
             {
                 // Rows whose requested code matches a non-bond input are marked with the error
                 // after the merge.
