@@ -59,10 +59,11 @@ namespace RennoTra.Providers
 
             var rr = await instrumentsReq.FetchAsync(r => _bondApi.DateOptionsTableAsync(r)).ValueOrThrow();
 
-            // Non-bond codes are not in the request, so this marks any returned row whose
-            // requested code and type match one of them.
+            // Non-bond codes are not in the request, so empty rows are added for them with the
+            // error, and any returned row whose requested code and type match one is marked.
             if (notBonds != null && notBonds.Count > 0)
             {
+                rr = rr.Concat(notBonds.Select(id => id.NewBlancRequestedItem<DateParamsTableFieldsEx>(null, true)).ToList());
                 rr.ForEach(r =>
                 {
                     if (notBonds.Contains(new TypedId(r.RequestedCode, r.RequestedType)))
