@@ -20,12 +20,12 @@ namespace RennoTra.Providers
 	{
 		/// <summary>
 		/// Static, so every CacheFactory instance shares one set of caches and updaters; a new
-		/// instance replaces the caches but adds to the updater list.
+		/// instance replaces both the caches and the updaters.
 		/// </summary>
 		private static readonly ConcurrentDictionary<Type, ITypedCache> _caches;
 		/// <summary>
-		/// Never cleared, so each constructor call appends another set of updaters; GetCacheUpdater
-		/// returns the first match, which belongs to the earliest instance.
+		/// Cleared by each constructor call before it adds its own updaters, so GetCacheUpdater
+		/// returns the updater of the latest instance.
 		/// </summary>
 		private static readonly List<ICacheUpdater> _updaters;
 
@@ -59,6 +59,7 @@ namespace RennoTra.Providers
 
 			// Updaters get the cache and API as factories, so they can be built before the caches
 			// exist and a new session API is created on each call.
+			_updaters.Clear();
 			_updaters.Add(new CompanyCacheUpdater(() => GetCache<ICompaniesCache>(),
 				_localStorage,
 				_logger,
