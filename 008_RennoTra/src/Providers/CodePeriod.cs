@@ -65,12 +65,12 @@ namespace RennoTra.Providers
             {
                 // With one side null, the other value is returned, so a null bound never narrows
                 // the result.
-                return d1 > d2 ? d1 : d2;
+                return d1 > d2 || d2 == null ? d1 : d2;
             }
 
             public static DateTime? Min(DateTime? d1, DateTime? d2)
             {
-                return d1 < d2 ? d1 : d2;
+                return d1 < d2 || d2 == null ? d1 : d2;
             }
         }
     }
