@@ -188,10 +188,11 @@ namespace RennoTra.Providers
                 ))
                 .ForEach(c => c.FintoolType = "Derivative");
 
-            // Here ids are compared with the instrument's own id, not with the requested code. A
-            // derivative requested under another code still goes downstream.
+            // Here ids are compared with both the instrument's own id and the requested code, so
+            // a derivative requested under another code does not go downstream.
             var derivativesIds = typedIds.Where(id =>
-                !derivatives.Any(data => data.Value.id.EqualsInvariant(id.Id)));
+                !derivatives.Any(data => data.Value.id.EqualsInvariant(id.Id) ||
+                    data.Key.EqualsInvariant(id.Id.ToUpperInvariant())));
 
             var (riskParams, invalidIds) = await _riskGroupParamsProvider.GetRiskParamsAsync(
                 derivativesIds,
