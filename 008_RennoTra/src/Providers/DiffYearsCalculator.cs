@@ -197,9 +197,9 @@ namespace RennoTra.Providers
             var num = new DateTime(year2 - year2 % 4, 2, 29);
             if (num > dt2)
                 num = new DateTime(year2 - 4, 2, 29);
-            // Returns 1 when that leap day falls on or after dt1, so at most one day is removed
-            // even over a span of many years.
-            return dt1 > num ? 0 : 1;
+            // Returns the number of leap days from dt1 to that leap day, counting back every four
+            // years.
+            return dt1 > num ? 0 : 1 + (num.Year - dt1.Year - (dt1.Month > 2 ? 1 : 0)) / 4;
         }
 
         /// <summary>
@@ -221,9 +221,8 @@ namespace RennoTra.Providers
                 ++year1;
             }
 
-            // The division of whole years by 4 is integer division, so it adds the whole number of
-            // quarters, not a fraction.
-            double num2 = num1 + (dt2.Year - year1) / 4;
+            // Adds the whole years divisible by 4 from year1 up to the year before dt2.
+            double num2 = num1 + ((dt2.Year - 1) / 4 - (year1 - 1) / 4);
             if (dt2.Year % 4 == 0)
                 num2 += dt2.DayOfYear / 366.0;
             // Rounding to 15 digits removes floating-point noise before the value is subtracted
