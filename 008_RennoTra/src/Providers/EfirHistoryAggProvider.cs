@@ -647,6 +647,7 @@ namespace RennoTra.Providers
 				value = row.GetPropertyValue("VOL") ?? row.GetPropertyValue("VOL_ACC") ?? row.GetPropertyValue("DEAL_ACC");
 				decimal vol = value != null ? Convert.ToDecimal(value) : 1.0m;
 				_valAcc += vol;
+				if (_valAcc == 0) return;
 				// Volume-weighted running mean. Volume comes from VOL, then VOL_ACC, then
 				// DEAL_ACC, and defaults to weight 1. Example: price 10 with vol 1, then price 20
 				// with vol 3, gives _valAcc 4 and mean 10 + 3*(20-10)/4 = 17.5.
