@@ -19,9 +19,9 @@ namespace RennoTra.Providers
         public FieldsProvider(IInfoApi infoApi)
         {
             _infoApi = infoApi;
-            // Loading happens once, on first access to any getter. Lazy's default mode also caches
-            // a thrown exception, so one failed load fails every later call.
-            _fieldsData = new Lazy<FieldsData>(InitFieldsData);
+            // Loading happens on first access to any getter. A thrown exception is not cached,
+            // so a later call tries the load again.
+            _fieldsData = new Lazy<FieldsData>(InitFieldsData, System.Threading.LazyThreadSafetyMode.PublicationOnly);
         }
 
         private FieldsData InitFieldsData()
