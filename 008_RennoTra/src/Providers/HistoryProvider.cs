@@ -143,8 +143,8 @@ namespace RennoTra.Providers
                     return request.SetGenericError("Аргумент 'Sort' имеет неправильный формат. Он должен иметь вид '<код поля> = <направление сортировки (A или D)'");
 
                 // Any direction other than exactly "D" becomes ascending, so "d" or "X" sort
-                // ascending; surrounding spaces are not trimmed from either part.
-                request.Sort = sortSplitted[0] + " " + (sortSplitted[1] == "D" ? "DESC" : "ASC");
+                // ascending; surrounding spaces are trimmed from both parts.
+                request.Sort = sortSplitted[0].Trim() + " " + (sortSplitted[1].Trim() == "D" ? "DESC" : "ASC");
             }
             return true;
         }
