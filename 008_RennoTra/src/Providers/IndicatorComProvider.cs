@@ -135,7 +135,8 @@ namespace RennoTra.Providers
             if (filterItems.HasNothing())
             {
                 // Для входящих параметров null возвращаем все данные
-                return _indexesCache.GetAll().OrderBy(v => v.fintoolid);
+                return _indexesCache.GetAll()?.OrderBy(v => v.fintoolid)
+                    ?? Enumerable.Empty<ListFields>();
             }
 
             // After a failed cache reload, filtered requests go to the local store with the
@@ -160,6 +161,11 @@ namespace RennoTra.Providers
             }
 
             var indexList = _indexesCache.GetAll();
+            if (indexList == null)
+            {
+                _logger.Warning("Ошибка загрузки кеша", nameof(GetIndexesBySecurity));
+                return Enumerable.Empty<ConstituentFieldsEx>();
+            }
 
             // dateTo defaults to today and dateFrom to dateTo, so the default is a single-day
             // query.
