@@ -385,7 +385,7 @@ namespace RennoTra.Providers
                 if ( request.ExistingRolesRequested )
                     return organizers.Select( o =>
                                                {
-                                                   var emitent = o.Company;
+                                                   var emitent = o.Company ?? new EmitentsFieldsEx();
                                                    emitent.Role = request.ResolvedRoles.FirstOrDefault( r => r.id == o.id_org_role );
                                                    return emitent;
                                                } )
