@@ -8,6 +8,7 @@ using Efir.DataHub.Models.Requests.V2.Risk;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace RennoTra.Providers
@@ -21,6 +22,7 @@ namespace RennoTra.Providers
         private readonly IFinToolCache _fintoolCache;
         private readonly IAddInLogger _logger;
         private DateTime _date;
+        private readonly SemaphoreSlim _dateLock = new SemaphoreSlim(1, 1);
 
         public LiqRatingParamsProvider(IRiskApi riskApi, IFinToolCache fintoolCache, IAddInLogger logger)
         {
@@ -39,18 +41,26 @@ namespace RennoTra.Providers
                 return Enumerable.Empty<LiquidityRatingFields>();
             }
 
-            // The date is held in a field because CreateKey and GetDataAsync read it; two
-            // overlapping calls with different dates share this field.
-            _date = date;
+            // The date is held in a field because CreateKey and GetDataAsync read it; calls are
+            // serialized so overlapping calls with different dates do not share this field.
+            await _dateLock.WaitAsync();
+            try
+            {
+                _date = date;
 
-            var fintoolids = _fintoolCache.GetPrimaryIds(typedIds).Select(v => v.ToString());
+                var fintoolids = _fintoolCache.GetPrimaryIds(typedIds).Select(v => v.ToString());
 
-            var items = await FindItemsAsync(fintoolids);
+                var items = await FindItemsAsync(fintoolids);
 
-            // Results come back in cache order, not in the order of typedIds, and ids with no
-            // rating are absent.
-            return items.Select(v => v.Item3)
-                .ToList();
+                // Results come back in cache order, not in the order of typedIds, and ids with no
+                // rating are absent.
+                return items.Select(v => v.Item3)
+                    .ToList();
+            }
+            finally
+            {
+                _dateLock.Release();
+            }
         }
 
         protected override async Task<IEnumerable<(string, LiquidityRatingFields)>> GetDataAsync(IEnumerable<string> notQueued)
