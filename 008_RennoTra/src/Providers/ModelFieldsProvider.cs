@@ -107,7 +107,10 @@ namespace RennoTra.Providers
                 if (!ignored.Contains(v.Key))
                 {
                     // Each entry is cloned so callers cannot change the shared cached definitions.
-                    target[v.Key] = v.Value.CreateDeepClone();
+                    if (target.TryGetValue(v.Key, out var existing))
+                        existing.NameRus = v.Value.NameRus;
+                    else
+                        target[v.Key] = v.Value.CreateDeepClone();
                 }
             });
         }
