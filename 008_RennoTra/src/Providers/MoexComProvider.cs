@@ -388,7 +388,9 @@ namespace RennoTra.Providers
             
             // If either part is null, only the non-null part remains, provided Join skips nulls.
             // Either way, the expression is combined with the expiration filter using "and".
-            return new [] {filter2, filter4}.Join(" or ");
+            return filter2 != null && filter4 != null
+                ? $"({filter2} or {filter4})"
+                : new [] {filter2, filter4}.Join(" or ");
         }
 
         /// <summary>
@@ -593,7 +595,7 @@ namespace RennoTra.Providers
                 .Where(v => v.Value == FindResult.NotFound)
                 .Select(v => v.Key)
                 .Join(await GetBaseFuturesListAsync(),
-                    v => v.Type,
+                    v => v.Id,
                     v => v.SecId,
                     (a, i) => new
                     {
