@@ -147,7 +147,7 @@ namespace RennoTra.Providers
 			BoardsData boardsData = await GetBoardsAsync(board_Ids);
 			// A missing dateTo means a single day: dateFrom to dateFrom.
 			IEnumerable<CodePeriod> codePeriods = await GetSecIdsAsync(ids, dateFrom, dateTo ?? dateFrom);
-			HistoryRequest[] requests = GetHistoryRequests(boardsData, dateFrom, dateTo, codePeriods).ToArray();
+			HistoryRequest[] requests = GetHistoryRequests(boardsData, dateFrom, dateTo ?? dateFrom, codePeriods).ToArray();
 			IEnumerable<HistoryBaseFields> rows = await _moexApi.HistoryFullAsync(requests, session);
 			return rows;
 		}
