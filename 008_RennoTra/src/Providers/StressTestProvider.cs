@@ -73,11 +73,10 @@ public class StressTestProvider : IStressTestProvider
         // PFI marks are indexed by raw portfolio row, before empty instrument rows are filtered
         // out.
         var pfiData = FillPfiData();
-        // ForEach runs after the Where, so index i counts only rows with an instrument. With an
-        // empty row above, a later row takes the mark of the row above it.
+        // ForEach runs before the Where, so index i counts every row, matching the PFI marks.
         var stressPortfolio = portfolioArray
-            .ToModel<StressPortfolio>().Where(v => v.Instrument.Is())
-            .ForEach((v, i) => v.Pfi = pfiData[i]);
+            .ToModel<StressPortfolio>().ForEach((v, i) => v.Pfi = pfiData[i])
+            .Where(v => v.Instrument.Is());
 
         var stressScenario = scenariosArray
             .ToModel<StressScenario>().Where(v => v.ScenarioName.Is());
