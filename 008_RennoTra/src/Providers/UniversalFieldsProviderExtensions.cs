@@ -58,12 +58,12 @@ namespace RennoTra.Providers
             }
             // Existing columns are shifted by the number of added ones; with five added, a column
             // at order 2 moves to 7 and a null order becomes 5. The shift mutates the caller's
-            // objects lazily, on each enumeration.
+            // objects once, when this method runs.
             var withShift = columns.Select(v =>
             {
                 v.Order = (v.Order ?? 0) + requestedWithCheckIdentifier.Length;
                 return v;
-            });
+            }).ToArray();
             return requestedWithCheckIdentifier.Concat(withShift);
         }
 
@@ -156,6 +156,7 @@ namespace RennoTra.Providers
             var outProps = typeof(TOut).GetProperties();
             return data.Select(v =>
             {
+                if (v == null) return null;
                 var result = new TOut();
                 foreach (var outPropInfo in outProps)
                 {
