@@ -151,8 +151,8 @@ namespace RennoTra.Providers
 
             var instr = await GetVarInstrumentsAsync(exchTools, date, workingDays, alpha, tVar, curRisk, false);
 
-            // A position whose VarInstrument is null makes this sum throw.
-            var portfolioValue = instr.Sum(pair =>
+            // Positions whose VarInstrument is null are skipped.
+            var portfolioValue = instr.Where(pair => pair.VarInstrument != null).Sum(pair =>
                 pair.VarInstrument.GetRevaluation(pair.Position.SumRub, date));
 
             return portfolioValue;
@@ -257,6 +257,9 @@ namespace RennoTra.Providers
 
             var riskFactorPrices = await GetHistoryAsync(issIdRiskFactor, workingDays);
 
+            if (riskFactorPrices == null)
+                return null;
+
             var riskFactorHistory = new RiskFactorHistory
             {
                 RiskFactorId = Convert.ToInt32(varData.RF),
@@ -265,9 +268,11 @@ namespace RennoTra.Providers
 
             if (varData.IsBondRiskFactor())
             {
-                // A failed history request returns null here, and GetBondVarData would then throw
-                // at its first LastOrDefault.
+                // A failed history request returns null here, and then no instrument is built.
                 var bondPrices = await GetHistoryAsync(issId, workingDays);
+
+                if (bondPrices == null)
+                    return null;
 
                 var bond = GetBondVarData(fintool, bondPrices, riskFactorPrices, date);
 
@@ -275,6 +280,9 @@ namespace RennoTra.Providers
             }
 
             var bondPricesShare = await GetHistoryAsync(issId, workingDays);
+
+            if (bondPricesShare == null)
+                return null;
 
             return new VarShareInstrument(varData.CUR, workingDays, riskFactorHistory, GetValueHistory(bondPricesShare),
                 currencyRates, _lambda);
@@ -331,11 +339,11 @@ namespace RennoTra.Providers
                 var rf = riskFactorHistory
                     .LastOrDefault(h => h.time <= date);
 
-                if (rf == null)
+                if (rf == null || fintool?.endmtydate == null)
                     return null;
 
-                // Requires fintool and its endmtydate to be present; without them this line
-                // throws.
+                // Requires fintool and its endmtydate to be present; without them null is
+                // returned above.
                 var yearsToExpiry = Convert.ToDecimal((fintool.endmtydate.Value - date).TotalDays) / 365;
                 var lastYields = (digit + rf.last_yield / basis);
                 var lastDiscountFactor = yearsToExpiry / lastYields;
