@@ -18,7 +18,7 @@ namespace System
         /// </summary>
         private static readonly string[] _dateFormats =
         {
-            "dd.MM.yyyy", "dd.MM.yyyy HH:mm:ss", "dd.MM.yyyy h:mm:ss", "dd.MM.yy", "MM/dd/yyyy", "yyyy-dd-MM hh:mm tt",
+            "dd.MM.yyyy", "dd.MM.yyyy HH:mm:ss", "dd.MM.yyyy h:mm:ss", "dd.MM.yy", "MM/dd/yyyy", "yyyy-MM-dd hh:mm tt",
             "yyyy-MM-dd", "u", "s"
         };
 
@@ -108,8 +108,8 @@ namespace System
                 result = val;
                 return true;
             }
-            // Throws NullReferenceException when val is null and no earlier branch matched.
-            if (t.IsAssignableFrom(val.GetType()))
+            // A null value matches no other target type.
+            if (val != null && t.IsAssignableFrom(val.GetType()))
             {
                 result = val;
                 return true;
@@ -410,8 +410,9 @@ namespace System
                 case string s:
                     {
 
-                        // The comma replacement is read with the current culture.
-                        if (double.TryParse(s.Replace('.', ','), out result))
+                        // The comma replacement is read with the Russian culture.
+                        if (double.TryParse(s.Replace('.', ','), NumberStyles.Float | NumberStyles.AllowThousands,
+                                CultureInfo.CreateSpecificCulture("ru-RU"), out result))
                         {
                             return true;
                         }
@@ -492,7 +493,7 @@ namespace System
                 }
                 catch
                 {
-                    // No match by name or description throws instead of returning false.
+                    // No match by name or description throws, naming the expected values.
                     var enumVal = underlyingType.GetEnumItems().FirstOrDefault(v => v.Descr.EqualsInvariant(sVal))
                                   ?? throw new ArgumentException(
                                       $"Значение {sVal} некорректно, ожидается {string.Join(", ", Enum.GetNames(t))}");
