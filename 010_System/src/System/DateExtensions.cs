@@ -34,9 +34,8 @@ namespace System
 
         public static DateTime EndOfMonth(this DateTime date)
         {
-            // Adds one month to the date as given, so it reaches month end only when the date is
-            // the first at midnight.
-            return date.AddMonths(1).AddTicks(-1);
+            // Goes to the first of the next month at midnight and steps back one tick.
+            return new DateTime(date.Year, date.Month, 1, 0, 0, 0, date.Kind).AddMonths(1).AddTicks(-1);
         }
 
         /// <summary>
