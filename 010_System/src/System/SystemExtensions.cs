@@ -173,17 +173,18 @@ namespace System
             foreach (var p in sourceType.GetProperties())
             {
                 var value = p.GetValue(source);
-                // Value types, strings, read-only properties, and types without a parameterless
-                // constructor are assigned as they are. The same happens when recursive cloning
-                // throws, so such values stay shared.
+                // Value types, strings, and types without a parameterless constructor are assigned
+                // as they are; read-only properties are skipped. The same happens when recursive
+                // cloning throws, so such values stay shared.
                 if (!p.PropertyType.IsClass
                     || !p.CanWrite
                     || p.PropertyType == typeof(string)
                     || p.PropertyType.GetConstructor(Type.EmptyTypes) == null
                     || !TryCloneValue(p, value))
                 {
-                    // For a read-only property this call throws.
-                    p.SetValue(target, value);
+                    // A read-only property cannot be assigned, so it is left as the constructor set it.
+                    if (p.CanWrite)
+                        p.SetValue(target, value);
                 }
             }
             return target;
@@ -218,10 +219,11 @@ namespace System
         public static async Task<object> InvokeAsync(this MethodInfo @this, object obj, params object[] parameters)
         {
             // The result must be an awaitable object, such as a Task; a void method would fail on
-            // await. For a non-generic Task, GetResult returns nothing, which the dynamic call
-            // cannot use as a value.
+            // await. For a non-generic Task, there is no value and null is returned.
             dynamic awaitable = @this.Invoke(obj, parameters);
             await awaitable;
+            if (@this.ReturnType == typeof(Task))
+                return null;
             return awaitable.GetAwaiter().GetResult();
         }
         #endregion
