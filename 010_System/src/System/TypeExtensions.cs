@@ -35,9 +35,9 @@ namespace System
             var resultName = GetTypeNameVba(type);
             if (IsIEnumerable(type) || type.IsArray)
             {
-                // For IEnumerable<T>, GetElementType returns null, so the prefix is empty and the
-                // result is "[]". An array of int becomes "Long[]".
-                resultName = GetTypeNameVba(type.GetElementType()) + "[]";
+                // For IEnumerable<T>, the generic argument gives the element type, so
+                // IEnumerable<int> becomes "Long[]". An array of int becomes "Long[]".
+                resultName = GetTypeNameVba(type.GetEnumerableType()) + "[]";
             }
 
             var genericArgs = type.GetGenericArguments();
@@ -67,8 +67,9 @@ namespace System
                 return type.Name;
 
             var num = type.Name.IndexOf('`');
-            // If a nested type inside a generic has no backtick in its name, the index is -1 and
-            // Substring throws.
+            // If a nested type inside a generic has no backtick in its name, the plain name is returned.
+            if (num < 0)
+                return type.Name;
             return type.Name.Substring(0, num) + "<" + @genericArgs.Select(v => v.Name).Join(", ") + ">";
         }
 
