@@ -139,7 +139,7 @@ namespace RennoTra.Forms
             settings.appSettings.HeaderTypeDefault = new HeaderTypes?(this.GetHeaderTypeDefault());
             settings.appSettings.HeaderCaseDefault = new HeaderCaseEnum?(this.GetHeaderCaseDefault());
             settings.appSettings.DatabasePath = this.txtDatabasePath.Text.Is() ? this.txtDatabasePath.Text : (string)null;
-            settings.Serilog.MinimumLevel = this.cbAllLevel.SelectedItem.ToString();
+            settings.Serilog.MinimumLevel = this.cbAllLevel.SelectedItem?.ToString() ?? settings.Serilog.MinimumLevel;
             // If no sink is configured, one is created so that index 0 below exists.
             if (!settings.Serilog.WriteTo.HasAny())
             {
@@ -150,7 +150,7 @@ namespace RennoTra.Forms
             }
             settings.Serilog.WriteTo[0].Args = new SerilogArgs()
             {
-                restrictedToMinimumLevel = this.cbConsoleLevel.SelectedItem.ToString()
+                restrictedToMinimumLevel = this.cbConsoleLevel.SelectedItem?.ToString() ?? settings.Serilog.WriteTo[0].Args?.restrictedToMinimumLevel
             };
             // The form is hidden before saving and reconnecting, and disposed last. The returned
             // settings object does not depend on the form.
