@@ -142,14 +142,14 @@ namespace RennoTra.Forms
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public bool ColsetsVisible
 		{
-			get { return tlpMain.RowStyles[1].Height == 0; }
+			get { return tlpMain.RowStyles[1].Height != 0; }
 			set { tlpMain.RowStyles[1].Height = value ? _defaultColsetsHeight : 0; }
 		}
 
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public bool HeaderButtonsVisible
 		{
-			get { return tlpAdditional.RowStyles[0].Height == 0; }
+			get { return tlpAdditional.RowStyles[0].Height != 0; }
 			set { tlpAdditional.RowStyles[0].Height = value ? _defaultHeaderButtonsHeight : 0; tlpAdditional.RowStyles[1].Height = value ? _defaultHeaderButtonsHeight : 0; }
 		}
 
@@ -608,7 +608,11 @@ namespace RennoTra.Forms
 				{
 					// A failed load returns null and does not call OnFieldsLoaded.
 					if (t.IsFaulted)
+					{
+						if (!Terminating)
+							SetColumnsLoadingState(false);
 						return null;
+					}
 					var result = (filter == null ? t.Result : t.Result.Where(filter)).ForEach(v =>
 					{
 						// With NoDefaults set, no loaded field counts as default-selected.
