@@ -83,6 +83,8 @@ public partial class ConnectionDetailsView : Form {
         _settings.DataHubConnectionSettings.Host = txtOnlineServer.Text.Trim();
         _settings.DataHubConnectionSettings.Name = "datahub";
 
+        _settings.HttpProxySettings ??= new();
+
         // With nothing selected in the combo, the gate type falls back to the enum's default
         // value.
         _settings.HttpProxySettings.GateType                 = ((EnumItem<TcpGateType>?)cbnOProxyType.SelectedItem)?.Val ?? default;
