@@ -107,9 +107,9 @@ namespace RennoTra.Forms
                 if (_selectedBoards == null) return;
 
                 var visibleIds = listBoards.Items.Cast<BoardListItem>().Select(v => v.BoardId).ToHashSetInvariant();
-                // Boards named in the settings stay checked even when they were not visible.
+                // The checked state of visible boards is read from listBoards.
                 var checkedIds = listBoards.CheckedItems.Cast<BoardListItem>().Select(v => v.BoardId)
-                    .Concat(_settings.BoardsValueAddress.Value ?? Array.Empty<string>()).ToHashSetInvariant();
+                    .ToHashSetInvariant();
 
                 _selectedBoards.ForEach(v =>
                 {
@@ -291,7 +291,9 @@ namespace RennoTra.Forms
         }
         private string[] GetSelectedBoards()
         {
-            var @return = listBoards.CheckedItems.Cast<BoardListItem>().Select(item => item.BoardId).ToArray();
+            var @return = listBoards.CheckedItems.Cast<BoardListItem>()
+                .Concat(_selectedBoards?.Where(v => v.Hidden && v.Checked) ?? Enumerable.Empty<BoardListItem>())
+                .Select(item => item.BoardId).ToArray();
             // Both "all checked" and "none checked" become null, meaning no board filter. With 5
             // boards: 5 checked gives null, 0 gives null, 3 gives those 3 ids.
             return @return.Length == _selectedBoards?.Count || @return.Length == 0
