@@ -573,7 +573,7 @@ public class ObjectRefEdit : UserControl, IWorksheet, ISettingsControl<IObjectsA
         // Ctrl+A is allowed even for the Range source, since it only selects.
         if (e.KeyCode is Keys.A && e.Control)
         {
-            foreach (var item in listObjects.Items) ((TypedListViewItem)item).Selected = true;
+            foreach (var item in listObjects.Items) ((ListViewItem)item).Selected = true;
             return;
         }
         if (CodesSource == InputSource.Range) return; // только просмотр (по идее должен быть заблокирован в designtime)
