@@ -56,13 +56,14 @@ namespace RennoTra.Forms
 				}
 				// The list is cleared only when the loader returned at least one date, so an empty
 				// result keeps the current items.
+				DateTime[] checkedQuarters = lvQuarters.Items.Count > 0 ? GetQuarters().Quarters : settings.Quarters;
 				lvQuarters.Items.Clear();
 				orderedEnumerable.ForEach(delegate (DateTime v)
 				{
 					ListViewItem listViewItem = lvQuarters.Items.Add($"{v.Year} - {v.DateQuarter()} кв");
 					ListViewItem listViewItem2 = listViewItem;
-					DateTime[] quarters = settings.Quarters;
-					// Check marks come from the saved settings, not from the previous list state.
+					DateTime[] quarters = checkedQuarters;
+					// Check marks come from the previous list state, or from the saved settings on the first load.
 					listViewItem2.Checked = quarters != null && quarters.Contains(v);
 					listViewItem.Tag = v;
 				});
