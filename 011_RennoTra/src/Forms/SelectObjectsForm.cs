@@ -73,7 +73,7 @@ namespace RennoTra.Forms
 
         public void SetColumns<T>(Func<BaseColumns, bool> filter = null)
         {
-            columnsControl1.LoadColumnsInBackgroundAsync<T>(null);
+            columnsControl1.LoadColumnsInBackgroundAsync<T>(filter);
         }
 
         public bool CheckSettings(GenericAddressSettings settings)
