@@ -218,9 +218,9 @@ namespace RennoTra.Forms
                 {
                     var codes = slis.Select(node => node).ToList().Select(child => GetIssMask(child)).ToList();
                     // The mask's '_' becomes the regex '.', and quotes are doubled for the SQL
-                    // literal. For example, mask "AB_C" gives "REGEXP_LIKE(CFI_IFX, 'AB.C') or
-                    // CFI_IFX is null". Rows with no CFI_IFX match every term.
-                    codes = codes.Select(code => $"REGEXP_LIKE(CFI_IFX, '{code.Replace('_', '.').Replace("'", "''")}') or CFI_IFX is null").ToList();
+                    // literal. For example, mask "AB_C" gives "(REGEXP_LIKE(CFI_IFX, 'AB.C') or
+                    // CFI_IFX is null)". Rows with no CFI_IFX match every term.
+                    codes = codes.Select(code => $"(REGEXP_LIKE(CFI_IFX, '{code.Replace('_', '.').Replace("'", "''")}') or CFI_IFX is null)").ToList();
                     var groupConcateIssParents = string.Join(" OR ", codes);
                     // A single term stays unwrapped. Several terms are parenthesized so later
                     // AND/OR joins keep their precedence.
