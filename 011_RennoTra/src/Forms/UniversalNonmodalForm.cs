@@ -409,12 +409,12 @@ namespace RennoTra.Forms
             });
             // The caption column width is the widest label text plus the label and panel margins
             // on both sides.
-            var captionWidth = table.Controls.OfType<Panel>().Max(v =>
+            var captionWidth = table.Controls.OfType<Panel>().Select(v =>
             {
                 var label = v.Controls.OfType<Label>().FirstOrDefault();
                 var testStr = label?.Text ?? string.Empty;
                 return TextRenderer.MeasureText(testStr, label.Font).Width + label.Margin.Left + label.Margin.Right + v.Margin.Left + v.Margin.Right;
-            });
+            }).DefaultIfEmpty(0).Max();
             table.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, captionWidth));
             table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize, 0));
             // Row styles are added in row order: the 130-pixel date row comes first when present,
