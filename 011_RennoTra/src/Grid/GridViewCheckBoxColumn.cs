@@ -51,9 +51,13 @@ namespace RennoTra.Grid
             var uncheckedFound = false;
             foreach (DataGridViewRow row in (IEnumerable) DataGridView.Rows)
             {
-                // The cast assumes every cell value is a non-null bool; a null or other value
-                // throws here.
-                if ((bool) row.Cells[Index].Value)
+                // The new row is skipped; a null or non-bool value counts as unchecked.
+                if (row.IsNewRow)
+                {
+                    continue;
+                }
+
+                if (row.Cells[Index].Value is bool isChecked && isChecked)
                 {
                     checkedFound = true;
                 }
@@ -208,11 +212,11 @@ namespace RennoTra.Grid
             }
             else
             {
-                // The first pass draws the background and borders; the error icon is left out of
-                // the header.
+                // The first pass draws the background and borders; the error icon and the text are
+                // left out of it.
                 base.Paint(graphics, clipBounds, cellBounds, rowIndex, dataGridViewElementState, value,
                                 formattedValue, errorText, cellStyle, advancedBorderStyle,
-                                paintParts & ~DataGridViewPaintParts.ErrorIcon);
+                                paintParts & ~(DataGridViewPaintParts.ErrorIcon | DataGridViewPaintParts.ContentForeground));
 
                 if ((paintParts & DataGridViewPaintParts.ContentForeground) != DataGridViewPaintParts.None)
                 {
