@@ -453,8 +453,8 @@ namespace RennoTra.UI
 
         /// <summary>
         /// The pattern is anchored only at the end, so any text ending in letters followed by
-        /// digits matches, such as "Sheet1!$A$1" or "XA1".
+        /// digits, each optionally preceded by a dollar sign, matches, such as "Sheet1!$A$1" or "XA1".
         /// </summary>
-        private static readonly System.Text.RegularExpressions.Regex A1Validator = new(@"[A-Z]+\d+$", System.Text.RegularExpressions.RegexOptions.Compiled);
+        private static readonly System.Text.RegularExpressions.Regex A1Validator = new(@"\$?[A-Z]+\$?\d+$", System.Text.RegularExpressions.RegexOptions.Compiled);
     }
 }
