@@ -46,8 +46,8 @@ namespace RennoTra.UI.Controls
 
         public Dictionary<string, ColumnsTreeNode> FullTree { get; set; } = new();
         /// <summary>
-        /// Ordered by the Order path from root to node. Two nodes with the same path compare equal,
-        /// so Add keeps only the first of them.
+        /// Ordered by the Order path from root to node, then by FullCode, so nodes with the same
+        /// path are all kept.
         /// </summary>
         private SortedSet<ColumnsTreeNode> _allNodes = new(new ColumnsTreeNodesComparerGeneric());
 
@@ -252,7 +252,7 @@ namespace RennoTra.UI.Controls
                 // pruned as soon as it is built.
                 if (!currentNode.IsLeaf && currentNode.GetLeafNodes().Count == 0)
                 {
-                    Remove(currentNode, UpdateBy.Load);
+                    currentNode.Remove();
                 }
             }
 
@@ -649,7 +649,12 @@ namespace RennoTra.UI.Controls
                         return result;
                     }
                 }
-                return path1.Count.CompareTo(path2.Count);
+                var countResult = path1.Count.CompareTo(path2.Count);
+                if (countResult != 0)
+                {
+                    return countResult;
+                }
+                return string.CompareOrdinal(node1?.FullCode, node2?.FullCode);
             }
 
             private List<int> GetOrderPath(ColumnsTreeNode node)
