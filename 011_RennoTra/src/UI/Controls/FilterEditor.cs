@@ -248,7 +248,7 @@ namespace RennoTra.UI.Controls
             // Keeps the conditions whose allowed types cover the field's type. For Text (8): Equal
             // maps to All (63), and 63 & 8 = 8, so it stays. LikeLeft maps to 8, so it stays.
             // MonthEqual maps to Date (1), and 1 & 8 = 0, so it is dropped.
-            var values = EnumExtensions.GetEnumItems<FilterConditions>().Where(x => (_filterConditionTypes[x.Val] & conType) == conType)
+            var values = EnumExtensions.GetEnumItems<FilterConditions>().Where(x => ((_filterConditionTypes.TryGetValue(x.Val, out var ct) ? ct : ConditionType.All) & conType) == conType)
                 .OrderBy(v => (int) v.Val)
                 .Select(v => new ConditionDisplayItem(v)).ToArray();
 
@@ -543,7 +543,7 @@ namespace RennoTra.UI.Controls
 
             enumsControl1.SelectedCondition = SelectedCondition.Value;
             // Choosing Equal on an enum field preselects the first enum value.
-            if (SelectedCondition.Value == FilterConditions.Equal && SelectedField.Column.EnumItems.HasAny())
+            if (SelectedCondition.Value == FilterConditions.Equal && SelectedField != null && SelectedField.Column.EnumItems.HasAny())
                 enumsControl1.SetFirstValue();
         }
 
