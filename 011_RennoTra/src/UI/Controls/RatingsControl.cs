@@ -278,9 +278,10 @@ namespace RennoTra.UI.Controls
 		private void DelRatingSet()
 		{
 			var sets = this.GetSavedRatingSets();
-			if (!sets.ContainsKey(this.cbRatingSets.Text))
+			var name = (this.cbRatingSets.SelectedItem as RatingComboItem)?.Name;
+			if (name == null || !sets.ContainsKey(name))
 				return; 
-			sets.Remove(this.cbRatingSets.Text);
+			sets.Remove(name);
 			this.cbRatingSets.Items.Remove(this.cbRatingSets.SelectedItem);
 			this.SaveRatingSets(sets);
 			// Selecting the default entry clears the list and disables save.
@@ -310,9 +311,10 @@ namespace RennoTra.UI.Controls
 				this.cbRatingSets.SelectedIndex = this.cbRatingSets.Items.Count - 1;
 				return;
 			}
-			if (sets.ContainsKey(this.cbRatingSets.Text))
+			var name = (this.cbRatingSets.SelectedItem as RatingComboItem)?.Name;
+			if (name != null && sets.ContainsKey(name))
 			{
-				sets[this.cbRatingSets.Text] = ratings;
+				sets[name] = ratings;
 				this.SaveRatingSets(sets);
 			}
 		}
