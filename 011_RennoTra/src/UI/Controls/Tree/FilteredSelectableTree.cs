@@ -114,11 +114,11 @@ namespace RennoTra.UI.Controls.Tree
                 if (_settings is null)
                     return null;
                 _settings.Address = refEditDotNet1.Address;
-                // Range codes are re-read only when the stored value already held codes and the
-                // source is Range. Otherwise the saved value is rebuilt from _selected.
-                _settings.Value = _settings.Value.HasAny() && _codesSource == InputSource.Range
+                // Range codes are re-read whenever the source is Range. Otherwise the saved value
+                // is rebuilt from the current ticks.
+                _settings.Value = _codesSource == InputSource.Range
                     ? GetCodesFromRange()
-                    : _selected.ToTypedIds();
+                    : selectableTree1.SelectedItems.Select(v => v.Code).ToHashSetInvariant().ToTypedIds();
                 return _settings;
             }
             set
@@ -128,7 +128,7 @@ namespace RennoTra.UI.Controls.Tree
                     return;
                 // Saved ids match tree items by either Code or Name, so one set serves both kinds
                 // of key.
-                _selected = _settings.Value?.GetIds().ToHashSetInvariant();
+                _selected = _settings.Value?.GetIds().ToHashSetInvariant() ?? new HashSet<string>();
                 if (_settings.Address.Is())
                 {
                     refEditDotNet1.Address = _settings.Address;
