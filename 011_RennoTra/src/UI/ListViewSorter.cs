@@ -20,7 +20,7 @@ namespace RennoTra.UI
 
             // Может получиться, что элемент не может быть найден
             // при многопоточном использовании.
-            if (itemX.SubItems.Count < SortColumn + 1)
+            if (itemX.SubItems.Count < SortColumn + 1 || itemY.SubItems.Count < SortColumn + 1)
                 return 0;
 
             // Получаем значения, по которым будет проводиться сортировка.
