@@ -56,8 +56,7 @@ namespace RennoTra.UI
                 Cancellation = _cancellation.GetCancellation()
             };
 
-            // Register first, because AddLVitem places the embedded controls at the last index of
-            // the collection.
+            // Register first, then AddLVitem places the embedded controls on the item's own row.
             PagersConsole.RegisterPager(displayItem);
             AddLVitem(displayItem);
             ResizeAll();
@@ -75,8 +74,8 @@ namespace RennoTra.UI
             var lvi = listViewEmbedding1.Items.Add(displayItem.CommandName);
             lvi.SubItems.AddRange(new[] { displayItem.WorksheetName });
             lvi.Tag = displayItem;
-            listViewEmbedding1.AddEmbeddedControl(displayItem.ProgressBar, 2, PagersConsole.Collection.Length - 1);
-            listViewEmbedding1.AddEmbeddedControl(displayItem.Button, 3, PagersConsole.Collection.Length - 1);
+            listViewEmbedding1.AddEmbeddedControl(displayItem.ProgressBar, 2, lvi.Index);
+            listViewEmbedding1.AddEmbeddedControl(displayItem.Button, 3, lvi.Index);
             listViewEmbedding1.AutoResizeColumn(0, ColumnHeaderAutoResizeStyle.ColumnContent);
             listViewEmbedding1.AutoResizeColumn(1, ColumnHeaderAutoResizeStyle.ColumnContent);
 
