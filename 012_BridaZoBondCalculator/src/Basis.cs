@@ -24,7 +24,7 @@ namespace BridaZo.BondCalculator
 
         internal static Basis GetActActISDABasis() => new Basis(BasisKind.ActActISDA, 365);
 
-        internal static Basis GetAct365LBasis() => new Basis(BasisKind.Act365L, 0);
+        internal static Basis GetAct365LBasis() => new Basis(BasisKind.Act365L, 365);
 
         internal static Basis GetNL365Basis() => new Basis(BasisKind.NL365, 365);
 
@@ -72,12 +72,12 @@ namespace BridaZo.BondCalculator
                 if (date29Feb > end) 
                     date29Feb = new DateTime(year - 4, 2, 29);
                 
-                // At most one leap day is removed, even when the interval spans several 29
-                // Februaries.
+                // Every 29 February from begin to that one is removed, counting back every four
+                // years.
                 if (begin > date29Feb)
                     return 0;
                 else
-                    return 1;
+                    return 1 + (date29Feb.Year - begin.Year - (begin.Month > 2 ? 1 : 0)) / 4;
             }
 
             double corr = 0; //поправка(вычитается из разности дат)
@@ -154,17 +154,17 @@ namespace BridaZo.BondCalculator
             var year1 = begin.Year;
             if (begin.Year % 4 == 0)
             {
-                // These divisions are integer divisions, so each term truncates to 0 or a whole
-                // number before it is added to corr.
-                corr = 1 - (begin.DayOfYear - 1) / 366;
+                // The day-of-year terms are fractions of a 366-day year; the leap-year count below
+                // is a whole number.
+                corr = 1 - (begin.DayOfYear - 1) / 366d;
                 year1++;
             }
 
-            corr += (end.Year - year1) / 4;
+            corr += (end.Year - 1) / 4 - (year1 - 1) / 4;
 
             if (end.Year % 4 == 0)
             {
-                corr += (end.DayOfYear) / 366;
+                corr += (end.DayOfYear) / 366d;
             }
 
             return corr;
@@ -174,14 +174,14 @@ namespace BridaZo.BondCalculator
         {
             DateTime AddYears30over360German()
             {
-                // Whole days and years are rounded separately, and the result takes the month part
-                // and day remainder from them; e.g. 0.5 gives 180 days, 0 or 1 years and 6 months.
+                // Whole days are rounded and years taken down to a whole number, and the result takes
+                // the month part and day remainder from them; e.g. 0.5 gives 180 days, 0 years and 6 months.
                 var days = Convert.ToInt32(Math.Round(yearFraction*360));
-                var years = Convert.ToInt32(Math.Round(yearFraction));
+                var years = Convert.ToInt32(Math.Floor(yearFraction));
                 var month = date.Month;
                 var year = date.Year;
                 var yearNew = year + years;
-                var monthNew = Convert.ToInt32(Math.Round(yearFraction*360/30 - 12*years));
+                var monthNew = (days - 360*years)/30;
                 var monthResult = month + monthNew;
                 var day = date.Day;
                 // A month overflow past December moves twelve months into the year count, so
@@ -223,8 +223,11 @@ namespace BridaZo.BondCalculator
                     return date.AddDays(Math.Round(yearFraction*_daysPerYear));
 
                 case BasisKind.NL365:
-                    // Throws for a start year that has no 29 February.
-                    var date29Feb = new DateTime(date.Year, 2, 29);
+                    // The first 29 February from the start year on is the one the span can cross.
+                    var leapYear = date.Year;
+                    while (!DateTime.IsLeapYear(leapYear))
+                        leapYear++;
+                    var date29Feb = new DateTime(leapYear, 2, 29);
                     var dateEnd = date.AddDays(Math.Round(yearFraction*_daysPerYear));
                     // Skips the leap day when the span crosses it, so NL365 adds calendar days
                     // that exclude 29 February.
