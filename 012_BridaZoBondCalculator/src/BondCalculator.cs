@@ -794,8 +794,8 @@ namespace BridaZo.BondCalculator
                 var fixDate = _calendar.GetFixDt(cashFlowEvent);
 
                 // With fixing dates, a flow belongs to the holder when its fixing date lies
-                // between the calculation date, inclusive, and the point date.
-                return _bond.CalcDate <= fixDate && pointDate > fixDate;
+                // after the calculation date and on or before the point date.
+                return _bond.CalcDate < fixDate && pointDate >= fixDate;
             }
 
             return !isCall && cashFlowEvent.EventDate > _bond.CalcDate && cashFlowEvent.EventDate <= pointDate;
