@@ -177,6 +177,11 @@ namespace BridaZo.BondCalculator
 
             var (previousOffer, lastOffer) = offersInCoupons.Last();
 
+            if (!previousOffer.nearestCoupon.begin.HasValue)
+            {
+                return null;
+            }
+
             DateTime? nearestCouponEndDate = lastOffer.offer.PayDate;
             int gap = (nearestCouponEndDate.Value - previousOffer.nearestCoupon.begin.Value).Days;
 
@@ -209,7 +214,9 @@ namespace BridaZo.BondCalculator
                 var estimatedCoupon = estimatedCouponPeriods.FirstOrDefault(coupon =>
                     offerDate.IsInRange(coupon.begin, coupon.end));
 
-                offerDate = basis.AddYears(estimatedCoupon.begin, yearsInCoupon);
+                offerDate = estimatedCoupon.end == default(DateTime)
+                    ? basis.AddYears(offerDate, yearsInCoupon)
+                    : basis.AddYears(estimatedCoupon.begin, yearsInCoupon);
             }
 
             return offerDate;
