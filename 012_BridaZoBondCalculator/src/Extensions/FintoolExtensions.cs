@@ -79,14 +79,14 @@ namespace BridaZo.BondCalculator.Extensions
 
         /// <summary>
         /// Unlike the other checks, this one dereferences the instrument without a null check; it
-        /// is true when both a maturity date and a call or put date are present.
+        /// is true when there is no maturity date but a call or put date is present.
         /// </summary>
         public static bool IsPerpetualBond(this IFintool fintool)
         {
             var hasMat = !string.IsNullOrWhiteSpace(fintool.MtyDate);
             var isCallPut = fintool.CstCallDate != null || fintool.CstPutDate != null;
 
-            return hasMat && isCallPut;
+            return !hasMat && isCallPut;
         }
 
         /// <summary>
