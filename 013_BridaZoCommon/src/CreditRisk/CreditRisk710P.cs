@@ -112,7 +112,7 @@ namespace BridaZo.Common.CreditRisk
             {
                 var intervalAvg = min + interval * avg;
                 var rowItems = data.Where(r =>
-                    r.Sum <= intervalAvg && r.Sum >= intervalAvg - avg || intervalsQty == 1).ToList();
+                    r.Sum <= intervalAvg && (r.Sum > min + (interval - 1) * avg || interval == 1) || intervalsQty == 1).ToList();
                 var (sum, summax) = rowItems.GetSumMax();
                 // An empty bucket keeps a zero count, so it adds nothing to a group's item total.
                 return rowItems.Count == 0
@@ -192,7 +192,7 @@ namespace BridaZo.Common.CreditRisk
             }
 
             // Reached only when no k below n reaches the quantile.
-            return 0;
+            return groupItemsQty;
         }
 
         private static IEnumerable<Interval> GetGroupIntervals(this IEnumerable<Interval> intervals)
