@@ -122,7 +122,7 @@ namespace BridaZo.Common.GCurve
             double CalcGSumm()
             {
                 var sum = 0.0;
-                for (int i = 1; i <= 8; i++)
+                for (int i = 1; i <= 9; i++)
                 {
                     // Each term is the time derivative of a Gaussian hump, and it is subtracted
                     // from the level term below.
