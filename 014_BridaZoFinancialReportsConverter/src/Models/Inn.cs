@@ -35,12 +35,12 @@ namespace BridaZo.FinancialReportsConverter.Models
                 return false;
             var sum  = 0;
             // The first nine digits are weighted, summed, and reduced mod 11, and the result must
-            // equal the last digit. A remainder of 10 never matches a single digit, so it is
-            // rejected.
+            // equal the last digit. A remainder of 10 is reduced mod 10, so it must match a
+            // check digit of 0.
             var args = new[] { 2, 4, 10, 3, 5, 9, 4, 6, 8 };
             for (var i = 0; i < args.Length; i++)
                 sum += value[i].DigitToInt() * args[i];
-            var mod1 = sum % 11;
+            var mod1 = sum % 11 % 10;
             var dgt  = value.Last().DigitToInt();
             return mod1 == dgt;
         }
