@@ -32,9 +32,9 @@ namespace BridaZo.FinancialReportsConverter.Models
             if (value == null || !_regex.IsMatch(value))
                 return false;
             // The number formed by the first twelve digits, taken mod 11, must equal the
-            // thirteenth digit. Remainders of 10 never match.
+            // thirteenth digit. A remainder of 10 is taken as 0.
             var num  = long.Parse(value.Substring(0, 12));
-            var sum1 = num % 11;
+            var sum1 = num % 11 % 10;
             var dgt  = value.Last().DigitToInt();
             return dgt == sum1;
         }
