@@ -648,8 +648,18 @@ namespace BridaZo.SparkReader.Models
     [System.Xml.Serialization.XmlRootAttribute(ElementName = "OKVED2List")]
     public class OKVED2List
     {
+        [System.Xml.Serialization.XmlIgnore]
+        public OKVED OKVED
+        {
+            get { return OKVEDs != null && OKVEDs.Count > 0 ? OKVEDs[0] : null; }
+            set { OKVEDs = value == null ? null : new List<OKVED> { value }; }
+        }
+
+        /// <summary>
+        /// Every OKVED element in the list, main and secondary, in document order.
+        /// </summary>
         [System.Xml.Serialization.XmlElement(ElementName = "OKVED")]
-        public OKVED OKVED { get; set; }
+        public List<OKVED> OKVEDs { get; set; }
     }
 
     [System.Xml.Serialization.XmlRootAttribute(ElementName = "Change")]
