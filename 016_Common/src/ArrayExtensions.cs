@@ -119,7 +119,7 @@ namespace Common
       {
         for (var i = array.GetLowerBound(0); i <= array.GetUpperBound(0); i++)
         {
-          transposed[j, i] = array[i, j];
+          transposed[j - array.GetLowerBound(1), i - array.GetLowerBound(0)] = array[i, j];
         }
       }
 
