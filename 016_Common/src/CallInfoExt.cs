@@ -94,7 +94,7 @@ namespace Common
             
             object InvokeFunc()
             {
-                if (callInfo.Parsed) return func.Method.Invoke(func.Target, callInfo.ParsedValues);
+                if (callInfo.Parsed) return func.Method.Invoke(func.Target, callInfo.ParsedValues.Take(func.Method.GetParameters().Length).ToArray());
 
                 return callInfo.LogError();
             };
