@@ -77,8 +77,8 @@ namespace Common
         /// </summary>
         public void Merge(IExcel excel)
         {
-            // Falls back to the single top-left cell when no start cell was given.
-            StartCell = StartCell ?? new ExcelReference(RowFirst, RowFirst, ColumnFirst, ColumnFirst, SheetId);
+            // Falls back to the rectangle given by the row and column bounds when no start cell was given.
+            StartCell = StartCell ?? new ExcelReference(RowFirst, RowLast, ColumnFirst, ColumnLast, SheetId);
             // MergeSize counts the start cell itself, so the range is extended by MergeSize - 1.
             // For example, a size of 3 adds two cells along Orientation.
             var toMerge = IsMergeNeeded && MergeSize > 0
