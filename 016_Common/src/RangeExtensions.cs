@@ -50,7 +50,7 @@ namespace Common
             var result = new List<T>();
             // The used-range row count caps how many rows are read, so a whole-column range stops
             // early instead of walking to the end of the sheet.
-            var lasttr = range.Worksheet.UsedRange.Rows.Count;
+            var lasttr = range.Worksheet.UsedRange.LastRow() - range.Row + 1;
 	        var csch = 0;
 
             foreach ( Range rr in range.Rows )
@@ -78,8 +78,8 @@ namespace Common
                     }
 
                     result.Add(outmodel);
-                    // The row count starts at the range's first row, not at sheet row 1, yet it is
-                    // compared with the used-range size.
+                    // The row count starts at the range's first row, so it is compared with the
+                    // number of rows from there to the used range's last row.
                     if ( csch == lasttr ) break;
                 }
             }
