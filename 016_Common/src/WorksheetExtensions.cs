@@ -116,9 +116,9 @@ namespace Common
             }
             while (columns.Count() != matchedHeaders.Count());
 
-            // Headers come back in the order of columns, so the table width is taken from the last
-            // requested column, not the rightmost header cell.
-            var lastMatchedColumn = matchedHeaders.Last().RealNumber;
+            // Headers come back in the order of columns, so the table width is taken from the
+            // rightmost matched header cell, not the last requested column.
+            var lastMatchedColumn = matchedHeaders.Max(h => h.RealNumber);
             var topLeft = searchedRange.Offset(1, 0);
             // The height runs from the row under the headers to the end of UsedRange. For example,
             // UsedRange starting at row 1 with 20 rows and headers on row 3 gives 21 - 4 = 17
