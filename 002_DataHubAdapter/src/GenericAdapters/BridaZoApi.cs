@@ -35,12 +35,11 @@ namespace DataHubAdapter.GenericAdapters
         public async Task<IQueryResult<IEnumerable<TimeTableFields>>> CalendarV2Async(CalendarRequest request)
         {
             // The calendar endpoint returns a wrapper, so only its TimeTableFields list is passed
-            // on; on failure the exception is kept only if it is a DataHubException, otherwise the
-            // result carries null.
+            // on; on failure the source error is passed on, whatever its exception type.
             var r = await Client.Post<TimeTableResponse>("Calendar", DefaultToken, request);
             // r.Value is read only on success, so a failed call never dereferences a missing
             // response.
-            return r.Success ? new QueryResult<IEnumerable<TimeTableFields>>(r.Value.TimeTableFields) : new QueryResult<IEnumerable<TimeTableFields>>(r.Exception as DataHubException);
+            return r.Success ? new QueryResult<IEnumerable<TimeTableFields>>(r.Value.TimeTableFields) : QueryResult.FromException<IEnumerable<TimeTableFields>>(r);
         }
 
         /// <inheritdoc/>
