@@ -65,5 +65,20 @@ namespace RennoTra.Tests.Com
             Assert.EndsWith("Неподдерживаемый тип шага - 1D\r\nParameter name: step",
                 Error(_addin.CallCom(Api, "GetElrolorHistoryAgg", List(Isin1), Date, Date, "1D", List("vol_acc.SUM"))).Replace("\n", "\r\n").Replace("\r\r", "\r"));
         }
+
+        [Fact]
+        public void HistoryByQuartersKeepsTheLastDaysOfEveryQuarter()
+        {
+            Seed(_addin);
+            _addin.WriteRecords("Info/Instruments", false,
+                new { id = 7801, Id_iss = 7801, fintoolId = 7701, isin = Isin1, seccode = "COM1", board = "TQCB", trade_site = "MOEX", is_main = true });
+            _addin.WriteRecords("Info/Fields", false);
+            _addin.WriteRecords("Archive/History", false,
+                new { time = "2023-05-30T00:00:00", id_iss = 7801, last = 99.5 }, new { time = "2023-06-01T00:00:00", id_iss = 7801, last = 100.5 });
+
+            // Quarters counted from 1 March 2022: the fifth runs from 1 March to 31 May 2023.
+            Assert.Equal("7801|99.5/7801|100.5",
+                Rows(_addin.CallCom(Api, "GetHistoryByIdIss", 7801L, new System.DateTime(2022, 3, 1), Date, "1H", true), "RequestedCode", "last"));
+        }
     }
 }
