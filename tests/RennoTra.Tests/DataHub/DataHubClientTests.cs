@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using DataHubAdapter;
@@ -44,6 +45,33 @@ namespace RennoTra.Tests.DataHub
                 new { from = "CHF", to = "RUB", date = "2023-05-05", rate = 88.1 });
 
             Assert.Equal(100.25, Convert.ToDouble(_addin.Call("EfirCurrencyRate", "GBP", "RUB", new DateTime(2023, 5, 5))));
+        }
+
+        [Fact]
+        public async Task LitersOfEachFilterAreItsOwn()
+        {
+            _addin.WriteRecords("Dictionary/LiterList", false,
+                new { id = 31, id_litertype = 3, litera = "P", shortname_rus = "Оферта" },
+                new { id = 33, id_litertype = 4, litera = "M", shortname_rus = "Погашение" });
+            var api = EfirContainer.Resolve<IDictionaryApi>();
+
+            Assert.Equal(new int?[] { 31 }, (await api.LiterListAsync("id_litertype in (3)")).Value.Select(v => v.id));
+            Assert.Equal(new int?[] { 33 }, (await api.LiterListAsync("id_litertype in (4)")).Value.Select(v => v.id));
+        }
+
+        [Fact]
+        public async Task TwoDownloadsOfOneFileAtOnceBothReadIt()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(_addin.Server.DataFolder, "updates")).FullName;
+            File.WriteAllText(Path.Combine(folder, "twice.txt"), "template");
+            var api = EfirContainer.Resolve<ISystemApi>();
+            var uri = new Uri(_addin.Server.Address + "updates/twice.txt");
+
+            var replies = await Task.WhenAll(api.DownloadAsync(uri), api.DownloadAsync(uri));
+
+            foreach (var reply in replies)
+                using (var reader = new StreamReader(reply.Value))
+                    Assert.Equal("template", reader.ReadToEnd());
         }
     }
 }
