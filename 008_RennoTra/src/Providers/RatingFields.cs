@@ -49,7 +49,7 @@ namespace RennoTra.Providers
         {
             foreach (var instr in ratings.instruments)
             {
-                var agg_reason = instr.agg_scales.SelectMany(scale => scale.agg_reasons).FirstOrDefault();
+                var agg_reason = instr.agg_scales.Where(scale => scale.agg_reasons != null).SelectMany(scale => scale.agg_reasons).FirstOrDefault();
                 var ds = new Efir.DataHub.Models.Models.Rating.SecurityRatingsAggFields
                 {
                     agg_type = string.IsNullOrEmpty(ratings.agg_type) ? "MAX" : ratings.agg_type,
