@@ -59,6 +59,31 @@ namespace RennoTra.Tests.Com
             }
         }
 
+        [Fact]
+        public void IssuerRatingWhoseScaleHasNoReasons()
+        {
+            const string Bond = "RU000ACOM068";
+            Seed(_addin);
+            _addin.WriteRecords("BridaZo/SelectFintoolCache", false,
+                new { fintoolid = 7706, isincode = Bond, fintooltype = "Облигация", securitytype = "Корпоративная", issueruid = 7903 });
+            _addin.WriteRecords("BridaZo/CompanyCache", false, new { fininstid = 7903, inn = "7700007935", shortname_rus = "Компания3" });
+            // The service leaves out the reason list of the scale.
+            _addin.WriteRecords("Rating/CompanyRatingsAgg_v2", true, new
+            {
+                dt = "2024-01-10", companies = new[] { new { code = "7903", company_name = "Компания3", agg_scales = new[] { new { scale = "AGG_10", value_l = "BB", value_n = 8 } } } }
+            });
+            _addin.CallCom("RennoTra.AddinSystem", "ClearCache", new object[] { "FintoolCache", "CompaniesCache" });
+            try
+            {
+                Assert.Equal("BB", _addin.CallCom(Api, "GetIssuerMaxRatingByIsin", Bond, Date));
+            }
+            finally
+            {
+                Seed(_addin);
+                _addin.CallCom("RennoTra.AddinSystem", "ClearCache", new object[] { "FintoolCache" });
+            }
+        }
+
         private static object Scale(string value) => new { scale = "AGG_10", value_l = value, value_n = 10, agg_reasons = new object[0] };
     }
 }
