@@ -65,5 +65,14 @@ namespace RennoTra.Tests.Com
 
             Assert.Contains("некорреткный идентификатор соотношения шкал", Error(_addin.CallCom(Api, "RatingAggCompany", List(Inn1), Date, null, null, 0, 0, 99)));
         }
+
+        [Fact]
+        public void RatingAggCompanyGivesTheWholeCodeWithoutAHyphenAsTheAgency()
+        {
+            Companies(_addin);
+            _addin.WriteRecords("Rating/CustomAggCompany", false, new { FininstId = "7902", AggregatedRatingLevel = 17, RatingCode = "EXPERT", RatingValue = "A(RU)", RatingScaleId = "3" });
+
+            Assert.Equal($"{Inn2}|7902|EXPERT|EXPERT", Rows(_addin.CallCom(Api, "RatingAggCompany", List(Inn2), Date), "RequestedCode", "FinInstID", "RatingCode", "CRAcode"));
+        }
     }
 }
