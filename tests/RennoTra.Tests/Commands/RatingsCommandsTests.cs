@@ -169,6 +169,32 @@ namespace RennoTra.Tests.Commands
             Assert.Equal("inn|7700000016|7700000023", Commands.Row(sheet, 5));
         }
 
+        /// <summary>A company added after a quarter is checked reloads the quarters, and the checked one stays checked.</summary>
+        [Fact]
+        public void EmitentRsbuReportKeepsTheCheckedQuarterWhenACompanyIsAdded()
+        {
+            Companies(_addin);
+            _addin.WriteRecords("custom-reports/rsbu-report-list", false);
+            _addin.WriteRecords("Emitent/RSBUReportList", false,
+                new { fininstId = 101, period_date = "2022-12-31T00:00:00", period_name = "2022" }, new { fininstId = 102, period_date = "2022-12-31T00:00:00", period_name = "2022" },
+                new { fininstId = 102, period_date = "2021-12-31T00:00:00", period_name = "2021" });
+            _addin.WriteRecords("Emitent/RSBUReport", false,
+                new { fininstId = 101, inn = "7700000016", period_name = "2022", balanceDate = "2022-12-31T00:00:00" },
+                new { fininstId = 102, inn = "7700000023", period_name = "2022", balanceDate = "2022-12-31T00:00:00" });
+
+            var sheet = Run<RsbuReportSettingsForm>("EmitentRsbuReport", f =>
+            {
+                var quarters = (ListView)f.Controls.Find("lvQuarters", true)[0];
+                Commands.Codes(_addin, f, "7700000016");
+                Assert.True(_addin.Host.WaitUntil(() => quarters.Items.Count > 0, TimeSpan.FromSeconds(30)));
+                quarters.Items[0].Checked = true;
+                Commands.Codes(_addin, f, "7700000016", "7700000023");
+                Assert.True(_addin.Host.WaitUntil(() => quarters.Items.Count == 2, TimeSpan.FromSeconds(30)));
+            }, "C9");
+
+            Assert.Equal("7700000016 - 2022|7700000023 - 2022", Commands.Row(sheet, 1).Substring("Поле|".Length));
+        }
+
         [Fact]
         public void EmitentRsbuReportLaysTheReportsOutHorizontallyByInnWithTheirLineValues()
         {
