@@ -281,6 +281,43 @@ namespace RennoTra.Tests.Commands
             Assert.False(sheet.ContainsKey("A5"));
         }
 
+        /// <summary>A board that the user checked stays in the request while the filter text hides it.</summary>
+        [Fact]
+        public void MoexHistoryKeepsTheCheckedBoardThatTheFilterHides()
+        {
+            _addin.WriteRecords("Moex/HistoryColumns", false,
+                new { name = "TRADEDATE", title = "Дата торгов", short_title = "Дата", engine = "stock", market = "bonds", is_hidden = 0 },
+                new { name = "SECID", title = "Код", short_title = "Код", engine = "stock", market = "bonds", is_hidden = 0 },
+                new { name = "CLOSE", title = "Цена закрытия", short_title = "Закрытие", engine = "stock", market = "bonds", is_hidden = 0 });
+            _addin.WriteRecords("Indicator/List", false);
+            _addin.WriteRecords("Info/Holidays", false);
+            _addin.WriteRecords("Moex/Futures", false);
+            _addin.WriteRecords("BridaZo/SelectFintoolCache", false,
+                new { fintoolid = 7911, isincode = "RU000AHIS017", fintooltype = "Корпоративная облигация", nickname = "История 1" });
+            _addin.WriteRecords("Info/FintoolClassification", false, new { fintoolid = 7911, id_code = 82, code = "HIS1", from_date = "2020-01-01T00:00:00" });
+            object Day(string board, double close) => new { secid = "HIS1", boardid = board, engine = "stock", market = "bonds", tradedate = "2024-03-04T00:00:00", tradingsession = 3, close };
+            _addin.WriteRecords("Moex/History", false, Day("TQCB", 301.5), Day("TQOB", 402.5));
+            // The columns another test read stay in memory.
+            _addin.CallCom("RennoTra.AddinSystem", "ClearCache", "Memory");
+
+            var sheet = Run<MoexHistorySettingsForm>("MoexHistory", f =>
+            {
+                Commands.Cells(_addin, f.Controls.Find("refEngine", true)[0], "H", "stock");
+                Commands.Cells(_addin, f.Controls.Find("refMarket", true)[0], "I", "bonds");
+                Commands.Cells(_addin, f.Controls.Find("refAddress", true)[0], "J", "HIS1");
+                Period(f, new DateTime(2024, 3, 4), new DateTime(2024, 3, 4));
+                var boards = (CheckedListBox)f.Controls.Find("listBoards", true)[0];
+                Assert.True(_addin.Host.WaitUntil(() => boards.Items.Count == 2, TimeSpan.FromSeconds(30)));
+                // Only TQCB checked, then a filter that shows TQOB alone.
+                boards.SetItemChecked(boards.Items.Cast<object>().ToList().FindIndex(b => b.ToString().Contains("TQOB")), false);
+                f.Controls.Find("txtFilter", true)[0].Text = "TQO";
+                Assert.True(_addin.Host.WaitUntil(() => boards.Items.Count == 1, TimeSpan.FromSeconds(30)));
+            }, "B2");
+
+            Assert.Equal(new[] { "Дата|Код|Закрытие", "2024-03-04|HIS1|301.5" }, new[] { 1, 2 }.Select(r => Row(sheet, r, 3)));
+            Assert.False(sheet.ContainsKey("A3"));
+        }
+
         /// <summary>The settings form stays open with its message: no instrument, no exchange, a reversed period.</summary>
         [Theory]
         [InlineData("EndOfDayOnExchanges", false, "Итоги торгов на биржах: Не выбран ни один инструмент")]
