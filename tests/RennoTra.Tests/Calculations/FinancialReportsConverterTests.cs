@@ -59,5 +59,39 @@ namespace RennoTra.Tests.Calculations
             Assert.Contains("<REVENUE>14</REVENUE>", xml);
             Assert.DoesNotContain("<OGRN>", xml);
         }
+
+        [Fact]
+        public void MsfoWorkbookKeepsAnInnAndOgrnWhoseRemainderTenGivesCheckDigitZero()
+        {
+            // An .xls file: under Mono an .xlsx no longer saves once MsfoXmlWriter has registered the code-page provider.
+            var file = Path.GetTempFileName() + ".xls";
+            var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+            var sheet = wb.CreateSheet("Report");
+            void Row(int r, params object[] cells)
+            {
+                var row = sheet.CreateRow(r);
+                for (var c = 0; c < cells.Length; c++)
+                {
+                    if (cells[c] is string s) row.CreateCell(c).SetCellValue(s);
+                    else row.CreateCell(c).SetCellValue(System.Convert.ToDouble(cells[c]));
+                }
+            }
+            // INN: 7*2 + 7*4 + 0*10 + 7*3 + 0*5 + 8*9 + 3*4 + 8*6 + 3*8 = 219 = 11 * 19 + 10, so the check digit is 10 mod 10 = 0.
+            // OGRN: 102770013213 = 11 * 9342728473 + 10, so the check digit is 0.
+            Row(0, "Информация о компании");
+            Row(1, "ИНН", "7707083830");
+            Row(2, "ОГРН", "1027700132130");
+            Row(3, "Report data", "1Q23");
+            Row(4, "Multiplier", 1000);
+            Row(5, "Currency", "RUB");
+            for (var i = 0; i < Labels.Length; i++)
+                Row(6 + i, Labels[i], i + 1);
+            using (var fs = File.Create(file)) wb.Write(fs);
+
+            var report = MsfoExcelParser.ImportReports(new FileInfo(file)).Single();
+
+            Assert.Equal("7707083830", report.Inn?.ToString());
+            Assert.Equal("1027700132130", report.Ogrn?.ToString());
+        }
     }
 }
