@@ -88,6 +88,18 @@ namespace RennoTra.Tests.Calculations
             Assert.Equal(400, result.Hlq);
         }
 
+        [Fact]
+        public void LiquidityLeavesDeltaEmptyForZeroActivity()
+        {
+            var result = LiquidityCalculator.Calculate(
+                new LiquidityRatingFields { activ_m3 = 0m, mdepthcoef = 1m },
+                new LiqRatingParams { Date = new DateTime(2020, 1, 10), PositionCnt = 100, PositionRub = 10000, FaceValueRub = 1000, Duration = 0.04m, LiqTerm = 10, Nu = 0.25m });
+
+            // ln 0 has no value, so the delta and all that rests on it stay empty.
+            Assert.Null(result.Dlt);
+            Assert.Null(result.LiqAdjustment);
+        }
+
         class Position : IRiskData
         {
             public string Id { get; set; }
@@ -105,6 +117,19 @@ namespace RennoTra.Tests.Calculations
             Assert.True(result.Calculated);
             Assert.Equal(2, result.Groups.Single().DefaultsQty);
             Assert.Equal(1300, result.RiskValue, 9);
+        }
+
+        [Fact]
+        public void CreditRisk710PCountsEachItemOnceAndDefaultsASmallGroupFully()
+        {
+            // 100 equal sums give buckets of zero width: all items fall in the first one.
+            var equal = Enumerable.Range(1, 100).Select(i => new Position { Id = i.ToString(), Sum = 10 }).CalculateCreditRisk();
+            Assert.Equal(1000, equal.Groups.Sum(g => g.Sum), 9);
+
+            // One item at quantile 0.9: CDF(0) = e^-0.1917 = 0.826 < 0.9, so its one item defaults: 0.65 * 1000.
+            var single = new[] { new Position { Id = "1", Sum = 1000 } }.CalculateCreditRisk(0.9);
+            Assert.Equal(1, single.Groups.Single().DefaultsQty);
+            Assert.Equal(650, single.RiskValue, 9);
         }
 
         [Fact]
