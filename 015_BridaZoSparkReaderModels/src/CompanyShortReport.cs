@@ -165,9 +165,10 @@ public class ReportOKOPF {
 public class ReportOKVED2List {
 
     /// <summary>
-    /// Holds a single OKVED element; if the list has several, only one of them is kept.
+    /// Every OKVED element in the list, main and secondary, in document order.
     /// </summary>
-    public ReportOKVED2ListOKVED OKVED { get; set; }
+    [XmlElement("OKVED")]
+    public ReportOKVED2ListOKVED[] OKVED { get; set; }
 }
 
 [XmlType(AnonymousType = true)]
