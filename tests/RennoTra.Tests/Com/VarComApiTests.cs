@@ -45,6 +45,9 @@ namespace RennoTra.Tests.Com
             _addin.WriteRecords("Archive/History", false, new { issId = 9801, time = "2024-01-10", last = 90.0 }, new { issId = 9801, time = "2024-01-11", last = 91.8 });
             // The dollar grows by 2% on the next working day: 1000 roubles in dollars lose -1000 * ln(1.02).
             Assert.Equal(-1000 * Math.Log(1.02), (double)_addin.CallCom(Api, "GetRevaluation", new object[,] { { "USD", 1000.0 } }, Date, 0.99, 1, true), 6);
+            // A position whose risk data comes with an error is left out; the rest is still revalued.
+            _addin.WriteRecords("Risk/VarData", true, new { id = "USD", CUR = "USD", RF = 1, TypeRF = 1 }, new { id = "XYZ", CUR = "RUB", RF = 1, TypeRF = 1, Error = "Нет данных" });
+            Assert.Equal(-1000 * Math.Log(1.02), (double)_addin.CallCom(Api, "GetRevaluation", new object[,] { { "USD", 1000.0 }, { "XYZ", 500.0 } }, Date, 0.99, 1, true), 6);
 
             // A portfolio of one column: the revaluation fails with the parser's message, the backtesting gives no number.
             Assert.Contains("ParsePortfolio: Ожидается два столбца", Assert.ThrowsAny<Exception>(() => _addin.CallCom(Api, "GetRevaluation", new object[,] { { "USD" } }, Date, 0.99, 1, true)).Message);
