@@ -72,6 +72,9 @@ namespace RennoTra.Tests.Functions
             var sheet = _addin.Sheet();
             Assert.Equal(new object[] { "LAST", new DateTime(2024, 1, 11), new DateTime(2024, 1, 10) }, new[] { sheet["B1"], sheet["A2"], sheet["A3"] });
             Assert.Equal(new[] { 99.0, 98.7 }, new[] { Number(sheet["B2"]), Number(sheet["B3"]) });
+            // The sort written with spaces around "=", as the format message shows it.
+            Assert.Equal("TIME", _addin.Call("EfirHistory", 7101.0, January, new object[] { "TIME", "LAST" }, "TIME = D"));
+            Assert.Equal(new object[] { new DateTime(2024, 1, 11), new DateTime(2024, 1, 10) }, new[] { _addin.Sheet()["A2"], _addin.Sheet()["A3"] });
 
             // By ISIN alone: the add-in sends issId 0, its "no id", beside the ISIN.
             _addin.WriteRecords("Archive/History", false, new { issId = 7102, isin = Arc2, time = "2024-01-10", last = 270.5 });
@@ -92,6 +95,12 @@ namespace RennoTra.Tests.Functions
             Assert.Equal(new[] { 272.0, 270.8 }, daily.Cast<object>().Select(Number));
             var official = (object[,])_addin.Call("EfirHistoryAgg", null, Day, MonthEnd, "DO", "VAL_ACC.SUM;LAST.FIRST", null, 7102.0);
             Assert.Equal(new[] { 4000.0, 270.4 }, official.Cast<object>().Select(Number));
+            // The volume-weighted mean skips the leading days without trades (volume 0).
+            _addin.WriteRecords("Archive/History", false,
+                new { issId = 7102, time = "2024-01-10", last = 270.5, bid = 270.1, vol_acc = 0 },
+                new { issId = 7102, time = "2024-01-11", last = 272.0, bid = 271.5, vol_acc = 3 });
+            var weighted = (object[,])_addin.Call("EfirHistoryAgg", null, Day, MonthEnd.AddDays(-1), "D", "LAST.MAX;BID.AVR", null, 7102.0);
+            Assert.Equal(new[] { 272.0, 271.5 }, weighted.Cast<object>().Select(Number));
         }
 
         [Fact]
