@@ -8,6 +8,7 @@ using Efir.DataHub.Models.Requests.V2.Risk;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace RennoTra.Providers
@@ -23,6 +24,7 @@ namespace RennoTra.Providers
         private DateTime _date;
         private bool _useFrozenDates;
         private Editions _editions;
+        private readonly SemaphoreSlim _paramsLock = new SemaphoreSlim(1, 1);
 
         public MarketRiskDataProvider(IRiskApi riskApi, IDictionaryApi dictionaryApi, IAddInLogger logger)
         {
@@ -41,14 +43,22 @@ namespace RennoTra.Providers
                 return new Dictionary<string, MarketRiskDataFields>();
 
             // These fields feed CreateKey and the request builder, so they must be set before
-            // FindItemsAsync runs.
-            _date = calcDate;
-            _useFrozenDates = useFrozenDates;
-            _editions = editions;
+            // FindItemsAsync runs; calls are serialized so overlapping calls do not share them.
+            await _paramsLock.WaitAsync();
+            try
+            {
+                _date = calcDate;
+                _useFrozenDates = useFrozenDates;
+                _editions = editions;
 
-            var items = await FindItemsAsync(codes);
+                var items = await FindItemsAsync(codes);
 
-            return items.ToDistinctDictionary(key => key.Item1, value => value.Item3);
+                return items.ToDistinctDictionary(key => key.Item1, value => value.Item3);
+            }
+            finally
+            {
+                _paramsLock.Release();
+            }
         }
 
         /// <summary>
