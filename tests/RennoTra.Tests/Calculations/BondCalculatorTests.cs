@@ -63,8 +63,12 @@ namespace RennoTra.Tests.Calculations
             Assert.Equal(50.27, accrued, 2);
         }
 
-        [Fact]
-        public void EstimatedCallOfPerpetualBondIsFoundWhenOfferProjectionPrecedesProjectedCoupons()
+        // act/365: from the projection (2 January 2023) by the offer spacing of 731 days, to 2025, then 2027.
+        // NL/365: 730 days without 29 February, which is skipped from a non-leap start year: 2023, 2025, then 2027.
+        [Theory]
+        [InlineData("act/365", 3)]
+        [InlineData("NL/365", 1)]
+        public void EstimatedCallOfPerpetualBondIsFoundWhenOfferProjectionPrecedesProjectedCoupons(string basis, int expectedDay)
         {
             // Yearly coupons to 2026 and two past offers a year apart; the projection from them (1 January 2023)
             // lies before the projected coupons, which begin at the last coupon on 1 January 2026.
@@ -73,15 +77,14 @@ namespace RennoTra.Tests.Calculations
             rows.Add(Event("CALL", "O", 2022, 1000, 2));
             var workingDays = WorkingDays.FromHolidays(new DateTime(2019, 1, 1), new DateTime(2028, 12, 31), new List<HolidaysFields>());
             var calendar = new CashFlowCalendar(rows.OrderBy(r => r.EventDate).ToList(), workingDays);
-            var bond = new Bond(new FintoolDto { Basis = "act/365", CouponPeriod = 365, CouponPerYear = 1, CouponType = "Постоянный", MaturityGroup = "Бессрочные" },
+            var bond = new Bond(new FintoolDto { Basis = basis, CouponPeriod = 365, CouponPerYear = 1, CouponType = "Постоянный", MaturityGroup = "Бессрочные" },
                 new BondPrice { Date = new DateTime(2026, 6, 1), CurrentFaceValue = 1000, FaceValue = 1000, FullPrice = 1000 });
             var calculator = new BridaZo.BondCalculator.BondCalculator(new BondCalcData(bond, calendar, workingDays, new GCurveParams(800, 0, 0, 1, new double[9])));
 
             var run = System.Threading.Tasks.Task.Run(() => calculator.CalculateFromFullPrice(ReferencePointRequest.ParsePoints("M")));
 
             Assert.True(run.Wait(TimeSpan.FromSeconds(20)), "the estimate never ends");
-            // Stepping on from the projection (2 January 2023) by the offer spacing of 731 days (act/365): 2025, then 2027.
-            Assert.Equal(new DateTime(2027, 1, 3), run.Result.Value.Single().EventDate);
+            Assert.Equal(new DateTime(2027, 1, expectedDay), run.Result.Value.Single().EventDate);
         }
     }
 }
