@@ -160,6 +160,9 @@ namespace RennoTra.Tests.Functions
         {
             Assert.Equal(366 / 365.0, Number(_addin.Call("DiffYears", new DateTime(2024, 1, 1), new DateTime(2025, 1, 1), "act/365")), 12);
             Assert.Equal(1.5, Number(_addin.Call("DiffYears", new DateTime(2024, 1, 31), new DateTime(2025, 7, 31), "30/360")), 12);
+            // Every 29 February in between is left out, and a leap year in between counts by 366 days.
+            Assert.Equal((2041 - 2) / 365.0, Number(_addin.Call("DiffYears", new DateTime(2019, 6, 1), new DateTime(2025, 1, 1), "NL/365")), 12);
+            Assert.Equal(2.0, Number(_addin.Call("DiffYears", new DateTime(2019, 7, 1), new DateTime(2021, 7, 1), "act/act ISDA")), 12);
         }
 
         [Fact]
