@@ -10,6 +10,7 @@ namespace RennoTra.Tests.Com
     {
         private const string Api = "RennoTra.BondComApi";
         private const string Prog = "RU000ACOM068";
+        private const string Share = "RU000ACOM076";
         private readonly AddinFixture _addin;
 
         public BondComApiTests(AddinFixture addin) => _addin = addin;
@@ -21,7 +22,8 @@ namespace RennoTra.Tests.Com
             _addin.WriteRecords("BridaZo/SelectFintoolCache", false,
                 new { fintoolid = 7701, id_iss = 7801, isincode = Isin1, nickname = "ComBond1", fintooltype = "Облигация", status = "В обращении" },
                 new { fintoolid = 7703, id_iss = 7803, isincode = Bond, nickname = "ComBond3", fintooltype = "Облигация", status = "В обращении" },
-                new { fintoolid = 7741, isincode = Prog, nickname = "ComBond4", fintooltype = "Облигация", status = "В обращении", progfintoolid = 7750 });
+                new { fintoolid = 7741, isincode = Prog, nickname = "ComBond4", fintooltype = "Облигация", status = "В обращении", progfintoolid = 7750 },
+                new { fintoolid = 7751, isincode = Share, nickname = "ComShare", fintooltype = "Акция", status = "В обращении" });
             _addin.WriteRecords("Info/Holidays", false);
             _addin.WriteRecords("Bond/Covenants", false, new { fintoolId = 7701, covenants = new[] { new { id = 1, name = "Кросс-дефолт", type = 2 }, new { id = 3, name = "Смена контроля", type = 1 } } });
             _addin.WriteRecords("Bond/Programs", false, new { id = 7750, nickname = "Программа" });
@@ -60,6 +62,9 @@ namespace RennoTra.Tests.Com
             Assert.Equal($"{Bond}|7703|100|8.5", Rows(_addin.CallCom(Api, "GetBondCalcAdv", Bond, Date, 100.0), "RequestedCode", "FintoolId", "price_pct", "yield"));
             Assert.Equal("7703|100|8.5", Rows(_addin.CallCom(Api, "GetBondCalcMulti", bond, Date, 100.0, 0, 0, List(8.0), List(Date.AddMonths(6))), "FintoolId", "price_pct", "yield"));
             Assert.Equal("7703|100|8.5", Rows(_addin.CallCom(Api, "GetBondCalcMultiAdv", bond, Date, 100.0, 0, 0, List(8.0), List(Date.AddMonths(6))), "FintoolId", "price_pct", "yield"));
+            // A code that is not a bond gets its row with the error.
+            Assert.Equal($"|7703|100|/{Share}|0||Не является облигацией", Rows(_addin.CallCom(Api, "GetBondCalcMulti", new object[,] { { Bond, "isincode" }, { Share, "isincode" } },
+                Date, 100.0, 0, 0, List(8.0), List(Date.AddMonths(6))), "RequestedCode", "FintoolId", "price_pct", "RequestedCodeError"));
             // From the host's command line {{...}} goes as a macro's two-dimensional array.
             Assert.Equal("7703|100|8.5", _addin.Steps(new[] { "--com", Api, "GetBondCalcMulti", "{{\"" + Bond + "\",\"isincode\"},{\"" + Isin1 + "\",\"isincode\"}}", "2024-01-10", "100", "0", "0", "{8}", "{2024-07-10}" },
                 "FintoolId", "price_pct", "yield"));
