@@ -246,7 +246,8 @@ namespace RennoTra
             { "BR",   "BRO" },
             { "GD",   "GLD" },
             { "PT",   "PLT" },
-            { "SV",   "PLD" }
+            { "SV",   "SLV" },
+            { "PD",   "PLD" }
         };
     }
 }
