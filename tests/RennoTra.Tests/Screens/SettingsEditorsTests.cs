@@ -74,7 +74,7 @@ namespace RennoTra.Tests.Screens
             Commands.Commands.MarketDataFields(_addin);
             // The service has the history of that step and order only.
             _addin.WriteRecords("Archive/MultiHistory", false,
-                new { step = "1H", sort = "D", Id = "RU000AUC0008", IdIss = 9301, History = new[] { new { time = "2024-03-04T10:00:00", fintoolId = 9301 } } });
+                new { step = "1H", sort = "D", Id = "RU000AUC0008", IdIss = 9301, History = new[] { new { time = "2024-03-04T09:00:00", fintoolId = 9301 }, new { time = "2024-03-04T10:00:00", fintoolId = 9301 } } });
 
             var sheet = Commands.Commands.Run<MultiHistorySettingsFormEx>(_addin, "MultiHistory", f =>
             {
@@ -86,6 +86,8 @@ namespace RennoTra.Tests.Screens
             }, "A3");
 
             Assert.Equal(new object[] { "RU000AUC0008", new DateTime(2024, 3, 4, 10, 0, 0) }, new[] { "B1", "A3" }.Select(c => sheet[c]));
+            // The later time first, as typed.
+            Assert.Equal(new DateTime(2024, 3, 4, 9, 0, 0), sheet["A4"]);
         }
 
         /// <summary>Types text into the box of a setting's editor on the general tab.</summary>
