@@ -214,12 +214,16 @@ namespace RennoTra.Tests.Com
         public void SheetHelpersAndTables()
         {
             Book(new[] { "Расчет", "Валюты" }, ("Расчет", "A2", "x"), ("Расчет", "A3", "y"), ("Расчет", "A4", "x"), ("Расчет", "C2", 1.0), ("Расчет", "C3", 2.0),
-                ("Расчет", "C4", 3.0), ("Расчет", "B2", "=SUM(C2)"), ("Расчет", "D2", "=SUM(C2,C2)"), ("Расчет", "D3", 7.0));
+                ("Расчет", "C4", 3.0), ("Расчет", "B2", "=SUM(C2)"), ("Расчет", "D2", "=SUM(C2,C2)"), ("Расчет", "D3", 7.0),
+                ("Расчет", "E2", "=SUM(C2)"), ("Расчет", "E4", "свое"));
             _addin.OnExcelThread(() => ((NetOffice.OfficeApi.DocumentProperties)_addin.Host.Excel.ActiveWorkbook.CustomDocumentProperties).Add("EfirTemplatesVersion", false, 4, "2.5"));
             Assert.Equal("2.5", _addin.CallCom(Api, "GetActiveWorkbookVersion"));
 
             _addin.CallCom(Api, "FillFormulas", "Расчет", "A", "B", "B", 2);
             Assert.Equal("B2=~=SUM(C2); B3=~=SUM(C3); B4=~=SUM(C4)", Cells("Расчет", "B2:B5"));
+            // A value typed under an empty row is not a row to fill.
+            _addin.CallCom(Api, "FillFormulas", "Расчет", "A", "E", "E", 2);
+            Assert.Equal("E2=~=SUM(C2); E3=~=SUM(C3); E4=свое", Cells("Расчет", "E2:E5"));
             _addin.CallCom(Api, "FillFormulasEx", "Расчет", "A", "D", "D", 2, "Авто", "Вручную");
             // The value typed over a formula stays, marked as such; the filled formula is marked as computed.
             Assert.Equal("D2=~=SUM(C2,C2); D3=7; D4=~=SUM(C4,C4) Вручную|Авто", Cells("Расчет", "D2:D5") + " "
