@@ -6,7 +6,7 @@ using static RennoTra.Tests.Functions.Sheets;
 
 namespace RennoTra.Tests.Functions
 {
-    /// <summary>The archive and market worksheet functions (issue 10), called from a cell through the host with the DataHub stand-in's records.</summary>
+    /// <summary>The archive and market worksheet functions, called from a cell through the host with the DataHub stand-in's records.</summary>
     [Collection(AddinFixture.Collection)]
     public class ArchiveFunctionsTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace RennoTra.Tests.Functions
 {
-    /// <summary>The category and classifier worksheet functions of instruments and companies (issue 12).</summary>
+    /// <summary>The category and classifier worksheet functions of instruments and companies.</summary>
     [Collection(AddinFixture.Collection)]
     public class ClassificationFunctionsTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace RennoTra.Tests.Functions
 {
-    /// <summary>The emitent worksheet functions of issue 12: IFRS values and the organizers of an issue.</summary>
+    /// <summary>The emitent worksheet functions: IFRS values and the organizers of an issue.</summary>
     [Collection(AddinFixture.Collection)]
     public class EmitentFunctionsTests
     {

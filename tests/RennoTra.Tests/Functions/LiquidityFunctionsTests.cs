@@ -6,7 +6,7 @@ using static RennoTra.Tests.Functions.Sheets;
 
 namespace RennoTra.Tests.Functions
 {
-    /// <summary>The liquidity worksheet functions (issue 11), called from a cell through the host with the DataHub stand-in's records.</summary>
+    /// <summary>The liquidity worksheet functions, called from a cell through the host with the DataHub stand-in's records.</summary>
     [Collection(AddinFixture.Collection)]
     public class LiquidityFunctionsTests
     {

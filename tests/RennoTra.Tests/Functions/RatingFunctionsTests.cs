@@ -7,7 +7,7 @@ using Xunit;
 
 namespace RennoTra.Tests.Functions
 {
-    /// <summary>The ratings and multipliers worksheet functions (issue 12), called from cell C4 through the host.</summary>
+    /// <summary>The ratings and multipliers worksheet functions, called from cell C4 through the host.</summary>
     [Collection(AddinFixture.Collection)]
     public class RatingFunctionsTests
     {

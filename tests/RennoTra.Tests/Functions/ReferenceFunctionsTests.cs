@@ -6,7 +6,7 @@ using static RennoTra.Tests.Functions.Sheets;
 
 namespace RennoTra.Tests.Functions
 {
-    /// <summary>The reference and helper worksheet functions (issue 10), called from a cell through the host.</summary>
+    /// <summary>The reference and helper worksheet functions, called from a cell through the host.</summary>
     [Collection(AddinFixture.Collection)]
     public class ReferenceFunctionsTests
     {

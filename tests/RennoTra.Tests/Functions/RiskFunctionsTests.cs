@@ -5,7 +5,7 @@ using static RennoTra.Tests.Functions.Sheets;
 
 namespace RennoTra.Tests.Functions
 {
-    /// <summary>The market risk worksheet functions (issue 11), called from a cell through the host with the DataHub stand-in's records.</summary>
+    /// <summary>The market risk worksheet functions, called from a cell through the host with the DataHub stand-in's records.</summary>
     [Collection(AddinFixture.Collection)]
     public class RiskFunctionsTests
     {
