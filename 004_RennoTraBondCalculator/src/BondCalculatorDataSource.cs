@@ -66,7 +66,7 @@ namespace RennoTra.BondCalculator
 		{
             var data = await _lazyBondDataProvider
                 .Value
-                .GetBondCalcDataAsync(id, BaseParamsParser.Parse<DateTime?>(dateFrom, null), fullPrice, (CalculateBondValueType)Enum.ToObject(typeof(CalculateBondValueType), valueType));
+                .GetBondCalcDataAsync(id, BaseParamsParser.Parse<DateTime?>(dateFrom, null), fullPrice, (CalculateBondValueType)valueType);
 
             // Null means the bond or its market data could not be loaded; reported as an error
             // result, not an exception.

@@ -235,7 +235,7 @@ namespace RennoTra.LocalStorage
         {
             var settingsRepo = LocalStorage.RepoSettingsRepository;
             var sql = DatabaseExt.CreateInsertSql<RepoSettingsModel>(settingsRepo, "RepoName", "UpdateDate");
-            sql += $" ON CONFLICT({((IRepository)settingsRepo).PrimaryKey}) DO UPDATE SET {DatabaseExt.CreateUpdateSql<RepoSettingsModel>(this, "UpdateDate")}";
+            sql += $" ON CONFLICT({settingsRepo.PrimaryKey}) DO UPDATE SET {DatabaseExt.CreateUpdateSql<RepoSettingsModel>(this, "UpdateDate")}";
 
             using (var command = connection.CreateCommand<RepoSettingsModel>(sql))
             {

@@ -392,7 +392,7 @@ namespace DataHubAdapter.GenericAdapters
 			if (resultRest.Fail)
 				return QueryResult.FromException<IEnumerable<EndOfDayOnExchangeFieldsEx>>(resultRest.Exception);
 
-			return QueryResult.FromResult((IEnumerable<EndOfDayOnExchangeFieldsEx>)resultFintools.Value.Concat(resultRest.Value), null);
+			return QueryResult.FromResult(resultFintools.Value.Concat(resultRest.Value), null);
 		}
 	}
 }
