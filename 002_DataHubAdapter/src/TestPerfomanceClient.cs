@@ -119,9 +119,7 @@ namespace DataHubAdapter
                 fileName += "_" + GetOrdinalHash(requestJson);
             }
 
-            var pathToFile = Path.Combine(pathTestPerfomance, fileName + ".json");
-
-            return pathToFile;
+            return Path.Combine(pathTestPerfomance, fileName + ".json");
         }
         
         public static string GetOrdinalHash(string str)

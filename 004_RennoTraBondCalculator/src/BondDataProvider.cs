@@ -145,12 +145,10 @@ namespace RennoTra.BondCalculator
       var accruedInterest = Convert.ToDouble(dateOptions?.AccruedInterest);
       var currentFaceValue = Convert.ToDouble(dateOptions?.CurrentFacevalue);
 
-      var fullPrice = GetFullPrice();
-
       return new BondPrice
       {
         Date = date,
-        FullPrice = fullPrice,
+        FullPrice = GetFullPrice(),
         FaceValue = Convert.ToDouble(fintool.facevalue),
         CurrentFaceValue = currentFaceValue,
         AccruedInterest = accruedInterest

@@ -369,8 +369,7 @@ namespace RennoTra.LocalStorage
             {
                 using (var connection = Connection.GetConnection(true))
                 {
-                    var createCommand = $"DELETE FROM {RepoTableName}";
-                    using (var command = connection.CreateCommand(createCommand))
+                    using (var command = connection.CreateCommand($"DELETE FROM {RepoTableName}"))
                     {
                         command.ExecuteNonQuery();
                     }
@@ -394,9 +393,7 @@ namespace RennoTra.LocalStorage
 
         protected GenericCommand<T> CreateReplaceCommand(IDbConnection connection)
         {
-            var cmd = DatabaseExt.CreateReplaceSql<T>(this);
-
-            return connection.CreateCommand<T>(cmd);
+            return connection.CreateCommand<T>(DatabaseExt.CreateReplaceSql<T>(this));
         }
 
         protected IDbCommand CreateDeleteCommand(IDbConnection connection, string? condition = null)
