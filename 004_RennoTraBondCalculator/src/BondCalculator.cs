@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Common;
+using Efir.DataHub.Models.Requests.V2.Bond;
 using RennoTra.Common;
 using RennoTra.Models;
 using BridaZo.BondCalculator;
@@ -39,7 +40,7 @@ namespace RennoTra.BondCalculator
             [Description("Код инструмента (ISIN, регномер, FintoolId)")] string id,
             [Description("Дата расчета")] DateTime date,
             [Description("Значение цены")] double value,
-            [Description("Тип цены")] int valueType = 1,
+            [Description("Тип цены")] int valueType = (int)CalculateBondValueType.FullPricePercent,
             [Description("Опорные точки для расчета, по умолчанию M")] string points = "M",
             [Description("Дата продажи")] object dateSell = null,
             [Description("Цена продажи")] double priceSell = 0,

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Efir.DataHub.Models.Requests.V2.Bond;
 
 namespace RennoTra.BondCalculator
 {
@@ -13,7 +14,7 @@ namespace RennoTra.BondCalculator
         {
         }
 
-        public override int ValueType() => 11;
+        public override int ValueType() => (int)CalculateBondValueType.FullPrice;
     }
 
     [Description("Полная цена в процентах от номинала")]
@@ -23,7 +24,7 @@ namespace RennoTra.BondCalculator
         {
         }
 
-        public override int ValueType() => 1;
+        public override int ValueType() => (int)CalculateBondValueType.FullPricePercent;
     }
 
     [Description("Чистая цена в валюте номинала")]
@@ -33,7 +34,7 @@ namespace RennoTra.BondCalculator
         {
         }
 
-        public override int ValueType() => 10;
+        public override int ValueType() => (int)CalculateBondValueType.NetPrice;
     }
 
     [Description("Чистая цена в процентах от номинала")]
@@ -43,7 +44,7 @@ namespace RennoTra.BondCalculator
         {
         }
 
-        public override int ValueType() => 0;
+        public override int ValueType() => (int)CalculateBondValueType.NetPricePercent;
     }
 
     [Description("Доходность к погашению в процентах")]
@@ -53,7 +54,7 @@ namespace RennoTra.BondCalculator
         {
         }
 
-        public override int ValueType() => 2;
+        public override int ValueType() => (int)CalculateBondValueType.YieldToMaturity;
     }
 
     [Description("Доходность к оферте в процентах")]
@@ -63,6 +64,6 @@ namespace RennoTra.BondCalculator
         {
         }
 
-        public override int ValueType() => 3;
+        public override int ValueType() => (int)CalculateBondValueType.YieldToOffer;
     }
 }
