@@ -100,7 +100,7 @@ namespace DataHubAdapter
         /// Blanks out request timestamps that fall on today, so a request repeated today hashes the
         /// same no matter when in the day it runs.
         /// </summary>
-        private static string ReplaceTodayDatesWithMin(string text)
+        private static string BlankOutTodayDates(string text)
             => requestDateRegex.Replace(text, match =>
                 DateTime.TryParse(match.Value, out var value) && value.Date == DateTime.Today
                     ? string.Empty
@@ -125,7 +125,7 @@ namespace DataHubAdapter
         public static string GetOrdinalHash(string str)
         {
             // Вычищаем сегодняшние даты запроса, т.к. минута изменения делает бесполезным кэш.
-            var withReplacedDates = ReplaceTodayDatesWithMin(str);
+            var withReplacedDates = BlankOutTodayDates(str);
             using (var sha256 = SHA256.Create())
             {
                 // SHA-256 hash written as lowercase hex with no dashes, 64 characters.

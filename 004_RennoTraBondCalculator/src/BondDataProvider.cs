@@ -65,14 +65,14 @@ namespace RennoTra.BondCalculator
       // The price, curve and calendar requests are started before any await so they run at the
       // same time.
       var priceDataTask = GetBondPriceDataAsync(id, fintool, start, price, valueType);
-      var getCurveResult = _bridaZoApi.GCurveAsync(new GCurveOFZRequest
+      var curveTask = _bridaZoApi.GCurveAsync(new GCurveOFZRequest
       {
         Date = start
       });
 
       var eventsTask = GetCashFlowEventsAsync(fintool, start);
 
-      var curve = await getCurveResult;
+      var curve = await curveTask;
 
       // An incomplete curve is logged and ends the call with null, and the price task is left
       // unawaited.
@@ -134,14 +134,14 @@ namespace RennoTra.BondCalculator
       DateTime date,
       double price, CalculateBondValueType priceType)
     {
-      var dateOptionsTask = await _bondApi.DateOptionsAsync<DateOptionsRequest, DateOptionsResponse>(
+      var dateOptionsResult = await _bondApi.DateOptionsAsync<DateOptionsRequest, DateOptionsResponse>(
           new DateOptionsRequest
           {
             date = date,
             symbol = id
           });
 
-      var dateOptions = dateOptionsTask.Value;
+      var dateOptions = dateOptionsResult.Value;
       var accruedInterest = Convert.ToDouble(dateOptions?.AccruedInterest);
       var currentFaceValue = Convert.ToDouble(dateOptions?.CurrentFacevalue);
 

@@ -65,8 +65,8 @@ namespace RennoTra.Common
                 var key = CreateKey(left, true, columnsCount, selectedProperitesLeft, selectedProperitesRight, keyTypeArgs, keyType);
                 // An unmatched left item gets an empty list, and DefaultIfEmpty turns it into a
                 // single null right item, which keeps the left row.
-                var defaultEmpty = dictRight.ContainsKey(key) ? dictRight[key] : new List<object>();
-                return defaultEmpty.DefaultIfEmpty().Select(right =>
+                var rightMatches = dictRight.ContainsKey(key) ? dictRight[key] : new List<object>();
+                return rightMatches.DefaultIfEmpty().Select(right =>
                     CreateObject(left, right, leftProperties, rightProperties, propertiesDict, newType));
             });
 

@@ -99,16 +99,16 @@ namespace RennoTra.LocalStorage
         /// </summary>
         internal static string CreateReplaceSql<T>(this IRepository repo)
         {
-            return repo.CreateUpdateSql<T>("REPLACE");
+            return repo.CreateInsertOrReplaceSql<T>("REPLACE");
         }
 
         internal static string CreateInsertSql<T>(this IRepository repo, params string[] columnNames)
         {
-            return repo.CreateUpdateSql<T>("INSERT", columnNames);
+            return repo.CreateInsertOrReplaceSql<T>("INSERT", columnNames);
         }
 
         // командой может быть insert или replace
-        private static string CreateUpdateSql<T>(this IRepository repo, string command, params string[] columnNames)
+        private static string CreateInsertOrReplaceSql<T>(this IRepository repo, string command, params string[] columnNames)
         {
             // An empty column list means all mapped properties are written.
             var colsHash = columnNames.ToHashSetInvariant();

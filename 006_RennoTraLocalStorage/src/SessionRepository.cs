@@ -27,16 +27,16 @@ namespace RennoTra.LocalStorage
             byte[] key = rc2CryptoProvider.Key;
             byte[] iv = rc2CryptoProvider.IV;
 
-            var start = rc2CryptoProvider.CreateEncryptor(key, iv);
+            var encryptor = rc2CryptoProvider.CreateEncryptor(key, iv);
             MemoryStream outStreamEncryptor = new MemoryStream();
-            CryptoStream crypto = new CryptoStream(outStreamEncryptor, start, CryptoStreamMode.Write);
+            CryptoStream crypto = new CryptoStream(outStreamEncryptor, encryptor, CryptoStreamMode.Write);
             byte[] str = Encoding.ASCII.GetBytes(text);
             crypto.Write(str, 0, str.Length);
             crypto.FlushFinalBlock();
             byte[] argBuffer = outStreamEncryptor.ToArray();
             
-            var stop = rc2CryptoProvider.CreateDecryptor(key, iv);
-            CryptoStream decStreamRes = new CryptoStream(new MemoryStream(argBuffer), stop, CryptoStreamMode.Read);
+            var decryptor = rc2CryptoProvider.CreateDecryptor(key, iv);
+            CryptoStream decStreamRes = new CryptoStream(new MemoryStream(argBuffer), decryptor, CryptoStreamMode.Read);
 
             StringBuilder builder = new StringBuilder();
             int symbol;

@@ -78,9 +78,9 @@ namespace RennoTra
                 LoadMethodsInfo();
             }
 
-            _cacheable.TryGetValue(caller, out var t);
+            _cacheable.TryGetValue(caller, out var options);
 
-            return t ?? new CacheableOptions
+            return options ?? new CacheableOptions
             {
                 CallerName = caller.Name,
                 KeyPrefix = GetKeyPrefix(caller.DeclaringType, caller.Name)

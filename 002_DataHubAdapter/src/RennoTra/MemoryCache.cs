@@ -179,12 +179,12 @@ namespace RennoTra
                 var now = DateTime.Now;
 				// Keys are collected first, so the store is not changed while it is being
 				// enumerated.
-				var removedKey = _store
+				var expiredKeys = _store
                     .Where(item => item.Value.Expiration <= now)
                     .Select(item => item.Key)
                     .ToList();
 
-                foreach (var key in removedKey)
+                foreach (var key in expiredKeys)
                 {
                     _store.TryRemove(key, out var _);
                 }
