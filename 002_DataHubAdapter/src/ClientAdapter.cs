@@ -52,7 +52,6 @@ namespace DataHubAdapter
 			//-----------------------------------------
 			BaseAdapter CreateBaseAdapter()
 			{
-				//#293238
 				if (_appSettings.TestPerfomance is RennoTra.Models.TestPerfomanceMode.PerformanceTest)
 					return Activator.CreateInstance(type, new TestPerfomanceClient(_logger), _cache, _cancellation) as BaseAdapter;
 

@@ -7,7 +7,6 @@ using RennoTra.Log;
 
 namespace DataHubAdapter
 {
-	//#222444
 	internal static class OrganizersFieldsExt
 	{
 		/// <summary>
