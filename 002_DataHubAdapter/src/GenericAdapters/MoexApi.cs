@@ -170,7 +170,7 @@ namespace DataHubAdapter.GenericAdapters
             var request = new DerivativesUderlyingAssetRequest
             {
                 pageNum = 1,
-                pageSize = 5000
+                pageSize = AllPagesFetcher.DefaultPageSize
             };
 
             return AddAllToCache<DerivativesUderlyingAssetRequest, IEnumerable<DerivativesUderlyingAssetFields>>("derivatives-uderlying-assets", DefaultToken, request, Client.Post<IEnumerable<DerivativesUderlyingAssetFields>>);
