@@ -108,7 +108,7 @@ namespace RennoTra.Commands.RatingsCreditRisk
 
             //используем самый старый из выводимых периодов, чтобы брать колонки для вывода
             //может быть только один из вариантов : либо данные за периоды до 2012 года, либо после (если столбцы имеют отличия, то придет пустой отчет)
-            var colsetYear = minYear < REPORT_UPDATE_YEAR ? (RsbuFieldsType) 2011 : (RsbuFieldsType) 2012;
+            var colsetYear = minYear < REPORT_UPDATE_YEAR ? RsbuFieldsType.RsbuBefore2012 : RsbuFieldsType.RsbuAfter2012;
             var columns = _fieldsProvider.GetCastedFields<RsbuColumns>()
                 .Where(v => (v.YEAR_TYPE == colsetYear) || (v.YEAR_TYPE == RsbuFieldsType.All)).ToList();
             var selectedColumns = columns.GetSelected(settings.SelectedFields)
