@@ -197,7 +197,7 @@ namespace RennoTra.Commands.ExchangeResultsHandler
                     if (!settings.MergeCells) return;
                     if (settings.GroupingType == GroupingType.VerticalParallel)
                     {
-                        var merges = resp.Select(r => new MergeCellsRequest { Value = (object)r.Id, MergeSize = data.Count(d => d.Id == r.RequestedCode) });
+                        var merges = resp.Select(r => new MergeCellsRequest { Value = r.Id, MergeSize = data.Count(d => d.Id == r.RequestedCode) });
 
                         MergeCells(merges);
                     }
@@ -205,7 +205,7 @@ namespace RennoTra.Commands.ExchangeResultsHandler
                     {
                         if (timesHashSet.Count == 0) return;
 
-                        var merges = times.GroupBy(time => time, (time, r) => new MergeCellsRequest { Value = (object)time, MergeSize = data.Count(d => d.Time == time) });
+                        var merges = times.GroupBy(time => time, (time, r) => new MergeCellsRequest { Value = time, MergeSize = data.Count(d => d.Time == time) });
 
                         // Merge groups must follow the same time order as the rows, or the merged
                         // spans will not line up with them.
