@@ -231,8 +231,7 @@ namespace RennoTra.Commands.EventsHandler
                 }
             }
 
-            var result = found.Values.Select(v => v.Value).ToArray();
-            return result;
+            return found.Values.Select(v => v.Value).ToArray();
         }
 
         /// <summary>

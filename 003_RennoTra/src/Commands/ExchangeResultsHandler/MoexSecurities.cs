@@ -131,8 +131,7 @@ namespace RennoTra.Commands.ExchangeResultsHandler
             var findedBoards = boardsCache.FindItems(settings.Boards?.Codes).Item1.Values.Cast<MoexBoardTreeRecord>();
 
             // Выделить коды режимов торгов.
-            var boardIds = findedBoards.Where(v => v.IsBoardLevel()).Select(v => v.BoardId).ToArray();
-            return boardIds;
+            return findedBoards.Where(v => v.IsBoardLevel()).Select(v => v.BoardId).ToArray();
         }
     }
 }

@@ -141,8 +141,7 @@ class EmitentMSFOReports :
                         settings.HeaderType
                 );
 
-                var options = CommandsExt.GetCommonOptions(selectedTuple, emptyU, settings);
-                return options;
+                return CommandsExt.GetCommonOptions(selectedTuple, emptyU, settings);
         }
 
 }

@@ -58,8 +58,7 @@ namespace RennoTra.Commands.RatingsCreditRisk
 			
 			// Only the fields the user selected are turned into columns, titled according to
 			// HeaderType.
-			var options = CommandsExt.GetCommonOptions(allFields.GetSelectedTuple(settings.SelectedFields, settings.HeaderType), filteredListFields, settings);
-			return options;
+			return CommandsExt.GetCommonOptions(allFields.GetSelectedTuple(settings.SelectedFields, settings.HeaderType), filteredListFields, settings);
 		}
 	}
 

@@ -36,8 +36,7 @@ namespace RennoTra.Commands.RatingsCreditRisk
 			// Rows are sorted by date, then by fininstId, so each date's rows stay together in the
 			// table.
 			var selectedMultipliers = multipliers.OrderBy(v => v.dt).ThenBy(v => v.fininstId);
-			var options = CommandsExt.GetCommonOptions(_fieldsProvider.GetFields<MultipliersFieldsEx>().GetSelectedTuple(settings.SelectedFields, settings.HeaderType), selectedMultipliers, settings);
-			return options;
+			return CommandsExt.GetCommonOptions(_fieldsProvider.GetFields<MultipliersFieldsEx>().GetSelectedTuple(settings.SelectedFields, settings.HeaderType), selectedMultipliers, settings);
 		}
 	}
 

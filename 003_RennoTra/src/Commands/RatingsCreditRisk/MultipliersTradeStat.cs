@@ -39,8 +39,7 @@ namespace RennoTra.Commands.RatingsCreditRisk
 			// fintoolId is the third sort key because several instruments can share one date and
 			// fininstId.
 			var selectedMultipliers = multipliers.OrderBy(v => v.dt).ThenBy(v => v.fininstId).ThenBy(v => v.fintoolId);
-			var options = CommandsExt.GetCommonOptions(_fieldsProvider.GetFields<MultipliersTradeStatisticsFieldsEx>().GetSelectedTuple(settings.SelectedFields, settings.HeaderType), selectedMultipliers, settings);
-			return options;
+			return CommandsExt.GetCommonOptions(_fieldsProvider.GetFields<MultipliersTradeStatisticsFieldsEx>().GetSelectedTuple(settings.SelectedFields, settings.HeaderType), selectedMultipliers, settings);
 		}
 	}
 

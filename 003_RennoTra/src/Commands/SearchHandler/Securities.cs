@@ -34,8 +34,7 @@ namespace RennoTra.Commands.SearchHandler
             // by the other commands.
             var fields = (await _fieldsProvider.GetFieldsAsync<SecuritiesFields>())
                 .GetSelectedTuple(settings.SelectedFields, settings.HeaderType);
-            var options = fields.GetCommonOptions(data, settings);
-            return options;
+            return fields.GetCommonOptions(data, settings);
         }
     }
 }

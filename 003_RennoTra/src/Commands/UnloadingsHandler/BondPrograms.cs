@@ -37,8 +37,7 @@ namespace RennoTra.Commands.UnloadingsHandler
             var data = await _bondApi.ProgramsAsync().ValueOrThrow();
             // Field metadata is loaded asynchronously here, unlike in the other commands, and is
             // then narrowed to the selected columns.
-            var options = CommandsExt.GetCommonOptions((await _fieldsProvider.GetFieldsAsync<ProgramsFields>()).GetSelectedTuple(settings.SelectedFields, settings.HeaderType), data, settings);
-            return options;
+            return CommandsExt.GetCommonOptions((await _fieldsProvider.GetFieldsAsync<ProgramsFields>()).GetSelectedTuple(settings.SelectedFields, settings.HeaderType), data, settings);
         }
     }
 
