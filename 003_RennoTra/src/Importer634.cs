@@ -263,8 +263,7 @@ namespace RennoTra
         {
             using (var app = ExcelAppExtensions.GetExcel())
             {
-                var result = app.GetConsolidated().AddCurrencyMulti(currencyCode);
-                return result;
+                return app.GetConsolidated().AddCurrencyMulti(currencyCode);
             }
         }
 

@@ -102,8 +102,7 @@ namespace RennoTra.EfirFunctions
 
                 // Other parameter names are matched to properties by dropping underscores, for
                 // example REPO_DISCOUNT becomes REPODISCOUNT.
-                var value = instrumentClass.GetPropertyValue(request.ParamName.Replace("_", ""));
-                return value;
+                return instrumentClass.GetPropertyValue(request.ParamName.Replace("_", ""));
             });
         }
 

@@ -174,8 +174,7 @@ namespace RennoTra.EfirFunctions
 
                 // A missing or unparsable value counts as 0, i.e. no guaranteed part.
                 double guaranteedAmountPct = result2?.Value.Parse(0.0) ?? 0.0;
-                var cadequacy = getData.GetRiskRatio(guaranteedAmountPct, openPositionDateArg, fundingRubRate);
-                return cadequacy;
+                return getData.GetRiskRatio(guaranteedAmountPct, openPositionDateArg, fundingRubRate);
             });
         }
     }

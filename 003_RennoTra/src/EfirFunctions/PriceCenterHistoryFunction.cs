@@ -136,8 +136,7 @@ namespace RennoTra.EfirFunctions
 		        {
 			        if (!found.TryGetValue(id, out var found1))
 				        return Enumerable.Empty<HistoryFields>();
-			        IEnumerable<HistoryFields> rows = historyById[found1.fintoolid].OrderBy(h => h.calcdate);
-			        return rows;
+			        return historyById[found1.fintoolid].OrderBy(h => h.calcdate);
 		        }
 
 				IEnumerable<HistoryFields> EnsureNotEmpty(IEnumerable<HistoryFields> rows)

@@ -42,8 +42,7 @@ namespace RennoTra.ElrolorApiSupport
             var dialogRes = form.ShowDialog();
             // The dialog result is returned as its integer value, and the checkbox state is read
             // back after the dialog closes.
-            var result = new ProgressInterruptResult { DialogResult = (int)dialogRes, DontAskAnymore = form.DontAskAnymore };
-            return result;
+            return new ProgressInterruptResult { DialogResult = (int)dialogRes, DontAskAnymore = form.DontAskAnymore };
         }
 
         /// <summary>
@@ -74,8 +73,7 @@ namespace RennoTra.ElrolorApiSupport
             }
 
             // The value is read back from the form after it closes, not taken from initialValue.
-            var result = new QueryValueResult { DialogResult = (int)dialogRes, Value = form.Value };
-            return result;
+            return new QueryValueResult { DialogResult = (int)dialogRes, Value = form.Value };
         }
 
         /// <summary>
