@@ -362,7 +362,7 @@ namespace RennoTra.EfirFunctions.Rating
             // Without a predefined order list, groups sort by key text. With one, they sort by
             // position in that list. Unordered still sorts ascending, because only Descending
             // flips the direction.
-            var newOrderita = (orderList, descending) switch
+            var orderedGroups = (orderList, descending) switch
             {
                 (null, true) => groupedData.OrderByDescending(group => group.Key) as IOrderedEnumerable<IGrouping<string, ListRatingsFieldsEx>>,
                 (null, false) => groupedData.OrderBy(group => group.Key),
@@ -372,7 +372,7 @@ namespace RennoTra.EfirFunctions.Rating
             // Both results are built from the same ordered sequence, so the flattened ratings and
             // the (key, count) pairs stay in matching order for the next level and for the header
             // merges.
-            return (newOrderita.SelectMany(group => group.Select(rating => rating)), newOrderita.Select(group => new KeyValuePair<string, int>(group.Key, group.Select(rating => rating).Count())));
+            return (orderedGroups.SelectMany(group => group.Select(rating => rating)), orderedGroups.Select(group => new KeyValuePair<string, int>(group.Key, group.Select(rating => rating).Count())));
 
             IEnumerable<IGrouping<string, ListRatingsFieldsEx>> GetGroups()
             {
