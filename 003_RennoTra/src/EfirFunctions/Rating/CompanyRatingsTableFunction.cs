@@ -364,7 +364,7 @@ namespace RennoTra.EfirFunctions.Rating
             // flips the direction.
             var orderedGroups = (orderList, descending) switch
             {
-                (null, true) => groupedData.OrderByDescending(group => group.Key) as IOrderedEnumerable<IGrouping<string, ListRatingsFieldsEx>>,
+                (null, true) => groupedData.OrderByDescending(group => group.Key),
                 (null, false) => groupedData.OrderBy(group => group.Key),
                 (not null, true) => groupedData.OrderByDescending(group => GetOrderOfItem(group.Key)),
                 (not null, false) => groupedData.OrderBy(group => GetOrderOfItem(group.Key)),
