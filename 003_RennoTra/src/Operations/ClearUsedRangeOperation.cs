@@ -34,14 +34,14 @@ namespace RennoTra.Operations
 
             var usedCols = Math.Min(usedColsCount, _dataColsCount);
             // In vertical layout with no data columns, the used width is kept as is.
-            if (usedCols == 0 && ((object)_invokeParams as IOriented)?.Orientation == Orientation.Vertical)
+            if (usedCols == 0 && (_invokeParams as IOriented)?.Orientation == Orientation.Vertical)
             {
                 usedCols = usedColsCount;
             }
 
             // Vertical output clears only up to the smaller row count, while other layouts clear
             // the larger one.
-            var usedRows = ((object)_invokeParams as IOriented)?.Orientation == Orientation.Vertical
+            var usedRows = (_invokeParams as IOriented)?.Orientation == Orientation.Vertical
                 ? Math.Min(usedRowsCount, _dataRowsCount)
                 : Math.Max(usedRowsCount, _dataRowsCount);
 
