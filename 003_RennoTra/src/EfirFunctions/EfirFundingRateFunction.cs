@@ -61,7 +61,7 @@ namespace RennoTra.EfirFunctions
 				var z = CheckFundingRateInCell(new ExcelReference(i, i,
 					rr.ColumnFirst, rr.ColumnFirst, rr.SheetId), i, rr.ColumnFirst + 1, currencyName);
 
-				if (z != null) return (double)z;
+				if (z != null) return z;
 			}
 
 			return .0;
