@@ -15,12 +15,12 @@ public struct TypedId
     private static readonly RennoTra.Caches.TypedIdComparer _typedIdComparer = new RennoTra.Caches.TypedIdComparer();
 
     public TypedId(object id)
-        : this(id, (string)null)
+        : this(id, null)
     {
     }
 
     public TypedId(object id, string type)
-        : this(id, type, (string[])null)
+        : this(id, type, null)
     {
     }
 
@@ -35,7 +35,7 @@ public struct TypedId
         _trimmed = TrimId(Id);
     }
 
-    public static TypedId Empty => new TypedId((object)null);
+    public static TypedId Empty => new TypedId(null);
 
     public string Id { get; set; }
 
