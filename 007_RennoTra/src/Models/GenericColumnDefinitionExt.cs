@@ -39,17 +39,14 @@ namespace RennoTra.Models
             }
 
             // Unknown selections become placeholder columns rather than being dropped.
-            var result = selected.Select(f => columns.FirstOrDefault(d => d.IsEqualSetting(f)) ?? NotFoundColumn<T>(f)).NoNulls().ToList<T>();
-
-            return result;
+            return selected.Select(f => columns.FirstOrDefault(d => d.IsEqualSetting(f)) ?? NotFoundColumn<T>(f)).NoNulls().ToList<T>();
         }
 
         private static T NotFoundColumn<T>(string code) where T : BaseColumns, new()
         {
             // The code gets a trailing "?", so "ABC" becomes "ABC?", while the column still reads
             // "ABC".
-            var result = new T { Code = code + "?", DbColumn = code, NameRus = code + " (не найдено)", NameEng = code + " (not found)" };
-            return result;
+            return new T { Code = code + "?", DbColumn = code, NameRus = code + " (не найдено)", NameEng = code + " (not found)" };
         }
 
         public static IEnumerable<String> GetCaptions<T>(this IEnumerable<T> columns, HeaderTypes? headersType = HeaderTypes.RusName)

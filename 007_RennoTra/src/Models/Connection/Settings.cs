@@ -179,8 +179,7 @@ namespace RennoTra.Models.Connection
             };
 
             var xserializer = new XmlSerializer(typeof(T), rootOverride);
-            var obj = (T)xserializer.Deserialize(rd);
-            return obj;
+            return (T)xserializer.Deserialize(rd);
         }
 
         private XmlRootAttribute GetRootAttr(Type t)
