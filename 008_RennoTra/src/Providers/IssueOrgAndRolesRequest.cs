@@ -122,7 +122,7 @@ namespace RennoTra.Providers
             // With no usable roles, role "47" with count 1 is used as the default.
             if (!result.Any())
             {
-                result.Add(new ParsedRole { Id = "47", Count = 1 });
+                result.Add(new ParsedRole { Id = IssueOrgAndRolesProvider.EmitentRole, Count = 1 });
             }
 
             return result.ToArray();
