@@ -49,7 +49,7 @@ namespace RennoTra.Caches
         {
             // Instruments are deduplicated by SecId, ignoring case, and the first FinToolId in
             // each group is kept.
-            HashSet<long> finToolIds = _storage.UserConfigurationRepository.All().GroupBy(v => v.SecId.ToLower()).Select(v => v.First().FinToolId).Select(v => (long)v).ToHashSet();
+            HashSet<long> finToolIds = _storage.UserConfigurationRepository.All().GroupBy(v => v.SecId.ToLower()).Select(v => v.First().FinToolId).ToHashSet();
             // On an incremental run, only the instruments from the user configuration are
             // requested. A full load passes null to request all of them.
             IEnumerable<TimeTableV2FieldsEx> timeTable = await _infoApi().TimeTableCacheAsync(lastUpdate.HasValue ? finToolIds : null, null, lastUpdate);

@@ -100,7 +100,7 @@ namespace RennoTra.Caches
         private static List<OptionsFieldsEx> SortItems(IEnumerable<OptionsFieldsEx> data)
         {
             return data
-                .OrderByDescending(v => ((OptionsFields)v).end_option_exp)
+                .OrderByDescending(v => v.end_option_exp)
                 .ToList();
         }
 

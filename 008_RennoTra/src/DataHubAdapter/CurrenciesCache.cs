@@ -56,10 +56,10 @@ namespace DataHubAdapter
 		public string GetCodeByIsoCode(short? isoCode, DateTime? dt = null)
 		{
 			// ISO 810 is answered with "RUB" directly, without consulting the cache.
-			if (((int?)isoCode) == 810)
+			if (isoCode == 810)
 				return "RUB";
 			var result = GetAll()
-				.Where(v => isoCode.HasValue && (((int?)v.iso_number) == ((int?)isoCode)))
+				.Where(v => isoCode.HasValue && (v.iso_number == isoCode))
 				.GetCurrencyOnDate(dt);
 			return result?.code;
 		}
@@ -67,7 +67,7 @@ namespace DataHubAdapter
 		public string GetCodeById(int? id)
 		{
 			// Identifier 211 is answered with "RUB" directly, without a lookup.
-			if (((int?)id) == 211)
+			if (id == 211)
 				return "RUB";
 			var result = FindItems(new[] { new TypedId(id, "id") }).Item1
 				.Values

@@ -633,7 +633,7 @@ namespace RennoTra.Providers
                 FintoolIds = query.Item1.GetPrimaryIds().ToArray(),
                 CalcDate = calcDate.Value,
                 UseRecommendParams = BaseParamsParser.Parse(searchParams, nameof(SearchAnalogRequest.UseRecommendParams), true),
-                MaxNumAnalogs = (int)BaseParamsParser.Parse(searchParams, nameof(SearchAnalogRequest.MaxNumAnalogs), 4),
+                MaxNumAnalogs = BaseParamsParser.Parse(searchParams, nameof(SearchAnalogRequest.MaxNumAnalogs), 4),
                 PriceForCalcYield = BaseParamsParser.Parse<decimal?>(searchParams, nameof(SearchAnalogRequest.PriceForCalcYield), null),
                 DateForCalcYield = BaseParamsParser.Parse<DateTime?>(searchParams, nameof(SearchAnalogRequest.DateForCalcYield), null),
                 UseSimpleClassification = BaseParamsParser.Parse(searchParams, nameof(SearchAnalogRequest.UseSimpleClassification), false),

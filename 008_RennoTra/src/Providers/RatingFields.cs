@@ -55,7 +55,7 @@ namespace RennoTra.Providers
                     agg_type = string.IsNullOrEmpty(ratings.agg_type) ? "MAX" : ratings.agg_type,
                     dt = ratings.dt,
                     last = agg_reason?.last,
-                    id_rating = (long)(agg_reason?.id_rating ?? 0),
+                    id_rating = agg_reason?.id_rating ?? 0,
                     last_dt = agg_reason?.last_dt ?? System.DateTime.MinValue,
                     code = long.TryParse(instr.code, out var val) ? val : 0
                 };

@@ -353,7 +353,7 @@ namespace RennoTra.Providers
 						findResult.Item1.GetPrimaryIds(),
 						date,
 						aggType.ToString().ToUpper(),
-						securityRatingCodes?.Select(r => (string)r.code_name),
+						securityRatingCodes?.Select(r => r.code_name),
 						securityRatingCodes == null ? await GetRatingListNameAsync(ratingListId) : null,
 						useExpectedRatings,
 						scaleCode,

@@ -125,8 +125,8 @@ public class StressTestProvider : IStressTestProvider
             if (yields.TryGetValue(id, out var f))
             {
                 // A missing duration or convexity counts as 0.
-                m.Duration = (double)(f.duration_n ?? 0);
-                m.Convexity = (double)(f.convexity ?? 0);
+                m.Duration = f.duration_n ?? 0;
+                m.Convexity = f.convexity ?? 0;
             }
 
             return m;
