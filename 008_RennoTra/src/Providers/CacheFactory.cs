@@ -190,9 +190,8 @@ namespace RennoTra.Providers
 				() => GetCacheUpdater<DfaInstrumentsCacheUpdater>()));
 
 			// Fire-and-forget preload: the constructor returns before ids are loaded, and an
-			// exception inside the task is not observed here. Every cache is cast to
-			// IUpdateableCache, so a cache without it would fail this task.
-			Task.Run(() => _caches.ForEach(v => (v.Value as IUpdateableCache).LoadPrimaryIds()));
+			// exception inside the task is not observed here.
+			Task.Run(() => _caches.ForEach(v => v.Value.LoadPrimaryIds()));
 		}
 
 		/// <summary>
@@ -226,8 +225,8 @@ namespace RennoTra.Providers
 					// reloaded from storage.
 					if (cacheType == CacheType.Memory)
 						return;
-					(v.Value as IUpdateableCache).CacheState = CacheState.Unloaded;
-					_updaters.FirstOrDefault(u => u.CacheType == (v.Value as IUpdateableCache).CacheType)?.Reset();
+					v.Value.CacheState = CacheState.Unloaded;
+					_updaters.FirstOrDefault(u => u.CacheType == v.Value.CacheType)?.Reset();
 				});
 
 			}
@@ -242,9 +241,9 @@ namespace RennoTra.Providers
 				{
 					// Looks up by the requested cacheType, so with All no cache or updater matches
 					// here; the All branch above has already reset them.
-					var typedCache = _caches.Values.FirstOrDefault(v => (v as IUpdateableCache).CacheType == cacheType);
+					var typedCache = _caches.Values.FirstOrDefault(v => v.CacheType == cacheType);
 					if (typedCache != null)
-						(typedCache as IUpdateableCache).CacheState = CacheState.Unloaded;
+						typedCache.CacheState = CacheState.Unloaded;
 					_updaters.FirstOrDefault(v => v.CacheType == cacheType)?.Reset();
 					// The last-update record is removed before the table is dropped, so the next
 					// update rebuilds the table in full.
