@@ -129,14 +129,14 @@ namespace RennoTra
             {
                 foreach (var host in hosts)
                 {
-                    if (IsPingOkAsync(host))
+                    if (IsPingOk(host))
                         return host;
                 }
 
                 return null;
             }
 
-            bool IsPingOkAsync(string addinHost)
+            bool IsPingOk(string addinHost)
             {
                 // With pinging off, every host counts as reachable, so the first host in the list
                 // wins.
