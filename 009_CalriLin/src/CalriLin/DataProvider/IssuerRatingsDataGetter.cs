@@ -33,13 +33,13 @@ namespace CalriLin.DataProvider
                 return null;
             }
             // Each missing step (instrument, issuer uid, company) returns null, not "NR".
-            var issuers = _finToolCache.FindItems(new[] {new TypedId(isin)}).Item1;
-            if (issuers.HasNothing())
+            var instruments = _finToolCache.FindItems(new[] {new TypedId(isin)}).Item1;
+            if (instruments.HasNothing())
             {
                 return null;
             }
 
-            var issueruid = issuers.Values.First().issueruid;
+            var issueruid = instruments.Values.First().issueruid;
             if (issueruid == null)
             {
                 return null;
