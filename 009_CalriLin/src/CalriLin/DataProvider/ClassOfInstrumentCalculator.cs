@@ -25,7 +25,7 @@ namespace CalriLin.DataProvider
             // Any value other than "0" counts as true. Null params give null, not false.
             bool? IsIfo() => riskGroupParams?.Any(v => v.param_name == "ISSUERIFO" && v.param != "0");
 
-            var params1 = new InstrumentParams
+            var instrumentParams = new InstrumentParams
             {
 
                 IsFgup = IsFgup(),
@@ -43,17 +43,17 @@ namespace CalriLin.DataProvider
                 // below.
                 if (fintool.isregion != null)
                 {
-                    params1.IsRegion = fintool.isregion > 0;
+                    instrumentParams.IsRegion = fintool.isregion > 0;
                 }
             }
             // Only S1251 is mapped; any other sector code leaves Sna2008 null.
             if (fintool?.sna2008 == "S1251")
             {
-                params1.Sna2008 = Sna2008.S1251;
+                instrumentParams.Sna2008 = Sna2008.S1251;
 
             }
 
-            return params1;
+            return instrumentParams;
         }
 
         /// <summary>
