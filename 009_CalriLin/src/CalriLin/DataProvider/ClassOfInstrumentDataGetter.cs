@@ -49,11 +49,10 @@ namespace CalriLin.DataProvider
             }
 
             // Blocks on the async provider; frozen dates are off and no edition is given.
-            var result = Task.Run(async () => await _provider.GetRiskParamsAsync(new[] { new TypedId(isin) }, date,
+            return Task.Run(async () => await _provider.GetRiskParamsAsync(new[] { new TypedId(isin) }, date,
                         _params, false, null)).Result
                     .Item1
                     .Select(p => new RiskGroupParamsFields { param = p.Value?.ToString(), param_name = p.Name, Error = p.Error });
-                return result;
 
 
 
