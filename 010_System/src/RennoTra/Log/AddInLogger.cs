@@ -46,8 +46,8 @@ namespace RennoTra.Log
         {
             // The full exception text is folded into the message, so the event is logged without
             // an attached exception object.
-            string typeName = ex.GetExceptionMsgFull(message);
-            DebugPrint(typeName, () => { _logger.Error(typeName); });
+            string fullMessage = ex.GetExceptionMsgFull(message);
+            DebugPrint(fullMessage, () => { _logger.Error(fullMessage); });
         }
 
         public void Trace(string message)
