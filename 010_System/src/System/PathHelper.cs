@@ -11,14 +11,14 @@ namespace System
         public static string GetRootDir()
         {
             // Get the directory where the .exe is.
-            string TempTemplateDir = AppDomain.CurrentDomain.BaseDirectory;
+            string directory = AppDomain.CurrentDomain.BaseDirectory;
 
             // Get its parent, or keep the directory if it has none.
-            TempTemplateDir = Directory.GetParent(TempTemplateDir)?.FullName ?? TempTemplateDir;
+            directory = Directory.GetParent(directory)?.FullName ?? directory;
 
             // BaseDirectory usually ends with a separator, so GetParent often returns that same
             // folder without the trailing separator rather than its parent.
-            return TempTemplateDir;
+            return directory;
         }
     }
 }
