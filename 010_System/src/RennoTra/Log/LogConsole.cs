@@ -27,7 +27,6 @@ namespace RennoTra.Log
 
         public LogConsole()
         {
-            var domain = AppDomain.CurrentDomain;
             // The first instance constructed becomes Instance; later ones do not replace it.
             _instance ??= this;
         }
