@@ -44,17 +44,17 @@ namespace System.Linq
                     if (!requests.Any())
                         return;
 
-                    var dirUsersResp = getResponse.Invoke(requests);
+                    var response = getResponse.Invoke(requests);
 
                     // A null or empty response from getResponse is skipped rather than added.
-                    if (!dirUsersResp.HasAny())
+                    if (!response.HasAny())
                         return;
 
                     // Dictionary is not thread-safe, so batches merge under a lock; a key returned
                     // by two batches throws on Add and fails the whole Parallel.For.
                     lock (result)
                     {
-                        foreach (var pair in dirUsersResp)
+                        foreach (var pair in response)
                             result.Add(pair.Key, pair.Value);
                     }
                 });
