@@ -389,7 +389,7 @@ namespace RennoTra.Forms
                 _valueControls.Add((refEdit, typeof(IDateFromToValidator), default, default, default));
                 table.Controls.Add(refEdit, 0, 0);
                 table.SetColumnSpan(refEdit, 2);
-                table.RowStyles.Add(new RowStyle(SizeType.Absolute, 130.0f));
+                table.RowStyles.Add(new RowStyle(SizeType.Absolute, UniversalNonmodalFormExt.DATEFROMTO_ROW_HEIGHT));
                 refEdit.SetValue(_commandSettings);
             }
             generalSettings.ForEach((pi, i) =>
@@ -421,7 +421,7 @@ namespace RennoTra.Forms
             // then one 40-pixel row per setting.
             for (var i = 0; i < generalSettings.Length; i++)
             {
-                table.RowStyles.Add(new RowStyle(SizeType.Absolute, 40.0f));
+                table.RowStyles.Add(new RowStyle(SizeType.Absolute, UniversalNonmodalFormExt.GENERAL_ROW_HEIGHT));
             }
             table.RowStyles.Add(new RowStyle(SizeType.AutoSize, 0));
             var tab = new TabPage()
