@@ -57,7 +57,7 @@ namespace RennoTra.UI.Controls
             };
             // Setting index 0 fires the handler at once, so save is enabled only if items are
             // already loaded.
-            cbFieldSets.SelectedIndex = 0;
+            cbFieldSets.SelectedIndex = NEW_SET;
 
             btnSaveColSet.Click += (s, a) => HandleAction(SaveList);
             btnDelColSet.Click += (s, a) => HandleAction(DeleteList);
@@ -112,14 +112,14 @@ namespace RennoTra.UI.Controls
             _cbFieldSets.Items.AddRange(_defaultItems);
             // Index 0 is chosen before the saved lists are added, so a refresh always lands on the
             // new-list slot.
-            _cbFieldSets.SelectedIndex = 0;
+            _cbFieldSets.SelectedIndex = NEW_SET;
             _cbFieldSets.Items.AddRange(lists.Select(v => new ComboListItem { ObjectList = v }).ToArray());
         }
 
         private void OnSelectedIndexChanged()
         {
             _isListLoading = true;
-            if (_cbFieldSets.SelectedIndex == 0)
+            if (_cbFieldSets.SelectedIndex == NEW_SET)
             {
                 _btnDelColSet.Enabled = false;
                 _btnSaveColSet.Enabled = ListItems.HasAny();
@@ -168,7 +168,7 @@ namespace RennoTra.UI.Controls
             // The entry is removed only after the store confirms deletion; -1 tells listeners no
             // list is selected.
             _cbFieldSets.Items.RemoveAt(_cbFieldSets.SelectedIndex);
-            _cbFieldSets.SelectedIndex = 0;
+            _cbFieldSets.SelectedIndex = NEW_SET;
             OnListChanged?.Invoke(-1);
         }
         private void SaveList()

@@ -285,7 +285,7 @@ namespace RennoTra.UI.Controls
 			this.cbRatingSets.Items.Remove(this.cbRatingSets.SelectedItem);
 			this.SaveRatingSets(sets);
 			// Selecting the default entry clears the list and disables save.
-			this.cbRatingSets.SelectedIndex = 1;
+			this.cbRatingSets.SelectedIndex = DEFAULT_SET;
 		}
 
         /// <summary>
