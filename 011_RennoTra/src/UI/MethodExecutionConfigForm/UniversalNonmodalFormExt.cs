@@ -26,7 +26,7 @@ namespace RennoTra.UI.MethodExecutionConfigForm
             control.Dock = DockStyle.Fill;
             // Mono keeps a null Name, and its TableLayoutPanel looks a control up by name while adding it.
             control.Name = name ?? string.Empty;
-            ((Control)control).Margin = new Padding();
+            control.Margin = new Padding();
 
             if (control is ISplittedControl splitControl)
             {
