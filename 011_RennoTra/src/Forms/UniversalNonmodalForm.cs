@@ -157,7 +157,7 @@ namespace RennoTra.Forms
                 // A plain setting takes its editor's value; an editor that a form took off for its own (the report type of
                 // MsfoReportSettingsForm) was not the one chosen from.
                 if (propertyInfo?.PropertyType.IsPlainValue() == true && ((Control)valueControl).Parent != null)
-                    propertyInfo.SetValue((object)_commandSettings, newValue);
+                    propertyInfo.SetValue(_commandSettings, newValue);
                 var valIsEmpty = newValue.IsValueEmpty();
                 if (valIsRequerd && valIsEmpty)
                 {
@@ -208,9 +208,9 @@ namespace RennoTra.Forms
                     // A value that passes is written to the property only while the property is
                     // still null, so a value already set on the settings object is never
                     // overwritten here.
-                    if (propertyInfo != null && propertyInfo.GetValue((object)_commandSettings) == null)
+                    if (propertyInfo != null && propertyInfo.GetValue(_commandSettings) == null)
                     {
-                        propertyInfo.SetValue((object)_commandSettings, newValue);
+                        propertyInfo.SetValue(_commandSettings, newValue);
                     }
                 }
                 else
@@ -259,12 +259,12 @@ namespace RennoTra.Forms
             // This runs after AddGeneralTab, so when a general tab exists the panel colour from
             // GetPanel wins over the tab control's colour.
             _defaultVPanelColor = _defaultVPanelColor ?? tabControl1.BackColor;
-            ((object)_commandSettings).GetType().GetProperties()
+            _commandSettings.GetType().GetProperties()
                 .Select(p => (p, attr: p.GetCustomAttribute<ControlTabAttribute>()?.ControlType)).Where(v => v.attr != null)
                 .ForEach(prop => AddControlTab(prop.p, prop.attr.Value.ControlByControlType()));
             // Codes of a settings object of their own (RatingActions' instruments, companies and ratings) get the code editor
             // of its type on a tab; codes of no such type are ratings.
-            ((object)_commandSettings).GetType().GetProperties()
+            _commandSettings.GetType().GetProperties()
                 .Where(p => typeof(IObjectsAddressSettings).IsAssignableFrom(p.PropertyType) && p.GetCustomAttribute<DescriptionAttribute>() != null)
                 .ForEach(p => AddControlTab(p, CreateTabsFactory().FirstOrDefault(v => v.type.IsAssignableFrom(p.PropertyType)).func?.Invoke() ?? RatingsRefEdit()));
             foreach ((var t, var func) in CreateTabsFactory())
@@ -370,7 +370,7 @@ namespace RennoTra.Forms
                 }.ApplyDefaults();
                 // The property is read at click time, so the current Action is invoked, and a null
                 // Action does nothing.
-                linkLabel.LinkClicked += (s, e) => ((Action)pi.GetValue((object)_commandSettings))?.Invoke();
+                linkLabel.LinkClicked += (s, e) => ((Action)pi.GetValue(_commandSettings))?.Invoke();
                 return linkLabel;
             }
             var table = new TableLayoutPanel
@@ -440,7 +440,7 @@ namespace RennoTra.Forms
             // A null IValueAddress property gets a fresh instance, so the control always edits an
             // object. Other null values are passed on as null. A plain value (bool, enum, string, number, date) goes to the control as a ValueAddress
             // of its value.
-            var value = pi.GetValue((object)_commandSettings) ?? (typeof(IValueAddress).IsAssignableFrom(pi.PropertyType) ? Activator.CreateInstance(pi.PropertyType) : null);
+            var value = pi.GetValue(_commandSettings) ?? (typeof(IValueAddress).IsAssignableFrom(pi.PropertyType) ? Activator.CreateInstance(pi.PropertyType) : null);
             valueControl.SetValue(pi.PropertyType.IsPlainValue() ? Activator.CreateInstance(typeof(ValueAddress<>).MakeGenericType(pi.PropertyType), value) : value);
             var validator = pi.GetCustomAttribute<ControlValidatorAttribute>()?.Validator;
             var required = pi.GetCustomAttribute<RequiredAttribute>();
