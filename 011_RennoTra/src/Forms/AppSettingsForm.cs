@@ -138,7 +138,7 @@ namespace RennoTra.Forms
             settings.appSettings.WithTooltipsDefault = new bool?(this.rbWithTooltips.Checked);
             settings.appSettings.HeaderTypeDefault = new HeaderTypes?(this.GetHeaderTypeDefault());
             settings.appSettings.HeaderCaseDefault = new HeaderCaseEnum?(this.GetHeaderCaseDefault());
-            settings.appSettings.DatabasePath = this.txtDatabasePath.Text.Is() ? this.txtDatabasePath.Text : (string)null;
+            settings.appSettings.DatabasePath = this.txtDatabasePath.Text.Is() ? this.txtDatabasePath.Text : null;
             settings.Serilog.MinimumLevel = this.cbAllLevel.SelectedItem?.ToString() ?? settings.Serilog.MinimumLevel;
             // If no sink is configured, one is created so that index 0 below exists.
             if (!settings.Serilog.WriteTo.HasAny())
@@ -169,7 +169,7 @@ namespace RennoTra.Forms
         {
             if (value.IsNone())
                 return;
-            cb.SelectedItem = (object)value;
+            cb.SelectedItem = value;
         }
 
         private void SetWithTooltipsDefault(AddinSettings settings)
