@@ -121,15 +121,15 @@ namespace BridaZo.BondCalculator
                 .Select(pair => (
                     begin: pair.previous,
                     end: pair.current,
-                    daysInCoupon: pair.previous.HasValue 
+                    yearFraction: pair.previous.HasValue 
                         ? basis.GetYearFraction(pair.previous.Value, pair.current)
                         : double.NaN));
 
             // Only coupons with a previous coupon have a length. With a single coupon the median
             // is NaN and nothing is yielded.
             var yearsInCoupon = estimatedPeriods
-                .Where(f => !double.IsNaN(f.daysInCoupon))
-                .Select(f => f.daysInCoupon)
+                .Where(f => !double.IsNaN(f.yearFraction))
+                .Select(f => f.yearFraction)
                 .Median();
             
             // Requires at least one coupon; Last() throws on an empty sequence when enumeration
@@ -365,10 +365,10 @@ namespace BridaZo.BondCalculator
             // One remaining coupon paid on the full maturity date also counts as a single payment.
             if (coupons.Count() == 1)
             {
-                var mtyRate = fullMaturity.FirstOrDefault()?.EventDate;
-                var cpnRate = coupons.Single().EventDate;
+                var mtyDate = fullMaturity.FirstOrDefault()?.EventDate;
+                var cpnDate = coupons.Single().EventDate;
 
-                if (mtyRate == cpnRate)
+                if (mtyDate == cpnDate)
                 {
                     return true;
                 }

@@ -8,7 +8,7 @@ namespace BridaZo.BondCalculator.Consts
         /// <summary>
         ///     365/365 (Факт/365)
         /// </summary>
-        public const string BasisAct635 = "act/365";
+        public const string BasisAct365 = "act/365";
 
         /// <summary>
         ///     30/360 (Европа, Евробонды) E — Eurobond

@@ -8,7 +8,7 @@ namespace BridaZo.BondCalculator.Extensions
         /// Yield minus the curve value at the given term, in basis points; the curve is in percent,
         /// hence the division by 100. NaN when there is no curve or the term is not positive.
         /// </summary>
-        public static double GetGspreadInBasisPoints(this GCurveParams curveParams, double duration, double result1)
+        public static double GetGspreadInBasisPoints(this GCurveParams curveParams, double duration, double calculatedYield)
         {
             if (curveParams == null)
             {
@@ -16,7 +16,7 @@ namespace BridaZo.BondCalculator.Extensions
             }
 
             return duration > 0
-                ? (result1 - GCurveCalculator.CalcGofzVal(duration, curveParams) / 100.0)
+                ? (calculatedYield - GCurveCalculator.CalcGofzVal(duration, curveParams) / 100.0)
                     .ToBasisPoints()
                 : double.NaN;
         }

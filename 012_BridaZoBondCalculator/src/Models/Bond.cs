@@ -74,8 +74,7 @@ namespace BridaZo.BondCalculator.Models
             // listed, or a null code, falls through to the unknown basis.
             switch (_fintool.Basis)
             {
-                // The constant name reads "635", but its value is the act/365 code.
-                case BasisConsts.BasisAct635:
+                case BasisConsts.BasisAct365:
                     return Basis.GetAct365Basis();
                 case BasisConsts.Basis30Eover360:
                     return Basis.Get30Eover360Basis();
