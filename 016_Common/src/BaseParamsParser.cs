@@ -1407,14 +1407,14 @@ namespace Common
                         sheetName = UnescapeSheetName(sheetName);
                         try
                         {
-                            var wbConvolutes = ExcelAppExtensions.GetExcel().Workbooks[wbName];
-                            foreach (Worksheet wsConvoWb in wbConvolutes.Worksheets)
+                            var wb = ExcelAppExtensions.GetExcel().Workbooks[wbName];
+                            foreach (Worksheet wbSheet in wb.Worksheets)
                             {
-                                if (string.Equals(wsConvoWb.Name, sheetName, StringComparison.CurrentCulture))
-                                    return wsConvoWb;
+                                if (string.Equals(wbSheet.Name, sheetName, StringComparison.CurrentCulture))
+                                    return wbSheet;
                             }
 
-                            Worksheet ws = wbConvolutes.Sheets.Cast<object>().OfType<Worksheet>().FirstOrDefault(w => string.Equals(w.Name, sheetName, StringComparison.CurrentCulture));
+                            Worksheet ws = wb.Sheets.Cast<object>().OfType<Worksheet>().FirstOrDefault(w => string.Equals(w.Name, sheetName, StringComparison.CurrentCulture));
                             if (ws != null)
                                 return ws;
                         }

@@ -226,14 +226,14 @@ namespace Common
             var AcceptableValues = param.GetCustomAttributes(typeof(AcceptableValuesAttribute), true).OfType<AcceptableValuesAttribute>().FirstOrDefault();
             var AcceptableFields = param.GetCustomAttributes(typeof(AcceptableModelAttribute), true).OfType<AcceptableModelAttribute>().FirstOrDefault();
             var Optional = param.GetCustomAttributes(typeof(OptionalAttribute), true).OfType<OptionalAttribute>().FirstOrDefault();
-            var DefawultValuse = param.GetCustomAttributes(typeof(DefaultParameterValueAttribute), true).OfType<DefaultParameterValueAttribute>().FirstOrDefault();
+            var DefaultParameterValue = param.GetCustomAttributes(typeof(DefaultParameterValueAttribute), true).OfType<DefaultParameterValueAttribute>().FirstOrDefault();
             var ExcelArgument = param.GetCustomAttributes(typeof(ExcelArgumentAttribute), true).OfType<ExcelArgumentAttribute>().FirstOrDefault();
             var EfirArgument = param.GetCustomAttributes(typeof(RennoTraArgumentAttribute), true).OfType<RennoTraArgumentAttribute>().FirstOrDefault();
 
             // Attribute precedence: the Efir argument attribute wins, then the acceptable-values
             // attribute, then the model fields.
             object[] acceptable = EfirArgument?.Acceptable ?? AcceptableValues?.AcceptableValues ?? AcceptableFields?.Fields;
-            object @default = (EfirArgument?.IsDefaultSet == true ? EfirArgument.Default : null) ?? DefaultValue?.Value ?? DefawultValuse?.Value;
+            object @default = (EfirArgument?.IsDefaultSet == true ? EfirArgument.Default : null) ?? DefaultValue?.Value ?? DefaultParameterValue?.Value;
             // The type is inferred from the default or the first acceptable value before the
             // declared parameter type. Callers set AcceptableType again from the delegate before
             // parsing.
@@ -243,7 +243,7 @@ namespace Common
             {
                 Name = param.Name,
                 HelpName = EfirArgument?.Name ?? ExcelArgument?.Name ?? param.Name,
-                IsOptional = DefaultValue != null || DefawultValuse != null || Optional != null || EfirArgument?.IsDefaultSet == true,
+                IsOptional = DefaultValue != null || DefaultParameterValue != null || Optional != null || EfirArgument?.IsDefaultSet == true,
                 KeepEmptyStrings = param.GetCustomAttributes(typeof(KeepEmptyStringsAttribute), true).OfType<KeepEmptyStringsAttribute>().FirstOrDefault() != null,
                 DefaultValue = @default,
                 AcceptableValues = acceptable,

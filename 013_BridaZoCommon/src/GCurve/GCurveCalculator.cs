@@ -73,7 +73,7 @@ namespace BridaZo.Common.GCurve
         public static IEnumerable<double> GCurveToOFZ(IEnumerable<double> gValues) => gValues.Select(GValToOfz);
 
         private const double K = 1.6;
-        private const double TotalDays = 10000;
+        private const double BasisPointsPerUnit = 10000;
 
         /// <summary>
         /// Converts a continuously compounded value into an annually compounded one on the same
@@ -81,7 +81,7 @@ namespace BridaZo.Common.GCurve
         /// </summary>
         private static double GValToOfz(double g)
         {
-            return TotalDays * (Math.Exp(g / TotalDays) - 1) / 100;
+            return BasisPointsPerUnit * (Math.Exp(g / BasisPointsPerUnit) - 1) / 100;
         }
 
         public static IEnumerable<double> CalcGCurveOFZPeriod(GCurveParams curveParams, int start, int end) =>

@@ -45,10 +45,10 @@ namespace BridaZo.Common.ValueAtRisk
 
         protected double GetDelta(WorkingDays calendar, DateTime date, Func<DateTime, double> getValueByDate)
         {
-            var yesterDayData = calendar.GetPrevious(date);
+            var yesterday = calendar.GetPrevious(date);
             // When the calendar's previous day is the same date, there is no earlier day to
             // compare against, so the delta is zero.
-            if (yesterDayData.Date == date.Date)
+            if (yesterday.Date == date.Date)
                 return 0;
 
             var todayValue = getValueByDate(date);
@@ -56,7 +56,7 @@ namespace BridaZo.Common.ValueAtRisk
             // revaluation.
             if (double.IsNaN(todayValue))
                 return 0;
-            var yesterdayValue = getValueByDate(yesterDayData);
+            var yesterdayValue = getValueByDate(yesterday);
             if (double.IsNaN(yesterdayValue))
                 return 0;
 
