@@ -647,7 +647,7 @@ namespace BridaZo.BondCalculator
             var gspreadZspread = Math.Log(_bond.FullPrice / totalG) / tGz;
             var zspreadGspread = estZspread - ToBasisPoints(gspreadZspread * (1.0 - gspreadZspread * (totalGweighted / tGz - tGz) / 2.0));
             var gspreadResult = _curveParams.GetGspreadInBasisPoints(duration, calculatedYield);
-            var result1 = new CalculationDto
+            return new CalculationDto
             {
                 Yield = calculatedYield,
                 Convexity = convexity,
@@ -658,8 +658,6 @@ namespace BridaZo.BondCalculator
                 Zspread = zspreadGspread,
                 CashFlowVariance = cashFlowVariance
             };
-
-            return result1;
         }
 
         private IEnumerable<CashFlowEvent> GetSellEvent(ReferencePoint point)

@@ -24,7 +24,7 @@ namespace BridaZo.BondCalculator {
             // CashFlowDiscount is Pay1Bnd discounted at estimatedYield, compounded yearly over
             // YearFraction; e.g. 100 due in 2 years at 0.1 gives 100 / 1.21 ≈ 82.64. The curve
             // value is divided by 100 to store fractions.
-            CashFlowDiscounted cashFlowDiscounted = new CashFlowDiscounted {
+            return new CashFlowDiscounted {
                 YearFraction = e.YearFraction,
                 PayPerBond = e.PayPerBond,
                 Pay1Bnd = e.Pay1Bnd,
@@ -32,8 +32,6 @@ namespace BridaZo.BondCalculator {
                 CashFlowDiscount = e.Pay1Bnd / Math.Pow(1 + estimatedYield, e.YearFraction),
                 GCurve = e.GetGCurve(curveParams) / 100
             };
-
-            return cashFlowDiscounted;
         }
     }
 }

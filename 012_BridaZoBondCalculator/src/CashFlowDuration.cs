@@ -20,7 +20,7 @@ namespace BridaZo.BondCalculator {
             // Duration weights are YearFraction, and its square, times this flow's share of
             // estFullPrice; e.g. 2 years, discount 50, price 100 gives 1 and 2. A zero
             // estFullPrice gives infinity or NaN.
-            CashFlowDuration cashFlowDuration = new CashFlowDuration {
+            return new CashFlowDuration {
                 CashFlowDiscount = e.CashFlowDiscount,
                 YearFraction = e.YearFraction,
                 PayPerBond = e.PayPerBond,
@@ -30,8 +30,6 @@ namespace BridaZo.BondCalculator {
                 Duration = e.YearFraction * e.CashFlowDiscount / estFullPrice,
                 DurationSquared = Math.Pow(e.YearFraction, 2) * e.CashFlowDiscount / estFullPrice,
             };
-
-            return cashFlowDuration;
         }
     }
 }

@@ -257,9 +257,7 @@ namespace BridaZo.FinancialReportsConverter
                 // the TextOnly that NPOI keeps for every later open, which would leave a styled .xlsx unreadable.
                 var xssfWorkbook = WorkbookFactory.Create(fs, ImportOption.All);
                 var sheet = xssfWorkbook.GetSheetAt(0);
-                var values = sheet.ReadTable(RsbuCodes.BalanceSecondSheetCodes, IsOnDateHeader);
-
-                return values;
+                return sheet.ReadTable(RsbuCodes.BalanceSecondSheetCodes, IsOnDateHeader);
             }
         }
 
@@ -311,10 +309,8 @@ namespace BridaZo.FinancialReportsConverter
             {
                 var xssfWorkbook = WorkbookFactory.Create(fs, ImportOption.All);
                 var sheet = xssfWorkbook.GetSheetAt(0);
-                var values = sheet.ReadTable(RsbuCodes.FinancialResultSecondSheetCodes,
-                                             header => header.StartsWith("За ") && header.EndsWith(" г."));
-
-                return values;
+                return sheet.ReadTable(RsbuCodes.FinancialResultSecondSheetCodes,
+                                       header => header.StartsWith("За ") && header.EndsWith(" г."));
             }
         }
 
@@ -396,15 +392,13 @@ namespace BridaZo.FinancialReportsConverter
                         throw new CellNotFoundException($"Could not find current period cell to the right of cell {codeColumn.Address}.");
                     }
 
-                    var result = new Value
-                                 {
-                                     Code   = code,
-                                     Name   = nameCell.StringCellValue.Replace("\r\n", " ").Replace("\n", " ").Replace("\r", " "),
-                                     Column = (int)period,
-                                     Val    = Convert.ToDecimal(value?.NumericCellValue)
-                                 };
-
-                    return result;
+                    return new Value
+                           {
+                               Code   = code,
+                               Name   = nameCell.StringCellValue.Replace("\r\n", " ").Replace("\n", " ").Replace("\r", " "),
+                               Column = (int)period,
+                               Val    = Convert.ToDecimal(value?.NumericCellValue)
+                           };
                 }
 
                 yield return ValueFor(RsbuPeriod.Current, thisPeriodColumn.ColumnIndex);

@@ -115,10 +115,9 @@ namespace Common
             if (orient != null || objects.HasNothing() || fields.HasNothing() || objects.Count() == fields.Count()) return;
             var width = Caller?.ColumnLast - Caller?.ColumnFirst;
             var height = Caller?.RowLast - Caller?.RowFirst;
-            var realSquareSize = width == objects.Count() && height == fields.Count()
+            Orientation = width == objects.Count() && height == fields.Count()
                 ? TableExtensions.Orientation.Horizontal
                 : TableExtensions.Orientation.Vertical;
-            Orientation = realSquareSize;
         }
     }
 }

@@ -10,16 +10,12 @@ namespace BridaZo.BondCalculator.Extensions
     {
         public static RequestType? GetRequestType(this TimeTableFieldsDto row)
         {
-            var eventType = row.GetEventType();
-
-            return eventType?.ToRequestType();
+            return row.GetEventType()?.ToRequestType();
         }
 
         public static ReferencePointType? GetReferencePointType(this TimeTableFieldsDto row)
         {
-            var eventType = row.GetEventType();
-
-            return eventType?.ToReferencePointType();
+            return row.GetEventType()?.ToReferencePointType();
         }
 
         /// <summary>

@@ -58,10 +58,9 @@ namespace BridaZo.Common.CapitalAdequacy
 
             if (capitalAdequacy == null) throw new ArgumentNullException(nameof(capitalAdequacy));
 
-            var capitalAdequacyResponse = capitalAdequacy;
             // Rule type -1 maps to RuleType.NoRule, and its CreditRiskRatio stays null.
             var rule = GetRule() ?? new CARule { RuleType = -1 };
-            return new CapitalAdequacyResult(capitalAdequacyResponse, rule);
+            return new CapitalAdequacyResult(capitalAdequacy, rule);
         }
 
         /// <summary>

@@ -111,8 +111,7 @@ namespace BridaZo.Common.GCurve
             var g1 = gParams.beta0val + (gParams.beta1val + gParams.beta2val).Round(9) * (gParams.tauval / timeInYears).Round(9) * (1 - Math.Exp(-timeInYears / gParams.tauval).Round(9));
             var g2 = gParams.beta2val * Math.Exp(-timeInYears / gParams.tauval);
             var g3 = CalcGSumm();
-            var result = g1 - g2 + g3;
-            return result;
+            return g1 - g2 + g3;
         }
 
         public static double CalcGofzVal(double timeInYears, GCurveParams gParams) => GValToOfz(CalcGVal(timeInYears, gParams));
@@ -132,8 +131,7 @@ namespace BridaZo.Common.GCurve
             }
             var g1 = gParams.beta0val + (gParams.beta1val + gParams.beta2val * timeInYears / gParams.tauval).Round(9) * Math.Exp(-timeInYears / gParams.tauval).Round(9);
             var g2 = CalcGSumm();
-            var result = g1 - g2;
-            return result;
+            return g1 - g2;
         }
 
         #endregion

@@ -47,14 +47,12 @@ namespace BridaZo.Common.RateForRiskGroup
         public static decimal? GetRateForGroup7(this (IEnumerable<DateTime>, IEnumerable<decimal>) amortisationData, DateTime calcDate)
         {
             // Null when the date and amount sequences are empty or of different length.
-            var tupleBase = amortisationData.GetNomalizationBase(calcDate);
+            var baseValue = amortisationData.GetNomalizationBase(calcDate);
             
-            if (tupleBase == null)
+            if (baseValue == null)
             {
                 return null;
             }
-
-            var baseValue = tupleBase;
 
             decimal flowSum;
 

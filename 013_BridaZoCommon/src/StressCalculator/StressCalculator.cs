@@ -133,8 +133,7 @@ namespace BridaZo.Common.StressCalculator
                 indexRate = scenario.IndexFall;
             }
 
-            var result = portfolio.Position * (stateBondRate + corporateBondRate + currencyRate + indexRate);
-            return result;
+            return portfolio.Position * (stateBondRate + corporateBondRate + currencyRate + indexRate);
         }
     }
 }
