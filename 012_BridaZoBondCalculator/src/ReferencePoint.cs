@@ -1,4 +1,5 @@
 using System;
+using BridaZo.BondCalculator.Consts;
 using BridaZo.BondCalculator.Models;
 using BridaZo.Common.Enums;
 
@@ -44,15 +45,15 @@ namespace BridaZo.BondCalculator {
                 case ReferencePointType.None:
                     return string.Empty;
                 case ReferencePointType.Call:
-                    return $"{'E'}{number}";
+                    return $"{ReferencePointLetter.Call}{number}";
                 case ReferencePointType.Offer:
-                    return $"{'O'}{number}";
+                    return $"{ReferencePointLetter.Offer}{number}";
                 case ReferencePointType.Rate:
-                    return $"{'F'}{number}";
+                    return $"{ReferencePointLetter.Rate}{number}";
                 case ReferencePointType.Mty:
-                    return $"{'M'}";
+                    return $"{ReferencePointLetter.Maturity}";
                 case ReferencePointType.Sell:
-                    return $"{'S'}";
+                    return $"{ReferencePointLetter.Sell}";
                 default:
                     return string.Empty;
             }
