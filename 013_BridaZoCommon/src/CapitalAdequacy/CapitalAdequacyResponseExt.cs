@@ -49,7 +49,7 @@ namespace BridaZo.Common.CapitalAdequacy
                         RuleTypeName = rule.RuleTypeName,
                         Rule = "ПК",
                         RiskGroup = "ПК",
-                        CreditRiskRatio = (decimal)1.5,
+                        CreditRiskRatio = 1.5m,
                         Reason = "код 8815",
                         Code = "8815"
                     };

@@ -77,14 +77,14 @@ namespace BridaZo.Common.RateForRiskGroup
             flowSum = arr.Where(v => v.Item1 > tuple.Item3).Sum(v => v.p);
             var baseValue3 = baseValue == null ? null : flowSum / baseValue;
 
-            var param1 = baseValue1 == null ? (decimal?)null : LowRiskSubGroup1Coeff * baseValue1;
-            var param2 = baseValue2 == null ? (decimal?)null : LowRiskSubGroup2Coeff * baseValue2;
-            var param3 = baseValue3 == null ? (decimal?)null : LowRiskSubGroup3Coeff * baseValue3;
+            var param1 = baseValue1 == null ? null : LowRiskSubGroup1Coeff * baseValue1;
+            var param2 = baseValue2 == null ? null : LowRiskSubGroup2Coeff * baseValue2;
+            var param3 = baseValue3 == null ? null : LowRiskSubGroup3Coeff * baseValue3;
 
             // Example: remaining flows 100 with 50 in the first window, 30 in the second and 20 in
             // the third give 0.0025*0.5 + 0.01*0.3 + 0.016*0.2 = 0.00745.
             return param1 == null || param2 == null || param3 == null
-                ? (decimal?)null
+                ? null
                 : param1 + param2 + param3;
         }
 
