@@ -1,4 +1,4 @@
-// Stand-in for the DataHub web service, written from the add-in's client (002_DataHubAdapter):
+// Stand-in for the DataHub web service, written from the add-in's client (DataHubAdapter):
 // an HttpListener on 127.0.0.1 that signs in with a JWT and answers every other v2 call from
 // a data folder of JSON records, one file per endpoint; it also serves the files of {dataFolder}/updates
 // for the add-in's updates centre, in place of its update server.
