@@ -158,7 +158,7 @@ namespace RennoTra.Models {
 			if (item.Condition == FilterConditions.IsNotNull)
 				return $"{item.FieldName} is not null";
 			var rawValue = item.Values.FirstOrDefault();
-			if (item.Condition >= FilterConditions.Equal && type.IsNumericType() && !BaseParamsParser.TryParse(type, rawValue, out _))
+			if (item.Condition >= FilterConditions.Equal && type.IsNumeric() && !type.IsEnumType(out _) && !BaseParamsParser.TryParse(type, rawValue, out _))
 				return null;
 			var value = type.ToSqlValue(rawValue, forSqlite);
 
@@ -212,13 +212,6 @@ namespace RennoTra.Models {
 		}
 
 		private static bool IsStringType(this Type t) => t == typeof(string) || t == typeof(string[]);
-
-		private static bool IsNumericType(this Type t) {
-			t = Nullable.GetUnderlyingType(t) ?? t;
-			if (t.IsEnum) return false;
-			var code = Type.GetTypeCode(t);
-			return code >= TypeCode.SByte && code <= TypeCode.Decimal;
-		}
 
 		public static string CreateFilter<TModel>(this FilterExpr expr, bool forSqlite = false) => expr.CreateFilter(typeof(TModel), forSqlite);
 
