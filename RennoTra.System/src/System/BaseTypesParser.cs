@@ -23,6 +23,11 @@ namespace System
         };
 
         /// <summary>
+        /// The Russian culture that decimal and double text is read with, after points become commas.
+        /// </summary>
+        private static readonly CultureInfo _russianCulture = CultureInfo.CreateSpecificCulture("ru-RU");
+
+        /// <summary>
         /// On failure result stays default(T), so an int target yields 0.
         /// </summary>
         public static bool TryParseVal<T>(object val, out T result)
@@ -352,10 +357,9 @@ namespace System
                     {
                         // Points become commas so that "1.5" and "1,5" both parse under the
                         // Russian culture.
-                        var culture = CultureInfo.CreateSpecificCulture("ru-RU");
                         // No thousands separators or exponent are accepted.
                         const NumberStyles style = NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint;
-                        bool success = decimal.TryParse(s.Replace(".", ","), style, culture, out var valDecimal);
+                        bool success = decimal.TryParse(s.Replace(".", ","), style, _russianCulture, out var valDecimal);
                         result = valDecimal;
                         return success;
                     }
@@ -412,7 +416,7 @@ namespace System
 
                         // The comma replacement is read with the Russian culture.
                         if (double.TryParse(s.Replace('.', ','), NumberStyles.Float | NumberStyles.AllowThousands,
-                                CultureInfo.CreateSpecificCulture("ru-RU"), out result))
+                                _russianCulture, out result))
                         {
                             return true;
                         }
