@@ -251,13 +251,7 @@ namespace RennoTra.Tests.Commands
         [Fact]
         public void MoexHistoryListsTheDayTotalsOfTheInstrument()
         {
-            _addin.WriteRecords("Moex/HistoryColumns", false,
-                new { name = "TRADEDATE", title = "Дата торгов", short_title = "Дата", engine = "stock", market = "bonds", is_hidden = 0 },
-                new { name = "SECID", title = "Код", short_title = "Код", engine = "stock", market = "bonds", is_hidden = 0 },
-                new { name = "CLOSE", title = "Цена закрытия", short_title = "Закрытие", engine = "stock", market = "bonds", is_hidden = 0 });
-            _addin.WriteRecords("Indicator/List", false);
-            _addin.WriteRecords("Info/Holidays", false);
-            _addin.WriteRecords("Moex/Futures", false);
+            MoexHistoryColumns();
             _addin.WriteRecords("BridaZo/SelectFintoolCache", false,
                 new { fintoolid = 7911, isincode = "RU000AHIS017", fintooltype = "Корпоративная облигация", nickname = "История 1" },
                 new { fintoolid = 7912, isincode = "RU000AHIS025", fintooltype = "Корпоративная облигация", nickname = "История 2" });
@@ -285,13 +279,7 @@ namespace RennoTra.Tests.Commands
         [Fact]
         public void MoexHistoryKeepsTheCheckedBoardThatTheFilterHides()
         {
-            _addin.WriteRecords("Moex/HistoryColumns", false,
-                new { name = "TRADEDATE", title = "Дата торгов", short_title = "Дата", engine = "stock", market = "bonds", is_hidden = 0 },
-                new { name = "SECID", title = "Код", short_title = "Код", engine = "stock", market = "bonds", is_hidden = 0 },
-                new { name = "CLOSE", title = "Цена закрытия", short_title = "Закрытие", engine = "stock", market = "bonds", is_hidden = 0 });
-            _addin.WriteRecords("Indicator/List", false);
-            _addin.WriteRecords("Info/Holidays", false);
-            _addin.WriteRecords("Moex/Futures", false);
+            MoexHistoryColumns();
             _addin.WriteRecords("BridaZo/SelectFintoolCache", false,
                 new { fintoolid = 7911, isincode = "RU000AHIS017", fintooltype = "Корпоративная облигация", nickname = "История 1" });
             _addin.WriteRecords("Info/FintoolClassification", false, new { fintoolid = 7911, id_code = 82, code = "HIS1", from_date = "2020-01-01T00:00:00" });
@@ -334,6 +322,18 @@ namespace RennoTra.Tests.Commands
                 new { id = 7902, Id_iss = 7902, fintoolId = 7912, isin = "RU000AHIS025", seccode = "HIS2", board = "TQCB", trade_site = "MOEX", is_main = true });
             _addin.WriteRecords("Info/ExchangeTree", false,
                 new { id = 1, id_parent = 0, sort_order = 1, fullname_rus = "Московская биржа" });
+        }
+
+        /// <summary>The bond market's history columns (date, code, close) and no indices, holidays or futures.</summary>
+        private void MoexHistoryColumns()
+        {
+            _addin.WriteRecords("Moex/HistoryColumns", false,
+                new { name = "TRADEDATE", title = "Дата торгов", short_title = "Дата", engine = "stock", market = "bonds", is_hidden = 0 },
+                new { name = "SECID", title = "Код", short_title = "Код", engine = "stock", market = "bonds", is_hidden = 0 },
+                new { name = "CLOSE", title = "Цена закрытия", short_title = "Закрытие", engine = "stock", market = "bonds", is_hidden = 0 });
+            _addin.WriteRecords("Indicator/List", false);
+            _addin.WriteRecords("Info/Holidays", false);
+            _addin.WriteRecords("Moex/Futures", false);
         }
 
         private Dictionary<string, object> Run(string command, string lastCell) => Run<Form>(command, null, lastCell, false);
