@@ -11,7 +11,7 @@ namespace RennoTra.Mappers
             CreateMap<Efir.DataHub.Models.Models.Moex.NccMarketRiskFields, RennoTra.Models.FondMarketRatesTable>()
                 .ForMember(dst => dst.SettlPrice, opt => opt.MapFrom(src => src.settl_price))
                 .ForMember(dst => dst.BanShortSale, opt => opt.MapFrom(src => src.ban_short_sale))
-                .ForMember(dst => dst.Code, opt => opt.MapFrom(src => src.ban_short_sale))
+                .ForMember(dst => dst.Code, opt => opt.MapFrom(src => src.fintoolid.ToString()))
                 .ForMember(dst => dst.Range, opt => opt.MapFrom(src => src.range_id))
                 .ForMember(dst => dst.Date, opt => opt.MapFrom(src => src.fix_date))
                 .ForMember(dst => dst.IsCollateral, opt => opt.MapFrom(src => src.to_ensuring))
