@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using DataHubAdapter;
 using Efir.DataHub.Models.Models.Bond;
 using Efir.DataHub.Models.Requests.V2.BridaZo;
@@ -19,10 +20,11 @@ namespace RennoTra.Providers
         private readonly IBridaZoApi _bridaZoApi;
         private readonly IAddInLogger _logger;
         /// <summary>
-        /// Set on each request and read by CreateKey and GetDataAsync, so concurrent calls with
-        /// different event types share this one field.
+        /// Set on each request and read by CreateKey and GetDataAsync; calls are serialized so
+        /// overlapping calls with different event types do not share this field.
         /// </summary>
         private string[] _eventTypes;
+        private readonly SemaphoreSlim _eventTypesLock = new SemaphoreSlim(1, 1);
 
         public CalendarProvider(IBridaZoApi bridaZoApi, IAddInLogger logger)
         {
@@ -32,13 +34,21 @@ namespace RennoTra.Providers
 
         public async Task<IEnumerable<TimeTableResponse>> GetCalendarAsync(IEnumerable<long> fintoolIds, IEnumerable<string> eventTypes)
         {
-            // Event types are deduplicated case-insensitively, blanks dropped and sorted, so the
-            // same set in any order or case makes the same cache key.
-            _eventTypes = eventTypes?.Distinct(e => e?.ToUpper()).Where(e => e.Is()).OrderBy(e => e).ToArray();
+            await _eventTypesLock.WaitAsync();
+            try
+            {
+                // Event types are deduplicated case-insensitively, blanks dropped and sorted, so the
+                // same set in any order or case makes the same cache key.
+                _eventTypes = eventTypes?.Distinct(e => e?.ToUpper()).Where(e => e.Is()).OrderBy(e => e).ToArray();
 
-            return (await FindItemsAsync(fintoolIds.Distinct(v => v.ToString())))
-                .Select(v => v.Item3)
-                .ToList();
+                return (await FindItemsAsync(fintoolIds.Distinct(v => v.ToString())))
+                    .Select(v => v.Item3)
+                    .ToList();
+            }
+            finally
+            {
+                _eventTypesLock.Release();
+            }
         }
 
         public async Task<TimeTableResponse> GetCalendarAsync(long fintoolId, IEnumerable<string> eventTypes)
