@@ -29,6 +29,9 @@ namespace RennoTra.Tests.Com
                 sheet.Range("A2").Value = 1500.4;
                 book.Names.Add("Процентный_риск", "=Sheet1!$A$1");
                 book.Names.Add("Валютный_риск", "=Sheet1!$A$2");
+                // Group 1 has names of its own; group 2 has none here.
+                sheet.Range("A3").Value = 2600.0;
+                book.Names.Add("Процентный_риск_1", "=Sheet1!$A$3");
                 // The template's portfolio sheet goes by its code name.
                 var data = sheet.UnderlyingObject;
                 data.GetType().GetField("CodeName").SetValue(data, "PortfolioSheet");
@@ -44,6 +47,7 @@ namespace RennoTra.Tests.Com
             var lines = File.ReadAllLines(result, Encoding.GetEncoding(1251));
             Assert.Equal(new[] { "PR_0;1234567.8000;1235", "OPR_0;0.0000;0" }, lines.Take(2));
             Assert.Contains("VALRISK;1500.4000;2", lines);
+            Assert.Equal(new[] { "PR_1;2600.0000;3", "PR_2;0.0000;0" }, new[] { lines[7], lines[14] });
             Assert.Contains(_addin.Messages, m => m.Contains($"Файл {result} существует. Перезаписать?"));
             var rows = File.ReadAllLines(portfolio, Encoding.GetEncoding(1251));
             Assert.Equal(2, rows.Length);
