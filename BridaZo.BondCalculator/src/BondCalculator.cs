@@ -450,7 +450,8 @@ namespace BridaZo.BondCalculator
                 return Convert.ToDouble(row.Pay1Bond);
             }
 
-            if (_couponMethod.IsRate())
+            // The Fix methods' value stands in for a rate, so it is projected as a rate too.
+            if (_couponMethod.IsRate() || _couponMethod.IsFix())
             {
                 var basis = _bond.GetBasis();
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BridaZo.BondCalculator;
+using BridaZo.BondCalculator.Enums;
 using BridaZo.BondCalculator.Models;
 using BridaZo.Common;
 using BridaZo.Common.GCurve;
@@ -40,6 +41,23 @@ namespace RennoTra.Tests.Calculations
             Assert.Equal(1.9091, maturity.Duration, 4);
             // The flat curve of 800 bp (continuous) is 8.33% a year: G-spread 1000 * (10 - 8.33).
             Assert.Equal(167.13, maturity.Gspread, 1);
+        }
+
+        [Fact]
+        public void FixCouponMethodProjectsAnUnknownCouponAtTheFixedRate()
+        {
+            // The yearly coupons' rates are fixed on 20 December 2025, after the calculation date, so they are projected.
+            var rows = new[] { Event("CPN", null, 2026, 100, 1), Event("CPN", null, 2027, 100, 2), Event("MTY", "OM", 2027, 1000, 3) };
+            rows[0].RateDate = rows[1].RateDate = new DateTime(2025, 12, 20);
+            var workingDays = WorkingDays.FromHolidays(new DateTime(2024, 12, 1), new DateTime(2027, 2, 1), new List<HolidaysFields>());
+            var bond = new Bond(new FintoolDto { Basis = "act/365", CouponPeriod = 365, CouponPerYear = 1, CouponType = "Постоянный" },
+                new BondPrice { Date = new DateTime(2025, 1, 1), CurrentFaceValue = 1000, FaceValue = 1000, FullPrice = 1000 });
+
+            var result = new BridaZo.BondCalculator.BondCalculator(new BondCalcData(bond, new CashFlowCalendar(rows, workingDays), workingDays,
+                new GCurveParams(800, 0, 0, 1, new double[9])), couponMethod: CouponMethod.FixCoupon).CalculateFromFullPrice(ReferencePointRequest.ParsePoints("M"));
+
+            // The fixed value 8 is a yearly rate in percent: coupons of 80 on the face value 1000 bought at par yield 8%.
+            Assert.Equal(0.08, result.Value.Single().Yield, 5);
         }
 
         [Fact]
