@@ -48,6 +48,8 @@ namespace RennoTra.Forms
 			// InstrumentsType_Change, which lets the user cancel a switch.
 			rbDfa.Click += (s, e) => InstrumentsType_Change(s as RadioButton);
 			rbGlobal.Click += (s, e) => InstrumentsType_Change(s as RadioButton);
+			// Merely focusing the fields tree counts as a change, even if nothing is edited.
+			columnsTreeControl1.Enter += (s, e) => _columnsChanged = true;
 		}
 
 		private void InstrumentsType_Change(RadioButton sender)
@@ -74,6 +76,9 @@ namespace RennoTra.Forms
 		/// </summary>
 		private void UpdateAfterChangeInstrumentsType()
 		{
+			// The field list and roles are reloaded below, so earlier edits no longer count.
+			_columnsChanged = false;
+
 			if (rbDfa.Checked)
 			{
 				tabPageCodes.Text = "ЦФА";

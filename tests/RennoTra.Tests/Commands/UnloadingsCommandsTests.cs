@@ -273,6 +273,36 @@ namespace RennoTra.Tests.Commands
             Assert.Contains("http://docs/2", links.Last());
         }
 
+        /// <summary>Fields picked, then the other instrument type clicked: the user is asked first, as the switch resets the fields.</summary>
+        [Fact]
+        public void EmissionDocsAsksBeforeTheInstrumentTypeResetsThePickedFields()
+        {
+            _addin.GrantPrivilege("POST /Dfa/org-roles");
+            while (_addin.Messages.TryDequeue(out _)) { }
+            _addin.OnExcelThread(() => _addin.Host.Excel.Workbooks.Add());
+            _addin.RunCommand("EmissionDocs");
+            var form = _addin.OnExcelThread(() => Application.OpenForms.OfType<EmissionDocsSettingsForm>().Last(f => f.Visible));
+            try
+            {
+                _addin.OnExcelThread(() => ((TabControl)form.Controls.Find("tabControl1", true)[0]).SelectedIndex = 1);
+                Assert.True(_addin.WaitUntil(() => Commands.All(form.Controls.Find("listSelected", true)[0]).OfType<ListBox>().First().Items.Count > 0));
+                _addin.OnExcelThread(() =>
+                {
+                    var add = (Button)form.Controls.Find("btnAddAll", true)[0];
+                    add.Focus();
+                    add.PerformClick();
+                    ((RadioButton)form.Controls.Find("rbDfa", true)[0]).PerformClick();
+                });
+
+                Assert.Equal(new[] { "Подтвердите изменение типа инструментов: Вы действительно хотите изменить тип инструментов? Выбранные поля и роли будут сброшены" }, _addin.Messages);
+                Assert.True(_addin.OnExcelThread(() => ((RadioButton)form.Controls.Find("rbDfa", true)[0]).Checked));
+            }
+            finally
+            {
+                _addin.OnExcelThread(form.Close);
+            }
+        }
+
         private void Organizers()
         {
             Companies(_addin);
