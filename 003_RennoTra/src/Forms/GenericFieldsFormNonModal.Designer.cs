@@ -136,9 +136,9 @@ namespace RennoTra.Forms
             // 
             // llExchanges
             // 
-            this.llExchanges.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
             this.llExchanges.AutoSize = true;
-            this.llExchanges.Location = new System.Drawing.Point(4, -4548);
+            this.llExchanges.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this.llExchanges.Location = new System.Drawing.Point(7, 460);
             this.llExchanges.Name = "llExchanges";
             this.llExchanges.Size = new System.Drawing.Size(277, 16);
             this.llExchanges.TabIndex = 4;

@@ -150,6 +150,31 @@ namespace RennoTra.Tests.Commands
             Assert.False(_addin.OnExcelThread(() => Application.OpenForms.OfType<RennoTra.UI.PagingListForm>().Any(f => f.Visible)));
         }
 
+        /// <summary>The markets tab shows its link to the exchanges list under the boards tree, where a click on it lands.</summary>
+        [Fact]
+        public void MoexSecuritiesShowsTheExchangesLinkUnderTheBoardsTree()
+        {
+            _addin.OnExcelThread(() => _addin.Host.Excel.Workbooks.Add());
+            _addin.RunCommand("MoexSecurities");
+            var form = _addin.OnExcelThread(() => Application.OpenForms.OfType<GenericFieldsFormNonModal>().Last(f => f.Visible));
+            try
+            {
+                var hit = _addin.OnExcelThread(() =>
+                {
+                    ((TabControl)form.Controls.Find("tabControl1", true)[0]).SelectTab("tabMarkets");
+                    var link = form.Controls.Find("llExchanges", true)[0];
+                    var middle = new System.Drawing.Point(link.Left + link.Width / 2, link.Top + link.Height / 2);
+                    return link.Parent.ClientRectangle.Contains(middle) ? link.Parent.GetChildAtPoint(middle)?.Name : "off the tab";
+                });
+
+                Assert.Equal("llExchanges", hit);
+            }
+            finally
+            {
+                _addin.OnExcelThread(form.Close);
+            }
+        }
+
         [Fact]
         public void ArchiveHistoryListsTheHistoryOfTheInstrument()
         {
