@@ -172,7 +172,12 @@ namespace RennoTra.Forms
                 .ContinueWith(task =>
                 {
                     if (task.IsFaulted)
+                    {
+                        // A failed load ends the loading state too, and says why the list is not filled.
+                        SetSubscriptionsLoadingState(loading: false);
+                        RennoTra.UI.MessageBox.ShowError(task.Exception.GetBaseException().Message, FORM_NAME);
                         return;
+                    }
 
                     var items = task.Result;
 
