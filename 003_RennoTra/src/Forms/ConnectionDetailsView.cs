@@ -55,7 +55,7 @@ public partial class ConnectionDetailsView : Form {
         if (ShowDialog() != DialogResult.OK) {
             return false;
         }
-        GetDataFromControls();
+        GetDataFromControls(_settings);
         return true;
     }
 
@@ -77,21 +77,21 @@ public partial class ConnectionDetailsView : Form {
                                               ?? (!_settings.HasProxy || _settings.HttpProxySettings?.GateType == TcpGateType.None);
     }
 
-    private void GetDataFromControls() {
-        _settings.DataHubConnectionSettings ??= new TcpSettings();
+    private void GetDataFromControls(ConnectionSettings settings) {
+        settings.DataHubConnectionSettings ??= new TcpSettings();
 
-        _settings.DataHubConnectionSettings.Host = txtOnlineServer.Text.Trim();
-        _settings.DataHubConnectionSettings.Name = "datahub";
+        settings.DataHubConnectionSettings.Host = txtOnlineServer.Text.Trim();
+        settings.DataHubConnectionSettings.Name = "datahub";
 
-        _settings.HttpProxySettings ??= new();
+        settings.HttpProxySettings ??= new();
 
         // With nothing selected in the combo, the gate type falls back to the enum's default
         // value.
-        _settings.HttpProxySettings.GateType                 = ((EnumItem<TcpGateType>?)cbnOProxyType.SelectedItem)?.Val ?? default;
-        _settings.HttpProxySettings.Host                     = txtOProxyServer.Text.Trim();
-        _settings.HttpProxySettings.Username                 = txtOProxyUser.Text.Trim();
-        _settings.HttpProxySettings.Password                 = txtOProxyPassword.Text.Trim();
-        _settings.HttpProxySettings.UseSystemProxySettings   = checkboxUseSystemProxySettings.Checked;
+        settings.HttpProxySettings.GateType                 = ((EnumItem<TcpGateType>?)cbnOProxyType.SelectedItem)?.Val ?? default;
+        settings.HttpProxySettings.Host                     = txtOProxyServer.Text.Trim();
+        settings.HttpProxySettings.Username                 = txtOProxyUser.Text.Trim();
+        settings.HttpProxySettings.Password                 = txtOProxyPassword.Text.Trim();
+        settings.HttpProxySettings.UseSystemProxySettings   = checkboxUseSystemProxySettings.Checked;
     }
 
     private (bool Ok, string Message) Validate() {
@@ -103,15 +103,17 @@ public partial class ConnectionDetailsView : Form {
             return (false, "Не указан адрес прокси-сервера");
         }
 
-        // The test callback takes the settings object, so the control values are copied into it
-        // first.
-        GetDataFromControls();
+        // The test callback takes a settings object, so the control values are copied into a new
+        // one with the loaded user and a proxy object of its own: the loaded settings are written
+        // only on OK.
+        var settings = new ConnectionSettings { UserSettings = _settings.UserSettings, HttpProxySettings = null };
+        GetDataFromControls(settings);
 
-        if (!_settings.HasHostSettings()) {
+        if (!settings.HasHostSettings()) {
             return (false, "Настройки соединения некорректны");
         }
         try {
-            return _testConnect(_settings) ? (true, "Соединение установлено успешно") : (false, "Соединение не было установлено");
+            return _testConnect(settings) ? (true, "Соединение установлено успешно") : (false, "Соединение не было установлено");
         } catch(Exception ex) {
             // Exceptions from the test callback come back as a failed result with their message.
             return (false, "Соединение не было установлено из-за ошибки: " + ex.FullMessage());

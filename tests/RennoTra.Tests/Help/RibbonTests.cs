@@ -175,6 +175,26 @@ namespace RennoTra.Tests.Help
             }
         }
 
+        /// <summary>A host typed and tested under "Advanced…", then cancelled, is not kept: the screen opened again shows the host the settings had.</summary>
+        [Fact]
+        public void ConnectionSettingsCancelledAfterATestKeepTheirHost()
+        {
+            var first = _addin.Server.Address.TrimEnd('/');
+            _addin.OnExcelThread(() => _addin.Host.Callback("OnSettingsPressed", new ExcelHost.RibbonControl("Settings", null, _addin.Host.Excel.ActiveWindow)));
+            var view = _addin.OnExcelThread(() => Application.OpenForms.OfType<EditUserView>().Last(f => f.Visible));
+            _addin.OnExcelThread(() => ((Button)view.Controls.Find("btnAdvanced", true)[0]).PerformClick());
+            _addin.SubmitForm<ConnectionDetailsView>(f =>
+            {
+                f.Controls.Find("txtOnlineServer", true)[0].Text = "http://127.0.0.1:9";
+                ((Button)f.Controls.Find("btnTest", true)[0]).PerformClick();
+            }, f => (Button)f.Controls.Find("btnCancel", true)[0]);
+            _addin.SubmitForm<EditUserView>(null, f => (Button)f.Controls.Find("btnCancel", true)[0]);
+            _addin.OnExcelThread(() => { });
+            Assert.StartsWith("Проверка соединения: Соединение не было установлено", Message());
+
+            Assert.Equal(first, Connect(first));
+        }
+
         /// <summary>Opens the connection settings from the ribbon, sets the host under "Advanced…" and confirms the login; the host shown before.</summary>
         private string Connect(string host)
         {
