@@ -168,6 +168,17 @@ namespace RennoTra.Tests.Commands
                 });
 
                 Assert.Equal("llExchanges", hit);
+                // The link opens the exchanges list.
+                _addin.GrantPrivilege("POST /Info/ExchangeTree");
+                var opened = _addin.OnExcelThread(() =>
+                {
+                    var link = (LinkLabel)form.Controls.Find("llExchanges", true)[0];
+                    typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+                    return Application.OpenForms.OfType<GenericFieldsFormNonModal>().Where(f => f.Visible && f != form).ToArray();
+                });
+                Assert.Single(opened);
+                _addin.OnExcelThread(opened[0].Close);
             }
             finally
             {

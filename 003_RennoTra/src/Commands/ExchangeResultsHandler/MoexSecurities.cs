@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using DataHubAdapter;
 using RennoTra.Commands.TradingResultsHandler;
+using RennoTra.Commands.SearchHandler;
 using RennoTra.Forms;
 using RennoTra.Log;
 using RennoTra.Models;
@@ -42,6 +43,7 @@ namespace RennoTra.Commands.ExchangeResultsHandler
         protected override void SetForm(IGenericFieldsFormNonModal form, MoexSecuritiesSettings settings, Worksheet worksheet)
         {
             form.SetColumns<SecuritiesFields>();
+            form.ExchangesDictionary = () => RunCommand<ExchangeTree>();
         }
 
         public override async Task<ListObjectUpdateOptions> GetUpdateOptionsAsync(MoexSecuritiesSettings settings)
