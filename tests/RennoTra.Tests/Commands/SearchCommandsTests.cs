@@ -205,9 +205,9 @@ namespace RennoTra.Tests.Commands
             Assert.Equal("RU000SRCD002|SRCHDFA2|ЦФА поиска 2|910052", Row(sheet, 3));
         }
 
-        /// <summary>By default the instruments in circulation, placed, planned or in default are left out.</summary>
+        /// <summary>By default only the instruments in circulation, placed, planned or in default are listed; redeemed ones are left out.</summary>
         [Fact]
-        public void ReferenceParamsLeavesOutTheInstrumentsInCirculation()
+        public void ReferenceParamsListsTheInstrumentsInCirculation()
         {
             WriteClassificationCodes();
             WriteCheckRecords();
@@ -215,8 +215,9 @@ namespace RennoTra.Tests.Commands
             var sheet = Run<GenericFieldsFormNonModal>("ReferenceParams");
 
             Assert.Equal("ID инструмента|Код ISIN|Краткое наименование|Ставка купона|Статус", Row(sheet, 1));
-            Assert.Equal($"910022|{Isin2}|Облигация 2|Погашен", Row(sheet, 2));
-            Assert.False(sheet.ContainsKey("A3"));
+            Assert.Equal($"910021|{Isin1}|Облигация 1|В обращении", Row(sheet, 2));
+            Assert.Equal("910023|Облигация 3|Дефолт", Row(sheet, 3));
+            Assert.False(sheet.ContainsKey("A4"));
         }
 
         /// <summary>A second search from the first sheet goes to a new sheet of the book as a table of its own.</summary>
@@ -230,7 +231,7 @@ namespace RennoTra.Tests.Commands
 
             var sheet = Run<GenericFieldsFormNonModal>("ReferenceParams", newBook: false);
 
-            Assert.Equal($"910022|{Isin2}|Облигация 2|Погашен", Row(sheet, 2));
+            Assert.Equal($"910021|{Isin1}|Облигация 1|В обращении", Row(sheet, 2));
         }
 
         /// <summary>Bond defaults opened from an instruments table (onto a new sheet) come with the codes of its selected rows.</summary>
@@ -250,7 +251,7 @@ namespace RennoTra.Tests.Commands
             _addin.WaitUntil(() => (codes = form.GetSettings().Codes.Select(c => c.Id).ToArray()).Length > 0, 10);
             _addin.OnExcelThread(form.Close);
 
-            Assert.Equal(new[] { "910022" }, codes);
+            Assert.Equal(new[] { "910021" }, codes);
         }
 
         /// <summary>By default only the visible instruments.</summary>

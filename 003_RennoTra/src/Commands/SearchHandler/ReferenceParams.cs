@@ -45,8 +45,9 @@ namespace RennoTra.Commands.SearchHandler
         }
 
         /// <summary>
-        /// By default, instruments in any of the listed statuses are excluded (NotInList). An empty
-        /// result can come from this filter, not only from missing data.
+        /// By default, only instruments in one of the listed statuses are shown (InList), so redeemed,
+        /// cancelled and terminated ones are left out. An empty result can come from this filter, not
+        /// only from missing data.
         /// </summary>
         protected override ReferenceParamsSettings GetDefaultSettings(Worksheet worksheet) =>
             new ReferenceParamsSettings
@@ -56,7 +57,7 @@ namespace RennoTra.Commands.SearchHandler
                     new FilterItem
                     {
                         // The values must match the status texts in the data exactly.
-                        FieldName = "status", Condition = FilterConditions.NotInList,
+                        FieldName = "status", Condition = FilterConditions.InList,
                         Values = new[]
                         {
                             "В обращении",
