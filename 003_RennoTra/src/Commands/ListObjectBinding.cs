@@ -198,7 +198,7 @@ namespace RennoTra.Commands
 					if ( target is IFieldsSettings columnsSettings &&
 						 columnsSettings.SelectedFieldsAddress.Is() )
 					{
-						columnsSettings.SelectedFields = GetAddressArray<string>( address: columnsSettings.SelectedFieldsAddress );
+						columnsSettings.SelectedFields = GetAddressArray<string>( address: columnsSettings.SelectedFieldsAddress ) ?? columnsSettings.SelectedFields;
 					}
 				}
 				if ( typeof( IDefaultHeaderSettings ).IsAssignableFrom( type ) )

@@ -375,6 +375,27 @@ namespace RennoTra.Tests.Commands
             Assert.Equal("SRCHIDX2|ENICKNAME|TRUE|Действует|RU000SRCH048|910002", Row(_addin.Sheet(), 3, 10));
         }
 
+        /// <summary>Fields taken from cells of a sheet since deleted: the refresh keeps the fields stored with the table.</summary>
+        [Fact]
+        public void RefreshOfACheckKeepsItsFieldsWhenTheirSheetIsGone()
+        {
+            WriteCheckRecords();
+            TypeCodes("SRCHIDX");
+            _addin.OnExcelThread(() => ((NetOffice.ExcelApi.Worksheet)_addin.Host.Excel.ActiveWorkbook.Worksheets["Sheet1"]).Range("C1").Value = "nickname");
+            var header = Row(Run("CheckIndicatorsIdentifiers", f =>
+            {
+                ReferTo(1)(f);
+                ((RefEditDotNet)f.Controls.Find("AddressRefEdit", true).First()).Address = "Sheet1!$C$1:$C$1";
+            }), 1);
+
+            _addin.OnExcelThread(() => ((NetOffice.ExcelApi.Worksheet)_addin.Host.Excel.ActiveWorkbook.Worksheets["Sheet1"]).Delete());
+            _addin.RunCommand("RefreshCurrent");
+
+            Assert.True(_addin.WaitUntil(Idle));
+            Assert.Equal(header, Row(_addin.Sheet(), 1));
+            Assert.Equal("Индекс поиска", Row(_addin.Sheet(), 2));
+        }
+
         /// <summary>Without codes the form keeps open with the warning of its cache.</summary>
         [Theory]
         [InlineData("CheckIndicatorsIdentifiers", "Не выбран ни один индекс")]
