@@ -284,7 +284,9 @@ namespace RennoTra
             }
             else
             {
-                using var lifetimeScope = EfirContainer.Container.BeginLifetimeScope();
+                // The scope is not disposed here: a command run in the background keeps using what it
+                // resolved after this call returns, so the scope is left to be collected with it.
+                var lifetimeScope = EfirContainer.Container.BeginLifetimeScope();
                 ExecCommand(lifetimeScope.Resolve(commandType) as IEfirCommand);
             }
 

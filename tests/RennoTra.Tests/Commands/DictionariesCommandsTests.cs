@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using Autofac.Core.Lifetime;
 using ExcelHost;
 using RennoTra.Forms;
 using Xunit;
@@ -90,6 +91,27 @@ namespace RennoTra.Tests.Commands
             Assert.True(_addin.WaitUntil(() => "Погашение".Equals(_addin.Sheet()["A2"])));
             Assert.Equal("Погашение|33|4|M|MTY", Row(_addin.Sheet(), 2));
             Assert.False(_addin.Sheet().ContainsKey("A3"));
+        }
+
+        /// <summary>A command run in the background keeps the scope it was resolved from at least until its table is written.</summary>
+        [Fact]
+        public void LiterListKeepsItsScopeUntilItsTableIsWritten()
+        {
+            _addin.WriteRecords("Dictionary/LiterList", false, new { id = 31, id_litertype = 3, litera = "P", shortname_rus = "Оферта", act_code = "PUT" });
+            var endedBeforeTable = false;
+            void Begun(object sender, LifetimeScopeBeginningEventArgs e) =>
+                e.LifetimeScope.CurrentScopeEnding += (s, a) => endedBeforeTable |= !_addin.Host.FilledCells().Any(c => "Оферта".Equals(c.Value));
+            EfirContainer.Container.ChildLifetimeScopeBeginning += Begun;
+            try
+            {
+                Run("LiterList", "E2");
+            }
+            finally
+            {
+                EfirContainer.Container.ChildLifetimeScopeBeginning -= Begun;
+            }
+
+            Assert.False(endedBeforeTable);
         }
 
         [Fact]
