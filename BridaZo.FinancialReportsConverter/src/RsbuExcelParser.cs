@@ -18,8 +18,7 @@ namespace BridaZo.FinancialReportsConverter
     {
         /// <summary>
         /// Classifies a workbook by header text on its first sheet. Checks run in order and the
-        /// first match wins. Both income statement headers map to FinancialResults2Sheet1, so the
-        /// second income page is not told apart from the first.
+        /// first match wins.
         /// </summary>
         public static FileType GetRsbuFileType(FileInfo file)
         {
@@ -38,7 +37,7 @@ namespace BridaZo.FinancialReportsConverter
                     return FileType.FinancialResults2Sheet1;
 
                 if (sheet.TryFindStringCell("Форма 0710002 с.2") != null)
-                    return FileType.FinancialResults2Sheet1;
+                    return FileType.FinancialResults2Sheet2;
 
                 return FileType.Unknown;
             }

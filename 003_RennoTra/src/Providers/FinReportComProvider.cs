@@ -70,7 +70,8 @@ namespace RennoTra.Providers
 
         /// <summary>
         /// The directory holds the four pages of the accounts: two balance sheet pages and two
-        /// income statement pages, taken in file name order.
+        /// income statement pages, each told by its header; of two files of one page the first in
+        /// file name order is taken.
         /// </summary>
         public Task<ReportXmlConversionResult> ConvertCustomRsbuReportAsync(string directoryPath)
         {
@@ -87,7 +88,7 @@ namespace RennoTra.Providers
                 Page(FileType.BalanceSheet1, 0),
                 Page(FileType.BalanceSheet2, 0),
                 Page(FileType.FinancialResults2Sheet1, 0),
-                Page(FileType.FinancialResults2Sheet1, 1));
+                Page(FileType.FinancialResults2Sheet2, 0));
 
             using (var stream = new MemoryStream())
             {

@@ -9,6 +9,7 @@ namespace BridaZo.FinancialReportsConverter.Enums
         Unknown,
         BalanceSheet1,
         BalanceSheet2,
-        FinancialResults2Sheet1
+        FinancialResults2Sheet1,
+        FinancialResults2Sheet2
     }
 }

@@ -111,11 +111,16 @@ namespace RennoTra.Tests.Com
             Workbook(Path.Combine(dir, "4.xlsx"), Page("Форма 0710002 с.2", "За", "2510", 400, false));
             try
             {
+                string Codes(RennoTra.Common.ITableResult result) => string.Join(" ", System.Text.RegularExpressions.Regex
+                    .Matches((string)result.Rows.Item(0).Item("Xml"), "Code=\"(\\d+)\"[^>]*>([^<]*)<").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1] + "=" + m.Groups[2]));
                 var table = (RennoTra.Common.ITableResult)_addin.CallCom(Api, "ConvertCustomRsbuReport", dir);
 
                 Assert.Equal(Inn1, Rows(table, "Inn"));
-                Assert.Equal("1110=100 1110=50 1310=200 1310=100 2110=300 2110=150 2510=400 2510=200", string.Join(" ", System.Text.RegularExpressions.Regex
-                    .Matches((string)table.Rows.Item(0).Item("Xml"), "Code=\"(\\d+)\"[^>]*>([^<]*)<").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1] + "=" + m.Groups[2])));
+                Assert.Equal("1110=100 1110=50 1310=200 1310=100 2110=300 2110=150 2510=400 2510=200", Codes(table));
+                // The second income page is told by its header, also when its file name sorts before the first page's.
+                File.Move(Path.Combine(dir, "3.xlsx"), Path.Combine(dir, "5.xlsx"));
+                Assert.Equal("1110=100 1110=50 1310=200 1310=100 2110=300 2110=150 2510=400 2510=200",
+                    Codes((RennoTra.Common.ITableResult)_addin.CallCom(Api, "ConvertCustomRsbuReport", dir)));
             }
             finally
             {
