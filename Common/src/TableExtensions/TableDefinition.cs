@@ -151,7 +151,7 @@ namespace Common.TableExtensions
                         ? (row as object).GetValuesArrayWithNulls(GetFields(), Properties)
                         : (row as object).GetValuesArray(GetFields(), Properties))
                 .ToList();
-            // The caption row goes first, so in Vertical layout it becomes the first column.
+            // The caption row goes first.
             result.Insert(0, GetCaptions().ToArray());
             return GetValuesArray(result);
         }
@@ -219,23 +219,15 @@ namespace Common.TableExtensions
         {
             if (!data.HasAny()) return new object[0, 0];
 
-            // Horizontal gives rows by records; Vertical transposes, so 2 records by 3 fields
-            // become a 3 by 2 grid.
-            var cellsData = Orientation == Orientation.Horizontal
-                ? new object[data.Count(), GetFields().Count()]
-                : new object[GetFields().Count(), data.Count()];
+            // Rows are records, as in GetDataArrayNoHeader, so 2 records by 3 fields give a 2 by
+            // 3 grid.
+            var cellsData = new object[data.Count(), GetFields().Count()];
 
             var row = 0;
             data.ForEach(r =>
             {
                 var col = 0;
-                r.ForEach(cell =>
-                {
-                    if (Orientation == Orientation.Horizontal)
-                        cellsData[row, col++] = cell;
-                    else
-                        cellsData[col++, row] = cell;
-                });
+                r.ForEach(cell => cellsData[row, col++] = cell);
                 ++row;
             });
             return cellsData;
