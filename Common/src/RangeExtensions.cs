@@ -441,10 +441,13 @@ namespace Common
 
         /// <summary>
         /// Tries tableName_1, tableName_2 and so on until a rename takes effect. Failed attempts on
-        /// taken names are suppressed.
+        /// taken names are suppressed; a name refused though no table or name holds it (one that
+        /// Excel rejects, such as one with a space) ends the attempts, and the table keeps the name
+        /// Excel gave it.
         /// </summary>
         private static ListObject SetListObjName(this ListObject listObject, string name)
         {
+            var workbook = listObject.Range.Worksheet.GetWorkbook();
             var index = 0;
             string indexedName; 
 
@@ -453,7 +456,9 @@ namespace Common
                 index++;
                 indexedName = $"{name}_{index}";
                 SystemExtensions.SuppressException<string>(() => listObject.Name = indexedName, null, nameof(SetListObjName));
-            } while (listObject.Name != indexedName);
+            } while (listObject.Name != indexedName
+                     && (workbook.Tables().Any(t => t.Name.Equals(indexedName, StringComparison.OrdinalIgnoreCase))
+                         || workbook.Names().Any(n => n.Name.Equals(indexedName, StringComparison.OrdinalIgnoreCase))));
 
             return listObject;
         }
