@@ -457,8 +457,8 @@ namespace Common
                 indexedName = $"{name}_{index}";
                 SystemExtensions.SuppressException<string>(() => listObject.Name = indexedName, null, nameof(SetListObjName));
             } while (listObject.Name != indexedName
-                     && (workbook.Tables().Any(t => t.Name.Equals(indexedName, StringComparison.OrdinalIgnoreCase))
-                         || workbook.Names().Any(n => n.Name.Equals(indexedName, StringComparison.OrdinalIgnoreCase))));
+                     && (workbook.Tables().Any(t => t.Name.EqualsInvariant(indexedName))
+                         || workbook.Names().Any(n => n.Name.EqualsInvariant(indexedName))));
 
             return listObject;
         }
